@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using DG.Tweening;
-using Facebook.MiniJSON;
 using KKSpeech;
 using Spine.Unity;
 using TMPro;

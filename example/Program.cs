@@ -1,0 +1,18 @@
+// The host's part: starts the game the way Unity's player would, at its first scene, and runs
+// frames until the game quits or the time limit (simulated seconds, first argument) passes.
+using System;
+using System.IO;
+using UnityEngine;
+
+static class Program
+{
+    static int Main(string[] args)
+    {
+        float limit = args.Length > 0 ? float.Parse(args[0], System.Globalization.CultureInfo.InvariantCulture) : 60f;
+        string dataPath = Environment.GetEnvironmentVariable("GAME_DATA_PATH") ?? Path.Combine(Directory.GetCurrentDirectory(), "game-data");
+        Scenes.Start(dataPath);
+        Loop.RunUntil(() => Application.quitRequested, limit);
+        Console.WriteLine("[host] stopped at " + Time.time.ToString("F1") + " s, scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        return 0;
+    }
+}

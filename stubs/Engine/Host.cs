@@ -1,0 +1,101 @@
+// The host's side of the engine stand-in: what Unity's player and scene files do and the game's
+// scripts don't see. Scenes are built by builders that the host registers per scene name; a
+// component created for a scene or a prefab gets a blank placeholder in each reference field that
+// is still null, as the scene file would have held it. Not part of Unity's API.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+namespace StandIns
+{
+    public static class Host
+    {
+        internal static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
+        internal static readonly Dictionary<string, Object> resources = new Dictionary<string, Object>();
+        const int MaxDepth = 3;
+
+        /// <summary>Starts a fresh player: no objects, time 0, PlayerPrefs read from the given
+        /// persistent data folder.</summary>
+        public static void Reset(string persistentDataPath)
+        {
+            foreach (GameObject go in GameObject.roots.ToList()) go.DestroyNow();
+            GameObject.roots.Clear();
+            Loop.Reset();
+            scenes.Clear();
+            resources.Clear();
+            Application.Reset(persistentDataPath);
+            PlayerPrefs.Load();
+            UnityEngine.SceneManagement.SceneManager.Reset();
+        }
+
+        public static void RegisterScene(string name, Action build) { scenes[name] = build; }
+        public static void SetResource(string path, Object asset) { resources[path] = asset; }
+
+        /// <summary>Creates a scene object with its components, fills their empty reference fields
+        /// with placeholders, lets the setup fill what placeholders can't, then activates it
+        /// (Awake, OnEnable) when active is true.</summary>
+        public static GameObject Spawn(string name, Transform parent, bool active, Action<GameObject> setup, params Type[] types)
+        {
+            var go = new GameObject(name, true);
+            go.activeSelfRaw = false;
+            if (parent != null) go.transform.SetParent(parent, false);
+            else go.AddToScene();
+            foreach (Type t in types) go.AddComponent(t);
+            foreach (Component c in go.components.ToList()) if (!(c is Transform)) Fill(c, 1);
+            setup?.Invoke(go);
+            go.SetActive(active);
+            return go;
+        }
+        public static T Spawn<T>(string name, Transform parent = null, bool active = true, Action<T> setup = null) where T : Component
+        {
+            GameObject go = Spawn(name, parent, active, g => setup?.Invoke(g.GetComponent<T>()), typeof(T));
+            return go.GetComponent<T>();
+        }
+        /// <summary>A prefab asset: outside the scene, so its components get no messages until it
+        /// is instantiated.</summary>
+        public static GameObject Prefab(string name, Action<GameObject> setup, params Type[] types)
+        {
+            var go = new GameObject(name, true);
+            foreach (Type t in types) go.AddComponent(t);
+            foreach (Component c in go.components.ToList()) if (!(c is Transform)) Fill(c, 1);
+            setup?.Invoke(go);
+            return go;
+        }
+
+        internal static GameObject Placeholder(Type type, int depth)
+        {
+            var go = new GameObject(type.Name, true);
+            go.grows = true;
+            go.fillDepth = depth;
+            go.AddToScene();
+            return go;
+        }
+
+        internal static void Fill(Component c, int depth)
+        {
+            if (depth > MaxDepth) return;
+            for (Type type = c.GetType(); type != null && type.Assembly != typeof(Object).Assembly; type = type.BaseType)
+                FillFields(c, type, depth);
+            if (c.GetType().Assembly == typeof(Object).Assembly) FillFields(c, c.GetType(), depth);
+        }
+
+        static void FillFields(Component c, Type type, int depth)
+        {
+            foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if (f.IsInitOnly || f.IsNotSerialized) continue;
+                if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
+                if (f.GetValue(c) != null) continue;
+                Type ft = f.FieldType;
+                if (ft == typeof(GameObject))
+                    f.SetValue(c, Placeholder(ft, depth));
+                else if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract)
+                    f.SetValue(c, Placeholder(ft, depth).GetComponent(ft));
+            }
+        }
+    }
+}

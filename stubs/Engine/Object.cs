@@ -1,0 +1,172 @@
+// Stand-in for Unity's engine (UnityEngine): the base Object with Unity's null rules, Destroy and
+// Instantiate. Unity itself is not rebuilt; this is a plain stand-in that lets the game's scripts run.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    public class Object
+    {
+        static int nextId = 1;
+        internal int id = nextId++;
+        internal bool destroyed;
+        string objName = "";
+
+        public virtual string name { get { return objName; } set { objName = value; } }
+        public HideFlags hideFlags { get; set; }
+        public int GetInstanceID() { return id; }
+        public override string ToString() { return name + " (" + GetType().Name + ")"; }
+        public override int GetHashCode() { return id; }
+        public override bool Equals(object other) { return ReferenceEquals(this, other) || (other == null && destroyed); }
+
+        static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.destroyed; }
+        public static bool operator ==(Object a, Object b)
+        {
+            if (IsNull(a) && IsNull(b)) return true;
+            return ReferenceEquals(a, b);
+        }
+        public static bool operator !=(Object a, Object b) { return !(a == b); }
+        public static implicit operator bool(Object o) { return !IsNull(o); }
+
+        public static void Destroy(Object obj) { Destroy(obj, 0f); }
+        public static void Destroy(Object obj, float t)
+        {
+            if (IsNull(obj)) return;
+            Loop.ScheduleDestroy(obj, t);
+        }
+        public static void DestroyImmediate(Object obj) { if (!IsNull(obj)) obj.DestroyNow(); }
+        internal virtual void DestroyNow() { destroyed = true; }
+
+        public static void DontDestroyOnLoad(Object target)
+        {
+            GameObject go = target as GameObject ?? (target as Component)?.gameObject;
+            if (go != null) go.transform.root.gameObject.dontDestroy = true;
+        }
+
+        public static T FindObjectOfType<T>() where T : Object { return FindObjectsOfType<T>().FirstOrDefault(); }
+        public static T FindObjectOfType<T>(bool includeInactive) where T : Object { return FindObjectsOfType<T>(includeInactive).FirstOrDefault(); }
+        public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType<T>(false); }
+        public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object
+        {
+            var list = new List<T>();
+            foreach (GameObject go in GameObject.SceneObjects(includeInactive))
+            {
+                if (go is T g) list.Add(g);
+                foreach (Component c in go.components) if (c is T t && !c.destroyed) list.Add(t);
+            }
+            return list.ToArray();
+        }
+        public static Object FindObjectOfType(Type type)
+        {
+            foreach (GameObject go in GameObject.SceneObjects(false))
+                foreach (Component c in go.components) if (type.IsInstanceOfType(c) && !c.destroyed) return c;
+            return null;
+        }
+
+        public static T Instantiate<T>(T original) where T : Object { return Instantiate(original, null, false); }
+        public static T Instantiate<T>(T original, Transform parent) where T : Object { return Instantiate(original, parent, false); }
+        public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object
+        {
+            return (T)Cloner.Clone(original, parent, null, null);
+        }
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
+        {
+            return (T)Cloner.Clone(original, null, position, rotation);
+        }
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
+        {
+            return (T)Cloner.Clone(original, parent, position, rotation);
+        }
+        public static Object Instantiate(Object original) { return Cloner.Clone(original, null, null, null); }
+        public static Object Instantiate(Object original, Transform parent) { return Cloner.Clone(original, parent, null, null); }
+    }
+
+    public enum HideFlags { None = 0, HideAndDontSave = 61, DontSave = 52 }
+
+    /// <summary>Unity's Instantiate rule: the whole hierarchy is cloned with its components, field
+    /// values are copied, and references inside the clone point into the clone.</summary>
+    static class Cloner
+    {
+        internal static Object Clone(Object original, Transform parent, Vector3? position, Quaternion? rotation)
+        {
+            if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
+            GameObject srcGo = original as GameObject ?? (original as Component)?.gameObject;
+            if (srcGo == null)
+            {
+                // Assets (textures, sprites, clips) are copied as plain values.
+                var copy = (Object)typeof(object).GetMethod("MemberwiseClone", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(original, null);
+                copy.id = new Object().id;
+                return copy;
+            }
+            var map = new Dictionary<Object, Object>();
+            GameObject clone = CloneTree(srcGo, map);
+            clone.name = srcGo.name + "(Clone)";
+            foreach (var pair in map.ToList())
+                if (pair.Value is Component c) Remap(c, map);
+            if (parent != null) clone.transform.SetParent(parent, false);
+            if (position.HasValue) clone.transform.position = position.Value;
+            if (rotation.HasValue) clone.transform.rotation = rotation.Value;
+            clone.AfterCreate();
+            if (clone.transform.parent == null) clone.AddToScene();
+            clone.ActivateTree();
+            return map[original];
+        }
+
+        static GameObject CloneTree(GameObject src, Dictionary<Object, Object> map)
+        {
+            var go = new GameObject(src.name, true);
+            go.tag = src.tag;
+            go.layer = src.layer;
+            go.grows = src.grows;
+            go.activeSelfRaw = src.activeSelfRaw;
+            map[src] = go;
+            Transform t = go.transform;
+            t.CopyFrom(src.transform);
+            map[src.transform] = t;
+            foreach (Component c in src.components)
+            {
+                if (c is Transform || c.destroyed) continue;
+                var cc = (Component)typeof(object).GetMethod("MemberwiseClone", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, null);
+                cc.ResetForClone(go);
+                go.components.Add(cc);
+                map[c] = cc;
+            }
+            foreach (Transform child in src.transform.children.ToList())
+            {
+                GameObject cgo = CloneTree(child.gameObject, map);
+                cgo.transform.SetParent(t, false);
+            }
+            return go;
+        }
+
+        static void Remap(Component c, Dictionary<Object, Object> map)
+        {
+            for (Type type = c.GetType(); type != null && type != typeof(MonoBehaviour) && type != typeof(Component); type = type.BaseType)
+            {
+                foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (f.IsInitOnly || f.FieldType.IsValueType) continue;
+                    object v = f.GetValue(c);
+                    if (v == null) continue;
+                    if (v is Object o) { if (map.TryGetValue(o, out Object n)) f.SetValue(c, n); }
+                    else if (v is Array arr && !(v is string))
+                    {
+                        Array copy = (Array)arr.Clone();
+                        for (int i = 0; i < copy.Length; i++)
+                            if (copy.GetValue(i) is Object e && map.TryGetValue(e, out Object n)) copy.SetValue(n, i);
+                        f.SetValue(c, copy);
+                    }
+                    else if (v is IList list && f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>))
+                    {
+                        var copy = (IList)Activator.CreateInstance(f.FieldType);
+                        foreach (object e in list) copy.Add(e is Object eo && map.TryGetValue(eo, out Object n) ? n : e);
+                        f.SetValue(c, copy);
+                    }
+                }
+            }
+        }
+    }
+}
