@@ -103,7 +103,6 @@ namespace UnityEngine
             var c = (Component)Activator.CreateInstance(type);
             c.Attach(this);
             components.Add(c);
-            if (fillDepth > 0) StandIns.Host.Fill(c, fillDepth);
             if (c is MonoBehaviour mb && Live) mb.Activate();
             return c;
         }

@@ -35,9 +35,9 @@ namespace StandIns
         public static void RegisterScene(string name, Action build) { scenes[name] = build; }
         public static void SetResource(string path, Object asset) { resources[path] = asset; }
 
-        /// <summary>Creates a scene object with its components, fills their empty reference fields
-        /// with placeholders, lets the setup fill what placeholders can't, then activates it
-        /// (Awake, OnEnable) when active is true.</summary>
+        /// <summary>Creates a scene object with its components, lets the setup fill what
+        /// placeholders can't, fills the reference fields still empty with placeholders, then
+        /// activates it (Awake, OnEnable) when active is true.</summary>
         public static GameObject Spawn(string name, Transform parent, bool active, Action<GameObject> setup, params Type[] types)
         {
             var go = new GameObject(name, true);
@@ -45,8 +45,8 @@ namespace StandIns
             if (parent != null) go.transform.SetParent(parent, false);
             else go.AddToScene();
             foreach (Type t in types) go.AddComponent(t);
-            foreach (Component c in go.components.ToList()) if (!(c is Transform)) Fill(c, 1);
             setup?.Invoke(go);
+            foreach (Component c in go.components.ToList()) if (!(c is Transform)) Fill(c, 1);
             go.SetActive(active);
             return go;
         }
@@ -56,13 +56,13 @@ namespace StandIns
             return go.GetComponent<T>();
         }
         /// <summary>A prefab asset: outside the scene, so its components get no messages until it
-        /// is instantiated.</summary>
+        /// is instantiated. Like a placeholder it grows the children and components asked of it.</summary>
         public static GameObject Prefab(string name, Action<GameObject> setup, params Type[] types)
         {
-            var go = new GameObject(name, true);
+            var go = new GameObject(name, true) { grows = true, fillDepth = 1 };
             foreach (Type t in types) go.AddComponent(t);
-            foreach (Component c in go.components.ToList()) if (!(c is Transform)) Fill(c, 1);
             setup?.Invoke(go);
+            foreach (Component c in go.components.ToList()) if (!(c is Transform)) Fill(c, 1);
             return go;
         }
 
