@@ -283,3 +283,9 @@ namespace UnityEngine.Video
         public void SetTargetAudioSource(ushort track, AudioSource source) { }
     }
 }
+
+namespace UnityEngine
+{
+    /// <summary>Only named by a `using static` in two scripts.</summary>
+    public sealed class GraphicsBuffer { }
+}
