@@ -10,9 +10,12 @@ static class Program
     {
         float limit = args.Length > 0 ? float.Parse(args[0], System.Globalization.CultureInfo.InvariantCulture) : 60f;
         string dataPath = Environment.GetEnvironmentVariable("GAME_DATA_PATH") ?? Path.Combine(Directory.GetCurrentDirectory(), "game-data");
+        StandIns.GameServer server = StandIns.GameServer.Start();
+        Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.BaseUrl);
         Scenes.Start(dataPath);
         Loop.RunUntil(() => Application.quitRequested, limit);
         Console.WriteLine("[host] stopped at " + Time.time.ToString("F1") + " s, scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        server.Stop();
         return 0;
     }
 }

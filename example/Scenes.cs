@@ -2,13 +2,57 @@
 // Host API. The tests reuse them so that a test runs a job the way the program joins it.
 using System;
 using StandIns;
+using TMPro;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 public static class Scenes
 {
-    /// <summary>Starts a fresh player on the given data folder and builds the first scene.</summary>
+    /// <summary>The first scene's name; the game itself loads the others by name.</summary>
+    public const string First = "Splash";
+
+    /// <summary>Starts a fresh player on the given data folder, registers the scenes and loads
+    /// the first one (it is built at the end of the first frame).</summary>
     public static void Start(string dataPath)
     {
         Host.Reset(dataPath);
+        Host.RegisterScene(First, BuildSplash);
+        SceneManager.LoadScene(First);
+    }
+
+    /// <summary>The canvas tagged "PopupRoot" that every scene holds, with the two prefabs that
+    /// WaitingCycle and PopupManager load under it.</summary>
+    public static GameObject PopupRoot()
+    {
+        Host.SetResource("CircleLoading", Host.Prefab("CircleLoading", null, typeof(WaitingCycle)));
+        Host.SetResource("PopupManager", Host.Prefab("PopupManager", g =>
+        {
+            var p = g.GetComponent<PopupManager>();
+            p.dialogText = new[] { Text("Text0", g), Text("Text1", g) };
+            p.dialogTitle = new[] { Text("Title0", g), Text("Title1", g) };
+        }, typeof(PopupManager)));
+        return Host.Spawn("PopupRoot", null, true, g => g.tag = "PopupRoot", typeof(Canvas));
+    }
+
+    /// <summary>A text object under the given parent, for the arrays that scene files fill.</summary>
+    public static TMP_Text Text(string name, GameObject parent)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        return go.AddComponent<TextMeshProUGUI>();
+    }
+
+    /// <summary>The first scene: APIRequest and SplashController, whose PanelBanner prefab
+    /// carries the PanelBanner component.</summary>
+    static void BuildSplash()
+    {
+        GameObject canvas = PopupRoot();
+        GameObject banner = Host.Prefab("PanelBanner", null, typeof(PanelBanner));
+        Host.Spawn<APIRequest>("APIRequest");
+        Host.Spawn<SplashController>("SplashController", null, true, s =>
+        {
+            s.PanelBanner = banner;
+            s.CanvasTranform = canvas.transform;
+        });
     }
 }

@@ -50,7 +50,7 @@ public class LoadSingleGame : MonoBehaviour
     /// <summary>
     /// Raised by each download callback. Loading ends only when this reaches totalFileLoad.
     /// </summary>
-    private int fileLoaded;
+    public int fileLoaded;
 
     private float percent;
 

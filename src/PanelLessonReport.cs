@@ -90,7 +90,7 @@ public class PanelLessonReport : MonoBehaviour
 
             // Totals only grow when this flag is set, so reopening the same report does not count
             // its words, sentences and lesson twice.
-            if (HomeManager.instance.isStartParUnlockNew)
+            if (HomeManager.instance.isStartPartNew)
             {
                 HomeManager.instance.totalWordLearned += APIRequest.instance.lessonReport.data.totalWord;
                 HomeManager.instance.totalSentenceLearned += APIRequest.instance.lessonReport.data.totalSentence;

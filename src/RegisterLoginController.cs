@@ -126,6 +126,8 @@ public class RegisterLoginController : MonoBehaviour
 
     public void GetLevel(int point)
     {
+        levelProfile = point;
+        ActiveWhenChooseLevel();
     }
 
     public void GetPhoneNumbers()

@@ -238,6 +238,7 @@ namespace UnityEngine
                 return id.Length > 0 ? id : Environment.MachineName;
             }
         }
+        public const string unsupportedIdentifier = "n/a";
         public static string deviceModel { get { return Environment.MachineName; } }
         public static string deviceName { get { return Environment.MachineName; } }
         public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
@@ -274,6 +275,8 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) { return keysDown.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return false; }
         public static float GetAxis(string axisName) { return 0f; }
+        public static bool GetButtonDown(string buttonName) { return false; }
+        public static Vector2 mouseScrollDelta { get; set; }
     }
 
     public static class Caching

@@ -1,0 +1,152 @@
+// The Home scene, as its scene file would hold it, built with the engine stand-in's Host API: the
+// canvas with HomeManager, Loadding and FullScreen, the repeating background, the level list with
+// its three level buttons, the map's contents, and the prefabs that Home instantiates with their
+// own components and the children their code indexes. Placeholders stand for everything else.
+using StandIns;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class HomeScene
+{
+    /// <summary>The server's level ids behind the level list's three buttons (levels 1, 2, 3).</summary>
+    public static readonly int[] LevelIds = { 1, 2, 3 };
+
+    public static void Build()
+    {
+        Scenes.PopupRoot();
+        Host.Spawn<Utils>("Utils");
+        Host.Spawn<SoundManager>("SoundManager");
+        Host.Spawn<DemoSendNotify>("DemoSendNotify");
+        Host.Spawn("Canvas", null, true, canvas =>
+        {
+            HomeManager home = canvas.GetComponent<HomeManager>();
+            home.PanelHome = Host.Spawn("PanelHome", canvas.transform, true, null);
+            home.PanelUnit = Host.Spawn("PanelUnit", home.PanelHome.transform, true, null);
+            home.ContentUnit = Host.Spawn("ContentUnit", home.PanelUnit.transform, true, null).transform;
+            home.PanelPart = Host.Spawn("PanelPart", home.PanelHome.transform, false, null);
+            home.ContentPart = Host.Spawn("ContentPart", home.PanelPart.transform, true, null).transform;
+            home.PanelLevel = Host.Spawn("PanelLevel", home.PanelHome.transform, false, g =>
+            {
+                GameObject[] buttons = new GameObject[LevelIds.Length];
+                for (int i = 0; i < buttons.Length; i++)
+                {
+                    buttons[i] = LevelButton(g.transform, i + 1, LevelIds[i]);
+                }
+                g.GetComponent<PanelLevel>().listbuttonLevel = buttons;
+            }, typeof(PanelLevel));
+            home.BGRepeat = Host.Spawn("BGRepeat", canvas.transform, true, null, typeof(BackGroundRepeat));
+
+            home.PanelPopUpPanelThongBao = PopUpThongBao();
+            home.PanelPopUpUserFree = Host.Prefab("PanelPopUpUserFree", null, typeof(PanelPopUpUserFree));
+            home.UnitPrefab = UnitPrefab();
+            home.LessonPrefab = LessonPrefab(home.PanelPopUpPanelThongBao);
+            home.PartPrefab = PartPrefab(home.PanelPopUpPanelThongBao);
+            home.GamePlayPrefab = Host.Prefab("PanelGamePlay", g => g.tag = "PanelGamePlay", typeof(PrepareSource), typeof(PanelLoading));
+            home.LessonReportPrefab = Host.Prefab("PanelLessonReport", null, typeof(PanelLessonReport));
+            home.ParentGatePrefab = Host.Prefab("PanelBoMe", null, typeof(PanelBoMe));
+            home.InfoParentPrefab = Host.Prefab("PanelAccountDetail", null, typeof(PanelAccountDetail));
+            home.PopUpFullPrefab = Host.Prefab("PopUpFull", null, typeof(PopUpFull));
+            home.GoiCuocPrefab = Host.Prefab("PanelGoiCuocUniWebView", null, typeof(PanelGoiCuocUniWebView));
+
+            canvas.GetComponent<Loadding>().PanelHome = home.PanelHome;
+            canvas.GetComponent<FullScreen>().mCanvasScaler = canvas.GetComponent<CanvasScaler>();
+        }, typeof(Canvas), typeof(CanvasScaler), typeof(FullScreen), typeof(HomeManager), typeof(Loadding));
+    }
+
+    /// <summary>A level button: Home_Level, and the label PanelLevel copies from child 3's child 0.</summary>
+    static GameObject LevelButton(Transform parent, int level, int id)
+    {
+        return Host.Spawn("Level" + level, parent, true, g =>
+        {
+            Home_Level button = g.GetComponent<Home_Level>();
+            button.levelId = level;
+            button.id = id;
+            for (int i = 0; i < 4; i++)
+            {
+                Node("Child" + i, g.transform, i == 3 ? 1 : 0);
+            }
+            g.transform.GetChild(3).GetChild(0).gameObject.AddComponent<TextMeshProUGUI>().text = "Level " + level;
+        }, typeof(Home_Level));
+    }
+
+    /// <summary>The unlock popup: popUp1 with its action button (child 2, its label as child 0) and
+    /// text, popUp2 and its button.</summary>
+    static GameObject PopUpThongBao()
+    {
+        return Host.Prefab("PanelPopUpThongBao", g =>
+        {
+            PanelPopUpThongBaoUnLock popup = g.GetComponent<PanelPopUpThongBaoUnLock>();
+            popup.popUp1 = Node("PopUp1", g.transform, 3).gameObject;
+            popup.popUp1.SetActive(false);
+            Transform action = popup.popUp1.transform.GetChild(2);
+            action.gameObject.AddComponent<Button>();
+            Node("Label", action, 0).gameObject.AddComponent<Text>();
+            popup.textPopUp1 = Node("Text", popup.popUp1.transform, 0).gameObject.AddComponent<Text>();
+            popup.popUp2 = Node("PopUp2", g.transform, 0).gameObject;
+            popup.popUp2.SetActive(false);
+            popup.buttonPopUp2 = Node("ButtonPopUp2", popup.popUp2.transform, 0).gameObject.AddComponent<Button>();
+        }, typeof(PanelPopUpThongBaoUnLock), typeof(Button));
+    }
+
+    /// <summary>A unit block: a path line first (the lessons' Start shows or hides it), then its
+    /// name and description; the lessons are added after them.</summary>
+    static GameObject UnitPrefab()
+    {
+        return Host.Prefab("Unit", g =>
+        {
+            Home_Unit unit = g.GetComponent<Home_Unit>();
+            Node("Line", g.transform, 0);
+            unit.Name = Node("Name", g.transform, 0).gameObject.AddComponent<Text>();
+            unit.Des = Node("Des", g.transform, 0).gameObject.AddComponent<Text>();
+        }, typeof(Home_Unit));
+    }
+
+    /// <summary>A lesson button with its own texts, lock-and-star (star, lock), three stars and a
+    /// sticker without an image.</summary>
+    static GameObject LessonPrefab(GameObject popup)
+    {
+        return Host.Prefab("Lesson", g =>
+        {
+            Home_Lesson lesson = g.GetComponent<Home_Lesson>();
+            lesson.nameLesson = Node("Name", g.transform, 0).gameObject.AddComponent<Text>();
+            lesson.DesLesson = Node("Des", g.transform, 0).gameObject.AddComponent<Text>();
+            lesson.LockAndStar = Node("LockAndStar", g.transform, 2).gameObject;
+            lesson.StarEnable = Node("StarEnable", g.transform, 3).gameObject;
+            lesson.Sticker = Node("Sticker", g.transform, 1).gameObject;
+            lesson.Sticker.AddComponent<StickerDetail>().urlImg = "";
+            lesson.PanelPopUpPanelThongBao = popup;
+        }, typeof(Home_Lesson));
+    }
+
+    /// <summary>A part button: its texts, the Button as child 2 (Home_Part reads it there), the
+    /// stars (child 1 holds three), the completed mark and the lock.</summary>
+    static GameObject PartPrefab(GameObject popup)
+    {
+        return Host.Prefab("Part", g =>
+        {
+            Home_Part part = g.GetComponent<Home_Part>();
+            part.Name = Node("Name", g.transform, 0).gameObject.AddComponent<Text>();
+            part.textNumber = Node("Number", g.transform, 0).gameObject.AddComponent<Text>();
+            part.btnPart = Node("Button", g.transform, 0).gameObject.AddComponent<Button>();
+            part.Star = Node("Star", g.transform, 1).gameObject;
+            Node("Stars", part.Star.transform, 3);
+            part.ImgComplete = Node("ImgComplete", g.transform, 0).gameObject;
+            part.ImgComplete.SetActive(false);
+            part.PartVisible = Node("PartVisible", g.transform, 0).gameObject;
+            part.PanelPopUpPanelThongBao = popup;
+        }, typeof(Home_Part));
+    }
+
+    /// <summary>A child object with the given number of blank children of its own.</summary>
+    static Transform Node(string name, Transform parent, int children)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent, false);
+        for (int i = 0; i < children; i++)
+        {
+            Node(name + i, go.transform, 0);
+        }
+        return go.transform;
+    }
+}
