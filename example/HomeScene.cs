@@ -2,6 +2,7 @@
 // canvas with HomeManager, Loadding and FullScreen, the repeating background, the level list with
 // its three level buttons, the map's contents, and the prefabs that Home instantiates with their
 // own components and the children their code indexes. Placeholders stand for everything else.
+using System.Collections.Generic;
 using StandIns;
 using TMPro;
 using UnityEngine;
@@ -16,7 +17,7 @@ public static class HomeScene
     {
         Scenes.PopupRoot();
         Host.Spawn<Utils>("Utils");
-        Host.Spawn<SoundManager>("SoundManager");
+        Host.Spawn<SoundManager>("SoundManager", null, true, s => s.clipFx = new List<AudioClip>());
         Host.Spawn<DemoSendNotify>("DemoSendNotify");
         Host.Spawn("Canvas", null, true, canvas =>
         {

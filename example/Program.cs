@@ -10,6 +10,10 @@ static class Program
     {
         float limit = args.Length > 0 ? float.Parse(args[0], System.Globalization.CultureInfo.InvariantCulture) : 60f;
         string dataPath = Environment.GetEnvironmentVariable("GAME_DATA_PATH") ?? Path.Combine(Directory.GetCurrentDirectory(), "game-data");
+        // OnBoardingForm starts CHROME.EXE: its stand-in is in stubs/, found on PATH.
+        string root = AppContext.BaseDirectory;
+        while (root != null && !File.Exists(Path.Combine(root, "stubs", "CHROME.EXE"))) root = Path.GetDirectoryName(root);
+        if (root != null) Environment.SetEnvironmentVariable("PATH", Path.Combine(root, "stubs") + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
         StandIns.GameServer server = StandIns.GameServer.Start();
         Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.BaseUrl);
         Scenes.Start(dataPath);

@@ -17,6 +17,8 @@ public static class Scenes
     {
         Host.Reset(dataPath);
         Host.RegisterScene(First, BuildSplash);
+        Host.RegisterScene(FirstScene.Name, FirstScene.Build);
+        Host.RegisterScene("Home", HomeScene.Build);
         SceneManager.LoadScene(First);
     }
 

@@ -165,6 +165,8 @@ public class HomeManager : MonoBehaviour
             ShowLostConnection();
             return;
         }
+        // A level the server doesn't know comes without data: nothing to build.
+        if (APIRequest.instance.dataUnit.data == null) return;
         Clear(ContentUnit);
         listLesson.Clear();
         int indexLesson = 0;

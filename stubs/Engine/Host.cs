@@ -1,7 +1,8 @@
 // The host's side of the engine stand-in: what Unity's player and scene files do and the game's
 // scripts don't see. Scenes are built by builders that the host registers per scene name; a
-// component created for a scene or a prefab gets a blank placeholder in each reference field that
-// is still null, as the scene file would have held it. Not part of Unity's API.
+// component created for a scene or a prefab gets in each serialized field that is still null what
+// the scene file would have held: a blank placeholder for an object reference, "" for a string and
+// an empty list or array. Not part of Unity's API.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -91,7 +92,13 @@ namespace StandIns
                 if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
                 if (f.GetValue(c) != null) continue;
                 Type ft = f.FieldType;
-                if (ft == typeof(GameObject))
+                if (ft == typeof(string))
+                    f.SetValue(c, "");
+                else if (ft.IsArray && ft.GetArrayRank() == 1)
+                    f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
+                else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
+                    f.SetValue(c, Activator.CreateInstance(ft));
+                else if (ft == typeof(GameObject))
                     f.SetValue(c, Placeholder(ft, depth));
                 else if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract)
                     f.SetValue(c, Placeholder(ft, depth).GetComponent(ft));

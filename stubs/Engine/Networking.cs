@@ -525,7 +525,8 @@ namespace UnityEngine
 
         public void AddField(string fieldName, string value)
         {
-            fields.Add((fieldName, Encoding.UTF8.GetBytes(value ?? ""), null, "text/plain; charset=\"utf-8\""));
+            // A null value throws, as it does in Unity.
+            fields.Add((fieldName, Encoding.UTF8.GetBytes(value), null, "text/plain; charset=\"utf-8\""));
         }
         public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
 

@@ -25,6 +25,9 @@ namespace StandIns
         readonly string folder;
         readonly object gate = new object();
 
+        /// <summary>Every request asked, as its path and the values it sent, for the host and tests.</summary>
+        public readonly List<string> Asked = new List<string>();
+
         /// <summary>Where the server listens, e.g. http://127.0.0.1:41234 (no trailing slash).</summary>
         public string BaseUrl { get; }
 
@@ -92,6 +95,7 @@ namespace StandIns
             {
                 var request = new Request(context.Request);
                 string path = context.Request.Url.AbsolutePath;
+                lock (Asked) Asked.Add(path + " " + request);
                 if (path.StartsWith("/api/", StringComparison.Ordinal))
                 {
                     JToken reply;
@@ -171,6 +175,11 @@ namespace StandIns
                 string value = raw.Headers[name];
                 if (value == null || value.All(c => c < 0x80) || value.Any(c => c > 0xFF)) return value;
                 return Encoding.UTF8.GetString(Encoding.Latin1.GetBytes(value));
+            }
+
+            public override string ToString()
+            {
+                return string.Join(" ", raw.Headers.AllKeys.Select(k => k + "=" + Header(k)).Concat(fields.Select(f => f.Key + "=" + f.Value)));
             }
 
             public string Field(string name)
