@@ -16,6 +16,8 @@ static class Program
         if (root != null) Environment.SetEnvironmentVariable("PATH", Path.Combine(root, "stubs") + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
         StandIns.GameServer server = StandIns.GameServer.Start();
         Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.BaseUrl);
+        // "saved-login": a trial user signed up in an earlier session on this data folder.
+        if (Array.IndexOf(args, "saved-login") >= 0) Scenes.SignUpEarlier(dataPath);
         Scenes.Start(dataPath);
         Loop.RunUntil(() => Application.quitRequested, limit);
         Console.WriteLine("[host] stopped at " + Time.time.ToString("F1") + " s, scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);

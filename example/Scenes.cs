@@ -1,6 +1,7 @@
 // The host's scene builders: what the scene files would hold, built with the engine stand-in's
 // Host API. The tests reuse them so that a test runs a job the way the program joins it.
 using System;
+using System.Collections;
 using StandIns;
 using TMPro;
 using UnityEngine;
@@ -20,6 +21,23 @@ public static class Scenes
         Host.RegisterScene(FirstScene.Name, FirstScene.Build);
         Host.RegisterScene("Home", HomeScene.Build);
         SceneManager.LoadScene(First);
+    }
+
+    /// <summary>An earlier session on the same data folder: APIRequest's call (a sign-up or a
+    /// login) runs against the server, so that PlayerPrefs hold the saved login it leaves.</summary>
+    public static void EarlierSession(string dataPath, Func<APIRequest, IEnumerator> call)
+    {
+        Host.Reset(dataPath);
+        PlayerPrefs.DeleteKey(DataInfo.KEY_TOKEN);
+        APIRequest api = Host.Spawn<APIRequest>("APIRequest");
+        api.StartCoroutine(call(api));
+        Loop.RunUntil(() => PlayerPrefs.HasKey(DataInfo.KEY_TOKEN), 30);
+    }
+
+    /// <summary>A trial sign-up (createNewUser) in an earlier session.</summary>
+    public static void SignUpEarlier(string dataPath)
+    {
+        EarlierSession(dataPath, api => api.ApiCreateNewUser("2018-01-01", SystemInfo.deviceUniqueIdentifier, 1, SystemInfo.deviceModel, SystemInfo.operatingSystem, ok => { }));
     }
 
     /// <summary>The canvas tagged "PopupRoot" that every scene holds, with the two prefabs that

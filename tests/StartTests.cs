@@ -1,16 +1,86 @@
+using System;
+using System.IO;
+using System.Linq;
+using StandIns;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
+using Object = UnityEngine.Object;
 
 namespace Tests
 {
+    /// <summary>The start, as `dotnet run --project example` runs it: the Splash scene on the
+    /// server stand-in.</summary>
     [Collection("Engine")]
-    public class ColorTests
+    public class StartTests : IDisposable
     {
-        [Fact]
-        public void HexStringsBecomeColours()
+        readonly string folder = Path.Combine(Path.GetTempPath(), "start-tests-" + Guid.NewGuid().ToString("N"));
+        readonly GameServer server = GameServer.Start();
+
+        public StartTests()
         {
-            Assert.Equal(new Color(1f, 0f, 0f, 1f), "#FF0000".ToColor());
-            Assert.Equal(new Color(0f, 0f, 1f, 0.5019608f), "0000FF80".ToColor());
+            Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.BaseUrl);
+            // A static lives as long as the process; each test is a fresh start of the game.
+            SplashController.isDoneBanner = false;
+        }
+
+        public void Dispose()
+        {
+            server.Stop();
+            try { Directory.Delete(folder, true); } catch (IOException) { }
+        }
+
+        bool Asked(string path, string with = "")
+        {
+            lock (server.Asked) return server.Asked.Any(a => a.StartsWith(path + " ") && a.Contains(with));
+        }
+
+        static bool SceneIs(string name) { return SceneManager.GetActiveScene().name == name; }
+
+        [Fact]
+        public void FirstStartAsksForTheConfigAndOpensFirstScene()
+        {
+            Scenes.Start(folder);
+            Assert.True(Loop.RunUntil(() => SceneIs(FirstScene.Name), 30));
+            Assert.True(Asked("/api/getConfig", "deviceid=" + SystemInfo.deviceUniqueIdentifier));
+            Assert.False(Asked("/api/validateToken"));
+        }
+
+        [Fact]
+        public void SavedLoginIsValidatedAndHomeOpensOnceTheBannerCloses()
+        {
+            Scenes.SignUpEarlier(folder);
+            Scenes.Start(folder);
+            Assert.True(Loop.RunUntil(() => Object.FindObjectOfType<PanelBanner>() != null, 30));
+            Assert.True(Asked("/api/validateToken", "token=" + PlayerPrefs.GetString(DataInfo.KEY_TOKEN)));
+            float shown = Time.time;
+            Assert.True(Loop.RunUntil(() => SceneIs("Home"), 30));
+            Assert.True(Time.time - shown >= 5f);
+        }
+
+        [Fact]
+        public void BannerLoadsItsMediaAndLeadsToThePackagesButNotForVip()
+        {
+            Scenes.SignUpEarlier(folder);
+            Scenes.Start(folder);
+            Assert.True(Loop.RunUntil(() => Object.FindObjectOfType<PanelBanner>() != null, 30));
+            PanelBanner banner = Object.FindObjectOfType<PanelBanner>();
+            Assert.True(Loop.RunUntil(() => banner.Sound.clip != null, 10));
+            Assert.True(banner.Sound.clip.samples > 0);
+            Assert.True(Asked("/media/blank.png"));
+            Assert.True(banner.transform.GetChild(0).gameObject.activeSelf);
+            banner.onclickTimHieuThem();
+            Assert.True(Loop.RunUntil(() => SceneIs("Home"), 5));
+            Assert.True(APIRequest.instance.isShowPanelThanhToan);
+
+            server.Asked.Clear();
+            SplashController.isDoneBanner = false;
+            Scenes.EarlierSession(folder, api => api.ApiLoginByUserNameAndPassword("demo", "123456", SystemInfo.deviceUniqueIdentifier, (ok, m) => { }));
+            Scenes.Start(folder);
+            Assert.True(Loop.RunUntil(() => SceneIs("Home"), 30));
+            Assert.True(Asked("/api/validateToken", "token=" + PlayerPrefs.GetString(DataInfo.KEY_TOKEN)));
+            Assert.Equal(1, server.Asked.Count(a => a.StartsWith("/api/getConfig ")));
+            Assert.False(Asked("/media/blank.png"));
         }
     }
 }
