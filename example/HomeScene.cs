@@ -8,7 +8,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
-public static class HomeScene
+public static partial class HomeScene
 {
     /// <summary>The server's level ids behind the level list's three buttons (levels 1, 2, 3).</summary>
     public static readonly int[] LevelIds = { 1, 2, 3 };
@@ -43,10 +43,8 @@ public static class HomeScene
             home.UnitPrefab = UnitPrefab();
             home.LessonPrefab = LessonPrefab(home.PanelPopUpPanelThongBao);
             home.PartPrefab = PartPrefab(home.PanelPopUpPanelThongBao);
-            home.GamePlayPrefab = Host.Prefab("PanelGamePlay", g => g.tag = "PanelGamePlay", typeof(PrepareSource), typeof(PanelLoading));
-            home.LessonReportPrefab = Host.Prefab("PanelLessonReport", null, typeof(PanelLessonReport));
-            home.ParentGatePrefab = Host.Prefab("PanelBoMe", null, typeof(PanelBoMe));
-            home.InfoParentPrefab = Host.Prefab("PanelAccountDetail", null, typeof(PanelAccountDetail));
+            home.GamePlayPrefab = Host.Prefab("PanelGamePlay", GamePlayScene.GamePlayPanel, typeof(PrepareSource), typeof(PanelLoading));
+            Screens(home, canvas);
             home.PopUpFullPrefab = Host.Prefab("PopUpFull", null, typeof(PopUpFull));
             home.GoiCuocPrefab = Host.Prefab("PanelGoiCuocUniWebView", null, typeof(PanelGoiCuocUniWebView));
 
@@ -121,7 +119,8 @@ public static class HomeScene
     }
 
     /// <summary>A part button: its texts, the Button as child 2 (Home_Part reads it there), the
-    /// stars (child 1 holds three), the completed mark and the lock.</summary>
+    /// stars (child 1 holds three, off until earned), the completed mark and the lock, and the
+    /// PartReport that opens the lesson report.</summary>
     static GameObject PartPrefab(GameObject popup)
     {
         return Host.Prefab("Part", g =>
@@ -131,12 +130,19 @@ public static class HomeScene
             part.textNumber = Node("Number", g.transform, 0).gameObject.AddComponent<Text>();
             part.btnPart = Node("Button", g.transform, 0).gameObject.AddComponent<Button>();
             part.Star = Node("Star", g.transform, 1).gameObject;
-            Node("Stars", part.Star.transform, 3);
+            foreach (Transform star in Node("Stars", part.Star.transform, 3)) star.gameObject.SetActive(false);
             part.ImgComplete = Node("ImgComplete", g.transform, 0).gameObject;
             part.ImgComplete.SetActive(false);
             part.PartVisible = Node("PartVisible", g.transform, 0).gameObject;
             part.PanelPopUpPanelThongBao = popup;
-        }, typeof(Home_Part));
+            // The part's report button shares its stars.
+            PartReport report = g.GetComponent<PartReport>();
+            report.Star = part.Star;
+            report.textNumber = part.textNumber;
+            report.btnVisible = part.PartVisible;
+            report.imgComplete = part.ImgComplete;
+            report.PanelPopUpPanelThongBao = popup;
+        }, typeof(Home_Part), typeof(PartReport));
     }
 
     /// <summary>A child object with the given number of blank children of its own.</summary>

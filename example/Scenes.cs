@@ -20,6 +20,7 @@ public static class Scenes
         Host.RegisterScene(First, BuildSplash);
         Host.RegisterScene(FirstScene.Name, FirstScene.Build);
         Host.RegisterScene("Home", HomeScene.Build);
+        Host.RegisterScene("GamePlay", GamePlayScene.Build);
         SceneManager.LoadScene(First);
     }
 

@@ -102,6 +102,9 @@ public class ActiveCodeController : MonoBehaviour
         }
         else
         {
+            // The failure panel tells the server's reason (a wrong or used code).
+            Text reason = activeFail.GetComponentInChildren<Text>(true);
+            if (reason != null && !string.IsNullOrEmpty(message)) reason.text = message;
             activeFail.SetActive(true);
         }
     }

@@ -218,6 +218,7 @@ public class GameKeoThaController : MonoBehaviour
         LopPhu.SetActive(true);
         Progress.SetActive(false);
         CheckKeoItem = false;
+        checkNuaDiem = false;
         foreach (Transform child in transformAns)
         {
             Destroy(child.gameObject);
@@ -571,7 +572,8 @@ public class GameKeoThaController : MonoBehaviour
             StopCoroutine(corWaitProgress);
         }
 
-        // checkNuaDiem gives half credit, 50 instead of 100, and is set outside this class.
+        // checkNuaDiem gives half credit, 50 instead of 100; a wrong drop (PlaceDropGameKeoTha)
+        // sets it and the next round clears it.
         if (checkNuaDiem)
         {
             Debug.Log("Diem cau " + cauHoiHienTai + ": 50");

@@ -380,7 +380,8 @@ public class GameKeoThaNewController : MonoBehaviour
     /// </summary>
     public class DragItem : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
     {
-        public GameKeoThaNewController controller;
+        /// <summary>Set by the controller when it adds the item; not scene data.</summary>
+        [System.NonSerialized] public GameKeoThaNewController controller;
         public bool isRight;
         public bool isPlaced;
         public Vector3 startPos;
@@ -437,7 +438,7 @@ public class GameKeoThaNewController : MonoBehaviour
     /// </summary>
     public class DropPlace : MonoBehaviour, IDropHandler
     {
-        public GameKeoThaNewController controller;
+        [System.NonSerialized] public GameKeoThaNewController controller;
 
         public void OnDrop(PointerEventData eventData)
         {

@@ -129,6 +129,8 @@ public class HomeManager : MonoBehaviour
         vipDay = APIRequest.instance.userInfo.info.days_vip;
         checkVipDay = vipDay > 0;
         CallApiListUnitAndLesson(idLevel, CallbackListUnitAndLesson);
+        // The level list (dataHome): the lesson report reads the level's vocabulary from it.
+        StartCoroutine(APIRequest.instance.ApiGetListLevel(PlayerPrefs.GetString("Gender", "0"), PlayerPrefs.GetString("Sub_UnSub", "0"), Application.platform.ToString(), isDone => { }));
     }
 
     /// <summary>

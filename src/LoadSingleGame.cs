@@ -2172,11 +2172,6 @@ public class LoadSingleGame : MonoBehaviour
                     {
                         totalFileLoad += 1;
                     }
-
-                    if (!string.IsNullOrEmpty(data.questions[i].image))
-                    {
-                        totalFileLoad += 1;
-                    }
                 }
 
                 for (int i = 0; i < data.answers.Count; i++)
@@ -2232,11 +2227,6 @@ public class LoadSingleGame : MonoBehaviour
                 for (int i = 0; i < data.questions.Count; i++)
                 {
                     if (!string.IsNullOrEmpty(data.questions[i].voice))
-                    {
-                        totalFileLoad += 1;
-                    }
-
-                    if (!string.IsNullOrEmpty(data.questions[i].image))
                     {
                         totalFileLoad += 1;
                     }
@@ -2357,7 +2347,7 @@ public class LoadSingleGame : MonoBehaviour
                             totalFileLoad += 1;
                         }
 
-                        if (!string.IsNullOrEmpty(data.answers[i].resource[j].voice_path))
+                        if (!string.IsNullOrEmpty(data.answers[i].resource[j].voice_path) && data.answers[i].resource[j].value)
                         {
                             totalFileLoad += 1;
                         }
@@ -2528,11 +2518,6 @@ public class LoadSingleGame : MonoBehaviour
                     {
                         totalFileLoad += 1;
                     }
-
-                    if (!string.IsNullOrEmpty(data.questions[i].image))
-                    {
-                        totalFileLoad += 1;
-                    }
                 }
 
                 for (int i = 0; i < data.answers.Count; i++)
@@ -2583,11 +2568,6 @@ public class LoadSingleGame : MonoBehaviour
                 for (int i = 0; i < data.questions.Count; i++)
                 {
                     if (!string.IsNullOrEmpty(data.questions[i].voice))
-                    {
-                        totalFileLoad += 1;
-                    }
-
-                    if (!string.IsNullOrEmpty(data.questions[i].image))
                     {
                         totalFileLoad += 1;
                     }

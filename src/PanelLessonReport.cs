@@ -54,11 +54,11 @@ public class PanelLessonReport : MonoBehaviour
 
         if(APIRequest.instance.lessonReport.data != null)
         {
-            // Any star count other than 1 or 2, including 0, falls through to the three-star
-            // branch.
-            if (HomeManager.instance.numberStarPartReport == 1)
+            // A part without stars (0) shows none, with the one-star words; 3 stars take the
+            // last branch.
+            if (HomeManager.instance.numberStarPartReport <= 1)
             {
-                listStar[0].SetActive(true);
+                listStar[0].SetActive(HomeManager.instance.numberStarPartReport == 1);
                 listStar[1].SetActive(false);
                 listStar[2].SetActive(false);
                 textKhen.text = "Con có thể làm tốt hơn nữa. Kết quả học của con tốt hơn "+ APIRequest.instance.lessonReport.data.rank.ToString()+"% các bạn khác.";

@@ -45,7 +45,7 @@ public class PlaceDropGameKeoTha : MonoBehaviour, IDropHandler
                 StopCoroutine(GameKeoThaController.instance.cortinFalseSound);
             }
             GameKeoThaController.instance.cortinFalseSound = StartCoroutine(GameKeoThaController.SoundFalse(GameKeoThaController.instance.cauHoiHienTai));
-            // Any wrong drop marks the question for reduced score; nothing here clears the flag.
+            // Any wrong drop marks the question for reduced score; the next round clears the flag.
             GameKeoThaController.instance.checkNuaDiem = true;
         }
     }

@@ -989,7 +989,7 @@ public class PrepareSource : MonoBehaviour
                 }
                 else
                 {
-                    gameKeoTha.audioAnswerGameKeoTha[j] = null;
+                    gameKeoTha.audioAnswerGameKeoTha[totalAnsGame - 1] = null;
                 }
 
                 Debug.Log(data.answers[i].resource[j].file_path);
@@ -1359,6 +1359,8 @@ public class PrepareSource : MonoBehaviour
             StartCoroutine(LoadAudioSpeech(LocalPathUtils.domain + data.questions[i].voice,
                 exerciseid.ToString() + i.ToString()));
             StartCoroutine(LoadImage(newGameSpeech.itemGameSpeech, LocalPathUtils.domain + data.questions[i].image, i));
+            // The question's picture is the item the game shows, at the question's place.
+            newGameSpeech.localPosItem.Add(data.questions[i].localPos);
         }
 
         for (int i = 0; i < data.answers.Count; i++)
@@ -1822,8 +1824,7 @@ public class PrepareSource : MonoBehaviour
 
             for (int i = 0; i < resource.Count; i++)
             {
-                // Voice files are fetched only for correct resources. CountingTotalFiles still
-                // counts every voice path for platform 4.
+                // Voice files are fetched, and counted, only for correct resources.
                 if (!string.IsNullOrEmpty(resource[i].voice_path) && resource[i].value)
                 {
                     StartCoroutine(DownloadAudioClipFromURL(LocalPathUtils.GetURLString(resource[i].voice_path),
@@ -2325,11 +2326,6 @@ public class PrepareSource : MonoBehaviour
                     {
                         totalFileLoad += 1;
                     }
-
-                    if (!string.IsNullOrEmpty(data.questions[j].image))
-                    {
-                        totalFileLoad += 1;
-                    }
                 }
 
                 for (int i = 0; i < data.answers.Count; i++)
@@ -2377,11 +2373,6 @@ public class PrepareSource : MonoBehaviour
                 for (int j = 0; j < data.questions.Count; j++)
                 {
                     if (!string.IsNullOrEmpty(data.questions[j].voice))
-                    {
-                        totalFileLoad += 1;
-                    }
-
-                    if (!string.IsNullOrEmpty(data.questions[j].image))
                     {
                         totalFileLoad += 1;
                     }
@@ -2489,7 +2480,7 @@ public class PrepareSource : MonoBehaviour
                             totalFileLoad += 1;
                         }
 
-                        if (!string.IsNullOrEmpty(data.answers[i].resource[j].voice_path))
+                        if (!string.IsNullOrEmpty(data.answers[i].resource[j].voice_path) && data.answers[i].resource[j].value)
                         {
                             totalFileLoad += 1;
                         }
@@ -2633,11 +2624,6 @@ public class PrepareSource : MonoBehaviour
                     {
                         totalFileLoad += 1;
                     }
-
-                    if (!string.IsNullOrEmpty(data.questions[j].image))
-                    {
-                        totalFileLoad += 1;
-                    }
                 }
 
                 for (int i = 0; i < data.answers.Count; i++)
@@ -2682,11 +2668,6 @@ public class PrepareSource : MonoBehaviour
                 for (int j = 0; j < data.questions.Count; j++)
                 {
                     if (!string.IsNullOrEmpty(data.questions[j].voice))
-                    {
-                        totalFileLoad += 1;
-                    }
-
-                    if (!string.IsNullOrEmpty(data.questions[j].image))
                     {
                         totalFileLoad += 1;
                     }

@@ -24,6 +24,14 @@ namespace Game_4
         private bool isEnd;
 
         /// <summary>
+        /// The resources come from the loader that prepared the game: PrepareSource in Home,
+        /// LoadSingleGame in GamePlay.
+        /// </summary>
+        private static bool FromHome { get { return PrepareSource.instance != null; } }
+        private static Dictionary<string, List<Sprite>> Sprites { get { return FromHome ? PrepareSource.instance.allSprite_4 : LoadSingleGame.instance.allSprite_4; } }
+        private static Dictionary<string, List<AudioClip>> Clips { get { return FromHome ? PrepareSource.instance.allAudioClip_4 : LoadSingleGame.instance.allAudioClip_4; } }
+
+        /// <summary>
         /// Runs before Start, so gameID must already hold its value when the object wakes; the data
         /// lookup and the true/false split both happen here.
         /// </summary>
@@ -56,7 +64,7 @@ namespace Game_4
         {
             if (!string.IsNullOrEmpty(data.image))
             {
-                if (PrepareSource.instance.allSprite_4.TryGetValue(gameID + "bg", out var list))
+                if (Sprites.TryGetValue(gameID + "bg", out var list))
                 {
                     var bgIMG = form.bg.GetComponent<Image>();
                     // The first sprite under the "bg" key is used, and only when the data names an
@@ -68,7 +76,7 @@ namespace Game_4
             if (!string.IsNullOrEmpty(data.video))
             {
                 SetupTextureForVideo();
-                if (PrepareSource.instance.clip_PLA4.TryGetValue(gameID + "video", out var list))
+                if ((FromHome ? PrepareSource.instance.clip_PLA4 : LoadSingleGame.instance.clip_PLA4).TryGetValue(gameID + "video", out var list))
                 {
                     if (form.videoRoot.activeInHierarchy)
                     {
@@ -103,7 +111,7 @@ namespace Game_4
 
         private void SetSpriteMainLetter()
         {
-            if (PrepareSource.instance.allSprite_4.TryGetValue(gameID + "question", out var list))
+            if (Sprites.TryGetValue(gameID + "question", out var list))
             {
                 var mainLBIMG = form.main.GetComponent<Image>();
                 mainLBIMG.sprite = list[0];
@@ -221,7 +229,7 @@ namespace Game_4
             {
                 if (type)
                 {
-                    if (PrepareSource.instance.allSprite_4.TryGetValue(gameID + "step" + step, out var list))
+                    if (Sprites.TryGetValue(gameID + "step" + step, out var list))
                     {
                         for (int i = 0; i < list.Count; i++)
                         {
@@ -234,7 +242,7 @@ namespace Game_4
                 }
                 else
                 {
-                    if (PrepareSource.instance.allSprite_4.TryGetValue(gameID + "touch" + step, out var list))
+                    if (Sprites.TryGetValue(gameID + "touch" + step, out var list))
                     {
                         for (int i = 0; i < list.Count; i++)
                         {
@@ -304,13 +312,14 @@ namespace Game_4
 
         public void ExitGame()
         {
-            PrepareSource.instance.NextStep();
+            if (FromHome) PrepareSource.instance.NextStep();
+            else LoadSingleGame.instance.NextStep();
         }
 
         private AudioClip SetQuestionAudioClip(int pos)
         {
             var list_ = new List<AudioClip>();
-            if (PrepareSource.instance.allAudioClip_4.TryGetValue(gameID + "audio", out list_))
+            if (Clips.TryGetValue(gameID + "audio", out list_))
             {
                 for (int i = 0; i < list_.Count; i++)
                 {
@@ -341,7 +350,7 @@ namespace Game_4
         private AudioClip SetAnswerAudioClip(int pos, string name)
         {
             var list_ = new List<AudioClip>();
-            if (PrepareSource.instance.allAudioClip_4.TryGetValue(gameID + "step" + pos, out list_))
+            if (Clips.TryGetValue(gameID + "step" + pos, out list_))
             {
                 for (int i = 0; i < list_.Count; i++)
                 {
@@ -609,7 +618,7 @@ namespace Game_4
         /// </summary>
         private void SetCharacters(Character req)
         {
-            var array = PrepareSource.instance.listCharacter;
+            var array = FromHome ? PrepareSource.instance.listCharacter : LoadSingleGame.instance.listCharacter;
             
             if (characters.Exists(a => a.name.Equals(req.code)))
             {
@@ -861,7 +870,7 @@ namespace Game_4
 
         private Sprite SetSpriteSelectionDirect(int round, int pos)
         {
-            if (PrepareSource.instance.allSprite_4.TryGetValue(gameID + "select" + round, out var list))
+            if (Sprites.TryGetValue(gameID + "select" + round, out var list))
             {
                 for (int i = 0; i < list.Count; i++)
                 {

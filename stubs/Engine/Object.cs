@@ -131,6 +131,8 @@ namespace UnityEngine
                 if (c is Transform || c.destroyed) continue;
                 var cc = (Component)typeof(object).GetMethod("MemberwiseClone", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, null);
                 cc.ResetForClone(go);
+                FreshEvents(cc);
+                ResetUnserialized(c, cc);
                 go.components.Add(cc);
                 map[c] = cc;
             }
@@ -140,6 +142,41 @@ namespace UnityEngine
                 cgo.transform.SetParent(t, false);
             }
             return go;
+        }
+
+        /// <summary>Listeners added at run time are not serialized, so a clone's events (a button's
+        /// onClick, ...) are its own and start without them.</summary>
+        static void FreshEvents(Component c)
+        {
+            for (Type type = c.GetType(); type != null && type != typeof(Component); type = type.BaseType)
+                foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (typeof(Events.UnityEventBase).IsAssignableFrom(f.FieldType) && f.GetValue(c) is object e)
+                        f.SetValue(c, Activator.CreateInstance(e.GetType()));
+        }
+
+        /// <summary>Instantiate copies only what Unity serializes: a field of the game's own
+        /// classes that is private without [SerializeField], or of a type Unity doesn't serialize
+        /// (a dictionary, a delegate, ...), gets the value a new instance starts with.</summary>
+        static void ResetUnserialized(Component src, Component clone)
+        {
+            Component fresh = null;
+            for (Type type = src.GetType(); type != null && type.Assembly != typeof(Object).Assembly; type = type.BaseType)
+                foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (Serialized(f)) continue;
+                    if (fresh == null) fresh = (Component)Activator.CreateInstance(src.GetType());
+                    f.SetValue(clone, f.GetValue(fresh));
+                }
+        }
+
+        static bool Serialized(FieldInfo f)
+        {
+            if (f.IsInitOnly || f.IsNotSerialized || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null)) return false;
+            Type t = f.FieldType;
+            if (t.IsArray) t = t.GetElementType();
+            else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) t = t.GetGenericArguments()[0];
+            return t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)
+                || t.Assembly == typeof(Object).Assembly || (t.IsSerializable && !t.IsGenericType && !typeof(Delegate).IsAssignableFrom(t));
         }
 
         static void Remap(Component c, Dictionary<Object, Object> map)

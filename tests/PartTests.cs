@@ -1,0 +1,228 @@
+using System;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using StandIns;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>Playing a part from the Home scene (PrepareSource) and one exercise alone in the
+    /// GamePlay scene (LoadSingleGame), on the server stand-in, with the games' own tap handlers.</summary>
+    [Collection("Engine")]
+    public class PartTests : IDisposable
+    {
+        readonly string folder = Path.Combine(Path.GetTempPath(), "part-tests-" + Guid.NewGuid().ToString("N"));
+        readonly GameServer server;
+        readonly APIRequest api;
+
+        public PartTests()
+        {
+            Host.Reset(folder);
+            server = GameServer.Start();
+            Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.BaseUrl);
+            Host.RegisterScene("Home", HomeScene.Build);
+            Host.RegisterScene("GamePlay", GamePlayScene.Build);
+            api = Host.Spawn<APIRequest>("APIRequest");
+            UsingFirebaseAuth.instance.mTypeGameID = -1;
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
+            server.Stop();
+            try { Directory.Delete(folder, true); } catch (IOException) { }
+        }
+
+        static void Wait(Func<bool> done, float seconds = 60)
+        {
+            Assert.True(Loop.RunUntil(done, seconds), "not done within " + seconds + " s");
+        }
+
+        static HomeManager Home { get { return HomeManager.instance; } }
+
+        /// <summary>A trial user opens lesson 1 of level 1 in Home and taps its first part, whose
+        /// games the server now lists as given. Every question gets an image and every answer a
+        /// voice, which the loaders must count only where they load them. Waits until the part
+        /// is loaded and its first game shows.</summary>
+        PrepareSource PlayPart(params int[] games)
+        {
+            server.Course["levels"][0]["units"][0]["lessons"][0]["parts"][0]["games"] = new JArray(games);
+            foreach (int id in games)
+            {
+                JToken data = server.Course["exercises"][id.ToString()]["data"];
+                foreach (JToken q in data["questions"]) q["image"] = "/media/blank.png";
+                foreach (JToken r in data["answers"].SelectMany(a => a["resource"])) r["voice_path"] = "/media/tone.mp3";
+            }
+            bool? created = null;
+            api.StartCoroutine(api.ApiCreateNewUser("2017-05-01", "device-part", 1, "test-model", "Linux", ok => created = ok));
+            Wait(() => created != null);
+            SceneManager.LoadScene("Home");
+            Wait(() => Home != null && api.profileUser != null && Home.PanelHome.activeSelf);
+            Home.PanelLevel.GetComponent<PanelLevel>().listbuttonLevel[0].GetComponent<Home_Level>().OnClickButtonLevel();
+            Wait(() => !Home.Loadding2.activeSelf && Home.listLesson.Count > 0);
+            Home.listLesson[0].GetComponent<Home_Lesson>().OnClickLesson();
+            Wait(() => Home.PanelPart.activeSelf && Home.ContentPart.GetComponentsInChildren<Home_Part>().Length > 0);
+            Home.ContentPart.GetComponentsInChildren<Home_Part>()[0].OnclickPart();
+            Wait(() => PrepareSource.instance != null && PrepareSource.instance.listGame.Count == games.Length && !PrepareSource.instance.Loadding.activeSelf);
+            PrepareSource source = PrepareSource.instance;
+            Assert.Equal(1f, source.percent);
+            Assert.Equal(source.totalFileLoad, source.fileLoaded);
+            return source;
+        }
+
+        /// <summary>Plays a picture game (1, 2, 12) round by round: in each round, once its
+        /// first button is enabled, taps the buttons given, one after another's feedback.</summary>
+        static void Pictures(dynamic form, params int[][] rounds)
+        {
+            for (int r = 0; r < rounds.Length; r++)
+            {
+                Wait(() => form.questsCount.text == (r + 1) + "/" + rounds.Length && form.btn[0].enabled, 30);
+                foreach (int tap in rounds[r])
+                {
+                    ((object)form).GetType().GetMethod("OnClickButton_" + tap).Invoke(form, null);
+                    Loop.RunFor(3);
+                }
+            }
+        }
+
+        /// <summary>Drags Game 4's pieces in turn onto the slots given.</summary>
+        static void Drag(Game_4.Game4Form form, params (int piece, int slot)[] drops)
+        {
+            Wait(() => form.rootRes.listRes.Count > 0, 30);
+            foreach (var (piece, slot) in drops)
+            {
+                var ev = new UnityEngine.EventSystems.PointerEventData(null) { pointerDrag = form.rootPre.listPre[piece].transform.parent.gameObject };
+                ev.pointerDrag.GetComponent<Choice>().OnBeginDrag(ev);
+                form.rootRes.listRes[slot].GetComponent<AnswerPlace>().OnDrop(ev);
+                ev.pointerDrag.GetComponent<Choice>().OnEndDrag(ev);
+                Loop.RunFor(1);
+            }
+        }
+
+        /// <summary>Waits for the part's end (NextStep past the last game sends uppoint) and
+        /// returns the game's step: its point and each round's point.</summary>
+        StepInfo Finish(PrepareSource source, int id, int games = 1)
+        {
+            Wait(() => source.step == games && Asked("/api/uppoint") != null);
+            return api.upPoint.steps[id.ToString()];
+        }
+
+        string Asked(string path)
+        {
+            lock (server.Asked) return server.Asked.LastOrDefault(a => a.StartsWith(path + " "));
+        }
+
+        static float[] Rounds(StepInfo step) { return step.result.Values.Select(r => r.point).ToArray(); }
+
+        [Fact]
+        public void Game1PictureChoiceScoresByTaps()
+        {
+            PrepareSource source = PlayPart(601);
+            var game = source.listGame[0].GetComponent<Game_1_Demo.BindingDatasGame1>();
+            // Right first (cat); then a wrong one (bird) before the right one (fish): 100 / 2.
+            Pictures(game.form, new[] { 0 }, new[] { 0, 1 });
+            StepInfo step = Finish(source, 601);
+            Assert.Equal(new[] { 100f, 50f }, Rounds(step));
+            Assert.Equal(75f, step.point);
+            Assert.Contains("point=75", Asked("/api/uppoint"));
+        }
+
+        [Fact]
+        public void Game2ListenAndChooseScoresTheRightPicturesFound()
+        {
+            PrepareSource source = PlayPart(602);
+            var game = source.listGame[0].GetComponent<Game_2.BindingDatasGame2>();
+            // Both reds; then a wrong one (one) before two. A round ends once its every right
+            // picture is found, and wrong taps don't lower its point (the game's rule).
+            Pictures(game.form, new[] { 0, 2 }, new[] { 0, 1 });
+            StepInfo step = Finish(source, 602);
+            Assert.Equal(new[] { 100f, 100f }, Rounds(step));
+            Assert.Equal(100f, step.point);
+        }
+
+        [Fact]
+        public void Game4PiecesGoOnlyOntoTheirSlots()
+        {
+            PrepareSource source = PlayPart(604);
+            var game = source.listGame[0].GetComponent<Game_4.BindingDatasGame4>();
+            Drag(game.form, (1, 0));
+            Assert.Equal(0, game.temp);
+            Assert.True(game.form.rootPre.listPre[1].activeSelf);
+            Drag(game.form, (0, 0), (1, 1), (2, 2));
+            StepInfo step = Finish(source, 604);
+            Assert.Equal(new[] { 100f }, Rounds(step));
+            Assert.Equal(100f, step.point);
+        }
+
+        [Fact]
+        public void Game12PictureQuizScoresByTaps()
+        {
+            PrepareSource source = PlayPart(612);
+            var game = source.listGame[0].GetComponent<BindingDatasGame12>();
+            Pictures(game.form, new[] { 1 }, new[] { 1, 0 });
+            StepInfo step = Finish(source, 612);
+            Assert.Equal(new[] { 100f, 50f }, Rounds(step));
+            Assert.Equal(75f, step.point);
+        }
+
+        [Fact]
+        public void Game13FindsEveryRightItem()
+        {
+            PrepareSource source = PlayPart(613);
+            var game = source.listGame[0].GetComponent<Game2NewController>();
+            Wait(() => game.ItemTranform.childCount == 2, 30);
+            // A wrong item (kite), then the right one (ball).
+            foreach (int item in new[] { 1, 0 })
+            {
+                game.ItemTranform.GetChild(item).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+                Loop.RunFor(1);
+            }
+            StepInfo step = Finish(source, 613);
+            Assert.Equal(100f, step.point);
+        }
+
+        [Fact]
+        public void PartOfSeveralGamesSendsItsPointsAndShowsStarsThenOneGamePlaysAlone()
+        {
+            PrepareSource source = PlayPart(601, 604, 612);
+            // Game 1 and Game 12 each score 0 (wrong, then the last picture) and 50: 25 each.
+            Pictures(source.listGame[0].GetComponent<Game_1_Demo.BindingDatasGame1>().form, new[] { 1, 0 }, new[] { 0, 1 });
+            Drag(source.listGame[1].GetComponent<Game_4.BindingDatasGame4>().form, (0, 0), (1, 1), (2, 2));
+            Pictures(source.listGame[2].GetComponent<BindingDatasGame12>().form, new[] { 0, 1 }, new[] { 1, 0 });
+            Finish(source, 612, 3);
+            Assert.Equal(new[] { 25f, 100f, 25f }, api.upPoint.steps.Values.Select(s => s.point));
+            string sent = Asked("/api/uppoint");
+            foreach (string part in new[] { "partid=1001 ", "point=50 ", "\"601\":{\"point\":25.0", "\"604\":{\"point\":100.0", "\"612\":{\"point\":25.0" })
+            {
+                Assert.Contains(part, sent);
+            }
+
+            // Back on the part list: two stars for the part (50) and for its lesson (the mean of
+            // its parts played).
+            Wait(() => Home.PanelHome.activeSelf && GameObject.FindGameObjectWithTag("PanelGamePlay") == null);
+            Transform stars = Home.ContentPart.GetComponentsInChildren<Home_Part>()[0].Star.transform.GetChild(1);
+            Assert.Equal(new[] { true, true, false }, stars.Cast<Transform>().Select(t => t.gameObject.activeSelf));
+            Transform lessonStars = Home.listLesson[0].GetComponent<Home_Lesson>().StarEnable.transform;
+            Assert.Equal(new[] { true, true, false }, lessonStars.Cast<Transform>().Select(t => t.gameObject.activeSelf));
+            bool? got = null;
+            api.StartCoroutine(api.ApiProfileUser(PlayerPrefs.GetInt(DataInfo.KEY_PROFILE_ID).ToString(), PlayerPrefs.GetString(DataInfo.KEY_TOKEN), ok => got = ok));
+            Wait(() => got != null);
+            Assert.Equal(50f, api.profileUser.data.levelInfos["1"].partPoints["1001"]);
+
+            // Game 4 alone in GamePlay: LoadSingleGame's own resources, and its NextStep ends it.
+            UsingFirebaseAuth.instance.mTypeGameID = 604;
+            SceneManager.LoadScene("GamePlay");
+            Wait(() => UnityEngine.Object.FindObjectOfType<Game_4.BindingDatasGame4>() != null);
+            LoadSingleGame loader = LoadSingleGame.instance;
+            var game = UnityEngine.Object.FindObjectOfType<Game_4.BindingDatasGame4>();
+            Wait(() => game.form.rootPre.listPre.Count > 0, 30);
+            Assert.Contains(game.form.rootPre.listPre[0].GetComponent<UnityEngine.UI.Image>().sprite, loader.allSprite_4["604step1"]);
+            Drag(game.form, (0, 0), (1, 1), (2, 2));
+            Wait(() => loader == null);
+            Assert.Equal(100f, api.upPoint.steps["604"].point);
+        }
+    }
+}
