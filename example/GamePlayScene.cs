@@ -54,6 +54,15 @@ public static class GamePlayScene
         });
         list[4] = Game4();
         list[13] = Game13();
+        list[3] = DragAndDrop();
+        list[10] = DragAndDropNew();
+        list[6] = LetterTracing();
+        list[7] = Host.Spawn("VideoGame", null, false, g =>
+        {
+            g.tag = "Video";
+            g.GetComponent<VideoGame>().videoPlayer = g.GetComponent<UnityEngine.Video.VideoPlayer>();
+        }, typeof(VideoGame), typeof(UnityEngine.Video.VideoPlayer));
+        list[8] = list[11] = Speaking();
         return list;
     }
 
@@ -109,6 +118,100 @@ public static class GamePlayScene
             game.Item = Host.Prefab("Item", null, typeof(Image), typeof(Button), typeof(ItemGame2New));
             game.SoundRight = AudioClip.Create("right", 4410, 1, 44100, false);
             game.SoundWrong = AudioClip.Create("wrong", 4410, 1, 44100, false);
+        }).gameObject;
+    }
+
+    /// <summary>Game 3: the answers' root, the drop place (PlaceDropGameKeoTha) inside the game,
+    /// the item prefab (an Image with its value text as child 0) and the right and wrong sounds.</summary>
+    static GameObject DragAndDrop()
+    {
+        return Host.Spawn<GameKeoThaController>("Game3", null, false, game =>
+        {
+            game.transformAns = Child("Answers", game.transform);
+            game.PlaceVungChon = Child("Place", game.transform);
+            game.PlaceVungChon.gameObject.AddComponent<Image>();
+            game.PlaceVungChon.gameObject.AddComponent<PlaceDropGameKeoTha>();
+            game.ItemGameKeoThaPrefab = Host.Prefab("Item", g => Child("Value", g.transform).gameObject.AddComponent<Text>(),
+                typeof(Image), typeof(CanvasGroup), typeof(ItemDragDropGameKeoTha));
+            game.RightWrong = new[] { AudioClip.Create("right", 4410, 1, 44100, false), AudioClip.Create("wrong", 4410, 1, 44100, false) };
+        }).gameObject;
+    }
+
+    /// <summary>Game 10: the items' root and the place inside the game, and the item prefab (an
+    /// Image with a text child).</summary>
+    static GameObject DragAndDropNew()
+    {
+        return Host.Spawn<GameKeoThaNewController>("Game10", null, false, game =>
+        {
+            game.transformItem = Child("Items", game.transform);
+            game.PlaceVungChon = Child("Place", game.transform);
+            game.PlaceVungChon.gameObject.AddComponent<Image>();
+            game.ItemPrefab = Host.Prefab("Item", g => Child("Text", g.transform).gameObject.AddComponent<Text>(), typeof(Image));
+        }).gameObject;
+    }
+
+    /// <summary>The guide points of the letter "a" (local positions): its bowl, then its stem.</summary>
+    static readonly Vector3[][] StrokesOfA =
+    {
+        new[] { new Vector3(40, 40), new Vector3(0, 60), new Vector3(-40, 30), new Vector3(-40, -30), new Vector3(0, -60), new Vector3(40, -40) },
+        new[] { new Vector3(40, 60), new Vector3(40, 0), new Vector3(40, -60) },
+    };
+
+    /// <summary>Game 6: child 0 under which the characters go, the letter prefabs (only "a",
+    /// index 0) and the dot that marks a traced path.</summary>
+    static GameObject LetterTracing()
+    {
+        return Host.Spawn<NumberController>("Game6", null, false, game =>
+        {
+            Child("Background", game.transform);
+            game.listObjectWordPrefab = new List<GameObject> { LetterA() };
+            game.DotPrefab = Host.Prefab("Dot", null, typeof(Image));
+        }).gameObject;
+    }
+
+    /// <summary>A letter as NumberController reads it, with the StrokeTracer on it: child 0 the
+    /// letter's image (the strokes' arrows, then the traced lines), child 1 the strokes (each a
+    /// row of guide points), child 2 their guides, child 3 their outlines; the first stroke shows.</summary>
+    static GameObject LetterA()
+    {
+        return Host.Prefab("Letter_a", g =>
+        {
+            Transform image = Child("Letter", g.transform);
+            image.gameObject.AddComponent<Image>();
+            Transform arrows = Child("Arrows", image), strokes = Child("Strokes", g.transform);
+            Child("Lines", image);
+            Transform guides = Child("Guides", g.transform), outlines = Child("Outlines", g.transform);
+            for (int s = 0; s < StrokesOfA.Length; s++)
+            {
+                Transform stroke = Child("Stroke" + s, strokes);
+                for (int p = 0; p < StrokesOfA[s].Length; p++)
+                {
+                    Transform point = Child("Point" + p, stroke);
+                    point.gameObject.AddComponent<Image>();
+                    point.localPosition = StrokesOfA[s][p];
+                }
+                foreach (Transform part in new[] { Child("Arrow" + s, arrows), stroke, Child("Guide" + s, guides), Child("Outline" + s, outlines) })
+                {
+                    part.gameObject.SetActive(s == 0);
+                }
+            }
+        }, typeof(StrokeTracer));
+    }
+
+    /// <summary>Games 8 and 11 (one screen, ISpeakLoai1 set by the loader): the overlay shown
+    /// while it listens (off at first) and its feedback sounds.</summary>
+    static GameObject Speaking()
+    {
+        return Host.Spawn<GameSpeechController>("GameSpeech", null, false, game =>
+        {
+            game.LopPhu = Child("LopPhu", game.transform).gameObject;
+            game.LopPhu.SetActive(false);
+            game.ConHayManhDanDocToVaRoRangHonNhe = AudioClip.Create("read-louder", 4410, 1, 44100, false);
+            game.AudioRight = AudioClip.Create("right", 4410, 1, 44100, false);
+            game.audioGood = AudioClip.Create("good", 4410, 1, 44100, false);
+            game.audioPerfect = AudioClip.Create("perfect", 4410, 1, 44100, false);
+            game.audioExcellent = AudioClip.Create("excellent", 4410, 1, 44100, false);
+            game.audioNotBad = AudioClip.Create("not-bad", 4410, 1, 44100, false);
         }).gameObject;
     }
 

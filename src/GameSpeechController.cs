@@ -717,8 +717,8 @@ public class GameSpeechController : MonoBehaviour {
             }
             else
             {
-                // Check tu dong am
-                if (APIRequest.instance.jsonTuDongAm.tuDongAmIspeak[PrepareSource.instance.listGameSpeech[gameId.ToString()].listStringDapAnGameSpeech[indexCauHoi].ToLower()] != null)
+                // Check tu dong am: only type 1 fetches sound-alikes, for its own answers.
+                if (ISpeakLoai1 && APIRequest.instance.jsonTuDongAm.tuDongAmIspeak[PrepareSource.instance.listGameSpeech[gameId.ToString()].listStringDapAnGameSpeech[indexCauHoi].ToLower()] != null)
                 {
                     //Right
                     for (int i = 0; i < APIRequest.instance.jsonTuDongAm.tuDongAmIspeak[PrepareSource.instance.listGameSpeech[gameId.ToString()].listStringDapAnGameSpeech[indexCauHoi].ToLower()].right.Count; i++)
@@ -891,6 +891,8 @@ public class GameSpeechController : MonoBehaviour {
             }
 
         }
+        // tangDiem records the field diem, so it must hold the best, not the last answer's score.
+        diem = diemListTu;
         tangDiem(diemListTu);
         Debug.Log("diem list tu: " + diemListTu);
         Debug.Log("result: " + listResultTu[j]);
@@ -917,6 +919,7 @@ public class GameSpeechController : MonoBehaviour {
             }
 
         }
+        diem = diemListCau;
         tangDiem(diemListCau);
         Debug.Log("diem list cau: " + diemListCau);
         Debug.Log("result: " + listResultCau[j]);

@@ -149,11 +149,11 @@ namespace UnityEngine
         {
             return StartCoroutine((IEnumerator)Find(GetType(), methodName).Invoke(this, null));
         }
+        /// <summary>As in Unity, only a coroutine that this behaviour started is stopped.</summary>
         public void StopCoroutine(Coroutine routine)
         {
-            if (routine == null) return;
+            if (routine == null || !coroutines.Remove(routine)) return;
             routine.Stop();
-            coroutines.Remove(routine);
         }
         public void StopCoroutine(IEnumerator routine)
         {

@@ -1,0 +1,220 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using StandIns;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityWebGLSpeechDetection;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>The other games played in a part from the Home scene on the server stand-in:
+    /// drag and drop (3, 10), letter tracing (6), video (7), speaking (8, 11), with pointer events
+    /// on their items and what the speech stand-in hears.</summary>
+    [Collection("Engine")]
+    public class GameTests : IDisposable
+    {
+        readonly string folder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+        readonly GameServer server;
+        readonly APIRequest api;
+
+        public GameTests()
+        {
+            Host.Reset(folder);
+            server = GameServer.Start();
+            Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.BaseUrl);
+            Host.RegisterScene("Home", HomeScene.Build);
+            api = Host.Spawn<APIRequest>("APIRequest");
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
+            server.Stop();
+            try { Directory.Delete(folder, true); } catch (IOException) { }
+        }
+
+        static void Wait(Func<bool> done, float seconds = 60)
+        {
+            Assert.True(Loop.RunUntil(done, seconds), "not done within " + seconds + " s");
+        }
+
+        static HomeManager Home { get { return HomeManager.instance; } }
+        static Dictionary<string, StepInfo> Steps { get { return APIRequest.instance.upPoint.steps; } }
+        static int[] Points(int id) { return Steps[id.ToString()].result.Values.Select(r => (int)r.point).ToArray(); }
+
+        /// <summary>A trial user opens level 1 in Home; the first part of its first lesson now
+        /// holds the given games. Plays the part (see OpenPart).</summary>
+        PrepareSource PlayPart(params int[] games)
+        {
+            server.Course["levels"][0]["units"][0]["lessons"][0]["parts"][0]["games"] = new JArray(games);
+            bool? created = null;
+            api.StartCoroutine(api.ApiCreateNewUser("2017-05-01", "device-games", 1, "test-model", "Linux", ok => created = ok));
+            Wait(() => created != null);
+            SceneManager.LoadScene("Home");
+            Wait(() => Home != null && api.profileUser != null && Home.PanelHome.activeSelf);
+            Home.PanelLevel.GetComponent<PanelLevel>().listbuttonLevel[0].GetComponent<Home_Level>().OnClickButtonLevel();
+            Wait(() => !Home.Loadding2.activeSelf && Home.listLesson.Count > 0);
+            return OpenPart();
+        }
+
+        /// <summary>Taps the first lesson and its first part; waits until its games are loaded
+        /// and the first shows.</summary>
+        static PrepareSource OpenPart()
+        {
+            Home.listLesson[0].GetComponent<Home_Lesson>().OnClickLesson();
+            Wait(() => Home.PanelPart.activeSelf && Home.ContentPart.GetComponentsInChildren<Home_Part>().Length > 0);
+            Home.ContentPart.GetComponentsInChildren<Home_Part>()[0].OnclickPart();
+            Wait(() => PrepareSource.instance != null && PrepareSource.instance.listGame.Count > 0 && PrepareSource.instance.listGame[0].activeSelf);
+            return PrepareSource.instance;
+        }
+
+        /// <summary>A drag of the item onto the place, as the event system sends it: press, drag
+        /// there, release (pointer up, drop on the place, end of the drag).</summary>
+        static void Drag(Transform item, Transform place)
+        {
+            var e = new PointerEventData(null) { pointerDrag = item.gameObject, position = item.position };
+            Send<IPointerDownHandler>(item.gameObject, h => h.OnPointerDown(e));
+            Send<IBeginDragHandler>(item.gameObject, h => h.OnBeginDrag(e));
+            e.delta = place.position - item.position;
+            e.position = place.position;
+            Send<IDragHandler>(item.gameObject, h => h.OnDrag(e));
+            Send<IPointerUpHandler>(item.gameObject, h => h.OnPointerUp(e));
+            Send<IDropHandler>(place.gameObject, h => h.OnDrop(e));
+            Send<IEndDragHandler>(item.gameObject, h => h.OnEndDrag(e));
+            Loop.Frame();
+        }
+
+        static void Send<T>(GameObject go, Action<T> handle)
+        {
+            foreach (T h in go.GetComponents<T>()) handle(h);
+        }
+
+        [Fact]
+        public void DragAndDropHalvesARoundAfterAWrongDrop()
+        {
+            PrepareSource part = PlayPart(603);
+            GameKeoThaController game = part.listGame[0].GetComponent<GameKeoThaController>();
+            // Round 1 (apple right, banana wrong): the wrong item first, then the right one.
+            Wait(() => game.CheckKeoItem);
+            Drag(game.transformAns.GetChild(1), game.PlaceVungChon);
+            Drag(game.transformAns.GetChild(0), game.PlaceVungChon);
+            // Round 2 (banana right): right at once.
+            Wait(() => game.cauHoiHienTai == 1 && game.CheckKeoItem);
+            Drag(game.transformAns.GetChild(1), game.PlaceVungChon);
+            Wait(() => part.step == 1);
+            Assert.Equal(new[] { 50, 100 }, Points(603));
+            Assert.Equal(75, Steps["603"].point);
+        }
+
+        [Fact]
+        public void DragAndDropNewHalvesARoundAfterAWrongDrop()
+        {
+            PrepareSource part = PlayPart(610);
+            GameKeoThaNewController game = part.listGame[0].GetComponent<GameKeoThaNewController>();
+            // Round 1 (sun right, moon wrong), then round 2 (moon right).
+            Wait(() => game.CheckKeoItem);
+            Drag(game.transformItem.GetChild(1), game.PlaceVungChon);
+            Drag(game.transformItem.GetChild(0), game.PlaceVungChon);
+            Wait(() => game.Round.text == "2/2" && game.CheckKeoItem);
+            Drag(game.transformItem.GetChild(1), game.PlaceVungChon);
+            Wait(() => part.step == 1);
+            Assert.Equal(new[] { 50, 100 }, Points(610));
+            Assert.Equal(75, Steps["610"].point);
+        }
+
+        /// <summary>Drags along the letter's current stroke, from its first guide point through
+        /// the others (or beside them).</summary>
+        static void Trace(NumberController game, bool leaveTheGuide = false)
+        {
+            GameObject letter = game.word;
+            Vector2[] points = letter.transform.GetChild(1).GetChild(game.netCurrent).Cast<Transform>()
+                .Select(p => RectTransformUtility.WorldToScreenPoint(null, p.position)).ToArray();
+            var e = new PointerEventData(null) { position = points[0], pointerDrag = letter };
+            Send<IBeginDragHandler>(letter, h => h.OnBeginDrag(e));
+            foreach (Vector2 point in points.Skip(1))
+            {
+                e.position = leaveTheGuide ? point + new Vector2(300, 0) : point;
+                Send<IDragHandler>(letter, h => h.OnDrag(e));
+            }
+            Send<IEndDragHandler>(letter, h => h.OnEndDrag(e));
+        }
+
+        [Fact]
+        public void TracingEveryStrokeScoresAndARoundLeftAloneTimesOut()
+        {
+            PrepareSource part = PlayPart(606);
+            NumberController game = part.listGame[0].GetComponent<NumberController>();
+            Wait(() => game.word != null && game.word.transform.parent == game.transform);
+            // Off the guide the stroke doesn't count; each traced stroke moves to the next.
+            Trace(game, leaveTheGuide: true);
+            Assert.Equal(0, game.netCurrent);
+            Trace(game);
+            Assert.Equal(1, game.netCurrent);
+            Trace(game);
+            Wait(() => Steps["606"].result.Count == 1);
+            Assert.Equal(new[] { 100 }, Points(606));
+            // Round 2 is left alone: its time runs out with 0, and the game moves on.
+            Wait(() => part.step == 1);
+            Assert.Equal(new[] { 100, 0 }, Points(606));
+        }
+
+        [Fact]
+        public void VideoPlaysAndMovesOn()
+        {
+            PrepareSource part = PlayPart(516, 603);
+            VideoGame game = part.listGame[0].GetComponent<VideoGame>();
+            Wait(() => game.videoPlayer.isPlaying);
+            Assert.True(File.Exists(game.videoPlayer.url));
+            Wait(() => part.step == 1 && part.listGame[1].activeSelf);
+            Assert.False(game.gameObject.activeSelf);
+            Assert.Equal(100, Steps["516"].point);
+        }
+
+        /// <summary>A speaking round: while the game listens the microphone hears the words
+        /// (none: silence, which the game asks for again once); returns the round's point.</summary>
+        static int Say(GameSpeechController game, string words)
+        {
+            int rounds = Steps[game.gameId.ToString()].result.Count;
+            if (words != null)
+            {
+                Wait(() => game.LopPhu.activeSelf);
+                ProxySpeechDetectionPlugin.Hear(words);
+            }
+            Wait(() => Steps[game.gameId.ToString()].result.Count > rounds);
+            return Points(game.gameId).Last();
+        }
+
+        [Fact]
+        public void SpeakingScoresWordsSoundAlikesAndTheBestAnswer()
+        {
+            PrepareSource part = PlayPart(608, 611);
+            // Type 1 (cat, dog): the word itself, and a sound-alike that wordsInfo calls approximate.
+            GameSpeechController words = part.listGame[0].GetComponent<GameSpeechController>();
+            Assert.Equal(100, Say(words, "cat"));
+            Assert.Equal(80, Say(words, "dot"));
+            // Type 2: the best of the accepted answers ("hello" 100, "hi" 70), then a sentence.
+            GameSpeechController sentences = part.listGame[1].GetComponent<GameSpeechController>();
+            Wait(() => part.step == 1);
+            Assert.Equal(100, Say(sentences, "hello"));
+            Assert.Equal(100, Say(sentences, "good morning"));
+            Wait(() => part.step == 2);
+            Assert.Equal(90, Steps["608"].point);
+            Assert.Equal(100, Steps["611"].point);
+
+            // Again: a wrong word scores its letters, silence 0; "hi" is the best answer though
+            // not the first.
+            part = OpenPart();
+            words = part.listGame[0].GetComponent<GameSpeechController>();
+            Assert.Equal(85, Say(words, "cot"));
+            Assert.Equal(0, Say(words, null));
+            sentences = part.listGame[1].GetComponent<GameSpeechController>();
+            Wait(() => part.step == 1);
+            Assert.Equal(100, Say(sentences, "hi"));
+        }
+    }
+}
