@@ -10,8 +10,8 @@ using UnityEngine.UI;
 
 public static partial class HomeScene
 {
-    /// <summary>The server's level ids behind the level list's three buttons (levels 1, 2, 3).</summary>
-    public static readonly int[] LevelIds = { 1, 2, 3 };
+    /// <summary>The server's level ids behind the level list's three buttons (levels 1, 2, 3); 24 is the level Home opens when none is saved.</summary>
+    public static readonly int[] LevelIds = { 24, 25, 26 };
 
     public static void Build()
     {

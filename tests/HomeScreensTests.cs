@@ -56,7 +56,7 @@ namespace Tests
             bool? created = null;
             api.StartCoroutine(api.ApiCreateNewUser("2017-05-01", "device-screens", 1, "test-model", "Linux", ok => created = ok));
             Wait(() => created != null);
-            PlayerPrefs.SetInt("LevelId", 1);
+            PlayerPrefs.SetInt("LevelId", 24);
             LoadHome();
         }
 
@@ -79,7 +79,7 @@ namespace Tests
                 result[(result.Count + 1).ToString()] = new JObject { ["content"] = r.content, ["point"] = r.point };
             }
             bool? sent = null;
-            api.StartCoroutine(api.ApiUpPoint(ProfileId.ToString(), PlayerPrefs.GetString(DataInfo.KEY_TOKEN), "1", "11", "101", part, point.ToString(),
+            api.StartCoroutine(api.ApiUpPoint(ProfileId.ToString(), PlayerPrefs.GetString(DataInfo.KEY_TOKEN), "24", "11", "101", part, point.ToString(),
                 steps.ToString(Newtonsoft.Json.Formatting.None), PlayerPrefs.GetInt(DataInfo.KEY_USER_ID).ToString(), (ok, message) => sent = ok));
             Wait(() => sent != null);
             Assert.True(sent);

@@ -70,11 +70,11 @@ namespace Tests
             {
                 bool? sent = null;
                 api.StartCoroutine(api.ApiUpPoint(PlayerPrefs.GetInt(DataInfo.KEY_PROFILE_ID).ToString(), PlayerPrefs.GetString(DataInfo.KEY_TOKEN),
-                    "1", "11", "101", part, "90", "{}", PlayerPrefs.GetInt(DataInfo.KEY_USER_ID).ToString(), (ok, message) => sent = ok));
+                    "24", "11", "101", part, "90", "{}", PlayerPrefs.GetInt(DataInfo.KEY_USER_ID).ToString(), (ok, message) => sent = ok));
                 Wait(() => sent != null);
                 Assert.True(sent);
             }
-            PlayerPrefs.SetInt("LevelId", 1);
+            PlayerPrefs.SetInt("LevelId", 24);
 
             LoadHome();
             JObject lesson = (JObject)server.Course["levels"][0]["units"][0]["lessons"][0];

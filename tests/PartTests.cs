@@ -210,7 +210,7 @@ namespace Tests
             bool? got = null;
             api.StartCoroutine(api.ApiProfileUser(PlayerPrefs.GetInt(DataInfo.KEY_PROFILE_ID).ToString(), PlayerPrefs.GetString(DataInfo.KEY_TOKEN), ok => got = ok));
             Wait(() => got != null);
-            Assert.Equal(50f, api.profileUser.data.levelInfos["1"].partPoints["1001"]);
+            Assert.Equal(50f, api.profileUser.data.levelInfos["24"].partPoints["1001"]);
 
             // Game 4 alone in GamePlay: LoadSingleGame's own resources, and its NextStep ends it.
             UsingFirebaseAuth.instance.mTypeGameID = 604;
