@@ -5,15 +5,11 @@ using System;
 namespace UnityEngine
 {
     public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, BGRA32 = 14 }
-    public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureWrapMode { Repeat, Clamp }
 
     public class Texture : Object
     {
         public virtual int width { get; set; }
         public virtual int height { get; set; }
-        public FilterMode filterMode { get; set; }
-        public TextureWrapMode wrapMode { get; set; }
     }
 
     public class Texture2D : Texture
@@ -28,7 +24,6 @@ namespace UnityEngine
             this.width = width; this.height = height; this.format = format;
             pixels = new Color32[Math.Max(0, width * height)];
         }
-        public static Texture2D whiteTexture { get { return new Texture2D(4, 4); } }
 
         /// <summary>Reads the size from a PNG or JPEG header; the pixels stay blank.</summary>
         public bool LoadImage(byte[] data)
@@ -61,21 +56,9 @@ namespace UnityEngine
             encoded = data;
             return true;
         }
-        public bool LoadImage(byte[] data, bool markNonReadable) { return LoadImage(data); }
-        public void LoadRawTextureData(byte[] data) { encoded = null; }
         public byte[] EncodeToPNG() { return encoded ?? Png.Encode(width, height); }
-        public byte[] EncodeToJPG() { return EncodeToPNG(); }
-        public byte[] EncodeToJPG(int quality) { return EncodeToPNG(); }
-        public Color GetPixel(int x, int y) { return pixels[y * width + x]; }
-        public void SetPixel(int x, int y, Color c) { pixels[y * width + x] = c; encoded = null; }
-        public Color[] GetPixels() { return Array.ConvertAll(pixels, p => (Color)p); }
-        public Color32[] GetPixels32() { return (Color32[])pixels.Clone(); }
-        public void SetPixels(Color[] colors) { pixels = Array.ConvertAll(colors, c => (Color32)c); encoded = null; }
-        public void SetPixels32(Color32[] colors) { pixels = (Color32[])colors.Clone(); encoded = null; }
         public void ReadPixels(Rect source, int destX, int destY) { }
         public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
-        public bool Resize(int w, int h) { width = w; height = h; pixels = new Color32[w * h]; encoded = null; return true; }
     }
 
     /// <summary>A blank PNG of the given size, for textures that were made in code.</summary>
@@ -123,11 +106,9 @@ namespace UnityEngine
         public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
         public RenderTexture(int width, int height, int depth, Experimental.Rendering.GraphicsFormat format) : this(width, height, depth) { }
         public static RenderTexture active { get; set; }
-        public static RenderTexture GetTemporary(int width, int height) { return new RenderTexture(width, height, 0); }
         public static RenderTexture GetTemporary(int width, int height, int depth, RenderTextureFormat format, RenderTextureReadWrite readWrite) { return new RenderTexture(width, height, depth); }
         public static void ReleaseTemporary(RenderTexture temp) { }
         public bool Create() { return true; }
-        public void Release() { }
     }
     public enum RenderTextureFormat { ARGB32 = 0, Default = 7 }
     public enum RenderTextureReadWrite { Default, Linear, sRGB }
@@ -137,35 +118,17 @@ namespace UnityEngine
         public static void Blit(Texture source, RenderTexture dest) { }
     }
 
-    public enum SpriteMeshType { FullRect, Tight }
-
     public class Sprite : Object
     {
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
         public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; } = 100f;
-        public Rect textureRect { get { return rect; } }
-        public Vector4 border { get; private set; }
-        public Bounds bounds { get { return new Bounds(Vector3.zero, new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0)); } }
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return Create(texture, rect, pivot, 100f); }
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
         {
             return new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit, name = texture != null ? texture.name : "" };
         }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType)
-        {
-            return Create(texture, rect, pivot, pixelsPerUnit);
-        }
-    }
-
-    public struct Bounds
-    {
-        public Vector3 center, size;
-        public Bounds(Vector3 center, Vector3 size) { this.center = center; this.size = size; }
-        public Vector3 extents { get { return size / 2; } }
-        public Vector3 min { get { return center - extents; } }
-        public Vector3 max { get { return center + extents; } }
     }
 
     public enum AudioType { UNKNOWN = 0, ACC = 1, AIFF = 2, MPEG = 13, OGGVORBIS = 14, WAV = 20 }
@@ -178,7 +141,6 @@ namespace UnityEngine
         public int channels { get; private set; }
         public int frequency { get; private set; }
         public float length { get { return frequency == 0 ? 0f : (float)samples / frequency; } }
-        public AudioDataLoadState loadState { get { return AudioDataLoadState.Loaded; } }
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
             return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, data = new float[lengthSamples * channels] };
@@ -193,9 +155,7 @@ namespace UnityEngine
             Array.Copy(data, offsetSamples * channels, values, 0, Math.Min(values.Length, data.Length - offsetSamples * channels));
             return true;
         }
-        public bool LoadAudioData() { return true; }
     }
-    public enum AudioDataLoadState { Unloaded, Loading, Loaded, Failed }
 }
 
 namespace UnityEngine.Experimental.Rendering

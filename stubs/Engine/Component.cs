@@ -18,19 +18,11 @@ namespace UnityEngine
         public GameObject gameObject { get { return owner; } }
         public Transform transform { get { return owner.transform; } }
         public override string name { get { return owner != null ? owner.name : ""; } set { owner.name = value; } }
-        public string tag { get { return owner.tag; } set { owner.tag = value; } }
-        public bool CompareTag(string t) { return owner.tag == t; }
         public T GetComponent<T>() { return owner.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return owner.GetComponent(type); }
-        public bool TryGetComponent<T>(out T component) { return owner.TryGetComponent(out component); }
-        public T[] GetComponents<T>() { return owner.GetComponents<T>(); }
         public T GetComponentInChildren<T>() { return owner.GetComponentInChildren<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive) { return owner.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>() { return owner.GetComponentsInChildren<T>(); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive) { return owner.GetComponentsInChildren<T>(includeInactive); }
         public T GetComponentInParent<T>() { return owner.GetComponentInParent<T>(); }
-        public void SendMessage(string methodName) { owner.SendMessage(methodName); }
-        public void SendMessage(string methodName, object value) { owner.SendMessage(methodName, value); }
 
         internal override void DestroyNow()
         {
@@ -145,23 +137,11 @@ namespace UnityEngine
             co.Step();
             return co;
         }
-        public Coroutine StartCoroutine(string methodName)
-        {
-            return StartCoroutine((IEnumerator)Find(GetType(), methodName).Invoke(this, null));
-        }
         /// <summary>As in Unity, only a coroutine that this behaviour started is stopped.</summary>
         public void StopCoroutine(Coroutine routine)
         {
             if (routine == null || !coroutines.Remove(routine)) return;
             routine.Stop();
-        }
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine co in coroutines.Where(c => c.Root == routine).ToList()) StopCoroutine(co);
-        }
-        public void StopCoroutine(string methodName)
-        {
-            foreach (Coroutine co in coroutines.Where(c => c.MethodName == methodName).ToList()) StopCoroutine(co);
         }
         public void StopAllCoroutines()
         {
@@ -169,11 +149,7 @@ namespace UnityEngine
             coroutines.Clear();
         }
 
-        public void Invoke(string methodName, float time) { Loop.AddInvoke(this, methodName, time, -1f); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { Loop.AddInvoke(this, methodName, time, repeatRate); }
         public void CancelInvoke() { Loop.CancelInvoke(this, null); }
-        public void CancelInvoke(string methodName) { Loop.CancelInvoke(this, methodName); }
-        public bool IsInvoking(string methodName) { return Loop.IsInvoking(this, methodName); }
         public static void print(object message) { Debug.Log(message); }
     }
 

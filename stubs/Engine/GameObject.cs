@@ -20,10 +20,6 @@ namespace UnityEngine
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, true) { AfterCreate(); AddToScene(); }
-        public GameObject(string name, params Type[] types) : this(name)
-        {
-            foreach (Type t in types) AddComponent(t);
-        }
         internal GameObject(string name, bool raw)
         {
             this.name = name;
@@ -53,9 +49,6 @@ namespace UnityEngine
         }
         internal bool InScene { get { return roots.Contains(trans.root.gameObject); } }
         internal bool Live { get { return activeInHierarchy && InScene; } }
-        public SceneManagement.Scene scene { get { return SceneManagement.SceneManager.GetActiveScene(); } }
-        public bool CompareTag(string t) { return tag == t; }
-        public bool isStatic { get; set; }
 
         public void SetActive(bool value)
         {
@@ -122,15 +115,6 @@ namespace UnityEngine
             }
             return null;
         }
-        public Component GetComponent(string type)
-        {
-            return components.FirstOrDefault(c => c.GetType().Name == type);
-        }
-        public bool TryGetComponent<T>(out T component)
-        {
-            component = GetComponent<T>();
-            return component != null;
-        }
         public T[] GetComponents<T>() { return components.Where(c => !c.destroyed).OfType<T>().ToArray(); }
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
         public T GetComponentInChildren<T>(bool includeInactive)
@@ -160,36 +144,9 @@ namespace UnityEngine
             return grows ? GetComponent<T>() : default(T);
         }
 
-        public void SendMessage(string methodName) { SendMessage(methodName, null); }
-        public void SendMessage(string methodName, object value)
-        {
-            foreach (Component c in components.ToList())
-                if (c is MonoBehaviour mb) mb.Call(methodName, value);
-        }
-
-        public static GameObject Find(string name)
-        {
-            if (name.Contains("/"))
-            {
-                string[] parts = name.Trim('/').Split('/');
-                foreach (GameObject root in roots.ToList())
-                    if (root.name == parts[0] && root.activeInHierarchy)
-                    {
-                        Transform t = parts.Length == 1 ? root.transform : root.transform.Find(string.Join("/", parts.Skip(1)));
-                        if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
-                    }
-                return null;
-            }
-            return SceneObjects(false).FirstOrDefault(g => g.name == name);
-        }
         public static GameObject FindGameObjectWithTag(string tag)
         {
             return SceneObjects(false).FirstOrDefault(g => g.tag == tag);
-        }
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            return SceneObjects(false).Where(g => g.tag == tag).ToArray();
         }
 
         internal override void DestroyNow()

@@ -16,15 +16,10 @@ namespace UnityEngine
         object waiting;
         float waitUntil;
         internal bool done;
-        internal IEnumerator Root { get; }
-        internal string MethodName { get; }
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             this.owner = owner;
-            Root = routine;
-            string n = routine.GetType().Name;
-            MethodName = n.StartsWith("<") ? n.Substring(1, n.IndexOf('>') - 1) : n;
             stack.Push(routine);
             Loop.coroutines.Add(this);
         }
@@ -36,7 +31,6 @@ namespace UnityEngine
             {
                 case null: return true;
                 case WaitForSeconds _: return Time.time >= waitUntil;
-                case WaitForSecondsRealtime _: return Time.time >= waitUntil;
                 case CustomYieldInstruction c: return !c.keepWaiting;
                 case Coroutine co: return co.done;
                 case AsyncOperation op: return op.isDone;
@@ -68,7 +62,6 @@ namespace UnityEngine
                 object y = e.Current;
                 if (y is IEnumerator nested) { stack.Push(nested); continue; }
                 if (y is WaitForSeconds w) waitUntil = Time.time + w.seconds;
-                if (y is WaitForSecondsRealtime wr) waitUntil = Time.time + wr.waitTime;
                 waiting = y;
                 if (y is CustomYieldInstruction c && !c.keepWaiting) continue;
                 return;
@@ -84,20 +77,12 @@ namespace UnityEngine
         internal float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
     public abstract class CustomYieldInstruction : IEnumerator
     {
         public abstract bool keepWaiting { get; }
         public object Current { get { return null; } }
         public bool MoveNext() { return keepWaiting; }
         public virtual void Reset() { }
-    }
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        public float waitTime { get; set; }
-        public WaitForSecondsRealtime(float time) { waitTime = time; }
-        public override bool keepWaiting { get { return false; } }
     }
     public sealed class WaitUntil : CustomYieldInstruction
     {
@@ -116,10 +101,7 @@ namespace UnityEngine
     {
         volatile bool finished;
         Action<AsyncOperation> onCompleted;
-        public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
         public virtual bool isDone { get { return finished; } }
-        public float progress { get { return isDone ? 1f : 0f; } }
         public event Action<AsyncOperation> completed
         {
             add { if (isDone) value(this); else onCompleted += value; }
@@ -137,12 +119,7 @@ namespace UnityEngine
     {
         public static float time { get; internal set; }
         public static float deltaTime { get { return Loop.FrameTime * timeScale; } }
-        public static float unscaledDeltaTime { get { return Loop.FrameTime; } }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1f;
-        public static float realtimeSinceStartup { get { return time; } }
-        public static float unscaledTime { get { return time; } }
-        public static float timeSinceLevelLoad { get { return time - Loop.levelLoadTime; } }
         public static int frameCount { get; internal set; }
     }
 
@@ -168,9 +145,7 @@ namespace UnityEngine
         internal static void AddPending(Task t) { lock (pending) pending.Add(t); }
 
         internal static void ScheduleDestroy(Object obj, float delay) { destroyQueue.Add((obj, Time.time + delay)); }
-        internal static void AddInvoke(MonoBehaviour mb, string method, float t, float repeat) { invokes.Add((mb, method, Time.time + t, repeat)); }
         internal static void CancelInvoke(MonoBehaviour mb, string method) { invokes.RemoveAll(i => i.mb == mb && (method == null || i.method == method)); }
-        internal static bool IsInvoking(MonoBehaviour mb, string method) { return invokes.Any(i => i.mb == mb && i.method == method); }
 
         internal static void Reset()
         {

@@ -28,8 +28,6 @@ namespace UnityEngine.Networking
     {
         public const string kHttpVerbGET = "GET";
         public const string kHttpVerbPOST = "POST";
-        public const string kHttpVerbPUT = "PUT";
-        public const string kHttpVerbHEAD = "HEAD";
 
         static readonly HttpClient client = new HttpClient(new SocketsHttpHandler
         {
@@ -58,7 +56,6 @@ namespace UnityEngine.Networking
         public bool isNetworkError { get; private set; }
         public bool isHttpError { get; private set; }
         public bool isDone { get; private set; }
-        public float downloadProgress { get { return isDone ? 1f : (operation == null ? -1f : 0f); } }
 
         public UnityWebRequest() : this(null, kHttpVerbGET) { }
         public UnityWebRequest(string url) : this(url, kHttpVerbGET) { }
@@ -100,13 +97,6 @@ namespace UnityEngine.Networking
                 throw new InvalidOperationException("UnityWebRequest has already been sent; cannot modify request headers");
             headers.RemoveAll(h => string.Equals(h.Key, name, StringComparison.OrdinalIgnoreCase));
             headers.Add(new KeyValuePair<string, string>(name, value));
-        }
-
-        public string GetRequestHeader(string name)
-        {
-            foreach (var h in headers)
-                if (string.Equals(h.Key, name, StringComparison.OrdinalIgnoreCase)) return h.Value;
-            return null;
         }
 
         public UnityWebRequestAsyncOperation SendWebRequest()
@@ -250,7 +240,6 @@ namespace UnityEngine.Networking
     public class DownloadHandler : IDisposable
     {
         public bool isDone { get; private set; }
-        public string error { get; internal set; }
         public byte[] data { get { return GetData(); } }
         public string text { get { return GetText(); } }
 
@@ -373,9 +362,6 @@ namespace UnityEngine.Networking
         readonly string uri;
         readonly AudioType type;
         public DownloadHandlerAudioClip(string url, AudioType audioType) { uri = url; type = audioType; }
-        public DownloadHandlerAudioClip(Uri uri, AudioType audioType) : this(uri.AbsoluteUri, audioType) { }
-        public bool streamAudio { get; set; }
-        public bool compressed { get; set; }
 
         public AudioClip audioClip
         {
@@ -531,7 +517,6 @@ namespace UnityEngine
         public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
 
         public void AddBinaryData(string fieldName, byte[] contents) { AddBinaryData(fieldName, contents, null, null); }
-        public void AddBinaryData(string fieldName, byte[] contents, string fileName) { AddBinaryData(fieldName, contents, fileName, null); }
         public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType)
         {
             containsFiles = true;
@@ -547,11 +532,6 @@ namespace UnityEngine
         internal string ContentType
         {
             get { return containsFiles ? "multipart/form-data; boundary=\"" + boundary + "\"" : "application/x-www-form-urlencoded"; }
-        }
-
-        public Dictionary<string, string> headers
-        {
-            get { return new Dictionary<string, string> { { "Content-Type", ContentType } }; }
         }
 
         public byte[] data
@@ -601,29 +581,9 @@ namespace UnityEngine
             request = UnityWebRequest.Get(url);
             request.SendWebRequest();
         }
-        public WWW(string url, WWWForm form)
-        {
-            request = UnityWebRequest.Post(url, form);
-            request.SendWebRequest();
-        }
 
-        public string url { get { return request.url; } }
         public bool isDone { get { return request.isDone; } }
-        public float progress { get { return isDone ? 1f : 0f; } }
         public override bool keepWaiting { get { return !isDone; } }
-
-        /// <summary>null while running and on success; the network error, or "404 Not Found" for
-        /// an HTTP error.</summary>
-        public string error
-        {
-            get
-            {
-                if (!isDone) return null;
-                if (request.isNetworkError) return request.error;
-                if (request.responseCode >= 400) return request.responseCode + " " + request.reason;
-                return null;
-            }
-        }
 
         public byte[] bytes
         {
@@ -635,21 +595,6 @@ namespace UnityEngine
                     return new byte[0];
                 }
                 return request.downloadHandler.data ?? new byte[0];
-            }
-        }
-
-        public string text
-        {
-            get { return isDone ? request.downloadHandler.text : ""; }
-        }
-
-        public Texture2D texture
-        {
-            get
-            {
-                var t = new Texture2D(2, 2);
-                LoadImageIntoTexture(t);
-                return t;
             }
         }
 

@@ -16,8 +16,6 @@ namespace UnityEngine
         string objName = "";
 
         public virtual string name { get { return objName; } set { objName = value; } }
-        public HideFlags hideFlags { get; set; }
-        public int GetInstanceID() { return id; }
         public override string ToString() { return name + " (" + GetType().Name + ")"; }
         public override int GetHashCode() { return id; }
         public override bool Equals(object other) { return ReferenceEquals(this, other) || (other == null && destroyed); }
@@ -37,7 +35,6 @@ namespace UnityEngine
             if (IsNull(obj)) return;
             Loop.ScheduleDestroy(obj, t);
         }
-        public static void DestroyImmediate(Object obj) { if (!IsNull(obj)) obj.DestroyNow(); }
         internal virtual void DestroyNow() { destroyed = true; }
 
         public static void DontDestroyOnLoad(Object target)
@@ -47,7 +44,6 @@ namespace UnityEngine
         }
 
         public static T FindObjectOfType<T>() where T : Object { return FindObjectsOfType<T>().FirstOrDefault(); }
-        public static T FindObjectOfType<T>(bool includeInactive) where T : Object { return FindObjectsOfType<T>(includeInactive).FirstOrDefault(); }
         public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType<T>(false); }
         public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object
         {
@@ -59,12 +55,6 @@ namespace UnityEngine
             }
             return list.ToArray();
         }
-        public static Object FindObjectOfType(Type type)
-        {
-            foreach (GameObject go in GameObject.SceneObjects(false))
-                foreach (Component c in go.components) if (type.IsInstanceOfType(c) && !c.destroyed) return c;
-            return null;
-        }
 
         public static T Instantiate<T>(T original) where T : Object { return Instantiate(original, null, false); }
         public static T Instantiate<T>(T original, Transform parent) where T : Object { return Instantiate(original, parent, false); }
@@ -72,19 +62,8 @@ namespace UnityEngine
         {
             return (T)Cloner.Clone(original, parent, null, null);
         }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            return (T)Cloner.Clone(original, null, position, rotation);
-        }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            return (T)Cloner.Clone(original, parent, position, rotation);
-        }
-        public static Object Instantiate(Object original) { return Cloner.Clone(original, null, null, null); }
         public static Object Instantiate(Object original, Transform parent) { return Cloner.Clone(original, parent, null, null); }
     }
-
-    public enum HideFlags { None = 0, HideAndDontSave = 61, DontSave = 52 }
 
     /// <summary>Unity's Instantiate rule: the whole hierarchy is cloned with its components, field
     /// values are copied, and references inside the clone point into the clone.</summary>

@@ -13,7 +13,6 @@ namespace UnityEngine.SceneManagement
     {
         public string name { get; internal set; }
         public int buildIndex { get; internal set; }
-        public bool IsValid() { return name != null; }
     }
     public enum LoadSceneMode { Single, Additive }
 
@@ -26,7 +25,6 @@ namespace UnityEngine.SceneManagement
         internal static void Reset() { active = new Scene { name = "", buildIndex = 0 }; pendingLoad = null; sceneLoaded = null; }
         public static Scene GetActiveScene() { return active; }
         public static void LoadScene(string sceneName) { LoadSceneAsync(sceneName); }
-        public static void LoadScene(int sceneBuildIndex) { LoadSceneAsync(StandIns.Host.scenes.Keys.ElementAt(sceneBuildIndex)); }
         public static AsyncOperation LoadSceneAsync(string sceneName)
         {
             if (!StandIns.Host.scenes.ContainsKey(sceneName))
@@ -35,7 +33,6 @@ namespace UnityEngine.SceneManagement
             pendingLoad = (sceneName, op);
             return op;
         }
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) { return LoadSceneAsync(StandIns.Host.scenes.Keys.ElementAt(sceneBuildIndex)); }
 
         /// <summary>Loads the scene asked for at the end of the frame: the current scene's objects
         /// go (not DontDestroyOnLoad ones) and the scene's builder runs.</summary>
@@ -66,18 +63,8 @@ namespace UnityEngine
             var go = new GameObject(path, true) { grows = true, fillDepth = 1 };
             return go;
         }
-        public static T Load<T>(string path) where T : Object
-        {
-            if (StandIns.Host.resources.TryGetValue(path, out Object o)) return o as T;
-            if (typeof(T) == typeof(GameObject)) return (T)Load(path);
-            if (typeof(Component).IsAssignableFrom(typeof(T))) return ((GameObject)Load(path)).GetComponent<T>();
-            return (T)Activator.CreateInstance(typeof(T), true);
-        }
-        public static T[] LoadAll<T>(string path) where T : Object { return new T[0]; }
         public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Finish(); return op; }
     }
-
-    public enum LogType { Error, Assert, Warning, Log, Exception }
 
     public static class Debug
     {
@@ -90,17 +77,8 @@ namespace UnityEngine
             Console.WriteLine(line);
         }
         public static void Log(object message) { Write("", message); }
-        public static void Log(object message, Object context) { Write("", message); }
-        public static void LogFormat(string format, params object[] args) { Write("", string.Format(format, args)); }
-        public static void LogWarning(object message) { Write("[warning] ", message); }
-        public static void LogWarning(object message, Object context) { Write("[warning] ", message); }
         public static void LogError(object message) { Write("[error] ", message); }
-        public static void LogError(object message, Object context) { Write("[error] ", message); }
-        public static void LogErrorFormat(string format, params object[] args) { Write("[error] ", string.Format(format, args)); }
         public static void LogException(Exception exception) { Write("[exception] ", exception); }
-        public static void Assert(bool condition) { if (!condition) Write("[assert] ", "Assertion failed"); }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-        public static bool isDebugBuild { get { return true; } }
     }
 
     /// <summary>Kept in a JSON file in the persistent data folder, as Unity keeps them between runs.</summary>
@@ -122,17 +100,11 @@ namespace UnityEngine
         }
         static void Set(string key, object value) { values[key] = value; Save(); }
         public static void SetInt(string key, int value) { Set(key, (long)value); }
-        public static void SetFloat(string key, float value) { Set(key, (double)value); }
         public static void SetString(string key, string value) { Set(key, value); }
         public static int GetInt(string key) { return GetInt(key, 0); }
         public static int GetInt(string key, int defaultValue)
         {
             return values.TryGetValue(key, out object v) && v is long l ? (int)l : defaultValue;
-        }
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
-        public static float GetFloat(string key, float defaultValue)
-        {
-            return values.TryGetValue(key, out object v) && v is double d ? (float)d : defaultValue;
         }
         public static string GetString(string key) { return GetString(key, ""); }
         public static string GetString(string key, string defaultValue)
@@ -141,12 +113,10 @@ namespace UnityEngine
         }
         public static bool HasKey(string key) { return values.ContainsKey(key); }
         public static void DeleteKey(string key) { values.Remove(key); Save(); }
-        public static void DeleteAll() { values.Clear(); Save(); }
     }
 
     public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17 }
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum SystemLanguage { English = 10, Vietnamese = 39, Unknown = 43 }
 
     public static class Application
     {
@@ -171,17 +141,10 @@ namespace UnityEngine
                 return dataPath;
             }
         }
-        public static string temporaryCachePath { get { return Path.Combine(persistentDataPath, "cache"); } }
-        public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
-        public static bool isEditor { get { return false; } }
-        public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
         public static string version { get { return "1.0"; } }
         public static string identifier { get { return "com.example.game"; } }
-        public static int targetFrameRate { get; set; }
-        public static bool runInBackground { get; set; }
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
-        public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
         public static void OpenURL(string url)
         {
             lock (openedURLs) openedURLs.Add(url);
@@ -192,40 +155,28 @@ namespace UnityEngine
             quitRequested = true;
             Debug.Log("[Quit]");
         }
-        public static void Quit(int exitCode) { Quit(); }
     }
 
     public enum ScreenOrientation { Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5 }
-    public struct Resolution { public int width; public int height; public int refreshRate; }
 
     public static class Screen
     {
         public static int width { get; private set; } = 1080;
         public static int height { get; private set; } = 1920;
         public static bool fullScreen { get; set; }
-        public static float dpi { get { return 96f; } }
         public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
         public static bool autorotateToPortrait { get; set; }
         public static bool autorotateToPortraitUpsideDown { get; set; }
         public static bool autorotateToLandscapeLeft { get; set; }
         public static bool autorotateToLandscapeRight { get; set; }
-        public static int sleepTimeout { get; set; }
-        public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
         public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
     }
-    public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
 
     public class Display
     {
         public static Display main { get; } = new Display();
-        public static Display[] displays { get { return new[] { main }; } }
-        public int systemWidth { get { return 1080; } }
         public int systemHeight { get { return 1920; } }
-        public int renderingWidth { get { return Screen.width; } }
-        public int renderingHeight { get { return Screen.height; } }
     }
-
-    public enum DeviceType { Unknown, Handheld, Console, Desktop }
 
     /// <summary>Answers from this machine.</summary>
     public static class SystemInfo
@@ -240,41 +191,18 @@ namespace UnityEngine
         }
         public const string unsupportedIdentifier = "n/a";
         public static string deviceModel { get { return Environment.MachineName; } }
-        public static string deviceName { get { return Environment.MachineName; } }
         public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
-        public static DeviceType deviceType { get { return DeviceType.Desktop; } }
-        public static int systemMemorySize { get { return (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes >> 20); } }
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-    public struct Touch
-    {
-        public int fingerId { get; set; }
-        public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
-        public TouchPhase phase { get; set; }
-    }
     public enum KeyCode { None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32, Mouse0 = 323 }
 
     /// <summary>Input that the host or a test sets; nothing is read from a device.</summary>
     public static class Input
     {
-        public static Vector3 mousePosition { get; set; }
-        public static readonly HashSet<int> buttonsHeld = new HashSet<int>();
         public static readonly HashSet<int> buttonsDown = new HashSet<int>();
-        public static readonly HashSet<int> buttonsUp = new HashSet<int>();
         public static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
-        public static readonly List<Touch> touches = new List<Touch>();
-        public static bool multiTouchEnabled { get; set; }
-        public static int touchCount { get { return touches.Count; } }
-        public static Touch GetTouch(int index) { return touches[index]; }
-        public static bool GetMouseButton(int button) { return buttonsHeld.Contains(button); }
         public static bool GetMouseButtonDown(int button) { return buttonsDown.Contains(button); }
-        public static bool GetMouseButtonUp(int button) { return buttonsUp.Contains(button); }
         public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
-        public static bool GetKey(KeyCode key) { return keysDown.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return false; }
-        public static float GetAxis(string axisName) { return 0f; }
         public static bool GetButtonDown(string buttonName) { return false; }
         public static Vector2 mouseScrollDelta { get; set; }
     }
