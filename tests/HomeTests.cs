@@ -165,5 +165,29 @@ namespace Tests
             Wait(() => GamePlay != null);
             Assert.Null(UnityEngine.Object.FindObjectOfType<PanelPopUpUserFree>());
         }
+
+        [Fact]
+        public void WeeklyLimitHoldsNewLessonsButNotScoredOnes()
+        {
+            // The limit started today (a lesson at position 7 was tapped): new lessons stay shut.
+            SignUp();
+            PlayerPrefs.SetString("TimeStartUnlock", DateTime.Now.Date.ToString());
+            LoadHome();
+            Wait(() => Home.listLesson.Count > 0);
+            Assert.Equal(0, PlayerPrefs.GetInt("TongSoNgayUnLock"));
+            Home_Lesson lesson = Home.listLesson[0].GetComponent<Home_Lesson>();
+            lesson.OnClickLesson();
+            Loop.RunFor(1);
+            PanelPopUpThongBaoUnLock popup = UnityEngine.Object.FindObjectsOfType<PanelPopUpThongBaoUnLock>().Single(p => p.popUp1.activeSelf);
+            Assert.Equal(Home.textUnLockUnitHocTrongTuan, popup.textPopUp1.text);
+            Assert.Contains("5 ngày", popup.textPopUp1.text);
+            Assert.False(Home.PanelPart.activeSelf);
+
+            // A lesson with a total reopens.
+            Home.dicTotalLesson[lesson.idLevel.ToString() + lesson.idUnit + lesson.idLesson] = "90";
+            lesson.FillStar();
+            lesson.OnClickLesson();
+            Wait(() => Home.PanelPart.activeSelf);
+        }
     }
 }
