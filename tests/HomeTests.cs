@@ -167,14 +167,24 @@ namespace Tests
         }
 
         [Fact]
-        public void WeeklyLimitHoldsNewLessonsButNotScoredOnes()
+        public void LessonLimitsHoldNewLessonsButNotScoredOnes()
         {
-            // The limit started today (a lesson at position 7 was tapped): new lessons stay shut.
+            // The trial unit was completed today and the weekly limit started today (a lesson at
+            // position 7 was tapped).
             SignUp();
+            PlayerPrefs.SetString("TimeUnlockUnitTraial", DateTime.Now.Date.ToString());
             PlayerPrefs.SetString("TimeStartUnlock", DateTime.Now.Date.ToString());
             LoadHome();
-            Wait(() => Home.listLesson.Count > 0);
+            Wait(() => Home.listLesson.Count > 4);
             Assert.Equal(0, PlayerPrefs.GetInt("TongSoNgayUnLock"));
+
+            // The lesson after the trial unit waits a day.
+            Home.listLesson[4].GetComponent<Home_Lesson>().OnClickLesson();
+            Loop.RunFor(1);
+            Assert.Single(UnityEngine.Object.FindObjectsOfType<PanelPopUpThongBaoUnLock>(), p => p.popUp2.activeSelf);
+            Assert.False(Home.PanelPart.activeSelf);
+
+            // A new lesson waits for the week's limit.
             Home_Lesson lesson = Home.listLesson[0].GetComponent<Home_Lesson>();
             lesson.OnClickLesson();
             Loop.RunFor(1);
