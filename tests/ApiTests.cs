@@ -1,8 +1,6 @@
 using System;
-using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
-using StandIns;
 using UnityEngine;
 using Xunit;
 
@@ -10,31 +8,8 @@ namespace Tests
 {
     /// <summary>APIRequest's calls, run through the frame loop against the server stand-in.</summary>
     [Collection("Engine")]
-    public class ApiTests : IDisposable
+    public class ApiTests : Session
     {
-        readonly string folder = Path.Combine(Path.GetTempPath(), "api-tests-" + Guid.NewGuid().ToString("N"));
-        readonly GameServer server;
-        readonly APIRequest api;
-
-        public ApiTests()
-        {
-            Host.Reset(folder);
-            server = GameServer.Start();
-            Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.BaseUrl);
-            api = Host.Spawn<APIRequest>("APIRequest");
-        }
-
-        public void Dispose()
-        {
-            server.Stop();
-            try { Directory.Delete(folder, true); } catch (IOException) { }
-        }
-
-        static void Wait(Func<bool> done)
-        {
-            Assert.True(Loop.RunUntil(done, 30), "no answer within 30 s");
-        }
-
         /// <summary>Starts an account call and returns its callback's (success, message).</summary>
         (bool ok, string message) Call(Func<Action<bool, string>, System.Collections.IEnumerator> start)
         {

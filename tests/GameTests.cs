@@ -2,11 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Newtonsoft.Json.Linq;
-using StandIns;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using UnityWebGLSpeechDetection;
 using Xunit;
 
@@ -16,34 +13,11 @@ namespace Tests
     /// drag and drop (3, 10), letter tracing (6), video (7), speaking (8, 11), with pointer events
     /// on their items and what the speech stand-in hears.</summary>
     [Collection("Engine")]
-    public class GameTests : IDisposable
+    public class GameTests : Session
     {
-        readonly string folder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
-        readonly GameServer server;
-        readonly APIRequest api;
+        /// <summary>As Session.Wait, with 60 s by default.</summary>
+        new static void Wait(Func<bool> done, float seconds = 60) { Session.Wait(done, seconds); }
 
-        public GameTests()
-        {
-            Host.Reset(folder);
-            server = GameServer.Start();
-            Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.BaseUrl);
-            Host.RegisterScene("Home", HomeScene.Build);
-            api = Host.Spawn<APIRequest>("APIRequest");
-        }
-
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
-            server.Stop();
-            try { Directory.Delete(folder, true); } catch (IOException) { }
-        }
-
-        static void Wait(Func<bool> done, float seconds = 60)
-        {
-            Assert.True(Loop.RunUntil(done, seconds), "not done within " + seconds + " s");
-        }
-
-        static HomeManager Home { get { return HomeManager.instance; } }
         static Dictionary<string, StepInfo> Steps { get { return APIRequest.instance.upPoint.steps; } }
         static int[] Points(int id) { return Steps[id.ToString()].result.Values.Select(r => (int)r.point).ToArray(); }
 
@@ -51,14 +25,7 @@ namespace Tests
         /// holds the given games. Plays the part (see OpenPart).</summary>
         PrepareSource PlayPart(params int[] games)
         {
-            server.Course["levels"][0]["units"][0]["lessons"][0]["parts"][0]["games"] = new JArray(games);
-            bool? created = null;
-            api.StartCoroutine(api.ApiCreateNewUser("2017-05-01", "device-games", 1, "test-model", "Linux", ok => created = ok));
-            Wait(() => created != null);
-            SceneManager.LoadScene("Home");
-            Wait(() => Home != null && api.profileUser != null && Home.PanelHome.activeSelf);
-            Home.PanelLevel.GetComponent<PanelLevel>().listbuttonLevel[0].GetComponent<Home_Level>().OnClickButtonLevel();
-            Wait(() => !Home.Loadding2.activeSelf && Home.listLesson.Count > 0);
+            SignUpOnLevel1("device-games", games);
             return OpenPart();
         }
 
@@ -66,9 +33,7 @@ namespace Tests
         /// and the first shows.</summary>
         static PrepareSource OpenPart()
         {
-            Home.listLesson[0].GetComponent<Home_Lesson>().OnClickLesson();
-            Wait(() => Home.PanelPart.activeSelf && Home.ContentPart.GetComponentsInChildren<Home_Part>().Length > 0);
-            Home.ContentPart.GetComponentsInChildren<Home_Part>()[0].OnclickPart();
+            OpenLesson1()[0].OnclickPart();
             Wait(() => PrepareSource.instance != null && PrepareSource.instance.listGame.Count > 0 && PrepareSource.instance.listGame[0].activeSelf);
             return PrepareSource.instance;
         }

@@ -2,10 +2,8 @@ using System;
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
-using StandIns;
 using TMPro;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -16,36 +14,14 @@ namespace Tests
     /// learning results, stickers, the parent area, profile, notifications, packages, rating and
     /// the pause menu.</summary>
     [Collection("Engine")]
-    public class HomeScreensTests : IDisposable
+    public class HomeScreensTests : Session
     {
-        readonly string folder = Path.Combine(Path.GetTempPath(), "home-screens-" + Guid.NewGuid().ToString("N"));
-        readonly GameServer server;
-        readonly APIRequest api;
-
         public HomeScreensTests()
         {
-            Host.Reset(folder);
-            server = GameServer.Start();
-            Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.BaseUrl);
-            Host.RegisterScene("Home", HomeScene.Build);
-            api = Host.Spawn<APIRequest>("APIRequest");
             NativeShare.Shared.Clear();
             NativeGallery.standInPickedPath = null;
         }
 
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
-            server.Stop();
-            try { Directory.Delete(folder, true); } catch (IOException) { }
-        }
-
-        static void Wait(Func<bool> done)
-        {
-            Assert.True(Loop.RunUntil(done, 30), "not done within 30 s");
-        }
-
-        static HomeManager Home { get { return HomeManager.instance; } }
         static T Find<T>() where T : Object { return Object.FindObjectOfType<T>(); }
         int ProfileId { get { return PlayerPrefs.GetInt(DataInfo.KEY_PROFILE_ID); } }
         string[] Asked(string endpoint) { lock (server.Asked) return server.Asked.Where(a => a.StartsWith("/api/" + endpoint + " ")).ToArray(); }
@@ -53,19 +29,9 @@ namespace Tests
         /// <summary>Signs up a trial user (profile "Bé", no phone, no VIP days) and loads Home on level 1.</summary>
         void SignUpAndLoadHome()
         {
-            bool? created = null;
-            api.StartCoroutine(api.ApiCreateNewUser("2017-05-01", "device-screens", 1, "test-model", "Linux", ok => created = ok));
-            Wait(() => created != null);
+            SignUp("device-screens");
             PlayerPrefs.SetInt("LevelId", 24);
-            LoadHome();
-        }
-
-        void LoadHome()
-        {
-            api.profileUser = null;
-            api.dataHome = null;
-            SceneManager.LoadScene("Home");
-            Wait(() => Home != null && api.profileUser != null && Home.PanelHome.activeSelf && api.dataHome != null);
+            LoadHome(withLevels: true);
         }
 
         /// <summary>Sends a part of lesson 101 as played: its point and each round (exercise, content, point).</summary>
@@ -107,10 +73,10 @@ namespace Tests
             return Find<PanelAccountDetail>();
         }
 
+        /// <summary>Opens lesson 101's part list and runs a frame.</summary>
         static Home_Part[] OpenLesson101()
         {
-            Home.listLesson[0].GetComponent<Home_Lesson>().OnClickLesson();
-            Wait(() => Home.PanelPart.activeSelf && Home.ContentPart.GetComponentsInChildren<Home_Part>().Length > 0);
+            OpenLesson1();
             Loop.Frame();
             return Home.ContentPart.GetComponentsInChildren<Home_Part>();
         }
@@ -126,7 +92,7 @@ namespace Tests
         {
             SignUpAndLoadHome();
             Play("1001", 90, ("601", "cat", 90), ("601", "cat", 70), ("604", "dog", 50), ("612", "I am Bin", 40), ("608", "hello", 85));
-            LoadHome();
+            LoadHome(withLevels: true);
             Wait(() => Home.listLesson.Count > 0);
             Home_Part[] parts = OpenLesson101();
 
@@ -168,7 +134,7 @@ namespace Tests
             SignUpAndLoadHome();
             Play("1001", 90, ("601", "cat", 90), ("604", "dog", 50));
             Play("1002", 70, ("612", "I am Bin", 70));
-            LoadHome();
+            LoadHome(withLevels: true);
 
             ParentArea().OnClickKetQuaHocTap();
             Loop.Frame();
@@ -407,9 +373,7 @@ namespace Tests
             Assert.Single(Application.openedURLs);
 
             // The pause menu of a part: continue, restart the part, quit to Home.
-            Home.PanelLevel.SetActive(true);
-            Home.PanelLevel.GetComponent<PanelLevel>().listbuttonLevel[0].GetComponent<Home_Level>().OnClickButtonLevel();
-            Wait(() => Home.listLesson.Count > 0);
+            OpenLevel1();
             OpenLesson101()[0].OnclickPart();
             Func<GameObject> gamePlay = () => GameObject.FindGameObjectWithTag("PanelGamePlay");
             Wait(() => gamePlay() != null);

@@ -1,9 +1,7 @@
 using System;
-using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using NotificationSamples;
-using StandIns;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -13,58 +11,17 @@ namespace Tests
     /// <summary>The Home scene (HomeScene.Build) on the server stand-in: its start, and browsing
     /// levels, units, lessons and parts.</summary>
     [Collection("Engine")]
-    public class HomeTests : IDisposable
+    public class HomeTests : Session
     {
-        readonly string folder = Path.Combine(Path.GetTempPath(), "home-tests-" + Guid.NewGuid().ToString("N"));
-        readonly GameServer server;
-        readonly APIRequest api;
-
         public HomeTests()
         {
-            Host.Reset(folder);
-            server = GameServer.Start();
-            Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.BaseUrl);
-            Host.RegisterScene("Home", HomeScene.Build);
-            // The first scene's APIRequest, which lives on into Home.
-            api = Host.Spawn<APIRequest>("APIRequest");
             GameNotificationsManager.Scheduled.Clear();
-        }
-
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
-            server.Stop();
-            try { Directory.Delete(folder, true); } catch (IOException) { }
-        }
-
-        static void Wait(Func<bool> done)
-        {
-            Assert.True(Loop.RunUntil(done, 30), "not done within 30 s");
-        }
-
-        static HomeManager Home { get { return HomeManager.instance; } }
-
-        /// <summary>Signs up a trial user (free, no VIP days), as the first scene does.</summary>
-        void SignUp()
-        {
-            bool? created = null;
-            api.StartCoroutine(api.ApiCreateNewUser("2017-05-01", "device-home", 1, "test-model", "Linux", ok => created = ok));
-            Wait(() => created != null);
-            Assert.True(created);
-        }
-
-        /// <summary>Loads Home and waits until Loadding has shown PanelHome with the profile.</summary>
-        void LoadHome()
-        {
-            api.profileUser = null;
-            SceneManager.LoadScene("Home");
-            Wait(() => Home != null && api.profileUser != null && Home.PanelHome.activeSelf);
         }
 
         [Fact]
         public void HomeStartShowsProfileTotalsAndReminders()
         {
-            SignUp();
+            SignUp("device-home");
             // Lesson 101's two parts are done, so profile/info counts its words and sentences.
             foreach (string part in new[] { "1001", "1002" })
             {
@@ -93,29 +50,12 @@ namespace Tests
             Assert.False(Home.PanelHome.activeSelf);
         }
 
-        /// <summary>Opens the level list and taps level 1; waits for its map.</summary>
-        static void OpenLevel1()
-        {
-            Home.PanelLevel.SetActive(true);
-            Home.PanelLevel.GetComponent<PanelLevel>().listbuttonLevel[0].GetComponent<Home_Level>().OnClickButtonLevel();
-            Assert.False(Home.PanelLevel.activeSelf);
-            Wait(() => !Home.Loadding2.activeSelf && Home.listLesson.Count > 0);
-        }
-
-        /// <summary>Taps the first lesson and waits for its part list.</summary>
-        static Home_Part[] OpenLesson1()
-        {
-            Home.listLesson[0].GetComponent<Home_Lesson>().OnClickLesson();
-            Wait(() => Home.PanelPart.activeSelf && Home.ContentPart.GetComponentsInChildren<Home_Part>().Length > 0);
-            return Home.ContentPart.GetComponentsInChildren<Home_Part>();
-        }
-
         static GameObject GamePlay { get { return GameObject.FindGameObjectWithTag("PanelGamePlay"); } }
 
         [Fact]
         public void BrowseLevelLessonPartWithTheDailyLimit()
         {
-            SignUp();
+            SignUp("device-home");
             LoadHome();
             OpenLevel1();
             JObject level = (JObject)server.Course["levels"][0];
@@ -171,7 +111,7 @@ namespace Tests
         {
             // The trial unit was completed today and the weekly limit started today (a lesson at
             // position 7 was tapped).
-            SignUp();
+            SignUp("device-home");
             PlayerPrefs.SetString("TimeUnlockUnitTraial", DateTime.Now.Date.ToString());
             PlayerPrefs.SetString("TimeStartUnlock", DateTime.Now.Date.ToString());
             LoadHome();

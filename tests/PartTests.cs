@@ -1,8 +1,6 @@
 using System;
-using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
-using StandIns;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -12,36 +10,15 @@ namespace Tests
     /// <summary>Playing a part from the Home scene (PrepareSource) and one exercise alone in the
     /// GamePlay scene (LoadSingleGame), on the server stand-in, with the games' own tap handlers.</summary>
     [Collection("Engine")]
-    public class PartTests : IDisposable
+    public class PartTests : Session
     {
-        readonly string folder = Path.Combine(Path.GetTempPath(), "part-tests-" + Guid.NewGuid().ToString("N"));
-        readonly GameServer server;
-        readonly APIRequest api;
-
         public PartTests()
         {
-            Host.Reset(folder);
-            server = GameServer.Start();
-            Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.BaseUrl);
-            Host.RegisterScene("Home", HomeScene.Build);
-            Host.RegisterScene("GamePlay", GamePlayScene.Build);
-            api = Host.Spawn<APIRequest>("APIRequest");
             UsingFirebaseAuth.instance.mTypeGameID = -1;
         }
 
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
-            server.Stop();
-            try { Directory.Delete(folder, true); } catch (IOException) { }
-        }
-
-        static void Wait(Func<bool> done, float seconds = 60)
-        {
-            Assert.True(Loop.RunUntil(done, seconds), "not done within " + seconds + " s");
-        }
-
-        static HomeManager Home { get { return HomeManager.instance; } }
+        /// <summary>As Session.Wait, with 60 s by default.</summary>
+        new static void Wait(Func<bool> done, float seconds = 60) { Session.Wait(done, seconds); }
 
         /// <summary>A trial user opens lesson 1 of level 1 in Home and taps its first part, whose
         /// games the server now lists as given. Every question gets an image and every answer a
@@ -49,23 +26,14 @@ namespace Tests
         /// is loaded and its first game shows.</summary>
         PrepareSource PlayPart(params int[] games)
         {
-            server.Course["levels"][0]["units"][0]["lessons"][0]["parts"][0]["games"] = new JArray(games);
             foreach (int id in games)
             {
                 JToken data = server.Course["exercises"][id.ToString()]["data"];
                 foreach (JToken q in data["questions"]) q["image"] = "/media/blank.png";
                 foreach (JToken r in data["answers"].SelectMany(a => a["resource"])) r["voice_path"] = "/media/tone.mp3";
             }
-            bool? created = null;
-            api.StartCoroutine(api.ApiCreateNewUser("2017-05-01", "device-part", 1, "test-model", "Linux", ok => created = ok));
-            Wait(() => created != null);
-            SceneManager.LoadScene("Home");
-            Wait(() => Home != null && api.profileUser != null && Home.PanelHome.activeSelf);
-            Home.PanelLevel.GetComponent<PanelLevel>().listbuttonLevel[0].GetComponent<Home_Level>().OnClickButtonLevel();
-            Wait(() => !Home.Loadding2.activeSelf && Home.listLesson.Count > 0);
-            Home.listLesson[0].GetComponent<Home_Lesson>().OnClickLesson();
-            Wait(() => Home.PanelPart.activeSelf && Home.ContentPart.GetComponentsInChildren<Home_Part>().Length > 0);
-            Home.ContentPart.GetComponentsInChildren<Home_Part>()[0].OnclickPart();
+            SignUpOnLevel1("device-part", games);
+            OpenLesson1()[0].OnclickPart();
             Wait(() => PrepareSource.instance != null && PrepareSource.instance.listGame.Count == games.Length && !PrepareSource.instance.Loadding.activeSelf);
             PrepareSource source = PrepareSource.instance;
             Assert.Equal(1f, source.percent);
