@@ -22,7 +22,6 @@ public class ToFileDownloadHandler : DownloadHandlerScript
     private readonly PrepareSource prepareSource;
     private readonly LoadSingleGame loadSingleGame;
     private FileStream fileStream;
-    private ulong expected;
     private ulong received;
     private bool completed;
     private bool counted;
@@ -72,20 +71,6 @@ public class ToFileDownloadHandler : DownloadHandlerScript
         fileStream.Write(data, 0, dataLength);
         received += (ulong)dataLength;
         return true;
-    }
-
-    protected override void ReceiveContentLengthHeader(ulong contentLength)
-    {
-        expected = contentLength;
-    }
-
-    protected override float GetProgress()
-    {
-        if (completed)
-        {
-            return 1f;
-        }
-        return expected == 0 ? 0f : Mathf.Clamp01((float)received / expected);
     }
 
     protected override void CompleteContent()

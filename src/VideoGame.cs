@@ -78,7 +78,6 @@ public class VideoGame : MonoBehaviour
     private GameVideo GetGameVideo()
     {
         string key = gameId.ToString();
-        fromSingleGame = PrepareSource.instance == null && LoadSingleGame.instance != null;
         if (PrepareSource.instance != null && PrepareSource.instance.listGameVideo.TryGetValue(key, out GameVideo video))
         {
             return video;

@@ -143,7 +143,6 @@ namespace UnityEngine.Networking
             string failure = null;
             bool httpError = false;
             byte[] data = null;
-            long? length = null;
             try
             {
                 Uri target = null;
@@ -152,7 +151,7 @@ namespace UnityEngine.Networking
                 if (target == null) { }
                 else if (target.IsFile)
                 {
-                    if (File.Exists(target.LocalPath)) { data = await File.ReadAllBytesAsync(target.LocalPath, token); length = data.Length; }
+                    if (File.Exists(target.LocalPath)) { data = await File.ReadAllBytesAsync(target.LocalPath, token); }
                     else failure = "Cannot connect to destination host";
                 }
                 else
@@ -176,7 +175,6 @@ namespace UnityEngine.Networking
                         using (HttpResponseMessage response = await client.SendAsync(message, token))
                         {
                             code = (long)response.StatusCode;
-                            length = response.Content.Headers.ContentLength;
                             data = await response.Content.ReadAsByteArrayAsync(token);
                             if (code >= 400)
                             {
@@ -204,12 +202,12 @@ namespace UnityEngine.Networking
                 failure = "Unknown Error";
                 data = null;
             }
-            Loop.Post(() => Complete(code, failure, httpError, data, length));
+            Loop.Post(() => Complete(code, failure, httpError, data));
         }
 
         /// <summary>On the frame loop: the body goes to the download handler, then the
         /// operation is done.</summary>
-        void Complete(long code, string failure, bool httpError, byte[] data, long? length)
+        void Complete(long code, string failure, bool httpError, byte[] data)
         {
             responseCode = code;
             error = failure;
@@ -220,7 +218,7 @@ namespace UnityEngine.Networking
                 bool kept;
                 // As in Unity, an exception thrown by a script handler is logged and the request
                 // still completes.
-                try { kept = downloadHandler.Deliver(length, data); }
+                try { kept = downloadHandler.Deliver(data); }
                 catch (Exception ex) { Debug.LogException(ex); kept = true; }
                 if (!kept)
                 {
@@ -250,22 +248,12 @@ namespace UnityEngine.Networking
             return bytes != null && bytes.Length > 0 ? Encoding.UTF8.GetString(bytes) : "";
         }
         protected virtual bool ReceiveData(byte[] data, int dataLength) { return true; }
-        protected virtual void ReceiveContentLengthHeader(ulong contentLength)
-        {
-#pragma warning disable 618
-            ReceiveContentLength((int)contentLength);
-#pragma warning restore 618
-        }
-        [Obsolete("Use ReceiveContentLengthHeader")]
-        protected virtual void ReceiveContentLength(int contentLength) { }
         protected virtual void CompleteContent() { }
-        protected virtual float GetProgress() { return isDone ? 1f : 0f; }
         public virtual void Dispose() { }
 
         /// <summary>Hands the whole body over; false when the handler stopped the download.</summary>
-        internal virtual bool Deliver(long? contentLength, byte[] body)
+        internal virtual bool Deliver(byte[] body)
         {
-            if (contentLength.HasValue) ReceiveContentLengthHeader((ulong)contentLength.Value);
             if (body.Length > 0 && !ReceiveData(body, body.Length)) return false;
             CompleteContent();
             isDone = true;
@@ -278,7 +266,7 @@ namespace UnityEngine.Networking
     {
         byte[] received;
         protected override byte[] GetData() { return received; }
-        internal override bool Deliver(long? contentLength, byte[] body)
+        internal override bool Deliver(byte[] body)
         {
             received = body;
             MarkDone();
@@ -299,9 +287,8 @@ namespace UnityEngine.Networking
             buffer = preallocatedBuffer;
         }
 
-        internal override bool Deliver(long? contentLength, byte[] body)
+        internal override bool Deliver(byte[] body)
         {
-            if (contentLength.HasValue) ReceiveContentLengthHeader((ulong)contentLength.Value);
             int size = buffer != null ? buffer.Length : 65536;
             for (int offset = 0; offset < body.Length; offset += size)
             {
@@ -339,7 +326,7 @@ namespace UnityEngine.Networking
             }
         }
         protected override byte[] GetData() { return received; }
-        internal override bool Deliver(long? contentLength, byte[] body)
+        internal override bool Deliver(byte[] body)
         {
             received = body;
             MarkDone();
@@ -372,7 +359,7 @@ namespace UnityEngine.Networking
             }
         }
         protected override byte[] GetData() { return received; }
-        internal override bool Deliver(long? contentLength, byte[] body)
+        internal override bool Deliver(byte[] body)
         {
             received = body;
             MarkDone();
