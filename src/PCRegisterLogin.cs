@@ -145,7 +145,11 @@ public class PCRegisterLogin : MonoBehaviour
         int userid = GetIntPlayerPref(DataInfo.KEY_USER_ID);
         string token = GetStringPlayerPref(DataInfo.KEY_TOKEN);
 
-        StartCoroutine(APIRequest.instance.ApiActiveCodeUpdateInfo(phone, userid, token, UpdateUserInfoSuccess));
+        // The full name (type 0) and the address (type 4) are saved first, then the phone.
+        StartCoroutine(APIRequest.instance.ApiUpdateUserInfo(userid, token, 0, (res0, mess0) =>
+            StartCoroutine(APIRequest.instance.ApiUpdateUserInfo(userid, token, 4, (res4, mess4) =>
+                StartCoroutine(APIRequest.instance.ApiActiveCodeUpdateInfo(phone, userid, token, UpdateUserInfoSuccess)),
+                address: address)), fullName: fullname));
     }
 
     private void UpdateUserInfoSuccess(bool res, string res1)

@@ -88,14 +88,14 @@ public class RegisterLoginController : MonoBehaviour
         // Otherwise a new trial user is created on the server before the phone step opens.
         if (existUserId >= 0 && !string.IsNullOrEmpty(existToken))
         {
-            SetUIUpdatePhoneForExistUser();
+            ActiveWhenChooseLevel();
         }
         else
         {
-            // The fixed birthday string and the value 1 are sent as they are for every new trial
-            // user. StartConfirmPhone only opens the phone step when creation succeeds.
-            StartCoroutine(APIRequest.instance.ApiCreateNewUser("2015-05-05", GetDeviceID(),
-                       1, GetDeviceModel(), GetOperatingSystem(), StartConfirmPhone));
+            // The birthday and level chosen on the steps before are sent for the new trial user.
+            // StartConfirmPhone only opens the phone step when creation succeeds.
+            StartCoroutine(APIRequest.instance.ApiCreateNewUser(birthday, GetDeviceID(),
+                       levelProfile, GetDeviceModel(), GetOperatingSystem(), StartConfirmPhone));
         }
         // This runs right after the coroutine starts, not when the server replies.
         WaitingCycle.HideCycle();
@@ -104,7 +104,7 @@ public class RegisterLoginController : MonoBehaviour
     private void StartConfirmPhone(bool result)
     {
         if (result)
-            SetUIUpdatePhoneForExistUser();
+            ActiveWhenChooseLevel();
     }
 
     private void SetUIUpdatePhoneForExistUser()
@@ -127,7 +127,7 @@ public class RegisterLoginController : MonoBehaviour
     public void GetLevel(int point)
     {
         levelProfile = point;
-        ActiveWhenChooseLevel();
+        CreateNewUser();
     }
 
     public void GetPhoneNumbers()
@@ -985,7 +985,7 @@ public class RegisterLoginController : MonoBehaviour
     {
         if(CheckInternetConnection.CheckConnectionNow())
     	{
-            CreateNewUser();
+            SetUIUpdatePhoneForExistUser();
         }
         else
         {

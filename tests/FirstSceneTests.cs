@@ -124,7 +124,7 @@ namespace Tests
         }
 
         [Fact]
-        public void TrialSignUpSavesThePhoneOrAsksForAnOtpWhenTheNumberIsTaken()
+        public void TrialSignUpKeepsTheChosenBirthdayAndLevelAndThePhone()
         {
             // A new number: the trial user keeps it and Home loads.
             Open();
@@ -137,12 +137,19 @@ namespace Tests
             Assert.Equal(trialUser, APIRequest.instance.userInfo.info.id);
             Assert.Equal(phone, APIRequest.instance.userInfo.info.phone);
             AssertSavedLogin();
+            JObject held = server.Held(trialUser);
+            Assert.Equal("2019-11-23", (string)held["users"][0]["birthday"]);
+            Assert.Equal("2", (string)held["info"]["level"]);
+        }
 
+        [Fact]
+        public void TrialSignUpAsksForAnOtpWhenTheNumberIsTaken()
+        {
             // A number that has an account: an OTP is asked; a wrong one shows the server's error,
             // the one the server texted signs in to that account.
             Open();
-            profile = SignUpUpToThePhoneStep();
-            trialUser = PlayerPrefs.GetInt(DataInfo.KEY_USER_ID, -1);
+            ProfileForm profile = SignUpUpToThePhoneStep();
+            int trialUser = PlayerPrefs.GetInt(DataInfo.KEY_USER_ID, -1);
             profile.phone.inputPhone.text = DemoPhone;
             controller.GetPhoneNumbers();
             Assert.True(Loop.RunUntil(() => PopupManager.Instance.noLabel.text == "Xác thực", 10));
@@ -173,22 +180,23 @@ namespace Tests
             ProfileForm profile = form.profile;
             controller.ShowPanelPackage();
             controller.ShowRegister();
-            Assert.True(Loop.RunUntil(() => profile.gameObject.activeInHierarchy, 10));
-            Assert.True(PlayerPrefs.GetInt(DataInfo.KEY_USER_ID, -1) > 0);
-            Assert.NotEqual("", PlayerPrefs.GetString(DataInfo.KEY_TOKEN, ""));
+            Assert.True(profile.gameObject.activeInHierarchy);
             Assert.True(profile.date.gameObject.activeSelf);
 
-            profile.date.calendar.SetDate(2017, 6, 15);
+            profile.date.calendar.SetDate(2019, 11, 23);
             profile.date.ChangeSprite();
             Assert.True(profile.date.btnChooseDate.GetComponent<UnityEngine.UI.Button>().enabled);
             controller.GetBirthday();
-            Assert.True(Logged("2017-06-15"));
+            Assert.True(Logged("2019-11-23"));
             Assert.False(profile.date.gameObject.activeSelf);
             Assert.True(profile.level.gameObject.activeSelf);
 
+            Assert.Equal(-1, PlayerPrefs.GetInt(DataInfo.KEY_USER_ID, -1));
             controller.GetLevel(2);
+            Assert.True(Loop.RunUntil(() => profile.phone.gameObject.activeInHierarchy, 10));
+            Assert.True(PlayerPrefs.GetInt(DataInfo.KEY_USER_ID, -1) > 0);
+            Assert.NotEqual("", PlayerPrefs.GetString(DataInfo.KEY_TOKEN, ""));
             Assert.False(profile.level.gameObject.activeSelf);
-            Assert.True(profile.phone.gameObject.activeInHierarchy);
             Assert.True(profile.phone.step1.activeInHierarchy);
             Loop.Frame();
             return profile;
@@ -326,7 +334,7 @@ namespace Tests
         }
 
         [Fact]
-        public void PcLoginWithPasswordOrActivationCode()
+        public void PcLoginWithPassword()
         {
             Open();
             PCRegisterLogin pc = Object.FindObjectOfType<PCRegisterLogin>();
@@ -340,10 +348,14 @@ namespace Tests
             Assert.True(ReachesHome());
             Assert.Equal(DemoPhone, APIRequest.instance.userInfo.info.phone);
             AssertSavedLogin();
+        }
 
+        [Fact]
+        public void PcActivationCodeConfirmSavesTheNameAndAddress()
+        {
             Open();
-            pc = Object.FindObjectOfType<PCRegisterLogin>();
-            pcForm = pc.form;
+            PCRegisterLogin pc = Object.FindObjectOfType<PCRegisterLogin>();
+            PCForm pcForm = pc.form;
             pc.PCShowActiveCode();
             Assert.True(pcForm.activeCode.gameObject.activeInHierarchy);
             pcForm.activeCode._code.text = NewCode("");
@@ -360,6 +372,8 @@ namespace Tests
             Assert.True(ReachesHome());
             Assert.Equal(phone, APIRequest.instance.userInfo.info.phone);
             AssertSavedLogin();
+            JObject held = server.Held(APIRequest.instance.userInfo.info.id);
+            Assert.Equal(("Nguyễn Văn An", "Hà Nội"), ((string)held["info"]["full_name"], (string)held["info"]["address"]));
         }
     }
 }

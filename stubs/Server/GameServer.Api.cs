@@ -63,6 +63,18 @@ namespace StandIns
             lock (gate) return otps.TryGetValue(phone ?? "", out var o) ? o.code : null;
         }
 
+        /// <summary>What the server holds for a user: its account reply, with the level it was
+        /// created on in info.</summary>
+        public JObject Held(int userId)
+        {
+            lock (gate)
+            {
+                JObject reply = Account(users[userId], "", "");
+                reply["info"]["level"] = users[userId].level;
+                return reply;
+            }
+        }
+
         /// <summary>The accounts listed under "users" in course.json.</summary>
         void Seed()
         {
