@@ -37,16 +37,14 @@ public class PanelBanner : MonoBehaviour
         {
             if (APIRequest.instance.dataBanner.Count > 0)
             {
-                // The loop stops at the first entry with context 1.
+                // The loop stops at the first entry with context 1; with none, the banner closes.
                 for (int i = 0; i < APIRequest.instance.dataBanner.Count; i++)
                 {
                     if (APIRequest.instance.dataBanner[i].context == 1)
                     {
-                        // The base is one day after the Unix epoch, so each value reads 24 hours
-                        // later than a plain epoch conversion.
-                        var startTime = new DateTime(1970, 1, 2, 0, 0, 0, DateTimeKind.Unspecified).AddMilliseconds(APIRequest.instance.dataBanner[i].startTime);
-                        var endTime = new DateTime(1970, 1, 2, 0, 0, 0, DateTimeKind.Unspecified).AddMilliseconds(APIRequest.instance.dataBanner[i].endTime);
-                        var timeNow = DateTime.UtcNow.ToLocalTime();
+                        var startTime = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddMilliseconds(APIRequest.instance.dataBanner[i].startTime);
+                        var endTime = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddMilliseconds(APIRequest.instance.dataBanner[i].endTime);
+                        var timeNow = DateTime.UtcNow;
                         var compareStart = DateTime.Compare(timeNow, startTime);
                         var compareEnd = DateTime.Compare(timeNow, endTime);
                         // Shown only when now is strictly after the start and no later than the
@@ -69,7 +67,7 @@ public class PanelBanner : MonoBehaviour
                         }
                         break;
                     }
-                    else
+                    else if (i == APIRequest.instance.dataBanner.Count - 1)
                     {
                         Destroy(this.gameObject);
                     }

@@ -78,8 +78,8 @@ public class SplashController : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Both outcomes open Home after the banner, so a failed token check does not send the user
-	/// back to the first screen.
+	/// A valid token opens Home after the banner; a refused one opens Home without it, and Home
+	/// sends the user without an account back to the first screen.
 	/// </summary>
 	private void AfterRequest(bool res, string res2)
 	{
@@ -92,7 +92,7 @@ public class SplashController : MonoBehaviour {
 		else
 		{
 			Debug.Log("Validate user failed!");
-			StartCoroutine(Demo("Home"));
+			Demo2("Home");
 		}
 	}
 

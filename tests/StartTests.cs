@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using Newtonsoft.Json.Linq;
 using StandIns;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -37,6 +38,19 @@ namespace Tests
 
         static bool SceneIs(string name) { return SceneManager.GetActiveScene().name == name; }
 
+        /// <summary>Starts again on the saved login with these banners (closing after 1 s) in the
+        /// server's config; true when the banner stayed its second before Home opened.</summary>
+        bool BannerShown(params (int context, long start, long end)[] entries)
+        {
+            server.Course["banners"] = new JArray(entries.Select(e => new JObject { ["context"] = e.context, ["startTime"] = e.start, ["endTime"] = e.end, ["closeTime"] = 1 }));
+            SplashController.isDoneBanner = false;
+            Scenes.Start(folder);
+            Assert.True(Loop.RunUntil(() => Object.FindObjectOfType<PanelBanner>() != null, 30));
+            float shown = Time.time;
+            Assert.True(Loop.RunUntil(() => SceneIs("Home"), 30));
+            return Time.time - shown >= 1f;
+        }
+
         [Fact]
         public void FirstStartAsksForTheConfigAndOpensFirstScene()
         {
@@ -56,6 +70,28 @@ namespace Tests
             float shown = Time.time;
             Assert.True(Loop.RunUntil(() => SceneIs("Home"), 30));
             Assert.True(Time.time - shown >= 5f);
+        }
+
+        [Fact]
+        public void RefusedSavedLoginLeavesSplashForFirstScene()
+        {
+            Scenes.SignUpEarlier(folder);
+            PlayerPrefs.SetString(DataInfo.KEY_TOKEN, "expired");
+            Scenes.Start(folder);
+            Assert.True(Loop.RunUntil(() => SceneIs(FirstScene.Name), 30));
+            Assert.True(Asked("/api/validateToken", "token=expired"));
+        }
+
+        [Fact]
+        public void BannerIsShownInItsWindowWhereverItStandsInTheList()
+        {
+            long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(), hours6 = 6 * 3600 * 1000L;
+            Scenes.SignUpEarlier(folder);
+            Assert.False(BannerShown((1, 0, now - hours6)));
+            Assert.True(BannerShown((1, now - hours6, now + hours6)));
+            Assert.False(BannerShown((1, now + hours6, now + 2 * hours6)));
+            Assert.True(BannerShown((2, now - hours6, now + hours6), (1, now - hours6, now + hours6)));
+            Assert.False(BannerShown((2, now - hours6, now + hours6)));
         }
 
         [Fact]
