@@ -902,7 +902,7 @@ public class RegisterLoginController : MonoBehaviour
         form.login.confirm.cancelConfirmPhone.gameObject.SetActive(false);
     }
 
-    private void NextToSceneHome()
+    public void NextToSceneHome()
     {
         WaitingCycle.WaitingForResponse();
         GoToHomeScene();

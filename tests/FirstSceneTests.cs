@@ -167,6 +167,21 @@ namespace Tests
             AssertSavedLogin();
         }
 
+        [Fact]
+        public void SkippingThePhoneShowsTheLevelRecommendationWhichGoesOnToHome()
+        {
+            Open();
+            ProfileForm profile = SignUpUpToThePhoneStep();
+            controller.OnClickNotNow();
+            Assert.True(form.recommend.gameObject.activeSelf);
+            Assert.False(profile.gameObject.activeSelf);
+            Assert.Equal(new[] { false, true, false }, form.recommend.bottom.level.Select(l => l.gameObject.activeSelf));
+            Assert.True(StaysInFirstScene());
+            controller.NextToSceneHome();
+            Assert.True(ReachesHome());
+            AssertSavedLogin();
+        }
+
         /// <summary>Package screen, "Học thử miễn phí" (a new user), a birthday, a level.</summary>
         ProfileForm SignUpUpToThePhoneStep()
         {
