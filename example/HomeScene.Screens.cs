@@ -1,8 +1,8 @@
 // Home's other screens, as the Home scene file and its prefabs would hold them: the lesson report,
 // the parent gate, the parent area with its screens (learning results and sharing, activation
 // code, profile, account settings, notifications, packages), the sticker book, the store
-// (IAPManager), and the prefabs that Home's screens open without a field of HomeManager (the won
-// sticker, the rating and the pause menu). Only what placeholders can't give is built: lists the
+// (IAPManager), a part's star rating, the won sticker, the intro, the rating panel and the pause
+// menu of the gameplay panel. Only what placeholders can't give is built: lists the
 // code indexes, objects that start hidden, children the code walks or finds by name, and the
 // parts of a prefab that each copy must have for itself.
 using System.Collections.Generic;
@@ -14,13 +14,6 @@ using UnityEngine.UI;
 
 public static partial class HomeScene
 {
-    /// <summary>The won-sticker panel (PanelAddSticker) shown after a lesson.</summary>
-    public static GameObject AddStickerPrefab;
-    /// <summary>The rating panel (PanelRateApp).</summary>
-    public static GameObject RateAppPrefab;
-    /// <summary>The pause menu of a game (PanelQuit, tagged "PanelQuit").</summary>
-    public static GameObject QuitPrefab;
-
     static void Screens(HomeManager home, GameObject canvas)
     {
         Host.Spawn<IAPManager>("IAPManager");
@@ -28,15 +21,23 @@ public static partial class HomeScene
         home.ParentGatePrefab = ParentGate();
         home.InfoParentPrefab = AccountDetail();
         home.PanelSticker = StickerBook(canvas.transform);
-        AddStickerPrefab = AddSticker();
-        RateAppPrefab = Host.Prefab("PanelRateApp", g =>
+        home.StarRatingPartPrefab = StarRatingPart();
+        home.AddStickerPrefab = AddSticker();
+        home.IntroPrefab = Host.Prefab("PanelIntro", g =>
+        {
+            PanelIntro intro = g.GetComponent<PanelIntro>();
+            intro.step1 = Node("Step1", g.transform, 0).gameObject;
+            intro.step2 = Off(Node("Step2", g.transform, 0));
+        }, typeof(PanelIntro));
+        home.RateAppPrefab = Host.Prefab("PanelRateApp", g =>
         {
             PanelRateApp rate = g.GetComponent<PanelRateApp>();
             rate.listStarEnable = Hidden(Node("Stars", g.transform, 5));
             rate.step1 = Node("Step1", g.transform, 0).gameObject;
             rate.step2 = Off(Node("Step2", g.transform, 0));
         }, typeof(PanelRateApp));
-        QuitPrefab = Host.Prefab("PanelQuit", g =>
+        // The pause menu that the gameplay panel's pause button opens.
+        home.GamePlayPrefab.GetComponent<PrepareSource>().PanelQuitPrefab = Host.Prefab("PanelQuit", g =>
         {
             g.tag = "PanelQuit";
             PanelQuit quit = g.GetComponent<PanelQuit>();
@@ -203,6 +204,28 @@ public static partial class HomeScene
                 }, typeof(StickerDetail), typeof(Image), typeof(Button));
             }, typeof(StickerUnit));
         }, typeof(PanelSticker));
+    }
+
+    /// <summary>A part's star rating: the board sliding in to its place (RatingPart) with the
+    /// stars (starFxController) and the text, the character (shown once the stars are in), and
+    /// the confetti prefab with the point it starts from.</summary>
+    static GameObject StarRatingPart()
+    {
+        return Host.Prefab("PanelStarRatingPart", g =>
+        {
+            AnimtionStarRatingPart rating = g.GetComponent<AnimtionStarRatingPart>();
+            Transform board = Node("Board", g.transform, 0);
+            board.localPosition = new Vector3(0f, -800f, 0f);
+            RatingPart slide = board.gameObject.AddComponent<RatingPart>();
+            slide.toObject = Node("BoardTo", g.transform, 0);
+            slide.duration = 0.5f;
+            rating.AnimationStar = Node("Stars", board, 3).gameObject;
+            rating.AnimationStar.AddComponent<starFxController>();
+            rating.textGoodJob = Node("TextGoodJob", board, 0).gameObject.AddComponent<Text>();
+            rating.Character = Off(Node("Character", g.transform, 0));
+            rating.PointSinhPhaoHoaGiay = Node("PointSinhPhaoHoaGiay", g.transform, 0);
+            rating.PhaoHoaGiayPrefab = Host.Prefab("PhaoHoaGiay", null);
+        }, typeof(AnimtionStarRatingPart));
     }
 
     /// <summary>The won sticker: the gift box and its lid, the character chooser, the pictures of

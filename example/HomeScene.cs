@@ -102,7 +102,7 @@ public static partial class HomeScene
     }
 
     /// <summary>A lesson button with its own texts, lock-and-star (star, lock), three stars and a
-    /// sticker without an image.</summary>
+    /// sticker, whose image's address the map sets.</summary>
     static GameObject LessonPrefab(GameObject popup)
     {
         return Host.Prefab("Lesson", g =>
@@ -114,6 +114,8 @@ public static partial class HomeScene
             lesson.StarEnable = Node("StarEnable", g.transform, 3).gameObject;
             lesson.Sticker = Node("Sticker", g.transform, 1).gameObject;
             lesson.Sticker.AddComponent<StickerDetail>().urlImg = "";
+            lesson.Sticker.AddComponent<Image>();
+            lesson.Sticker.AddComponent<Button>();
             lesson.PanelPopUpPanelThongBao = popup;
         }, typeof(Home_Lesson));
     }

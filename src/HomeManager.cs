@@ -53,13 +53,18 @@ public class HomeManager : MonoBehaviour
     public GameObject PanelPopUpUserFree;
     public GameObject popupQuyenTruyCapMicro;
     // The gameplay panel (tagged "PanelGamePlay", with PrepareSource), the lesson report, the
-    // parent gate, the parent area, the full-screen offer and the package link.
+    // parent gate, the parent area, the full-screen offer, the package link, a part's star
+    // rating, the won sticker, the intro and the rating panel.
     public GameObject GamePlayPrefab;
     public GameObject LessonReportPrefab;
     public GameObject ParentGatePrefab;
     public GameObject InfoParentPrefab;
     public GameObject PopUpFullPrefab;
     public GameObject GoiCuocPrefab;
+    public GameObject StarRatingPartPrefab;
+    public GameObject AddStickerPrefab;
+    public GameObject IntroPrefab;
+    public GameObject RateAppPrefab;
 
     // Addresses opened from the parent area and the report.
     public string linkGiaoVien = "https://kid.example/giao-vien";
@@ -188,6 +193,7 @@ public class HomeManager : MonoBehaviour
                 homeLesson.idLevel = id;
                 homeLesson.idUnit = unit.id;
                 homeLesson.lesson_code = lesson.lesson_code;
+                homeLesson.Sticker.GetComponent<StickerDetail>().urlImg = lesson.sticker;
                 homeLesson.indexLesson = indexLesson++;
                 homeLesson.FillStar();
                 listLesson.Add(homeLesson.gameObject);
@@ -333,6 +339,7 @@ public class HomeManager : MonoBehaviour
             ContentPart.GetChild(indexPart + 1).GetComponent<Home_Part>().PartVisible.SetActive(false);
         }
         PanelHome.SetActive(true);
+        ShowStarRatingPart(point);
         // Last: this coroutine runs on the gameplay panel's PrepareSource.
         Destroy(GameObject.FindGameObjectWithTag("PanelGamePlay"));
     }
@@ -440,6 +447,33 @@ public class HomeManager : MonoBehaviour
     public void ShowPopUpFull()
     {
         Instantiate(PopUpFullPrefab, canvas2.transform);
+    }
+
+    /// <summary>
+    /// The part's stars over the part list, in the bands Home_Part uses.
+    /// </summary>
+    public void ShowStarRatingPart(float point)
+    {
+        Instantiate(StarRatingPartPrefab, canvas2.transform).GetComponent<AnimtionStarRatingPart>().NumberStar = point <= 30 ? 1 : point < 80 ? 2 : 3;
+    }
+
+    /// <summary>
+    /// Leaves the star rating; a lesson whose last part was new wins the sticker of its position
+    /// on the map.
+    /// </summary>
+    public void OnClickBackStarRating()
+    {
+        Destroy(AnimtionStarRatingPart.instance.gameObject);
+        if (isStartPartNew && indexPart == APIRequest.instance.dataPart.data.Count - 1)
+        {
+            indexStickerFake = indexMoveBackPart;
+            Instantiate(AddStickerPrefab, canvas2.transform);
+        }
+    }
+
+    public void OnClickRateApp()
+    {
+        Instantiate(RateAppPrefab, canvas2.transform);
     }
 
     /// <summary>

@@ -105,6 +105,11 @@ public class Loadding : MonoBehaviour
                 else
                     DemoSendNotify.instance.ClickSendBuyPackReminder();
             }
+            // A profile that has finished no lesson yet is shown the intro.
+            if (APIRequest.instance.profileUser.data == null || APIRequest.instance.profileUser.data.profileStatistical.lessonFinished.Count == 0)
+            {
+                Instantiate(HomeManager.instance.IntroPrefab, HomeManager.instance.canvas2.transform);
+            }
             HomeManager.instance.ActionNotify();
         }
         else

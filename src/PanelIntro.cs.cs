@@ -33,6 +33,7 @@ public class PanelIntro : MonoBehaviour
         HomeManager.idLevel = HomeManager.instance.listLesson[0].GetComponent<Home_Lesson>().idLevel;
         HomeManager.idLesson = HomeManager.instance.listLesson[0].GetComponent<Home_Lesson>().idLesson;
         HomeManager.idUnit = HomeManager.instance.listLesson[0].GetComponent<Home_Lesson>().idUnit;
+        Destroy(gameObject);
 
     }
 

@@ -67,6 +67,7 @@ public class PrepareSource : MonoBehaviour
     public Dictionary<string, List<string>> clip_PLA12 = new Dictionary<string, List<string>>();
 
     public GameObject buttonPause;
+    public GameObject PanelQuitPrefab;
 
     /// <summary>
     /// Declared but never used in this class.
@@ -607,6 +608,17 @@ public class PrepareSource : MonoBehaviour
                 break;
             }
         }
+    }
+
+    /// <summary>
+    /// The pause button: the pause menu over the game, which is frozen and muted until the menu
+    /// lets it go.
+    /// </summary>
+    public void OnClickPause()
+    {
+        Instantiate(PanelQuitPrefab, transform);
+        SoundManager.instance.PauseFxAndMusic();
+        Time.timeScale = 0;
     }
 
     public void ReloadGame(GameObject ObjGame)

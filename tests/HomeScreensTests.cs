@@ -11,8 +11,8 @@ using Object = UnityEngine.Object;
 namespace Tests
 {
     /// <summary>Home's other screens (HomeScene.Build on the server stand-in): the lesson report,
-    /// learning results, stickers, the parent area, profile, notifications, packages, rating and
-    /// the pause menu.</summary>
+    /// learning results, a part's star rating, stickers, the intro, the parent area, profile,
+    /// notifications, packages, rating and the pause menu.</summary>
     [Collection("Engine")]
     public class HomeScreensTests : Session
     {
@@ -71,6 +71,26 @@ namespace Tests
             Wait(() => Find<PanelAccountDetail>() != null && Find<PanelBoMe>() == null);
             Loop.Frame();
             return Find<PanelAccountDetail>();
+        }
+
+        /// <summary>The lessons at these positions of level 1 now hold one part each, a video
+        /// (which plays to its end by itself).</summary>
+        void OneVideoPart(params int[] lessons)
+        {
+            JToken list = server.Course["levels"][0]["units"][0]["lessons"];
+            foreach (int i in lessons)
+            {
+                list[i]["parts"] = new JArray(list[i]["parts"][0]);
+                list[i]["parts"][0]["games"] = new JArray(516);
+            }
+        }
+
+        /// <summary>Taps the part and waits until it has played and its star rating shows.</summary>
+        static AnimtionStarRatingPart Finish(Home_Part part)
+        {
+            part.OnclickPart();
+            Wait(() => Find<AnimtionStarRatingPart>() != null, 60);
+            return Find<AnimtionStarRatingPart>();
         }
 
         /// <summary>Opens lesson 101's part list and runs a frame.</summary>
@@ -156,11 +176,34 @@ namespace Tests
         }
 
         [Fact]
-        public void StickerChoiceWonStickerAndStickerBook()
+        public void StarRatingAfterAPart()
         {
+            SignUpOnLevel1("device-screens", new[] { 516 });
+            // The video counts 100: three stars, over the part list.
+            AnimtionStarRatingPart rating = Finish(OpenLesson101()[0]);
+            Assert.Equal(3, rating.NumberStar);
+            Assert.True(Home.PanelPart.activeInHierarchy);
+            Wait(() => rating.Character.activeSelf);
+            Assert.Equal("Excellent!", rating.textGoodJob.text);
+
+            // The lesson's other part is still to play: no sticker yet.
+            Home.OnClickBackStarRating();
+            Loop.Frame();
+            Assert.True(rating == null);
+            Assert.Null(Find<PanelAddSticker>());
+        }
+
+        [Fact]
+        public void StickerWonForALessonAndStickerBook()
+        {
+            OneVideoPart(0, 3);
             SignUpAndLoadHome();
-            // The first sticker: the child picks the boy, which is saved and sent as the gender.
-            PanelAddSticker panel = Object.Instantiate(HomeScene.AddStickerPrefab, Home.canvas2.transform).GetComponent<PanelAddSticker>();
+            OpenLevel1(openList: false);
+            // The first lesson's last part, new: after its rating the first sticker, for which
+            // the child picks the boy, saved and sent as the gender.
+            Finish(OpenLesson101()[0]);
+            Home.OnClickBackStarRating();
+            PanelAddSticker panel = Find<PanelAddSticker>();
             Loop.Frame();
             Assert.True(panel.GroupChon1.activeSelf);
             panel.ChooseCharacterSticker(1);
@@ -185,11 +228,34 @@ namespace Tests
             Assert.Same(sticker.GetComponent<Image>().sprite, Home.PanelSticker.transform.GetChild(1).GetComponent<StickerDetail>().Image.GetComponent<Image>().sprite);
             Wait(() => sticker.audioSource.isPlaying);
 
-            // A sticker from the server (after the three local ones) loads its image.
-            Home.indexStickerFake = 3;
-            Home.urlSticker = "/media/blank.png";
-            panel = Object.Instantiate(HomeScene.AddStickerPrefab, Home.canvas2.transform).GetComponent<PanelAddSticker>();
+            // The lesson at position 3 (after the three of the characters) wins the sticker the
+            // server sends with it, which loads its image.
+            Home.listLesson[3].GetComponent<Home_Lesson>().OnClickLesson();
+            Wait(() => Home.ContentPart.GetComponentsInChildren<Home_Part>().Any(p => p.idPart == 1005));
+            Finish(Home.ContentPart.GetComponentInChildren<Home_Part>());
+            Home.OnClickBackStarRating();
+            panel = Find<PanelAddSticker>();
             Wait(() => panel.HopParrent.GetComponentInChildren<Sticker1>()?.GetComponent<Image>().sprite != null);
+            Assert.Equal("/media/blank.png", panel.HopParrent.GetComponentInChildren<Sticker1>().urlImg);
+        }
+
+        [Fact]
+        public void IntroOnANewProfileOpensTheFirstLesson()
+        {
+            OneVideoPart(0);
+            SignUpAndLoadHome();
+            PanelIntro intro = Find<PanelIntro>();
+            intro.OnclickStep1();
+            Assert.True(intro.step2.activeSelf);
+            Wait(() => Home.listLesson.Count > 0);
+            intro.OnClickStep2();
+            Wait(() => Home.PanelPart.activeSelf && Home.ContentPart.GetComponentsInChildren<Home_Part>().Length > 0);
+            Assert.True(intro == null);
+
+            // Once the lesson is finished, Home opens without it.
+            Finish(Home.ContentPart.GetComponentInChildren<Home_Part>());
+            LoadHome();
+            Assert.Null(Find<PanelIntro>());
         }
 
         [Fact]
@@ -355,33 +421,43 @@ namespace Tests
         }
 
         [Fact]
-        public void RateAppAndPauseMenu()
+        public void RatingPanelFromHome()
         {
             SignUpAndLoadHome();
             // Four stars (index 3) go on to the store's page; two close the panel.
-            PanelRateApp rate = Object.Instantiate(HomeScene.RateAppPrefab, Home.canvas2.transform).GetComponent<PanelRateApp>();
+            Home.OnClickRateApp();
+            PanelRateApp rate = Find<PanelRateApp>();
             rate.OnClickChooseStart(3);
             Loop.RunFor(0.5f);
             Assert.True(rate.step2.activeSelf);
             Assert.Equal(4, rate.listStarEnable.Count(s => s.activeSelf));
             rate.OnClickDanhGiaUngDung();
             Assert.Equal("market://details?id=" + Application.identifier, Application.openedURLs.Single());
-            rate = Object.Instantiate(HomeScene.RateAppPrefab, Home.canvas2.transform).GetComponent<PanelRateApp>();
+            Loop.Frame();
+            Home.OnClickRateApp();
+            rate = Find<PanelRateApp>();
             rate.OnClickChooseStart(1);
             Loop.RunFor(0.5f);
             Assert.True(rate == null);
             Assert.Single(Application.openedURLs);
+        }
 
-            // The pause menu of a part: continue, restart the part, quit to Home.
-            OpenLevel1();
+        [Fact]
+        public void PauseMenuOfAPart()
+        {
+            // The pause button over a part's game opens the menu, frozen: continue, restart the
+            // part, quit to Home.
+            SignUpOnLevel1("device-screens", new[] { 601 });
             OpenLesson101()[0].OnclickPart();
             Func<GameObject> gamePlay = () => GameObject.FindGameObjectWithTag("PanelGamePlay");
-            Wait(() => gamePlay() != null);
             PanelQuit Pause()
             {
-                Time.timeScale = 0;
-                PanelQuit quit = Object.Instantiate(HomeScene.QuitPrefab, gamePlay().transform).GetComponent<PanelQuit>();
+                Wait(() => PrepareSource.instance != null && PrepareSource.instance.listGame.Count > 0 && !PrepareSource.instance.Loadding.activeSelf);
+                PrepareSource.instance.OnClickPause();
                 Loop.Frame();
+                Assert.Equal(0f, Time.timeScale);
+                PanelQuit quit = Find<PanelQuit>();
+                Assert.Same(gamePlay().transform, quit.transform.parent);
                 return quit;
             }
 

@@ -37,6 +37,7 @@ public class LessonInfo
     public string name;
     public string description;
     public string lesson_code;
+    public string sticker;
 }
 
 /// <summary>A lesson's parts (lesson).</summary>
