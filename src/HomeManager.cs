@@ -67,7 +67,8 @@ public class HomeManager : MonoBehaviour
     public string hotline = "19000000";
 
     public List<GameObject> listLesson = new List<GameObject>();
-    // Totals of this session's plays, keyed by the ids run together (level+unit+lesson[+part]).
+    // Totals of this session's plays and of the server's profile, keyed by the ids run together
+    // (level+unit+lesson[+part]).
     public Dictionary<string, string> dicTotalLesson = new Dictionary<string, string>();
     public Dictionary<string, string> dicTotalPart = new Dictionary<string, string>();
     public Dictionary<string, bool> keyLoadVideo = new Dictionary<string, bool>();
@@ -193,6 +194,69 @@ public class HomeManager : MonoBehaviour
                 listLesson.Add(homeLesson.gameObject);
             }
         }
+        StartCoroutine(FillTotalsFromProfile());
+    }
+
+    /// <summary>
+    /// Fills what earlier sessions left on the server's profile for the level: each finished
+    /// lesson without a total has its part list asked for, so that its parts' points become part
+    /// totals and their mean the lesson's total (its stars; it opens past the weekly limit).
+    /// pointAvg is the sum of the finished lessons' totals: its readers divide it by their number.
+    /// </summary>
+    public IEnumerator FillTotalsFromProfile()
+    {
+        pointAvg = 0;
+        LevelInfo info = ProfileLevelInfo();
+        if (info == null) yield break;
+        foreach (GameObject item in listLesson.ToArray())
+        {
+            Home_Lesson lesson = item.GetComponent<Home_Lesson>();
+            string keyLesson = lesson.idLevel.ToString() + lesson.idUnit.ToString() + lesson.idLesson.ToString();
+            if (!info.lessonFinished.Contains(lesson.idLesson)) continue;
+            if (!dicTotalLesson.ContainsKey(keyLesson))
+            {
+                // The part list the user opened stays APIRequest's.
+                DataPart open = APIRequest.instance.dataPart;
+                yield return StartCoroutine(APIRequest.instance.ApiGetListPart(lesson.idLesson, PlayerPrefs.GetString("Gender", "0"), PlayerPrefs.GetString("Sub_UnSub", "0"), Application.platform.ToString(), isDone =>
+                {
+                    if (isDone) dicTotalLesson[keyLesson] = LessonTotal(keyLesson, APIRequest.instance.dataPart.data).ToString();
+                    APIRequest.instance.dataPart = open;
+                }));
+                lesson.FillStar();
+            }
+            if (dicTotalLesson.ContainsKey(keyLesson)) pointAvg += float.Parse(dicTotalLesson[keyLesson]);
+        }
+    }
+
+    /// <summary>
+    /// The mean of the lesson's part totals; a part this session hasn't played takes its points
+    /// from the server's profile.
+    /// </summary>
+    float LessonTotal(string keyLesson, List<PartInfo> parts)
+    {
+        LevelInfo info = ProfileLevelInfo();
+        float sum = 0;
+        int count = 0;
+        foreach (PartInfo part in parts)
+        {
+            string keyPart = keyLesson + part.id.ToString();
+            if (!dicTotalPart.ContainsKey(keyPart) && info != null && info.partPoints.ContainsKey(part.id.ToString()))
+            {
+                dicTotalPart[keyPart] = info.partPoints[part.id.ToString()].ToString();
+            }
+            if (dicTotalPart.ContainsKey(keyPart))
+            {
+                sum += float.Parse(dicTotalPart[keyPart]);
+                count++;
+            }
+        }
+        return sum / count;
+    }
+
+    LevelInfo ProfileLevelInfo()
+    {
+        ProfileUserData data = APIRequest.instance.profileUser == null ? null : APIRequest.instance.profileUser.data;
+        return data != null && data.levelInfos.ContainsKey(idLevel.ToString()) ? data.levelInfos[idLevel.ToString()] : null;
     }
 
     public void CallApiListPart(int id, Action<bool> callback)
@@ -292,21 +356,14 @@ public class HomeManager : MonoBehaviour
             idLevel.ToString(), idUnit.ToString(), idLesson.ToString(), idPart.ToString(), Mathf.RoundToInt(point).ToString(),
             JsonConvert.SerializeObject(steps), PlayerPrefs.GetInt(DataInfo.KEY_USER_ID, -1).ToString(),
             (isDone, message) => Debug.Log("UpPoint " + isDone + " " + message)));
+        // The results screen reads the server's profile: it is asked for again with this part.
+        yield return StartCoroutine(APIRequest.instance.ApiProfileUser(PlayerPrefs.GetInt(DataInfo.KEY_PROFILE_ID, -1).ToString(), PlayerPrefs.GetString(DataInfo.KEY_TOKEN, ""), isDone => { }));
 
         string keyLesson = idLevel.ToString() + idUnit.ToString() + idLesson.ToString();
         dicTotalPart[keyLesson + idPart.ToString()] = point.ToString();
         List<PartInfo> parts = APIRequest.instance.dataPart.data;
-        float sum = 0;
-        int count = 0;
-        foreach (PartInfo part in parts)
-        {
-            if (dicTotalPart.ContainsKey(keyLesson + part.id.ToString()))
-            {
-                sum += float.Parse(dicTotalPart[keyLesson + part.id.ToString()]);
-                count++;
-            }
-        }
-        dicTotalLesson[keyLesson] = (sum / count).ToString();
+        dicTotalLesson[keyLesson] = LessonTotal(keyLesson, parts).ToString();
+        yield return StartCoroutine(FillTotalsFromProfile());
 
         string today = DateTime.Now.Date.ToString();
         if (vipDay <= 0 && isStartPartNew)
@@ -340,8 +397,8 @@ public class HomeManager : MonoBehaviour
     bool IsPartDone(int id)
     {
         if (dicTotalPart.ContainsKey(idLevel.ToString() + idUnit.ToString() + idLesson.ToString() + id.ToString())) return true;
-        ProfileUserData data = APIRequest.instance.profileUser == null ? null : APIRequest.instance.profileUser.data;
-        return data != null && data.levelInfos.ContainsKey(idLevel.ToString()) && data.levelInfos[idLevel.ToString()].partPoints.ContainsKey(id.ToString());
+        LevelInfo info = ProfileLevelInfo();
+        return info != null && info.partPoints.ContainsKey(id.ToString());
     }
 
     void Clear(Transform content)

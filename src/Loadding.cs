@@ -89,6 +89,8 @@ public class Loadding : MonoBehaviour
                 HomeManager.instance.totalWordLearned = 0;
                 HomeManager.instance.totalSentenceLearned = 0;
             }
+            // The map may be built before the profile comes: its finished lessons are filled now.
+            StartCoroutine(HomeManager.instance.FillTotalsFromProfile());
             // Counts only the current level's finished lessons. It stays 0 when there is no
             // profile data or no entry for this level.
             int lessonFinished = 0;

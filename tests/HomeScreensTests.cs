@@ -156,6 +156,29 @@ namespace Tests
         }
 
         [Fact]
+        public void LearningResultsRightAfterAPartCarryItsPointsAndAverage()
+        {
+            // Part 1002 was played in an earlier session (70); part 1001, a video (100), ends the
+            // lesson in this one.
+            server.Course["levels"][0]["units"][0]["lessons"][0]["parts"][0]["games"] = new JArray(516);
+            SignUpAndLoadHome();
+            Play("1002", 70, ("612", "I am Bin", 70));
+            LoadHome(withLevels: true);
+            PlayPartOfLesson1(0);
+
+            ParentArea().OnClickKetQuaHocTap();
+            Loop.Frame();
+            PanelKetQuaHocTap results = PanelKetQuaHocTap.instance;
+            Assert.Equal("1", results.textDiemTuanBaiHoc.text);
+            Assert.Equal("<b>1</b> Bài học", results.textDiemTongBaiHoc.text);
+            // The lesson's total is the mean of its parts' points.
+            Assert.Equal("85", results.textDiemTrungBinh.text);
+            results.OnClickShareTrinhDo();
+            results.PanelShare.GetComponent<PanelShareKetQuaHocTap>().OnClickKhoeNgay();
+            Wait(() => NativeShare.Shared.Count == 1);
+        }
+
+        [Fact]
         public void StickerChoiceWonStickerAndStickerBook()
         {
             SignUpAndLoadHome();

@@ -139,5 +139,30 @@ namespace Tests
             lesson.OnClickLesson();
             Wait(() => Home.PanelPart.activeSelf);
         }
+
+        [Fact]
+        public void AfterARestartFinishedLessonsShowTheirStarsAndOpenPastTheWeeklyLimit()
+        {
+            // Both parts of the first lesson are played (a video each: 100) in one session.
+            JToken parts = server.Course["levels"][0]["units"][0]["lessons"][0]["parts"];
+            parts[1]["games"] = new JArray(516);
+            SignUpOnLevel1("device-home", new[] { 516 });
+            PlayPartOfLesson1(0);
+            PlayPartOfLesson1(1);
+
+            // Home restarts under the weekly limit: the finished lesson shows its stars (its total
+            // from the server's profile) and opens, a new one is refused.
+            PlayerPrefs.SetString("TimeStartUnlock", DateTime.Now.Date.ToString());
+            LoadHome();
+            Wait(() => Home.listLesson.Count > 1 && Home.listLesson[0].GetComponent<Home_Lesson>().scoreLesson != 0);
+            Home_Lesson finished = Home.listLesson[0].GetComponent<Home_Lesson>();
+            Assert.Equal(100f, finished.scoreLesson);
+            Assert.False(finished.LockAndStar.transform.GetChild(1).gameObject.activeSelf);
+            Home.listLesson[1].GetComponent<Home_Lesson>().OnClickLesson();
+            Loop.RunFor(1);
+            Assert.Single(UnityEngine.Object.FindObjectsOfType<PanelPopUpThongBaoUnLock>(), p => p.popUp1.activeSelf);
+            finished.OnClickLesson();
+            Wait(() => Home.PanelPart.activeSelf);
+        }
     }
 }

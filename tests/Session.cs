@@ -78,6 +78,16 @@ namespace Tests
             return Home.ContentPart.GetComponentsInChildren<Home_Part>();
         }
 
+        /// <summary>Taps the first lesson (once its map is there) and the given part of it; waits
+        /// until the part is played and Home is back.</summary>
+        protected static void PlayPartOfLesson1(int part)
+        {
+            Wait(() => Home.listLesson.Count > 0);
+            OpenLesson1()[part].OnclickPart();
+            Wait(() => GameObject.FindGameObjectWithTag("PanelGamePlay") != null);
+            Wait(() => GameObject.FindGameObjectWithTag("PanelGamePlay") == null && Home.PanelHome.activeSelf, 60);
+        }
+
         /// <summary>The first part of level 1's first lesson now holds the given games; a trial
         /// user signs up, loads Home and taps level 1.</summary>
         protected void SignUpOnLevel1(string device, int[] games)
