@@ -88,10 +88,11 @@ public class PanelLessonReport : MonoBehaviour
             // throw.
             int levelHome = int.Parse(PlayerPrefs.GetString("TextLevel", "1")) - 1;
 
-            // Totals only grow when this flag is set, so reopening the same report does not count
-            // its words, sentences and lesson twice.
+            // Totals only grow when this flag is set, and it is cleared once they have, so reopening
+            // the same report does not count its words, sentences and lesson twice.
             if (HomeManager.instance.isStartPartNew)
             {
+                HomeManager.instance.isStartPartNew = false;
                 HomeManager.instance.totalWordLearned += APIRequest.instance.lessonReport.data.totalWord;
                 HomeManager.instance.totalSentenceLearned += APIRequest.instance.lessonReport.data.totalSentence;
                 HomeManager.instance.lessonFinished += 1;

@@ -179,6 +179,24 @@ namespace Tests
         }
 
         [Fact]
+        public void ReopeningTheLessonReportKeepsItsCount()
+        {
+            SignUpOnLevel1("device-screens", new[] { 516 });
+            PlayPartOfLesson1(0);
+            PartReport part = Home.ContentPart.GetComponentsInChildren<PartReport>()[0];
+            for (int i = 0; i < 2; i++)
+            {
+                part.OnclickPartReport();
+                Wait(() => Find<PanelLessonReport>() != null);
+                Loop.Frame();
+                // The part started new counts the lesson's 8 words, once.
+                Assert.Equal("Đã học: 8/120", Find<PanelLessonReport>().textDaHoc.text);
+                Find<PanelLessonReport>().OnBackLessonReport();
+                Loop.Frame();
+            }
+        }
+
+        [Fact]
         public void StickerChoiceWonStickerAndStickerBook()
         {
             SignUpAndLoadHome();
