@@ -169,6 +169,7 @@ public class DemoSendNotify : MonoBehaviour
         notification.DeliveryTime = time;
         notification.ShouldAutoCancel = true;
 
+        manager.ScheduleNotification(notification);
         Debug.Log("<Color=blue>Send noti study unlock done!</Color>");
         PlayerPrefs.SetInt("SendNotiStudyUnlock", 1);
     }

@@ -164,5 +164,20 @@ namespace Tests
             finished.OnClickLesson();
             Wait(() => Home.PanelPart.activeSelf);
         }
+
+        [Fact]
+        public void TheWeeklyLimitSchedulesTheStudyReminderOnce()
+        {
+            SignUp("device-home");
+            PlayerPrefs.SetString("TimeStartUnlock", DateTime.Now.Date.ToString());
+            LoadHome();
+            Wait(() => Home.listLesson.Count > 0);
+            for (int i = 0; i < 2; i++)
+            {
+                Home.listLesson[0].GetComponent<Home_Lesson>().OnClickLesson();
+            }
+            IGameNotification reminder = Assert.Single(GameNotificationsManager.Scheduled, n => n.Group == DemoSendNotify.StudyReminderChannelId);
+            Assert.Equal(DayOfWeek.Monday, reminder.DeliveryTime.Value.DayOfWeek);
+        }
     }
 }
