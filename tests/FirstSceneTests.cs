@@ -62,7 +62,7 @@ namespace Tests
         /// <summary>Runs a few seconds of frames and tells whether the game is still in FirstScene.</summary>
         static bool StaysInFirstScene() { Loop.RunFor(2); return Scene == FirstScene.Name; }
         static string NewPhone() { lock (random) return "09" + random.Next(20000000, 99999999); }
-        static string WrongOtp(string otp) { return otp == "000000" ? "111111" : "000000"; }
+        static string WrongOtp(string otp) { return otp == "0000" ? "1111" : "0000"; }
 
         /// <summary>An activation code of the server's course data, new for this test.</summary>
         static string NewCode(string phone)
@@ -238,6 +238,7 @@ namespace Tests
             Loop.Frame();
             PhoneNumbersController type2 = form.login.type_2;
             Assert.True(type2.gameObject.activeInHierarchy);
+            Assert.False(Logged("[exception]"));
 
             type2.inputPhone.text = DemoPhone;
             controller.GetNumbers();

@@ -1,8 +1,9 @@
 // The host's side of the engine stand-in: what Unity's player and scene files do and the game's
 // scripts don't see. Scenes are built by builders that the host registers per scene name; a
 // component created for a scene or a prefab gets in each serialized field that is still null what
-// the scene file would have held: a blank placeholder for an object reference, "" for a string and
-// an empty list or array. Not part of Unity's API.
+// the scene file would have held: a blank placeholder for an object reference, "" for a string,
+// an empty list or array and a new instance of a [Serializable] plain class, its fields filled alike.
+// Not part of Unity's API.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -84,7 +85,7 @@ namespace StandIns
             if (c.GetType().Assembly == typeof(Object).Assembly) FillFields(c, c.GetType(), depth);
         }
 
-        static void FillFields(Component c, Type type, int depth)
+        static void FillFields(object c, Type type, int depth)
         {
             foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
@@ -102,6 +103,12 @@ namespace StandIns
                     f.SetValue(c, Placeholder(ft, depth));
                 else if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract)
                     f.SetValue(c, Placeholder(ft, depth).GetComponent(ft));
+                else if (ft.IsClass && ft.IsSerializable && !ft.IsAbstract && !ft.IsGenericType && !typeof(Delegate).IsAssignableFrom(ft))
+                {
+                    object o = Activator.CreateInstance(ft);
+                    f.SetValue(c, o);
+                    if (depth < MaxDepth) FillFields(o, ft, depth + 1);
+                }
             }
         }
     }

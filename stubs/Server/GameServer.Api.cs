@@ -496,7 +496,7 @@ namespace StandIns
         {
             string phone = r.Header("phone");
             if (!ValidPhone(phone)) return Fail("Số điện thoại không hợp lệ");
-            string code = random.Next(0, 1000000).ToString("D6");
+            string code = random.Next(0, 10000).ToString("D4");
             otps[phone] = (code, DateTime.Now.AddMinutes(5));
             Console.WriteLine("[server] SMS to " + phone + ": OTP " + code);
             return Ok("Mã xác thực đã được gửi tới số " + phone);
