@@ -36,6 +36,22 @@ public static class GamePlayScene
         source.Loadding = Child("Loading", panel.transform).gameObject;
         source.buttonPause = Child("ButtonPause", panel.transform).gameObject;
         source.GameType = GameTypes();
+        LoadingPieces(panel.GetComponent<PanelLoading>(), source.Loadding.transform);
+    }
+
+    /// <summary>The loading screen's own pieces, which PanelLoading and PrepareSource move: the
+    /// fill (child 0, an Image), the slider and its label, the owl (its Spine figure as child 0)
+    /// and the ship (its flame as child 0).</summary>
+    static void LoadingPieces(PanelLoading loading, Transform screen)
+    {
+        loading.FillFake = Child("Fill", screen).gameObject;
+        loading.FillFake.AddComponent<Image>();
+        loading._slider = Child("Slider", screen).gameObject.AddComponent<Slider>();
+        loading.textLoading = Child("Label", screen).gameObject.AddComponent<Text>();
+        loading.Owl = Child("Owl", screen).gameObject;
+        Child("Figure", loading.Owl.transform).gameObject.AddComponent<Spine.Unity.SkeletonAnimation>();
+        loading.PhiThuyen = Child("Ship", screen).gameObject;
+        Child("Flame", loading.PhiThuyen.transform);
     }
 
     /// <summary>The game screens indexed by platform code (null where none is built). Each is

@@ -175,6 +175,10 @@ namespace Tests
             Assert.Equal(new[] { true, true, false }, stars.Cast<Transform>().Select(t => t.gameObject.activeSelf));
             Transform lessonStars = Home.listLesson[0].GetComponent<Home_Lesson>().StarEnable.transform;
             Assert.Equal(new[] { true, true, false }, lessonStars.Cast<Transform>().Select(t => t.gameObject.activeSelf));
+            // The next part's loading starts from 0, on its own loading screen.
+            Home.ContentPart.GetComponentsInChildren<Home_Part>()[1].OnclickPart();
+            Wait(() => PrepareSource.instance != source && PanelLoading.instance.textLoading.text != "");
+            Assert.Equal("Loading...0%", PanelLoading.instance.textLoading.text);
             bool? got = null;
             api.StartCoroutine(api.ApiProfileUser(PlayerPrefs.GetInt(DataInfo.KEY_PROFILE_ID).ToString(), PlayerPrefs.GetString(DataInfo.KEY_TOKEN), ok => got = ok));
             Wait(() => got != null);
