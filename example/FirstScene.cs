@@ -91,6 +91,7 @@ public static class FirstScene
             {
                 ph.step1 = Obj("Step1", ph.transform, true);
                 ph.step2 = Obj("Step2", ph.transform, false);
+                ph.inputOTP = Otp(ph.step2.transform);
             });
         });
     }
@@ -121,6 +122,7 @@ public static class FirstScene
             {
                 c.panel_1 = Obj("Panel1", c.transform, true);
                 c.panel_2 = Obj("Panel2", c.transform, false);
+                c.otp = Otp(c.panel_2.transform);
                 c.panelConfirmResend = Obj("PanelConfirmResend", c.transform, false);
             });
             l.type_3 = Host.Spawn<ActiveCodeController>("ActiveCode", l.transform, false, c =>
@@ -128,14 +130,29 @@ public static class FirstScene
                 c.successPanel = Host.Spawn<ActiveCodeSuccessPanel>("ActiveCodeSuccessPanel", c.transform, false);
                 c.activeFail = Obj("ActiveFail", c.transform, false);
             });
-            l.confirm = Host.Spawn<ConfirmInfomation>("ConfirmInfomation", l.transform, false, c =>
-            {
-                c.panel_1st = Host.Spawn<ConfirmPanel1st>("ConfirmPanel1st", c.transform);
-                c.panel_2nd = Host.Spawn<ConfirmPanel2nd>("ConfirmPanel2nd", c.transform, false);
-                c.panel_3rd = Host.Spawn<ConfirmPanel3rd>("ConfirmPanel3rd", c.transform, false);
-                c.cancelConfirmPhone = Host.Spawn<ConfirmPanel4th>("ConfirmPanel4th", c.transform, false);
-            });
+            l.confirm = Host.Spawn<ConfirmInfomation>("ConfirmInfomation", l.transform, false, Confirm);
         });
+    }
+
+    /// <summary>The confirmation's panels: the linked number, a new number, its OTP, and the
+    /// question before leaving. Home's activation code builds its ConfirmInfomation prefab alike.</summary>
+    public static void Confirm(ConfirmInfomation c)
+    {
+        c.panel_1st = Host.Spawn<ConfirmPanel1st>("ConfirmPanel1st", c.transform);
+        c.panel_2nd = Host.Spawn<ConfirmPanel2nd>("ConfirmPanel2nd", c.transform, false);
+        c.panel_3rd = Host.Spawn<ConfirmPanel3rd>("ConfirmPanel3rd", c.transform, false, p => p.inputOTP = Otp(p.transform));
+        c.cancelConfirmPhone = Host.Spawn<ConfirmPanel4th>("ConfirmPanel4th", c.transform, false);
+    }
+
+    /// <summary>An OTP field whose OTPInput shows the typed digits on its own text.</summary>
+    static TMP_InputField Otp(Transform parent)
+    {
+        return Host.Spawn("OTP", parent, true, g =>
+        {
+            OTPInput digits = g.GetComponent<OTPInput>();
+            digits.input = Scenes.Text("Digits", g);
+            g.GetComponent<TMP_InputField>().onValueChanged.AddListener(digits.OnValueChanged);
+        }, typeof(TMP_InputField), typeof(OTPInput)).GetComponent<TMP_InputField>();
     }
 
     /// <summary>The PC login: user name and password, or an activation code followed by the

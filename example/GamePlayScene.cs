@@ -15,7 +15,7 @@ public static class GamePlayScene
     {
         Scenes.PopupRoot();
         Host.Spawn<Utils>("Utils");
-        Host.Spawn<SoundManager>("SoundManager", null, true, s => s.clipFx = new List<AudioClip>());
+        Host.Spawn<SoundManager>("SoundManager", null, true, s => s.clipFx = Scenes.FxClips());
         Host.Spawn("Canvas", null, true, canvas =>
         {
             LoadSingleGame loader = canvas.GetComponent<LoadSingleGame>();
@@ -173,14 +173,20 @@ public static class GamePlayScene
         new[] { new Vector3(40, 60), new Vector3(40, 0), new Vector3(40, -60) },
     };
 
-    /// <summary>Game 6: child 0 under which the characters go, the letter prefabs (only "a",
-    /// index 0) and the dot that marks a traced path.</summary>
+    /// <summary>A placeholder letter's one straight stroke, top to bottom.</summary>
+    static readonly Vector3[][] StraightStroke = { new[] { new Vector3(0, 60), new Vector3(0, 0), new Vector3(0, -60) } };
+
+    /// <summary>The letters in NumberController's order of listObjectWordPrefab.</summary>
+    const string Letters = "abABcCdDeEfFgGhHiIjJkKlLmMnNpPqQrRsStTuUvVwWxXyYzZoO";
+
+    /// <summary>Game 6: child 0 under which the characters go, a letter prefab for each index
+    /// ("a" with its own strokes, the others a straight stroke) and the dot that marks a traced path.</summary>
     static GameObject LetterTracing()
     {
         return Host.Spawn<NumberController>("Game6", null, false, game =>
         {
             Child("Background", game.transform);
-            game.listObjectWordPrefab = new List<GameObject> { LetterA() };
+            game.listObjectWordPrefab = Letters.Select(c => Letter(c, c == 'a' ? StrokesOfA : StraightStroke)).ToList();
             game.DotPrefab = Host.Prefab("Dot", null, typeof(Image));
         }).gameObject;
     }
@@ -188,23 +194,23 @@ public static class GamePlayScene
     /// <summary>A letter as NumberController reads it, with the StrokeTracer on it: child 0 the
     /// letter's image (the strokes' arrows, then the traced lines), child 1 the strokes (each a
     /// row of guide points), child 2 their guides, child 3 their outlines; the first stroke shows.</summary>
-    static GameObject LetterA()
+    static GameObject Letter(char letter, Vector3[][] strokeList)
     {
-        return Host.Prefab("Letter_a", g =>
+        return Host.Prefab("Letter_" + letter, g =>
         {
             Transform image = Child("Letter", g.transform);
             image.gameObject.AddComponent<Image>();
             Transform arrows = Child("Arrows", image), strokes = Child("Strokes", g.transform);
             Child("Lines", image);
             Transform guides = Child("Guides", g.transform), outlines = Child("Outlines", g.transform);
-            for (int s = 0; s < StrokesOfA.Length; s++)
+            for (int s = 0; s < strokeList.Length; s++)
             {
                 Transform stroke = Child("Stroke" + s, strokes);
-                for (int p = 0; p < StrokesOfA[s].Length; p++)
+                for (int p = 0; p < strokeList[s].Length; p++)
                 {
                     Transform point = Child("Point" + p, stroke);
                     point.gameObject.AddComponent<Image>();
-                    point.localPosition = StrokesOfA[s][p];
+                    point.localPosition = strokeList[s][p];
                 }
                 foreach (Transform part in new[] { Child("Arrow" + s, arrows), stroke, Child("Guide" + s, guides), Child("Outline" + s, outlines) })
                 {
@@ -214,13 +220,35 @@ public static class GamePlayScene
         }, typeof(StrokeTracer));
     }
 
-    /// <summary>Games 8 and 11 (one screen, ISpeakLoai1 set by the loader): the overlay shown
-    /// while it listens (off at first) and its feedback sounds.</summary>
+    /// <summary>Games 8 and 11 (one screen, ISpeakLoai1 set by the loader), each copy with its own
+    /// UI: the background and its video (off at first), the picture, the round, point, result and
+    /// read-aloud texts, the voice wave and button, the overlay shown while it listens (off at
+    /// first), the 100-point panel (off at first; child 0 the stars' anchor, then the mark and the
+    /// owl) with the owl's target and the confetti's point, and its feedback sounds.</summary>
     static GameObject Speaking()
     {
         return Host.Spawn<GameSpeechController>("GameSpeech", null, false, game =>
         {
-            game.LopPhu = Child("LopPhu", game.transform).gameObject;
+            Transform t = game.transform;
+            game.BG = Child("BG", t).gameObject.AddComponent<RawImage>();
+            game.Video = HomeScene.Sub("Video", t, false);
+            game.item = Child("Item", t).gameObject.AddComponent<Image>();
+            game.Round = Child("Round", t).gameObject.AddComponent<Text>();
+            game.Diem = Child("Diem", t).gameObject.AddComponent<Text>();
+            game.resultText = Child("Result", t).gameObject.AddComponent<Text>();
+            game.ConHayDocTo = Child("ConHayDocTo", t).gameObject;
+            game.ConHayDocTo.AddComponent<Text>();
+            game.ConHayDocTo.SetActive(false);
+            game.Voice = HomeScene.Sub("Voice", t, true);
+            game.btnVoice = HomeScene.Sub("BtnVoice", t, true, typeof(Button)).GetComponent<Button>();
+            game.Panel100Diem = Child("Panel100Diem", t).gameObject;
+            Child("StarPoint", game.Panel100Diem.transform);
+            game.Obj100d = HomeScene.Sub("Obj100d", game.Panel100Diem.transform, true).transform;
+            game.ObjOwl = Child("Owl", game.Panel100Diem.transform);
+            game.Panel100Diem.SetActive(false);
+            game.pointMoveToOwl = Child("OwlPoint", t);
+            game.PointPhaoHoaGiay = Child("ConfettiPoint", t);
+            game.LopPhu = Child("LopPhu", t).gameObject;
             game.LopPhu.SetActive(false);
             game.ConHayManhDanDocToVaRoRangHonNhe = AudioClip.Create("read-louder", 4410, 1, 44100, false);
             game.AudioRight = AudioClip.Create("right", 4410, 1, 44100, false);

@@ -105,6 +105,7 @@ public static partial class HomeScene
                 EditForm form = p.GetComponent<EditForm>();
                 form.showListProfile = Sub("ShowProfile", p.transform, true, typeof(ShowProfileForm)).GetComponent<ShowProfileForm>();
                 form.editProfile = Sub("EditProfile", p.transform, false, typeof(EditProfileForm)).GetComponent<EditProfileForm>();
+                form.editProfile.birthdayText = Birthday(form.editProfile.transform);
                 // The gender buttons: girl, boy; each shows its mark (child 0) when chosen.
                 form.editProfile.groupBtn = new List<Button> { Button("Girl", form.editProfile.transform), Button("Boy", form.editProfile.transform) };
                 foreach (Button b in form.editProfile.groupBtn) Off(Node("Mark", b.transform, 0));
@@ -132,8 +133,20 @@ public static partial class HomeScene
         }, typeof(PanelAccountDetail));
     }
 
-    /// <summary>The activation code form: its success panel and the failure panel with the
-    /// text that tells why.</summary>
+    /// <summary>The profile editor's birthday field: DateInput shows its ddMMyyyy digits as
+    /// dd/MM/yyyy.</summary>
+    static InputField Birthday(Transform parent)
+    {
+        return Host.Spawn("Birthday", parent, true, g =>
+        {
+            DateInput mask = g.GetComponent<DateInput>();
+            mask.inputField = g.GetComponent<InputField>();
+            mask.displayText = Node("Shown", g.transform, 0).gameObject.AddComponent<Text>();
+        }, typeof(InputField), typeof(DateInput)).GetComponent<InputField>();
+    }
+
+    /// <summary>The activation code form: its success panel, the failure panel with the text
+    /// that tells why, and the confirmation it opens (hidden until it asks).</summary>
     static GameObject ActiveCode()
     {
         return Host.Prefab("NhapMaKichHoat", g =>
@@ -142,13 +155,18 @@ public static partial class HomeScene
             form.successPanel = Sub("Success", g.transform, false, typeof(ActiveCodeSuccessPanel)).GetComponent<ActiveCodeSuccessPanel>();
             form.activeFail = Off(Node("ActiveFail", g.transform, 0));
             Node("Reason", form.activeFail.transform, 0).gameObject.AddComponent<Text>();
+            form.ConfirmInfoPrefab = Host.Prefab("ConfirmInfomation", c =>
+            {
+                FirstScene.Confirm(c.GetComponent<ConfirmInfomation>());
+                c.SetActive(false);
+            }, typeof(ConfirmInfomation));
         }, typeof(ActiveCodeController));
     }
 
     /// <summary>The package panel: step 1 lists the package cards (image as child 0, name, price,
     /// the best-saving badge, the button), step 2 the chosen package and the ways to pay, step 3
-    /// cash on delivery, step 4 bank transfer; the icons of the result popup; the iOS restore
-    /// button.</summary>
+    /// cash on delivery, step 4 bank transfer; the result popup (icon, title, text) and its
+    /// icons; the iOS restore button.</summary>
     static GameObject Packages(GameObject activeCode)
     {
         return Host.Prefab("PanelThanhToan", g =>
@@ -161,6 +179,13 @@ public static partial class HomeScene
             pay.Step3 = Off(Node("Step3", g.transform, 0));
             pay.Step4 = Off(Node("Step4", g.transform, 0));
             pay.listIconThanhToan = new[] { Icon("Fail"), Icon("Success") };
+            pay.PopUpThanhToanPrefab = Host.Prefab("PopUpThanhToan", p =>
+            {
+                PopUpThanhToan popup = p.GetComponent<PopUpThanhToan>();
+                popup.Icon = Node("Icon", p.transform, 0).gameObject.AddComponent<Image>();
+                popup.textTilte = Node("Title", p.transform, 0).gameObject.AddComponent<Text>();
+                popup.textContent = Node("Content", p.transform, 0).gameObject.AddComponent<Text>();
+            }, typeof(PopUpThanhToan));
             pay.NhapMaKichHoatPrefab = activeCode;
             pay.btnGoiCuocPrefab = Host.Prefab("GoiCuoc", c =>
             {
@@ -231,7 +256,7 @@ public static partial class HomeScene
 
     /// <summary>A child that, like a placeholder, grows the children and components asked of it
     /// (a prefab made a child), with the given components filled as a scene fills them.</summary>
-    static GameObject Sub(string name, Transform parent, bool active, params System.Type[] types)
+    internal static GameObject Sub(string name, Transform parent, bool active, params System.Type[] types)
     {
         GameObject go = Host.Prefab(name, null, types);
         go.transform.SetParent(parent, false);

@@ -1,7 +1,8 @@
 // The Home scene, as its scene file would hold it, built with the engine stand-in's Host API: the
 // canvas with HomeManager, Loadding and FullScreen, the repeating background, the level list with
-// its three level buttons, the map's contents, and the prefabs that Home instantiates with their
-// own components and the children their code indexes. Placeholders stand for everything else.
+// its three level buttons and its detail rows, the map's contents, and the prefabs that Home
+// instantiates with their own components and the children their code indexes. Placeholders stand
+// for everything else.
 using System.Collections.Generic;
 using StandIns;
 using TMPro;
@@ -12,12 +13,14 @@ public static partial class HomeScene
 {
     /// <summary>The server's level ids behind the level list's three buttons (levels 1, 2, 3); 24 is the level Home opens when none is saved.</summary>
     public static readonly int[] LevelIds = { 24, 25, 26 };
+    /// <summary>The lesson positions of a level's map (the course's level holds five lessons).</summary>
+    public const int MapLessons = 5;
 
     public static void Build()
     {
         Scenes.PopupRoot();
         Host.Spawn<Utils>("Utils");
-        Host.Spawn<SoundManager>("SoundManager", null, true, s => s.clipFx = new List<AudioClip>());
+        Host.Spawn<SoundManager>("SoundManager", null, true, s => s.clipFx = Scenes.FxClips());
         Host.Spawn<DemoSendNotify>("DemoSendNotify");
         Host.Spawn("Canvas", null, true, canvas =>
         {
@@ -35,6 +38,7 @@ public static partial class HomeScene
                     buttons[i] = LevelButton(g.transform, i + 1, LevelIds[i]);
                 }
                 g.GetComponent<PanelLevel>().listbuttonLevel = buttons;
+                g.GetComponent<PanelLevel>().PanelLevelDetail = LevelDetail(g.transform);
             }, typeof(PanelLevel));
             home.BGRepeat = Host.Spawn("BGRepeat", canvas.transform, true, null, typeof(BackGroundRepeat));
 
@@ -69,6 +73,24 @@ public static partial class HomeScene
         }, typeof(Home_Level));
     }
 
+    /// <summary>PanelLevel's detail view: a row (ItemLevel, its title and text) per lesson
+    /// position of the map, in order; a tap on a row opens the lesson at its position.</summary>
+    static GameObject LevelDetail(Transform parent)
+    {
+        return Host.Spawn("PanelLevelDetail", parent, true, detail =>
+        {
+            for (int i = 0; i < MapLessons; i++)
+            {
+                Host.Spawn<ItemLevel>("ItemLevel" + i, detail.transform, true, row =>
+                {
+                    row.textTitle = Scenes.Text("Title", row.gameObject);
+                    row.textContent = Scenes.Text("Content", row.gameObject);
+                    row.gameObject.AddComponent<Button>().onClick.AddListener(row.OnClickItemLevel);
+                });
+            }
+        });
+    }
+
     /// <summary>The unlock popup: popUp1 with its action button (child 2, its label as child 0) and
     /// text, popUp2 and its button.</summary>
     static GameObject PopUpThongBao()
@@ -101,8 +123,8 @@ public static partial class HomeScene
         }, typeof(Home_Unit));
     }
 
-    /// <summary>A lesson button with its own texts, lock-and-star (star, lock), three stars and a
-    /// sticker without an image.</summary>
+    /// <summary>A lesson button with its own texts, lock-and-star (star, lock; hidden until the
+    /// lesson is played), three stars (off until earned) and a sticker without an image.</summary>
     static GameObject LessonPrefab(GameObject popup)
     {
         return Host.Prefab("Lesson", g =>
@@ -110,8 +132,9 @@ public static partial class HomeScene
             Home_Lesson lesson = g.GetComponent<Home_Lesson>();
             lesson.nameLesson = Node("Name", g.transform, 0).gameObject.AddComponent<Text>();
             lesson.DesLesson = Node("Des", g.transform, 0).gameObject.AddComponent<Text>();
-            lesson.LockAndStar = Node("LockAndStar", g.transform, 2).gameObject;
+            lesson.LockAndStar = Off(Node("LockAndStar", g.transform, 2));
             lesson.StarEnable = Node("StarEnable", g.transform, 3).gameObject;
+            Hidden(lesson.StarEnable.transform);
             lesson.Sticker = Node("Sticker", g.transform, 1).gameObject;
             lesson.Sticker.AddComponent<StickerDetail>().urlImg = "";
             lesson.PanelPopUpPanelThongBao = popup;

@@ -2,6 +2,8 @@
 // Host API. The tests reuse them so that a test runs a job the way the program joins it.
 using System;
 using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
 using StandIns;
 using TMPro;
 using UnityEngine;
@@ -53,6 +55,13 @@ public static class Scenes
             p.dialogTitle = new[] { Text("Title0", g), Text("Title1", g) };
         }, typeof(PopupManager)));
         return Host.Spawn("PopupRoot", null, true, g => g.tag = "PopupRoot", typeof(Canvas));
+    }
+
+    /// <summary>SoundManager's effect clips: a blank clip under each name the code plays.</summary>
+    public static List<AudioClip> FxClips()
+    {
+        return new[] { "right", "wrong", "open_gift", "zoom_in_sfx", "roadmap_onclick", "BoMeCungConMoKhoaBaiHoc", "ConChiHocDuocBaiNay", "ConHaySieuTapSticker", "ConHocNhanhQuaRoi" }
+            .Select(n => AudioClip.Create(n, 4410, 1, 44100, false)).ToList();
     }
 
     /// <summary>A text object under the given parent, for the arrays that scene files fill.</summary>
