@@ -127,7 +127,7 @@ public class HomeManager : MonoBehaviour
     /// </summary>
     public void CheckUserInfomationExist()
     {
-        if (APIRequest.instance.userInfo == null || APIRequest.instance.userInfo.info == null)
+        if (APIRequest.instance.userInfo == null || APIRequest.instance.userInfo.info == null || APIRequest.instance.userInfo.info.id == 0)
         {
             SceneManager.LoadScene("FirstScene");
             return;
