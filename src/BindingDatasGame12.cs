@@ -35,6 +35,14 @@ public class BindingDatasGame12 : MonoBehaviour
     private int countAns;
     string content = "";
 
+    /// <summary>
+    /// The resources come from the loader that prepared the game: PrepareSource in Home,
+    /// LoadSingleGame in GamePlay.
+    /// </summary>
+    private static bool FromHome { get { return PrepareSource.instance != null; } }
+    private static Dictionary<string, List<Sprite>> Sprites { get { return FromHome ? PrepareSource.instance.allSprite_12 : LoadSingleGame.instance.allSprite_12; } }
+    private static Dictionary<string, List<AudioClip>> Clips { get { return FromHome ? PrepareSource.instance.allAudioClip_12 : LoadSingleGame.instance.allAudioClip_12; } }
+
     void Awake()
     {
         data = APIRequest.instance.dicData[gameID.ToString()].data;
@@ -279,7 +287,7 @@ public class BindingDatasGame12 : MonoBehaviour
     {
         if (!string.IsNullOrEmpty(data.image))
         {
-            if (PrepareSource.instance.allSprite_12.TryGetValue(gameID + "bg", out var spriteBGs))
+            if (Sprites.TryGetValue(gameID + "bg", out var spriteBGs))
             {
                 var sprite = form.bg.GetComponent<Image>();
                 sprite.sprite = spriteBGs[0];
@@ -290,7 +298,7 @@ public class BindingDatasGame12 : MonoBehaviour
         {
             SetupTextureForVideo();
             //play video
-            if (PrepareSource.instance.clip_PLA12.TryGetValue(gameID + "video", out var videoClip))
+            if ((FromHome ? PrepareSource.instance.clip_PLA12 : LoadSingleGame.instance.clip_PLA12).TryGetValue(gameID + "video", out var videoClip))
             {
                 form.videoRoot.SetActive(true);
                 var vp = form.videoRoot.transform.GetChild(0).GetComponent<VideoPlayer>();
@@ -321,7 +329,7 @@ public class BindingDatasGame12 : MonoBehaviour
     private Sprite SetSpriteQuestionDirect(int step, int pos)
     {
         if ((step >= 0) &&
-            PrepareSource.instance.allSprite_12.TryGetValue(gameID + "step" + step, out var spriteQuestions))
+            Sprites.TryGetValue(gameID + "step" + step, out var spriteQuestions))
         {
             for (var i = 0; i < spriteQuestions.Count; i++)
             {
@@ -429,7 +437,7 @@ public class BindingDatasGame12 : MonoBehaviour
     /// </summary>
     void SetCharacters(Character req)
     {
-        var rootChar = PrepareSource.instance.listCharacter;
+        var rootChar = FromHome ? PrepareSource.instance.listCharacter : LoadSingleGame.instance.listCharacter;
 
         if (characters.Exists(a => a.name.Equals(req.code)))
         {
@@ -670,7 +678,7 @@ public class BindingDatasGame12 : MonoBehaviour
 
     private AudioClip SetQuestionAudioClip(int pos)
     {
-        if (PrepareSource.instance.allAudioClip_12.TryGetValue(gameID + "audio", out var audioSteps))
+        if (Clips.TryGetValue(gameID + "audio", out var audioSteps))
         {
             for (var i = 0; i < audioSteps.Count; i++)
             {
@@ -698,7 +706,7 @@ public class BindingDatasGame12 : MonoBehaviour
     
     private List<AudioClip> SetAnswersAudioClip(int step)
     {
-        if (PrepareSource.instance.allAudioClip_12.TryGetValue(gameID + "step" + step, out var audioSteps))
+        if (Clips.TryGetValue(gameID + "step" + step, out var audioSteps))
         {
             return audioSteps;
         }
@@ -736,7 +744,7 @@ public class BindingDatasGame12 : MonoBehaviour
 
     private AudioClip GetItemAudioClip(int step, int name)
     {
-        if (PrepareSource.instance.allAudioClip_12.TryGetValue(gameID + "step" + step, out var audioSteps))
+        if (Clips.TryGetValue(gameID + "step" + step, out var audioSteps))
         {
             for (var i = 0; i < audioSteps.Count; i++)
             {
@@ -913,7 +921,7 @@ public class BindingDatasGame12 : MonoBehaviour
 
     private Sprite SetSpriteSelectionDirect(int round, int pos)
     {
-        if (PrepareSource.instance.allSprite_12.TryGetValue(gameID + "select" + round, out var spriteSelection))
+        if (Sprites.TryGetValue(gameID + "select" + round, out var spriteSelection))
         {
             for (var i = 0; i < spriteSelection.Count; i++)
             {

@@ -50,89 +50,97 @@ public class Game2NewController : MonoBehaviour
     private List<DataGame2New> listGame2New = new List<DataGame2New>();
     private bool checkDoneVoice;
     private GameObject handHuongDan;
+
+    /// <summary>
+    /// The data comes from the loader that prepared the game: PrepareSource in Home,
+    /// LoadSingleGame in GamePlay.
+    /// </summary>
+    private static bool FromHome { get { return PrepareSource.instance != null; } }
+    private static Dictionary<string, Game2New> Loaded { get { return FromHome ? PrepareSource.instance.listGame2New : LoadSingleGame.instance.listGame2New; } }
+
     void Start()
     {
         // A non-null background image wins, and the video player is used only when no image is
         // configured for this game id.
-        if (PrepareSource.instance.listGame2New[gameId+""].BG != null)
+        if (Loaded[gameId+""].BG != null)
         {
-            AnhNenOrVideo.texture = PrepareSource.instance.listGame2New[gameId + ""].BG;
+            AnhNenOrVideo.texture = Loaded[gameId + ""].BG;
         }
         else
         {
             AnhNenOrVideo.texture = videoRenderTexture;
-            AnhNenOrVideo.gameObject.GetComponent<VideoPlayer>().url = PrepareSource.instance.listGame2New[gameId + ""].pathVideo;
+            AnhNenOrVideo.gameObject.GetComponent<VideoPlayer>().url = Loaded[gameId + ""].pathVideo;
             AnhNenOrVideo.gameObject.GetComponent<VideoPlayer>().Play();
         }
 
-        // Each index i is one question; every per-question array from PrepareSource must hold at
+        // Each index i is one question; every per-question array from the loader must hold at
         // least as many entries as voiceQues, or indexing throws.
-        for (int i = 0; i < PrepareSource.instance.listGame2New[gameId+""].voiceQues.Length; i++)
+        for (int i = 0; i < Loaded[gameId+""].voiceQues.Length; i++)
         {
             DataGame2New _dataGame2New = new DataGame2New();
-            _dataGame2New.voiceCauHoi = PrepareSource.instance.listGame2New[gameId+""].voiceQues[i];
-            _dataGame2New.sprite = new List<Sprite>(PrepareSource.instance.listGame2New[gameId+""].item[i]);
-            _dataGame2New.voice = new List<AudioClip>(PrepareSource.instance.listGame2New[gameId+""].voiceItem[i]);
+            _dataGame2New.voiceCauHoi = Loaded[gameId+""].voiceQues[i];
+            _dataGame2New.sprite = new List<Sprite>(Loaded[gameId+""].item[i]);
+            _dataGame2New.voice = new List<AudioClip>(Loaded[gameId+""].voiceItem[i]);
             // The position, value, text and map lists are shared with the source rather than
             // copied, unlike the sprite and voice lists above.
-            _dataGame2New.localPos = PrepareSource.instance.listGame2New[gameId+""].localPosItem[i];
-            _dataGame2New.value = PrepareSource.instance.listGame2New[gameId+""].valueItem[i];
-            _dataGame2New.content = PrepareSource.instance.listGame2New[gameId+""].textItem[i];
-            _dataGame2New.mapAction = PrepareSource.instance.listGame2New[gameId+""].mapItem[i];
+            _dataGame2New.localPos = Loaded[gameId+""].localPosItem[i];
+            _dataGame2New.value = Loaded[gameId+""].valueItem[i];
+            _dataGame2New.content = Loaded[gameId+""].textItem[i];
+            _dataGame2New.mapAction = Loaded[gameId+""].mapItem[i];
             listGame2New.Add(_dataGame2New);
         }
 
         // Characters carry the 1-based question number in id; InstantiateCharacter and
         // playSpineAnimation compare it against cauHoiCurrent + 1.
-        for (int i = 0; i < PrepareSource.instance.listGame2New[gameId + ""].idCharacter.Count; i++)
+        for (int i = 0; i < Loaded[gameId + ""].idCharacter.Count; i++)
         {
             DataCharacter dataNPC = new DataCharacter();
-            dataNPC.id = PrepareSource.instance.listGame2New[gameId + ""].idCharacter[i];
-            dataNPC.name = PrepareSource.instance.listGame2New[gameId + ""].nameCharacter[i];
-            dataNPC.localPos = PrepareSource.instance.listGame2New[gameId + ""].localPosCharacter[i];
+            dataNPC.id = Loaded[gameId + ""].idCharacter[i];
+            dataNPC.name = Loaded[gameId + ""].nameCharacter[i];
+            dataNPC.localPos = Loaded[gameId + ""].localPosCharacter[i];
             // The status, action, scale, target, map and alpha lists for character i must all be
             // at least as long as nameStatus[i].
-            for (int j = 0; j < PrepareSource.instance.listGame2New[gameId + ""].nameStatus[i].Count; j++)
+            for (int j = 0; j < Loaded[gameId + ""].nameStatus[i].Count; j++)
             {
                 animationCharacter animationCharacter = new animationCharacter();
-                animationCharacter.status = PrepareSource.instance.listGame2New[gameId + ""].nameStatus[i][j];
-                animationCharacter.action = PrepareSource.instance.listGame2New[gameId + ""].nameAction[i][j];
-                animationCharacter.scale = PrepareSource.instance.listGame2New[gameId + ""].scale[i][j];
-                animationCharacter.targetPos = PrepareSource.instance.listGame2New[gameId + ""].targetPos[i][j];
-                animationCharacter.mapCharacter = PrepareSource.instance.listGame2New[gameId + ""].mapCharacter[i][j];
-                animationCharacter.anpha = PrepareSource.instance.listGame2New[gameId + ""].anpha[i][j];
+                animationCharacter.status = Loaded[gameId + ""].nameStatus[i][j];
+                animationCharacter.action = Loaded[gameId + ""].nameAction[i][j];
+                animationCharacter.scale = Loaded[gameId + ""].scale[i][j];
+                animationCharacter.targetPos = Loaded[gameId + ""].targetPos[i][j];
+                animationCharacter.mapCharacter = Loaded[gameId + ""].mapCharacter[i][j];
+                animationCharacter.anpha = Loaded[gameId + ""].anpha[i][j];
                 dataNPC.listAnimation.Add(animationCharacter);
             }
             listDataCharacterGameKeoTha.Add(dataNPC);
         }
 
-        for (int i = 0; i < PrepareSource.instance.listGame2New[gameId + ""].idSelection.Count; i++)
+        for (int i = 0; i < Loaded[gameId + ""].idSelection.Count; i++)
         {
             DataSelection dataSelection = new DataSelection();
-            dataSelection.id = PrepareSource.instance.listGame2New[gameId + ""].idSelection[i];
-            for (int j = 0; j < PrepareSource.instance.listGame2New[gameId + ""].imageSelection[i].Length; j++)
+            dataSelection.id = Loaded[gameId + ""].idSelection[i];
+            for (int j = 0; j < Loaded[gameId + ""].imageSelection[i].Length; j++)
             {
-                dataSelection.image.Add(PrepareSource.instance.listGame2New[gameId + ""].imageSelection[i][j]);
-                dataSelection.localPos.Add(PrepareSource.instance.listGame2New[gameId + ""].localPosSelection[i][j]);
+                dataSelection.image.Add(Loaded[gameId + ""].imageSelection[i][j]);
+                dataSelection.localPos.Add(Loaded[gameId + ""].localPosSelection[i][j]);
                 
             }
             ListSelection.Add(dataSelection);
         }
 
-        tongCauHoi = PrepareSource.instance.listGame2New[gameId + ""].voiceQues.Length;
+        tongCauHoi = Loaded[gameId + ""].voiceQues.Length;
         // listIndex holds draw-order slots for items, characters and selections; zero keeps the
         // scene's order, any other n moves the layer to sibling index n + 1.
-        if (PrepareSource.instance.listGame2New[gameId + ""].listIndex[0] != 0)
+        if (Loaded[gameId + ""].listIndex[0] != 0)
         {
-            ItemTranform.SetSiblingIndex(PrepareSource.instance.listGame2New[gameId + ""].listIndex[0] + 1);
+            ItemTranform.SetSiblingIndex(Loaded[gameId + ""].listIndex[0] + 1);
         }
-       if (PrepareSource.instance.listGame2New[gameId + ""].listIndex[1] != 0)
+       if (Loaded[gameId + ""].listIndex[1] != 0)
         {
-            CharacterTransform.SetSiblingIndex(PrepareSource.instance.listGame2New[gameId + ""].listIndex[1] + 1);
+            CharacterTransform.SetSiblingIndex(Loaded[gameId + ""].listIndex[1] + 1);
         }
-        if (PrepareSource.instance.listGame2New[gameId + ""].listIndex[2] != 0)
+        if (Loaded[gameId + ""].listIndex[2] != 0)
         {
-            SlectionTranform.SetSiblingIndex(PrepareSource.instance.listGame2New[gameId + ""].listIndex[2] + 1);
+            SlectionTranform.SetSiblingIndex(Loaded[gameId + ""].listIndex[2] + 1);
         }
         PlayGame(cauHoiCurrent);
     }
@@ -355,15 +363,15 @@ public class Game2NewController : MonoBehaviour
             cortinTrue = StartCoroutine(SoundTrue(item, cauHoiCurrent)); 
             if (countSoCauDung == tongSoCauDungTrongRound)
             {
+                // Only the first result per question is stored, so an idle-timeout entry for
+                // the same index is never overwritten.
+                if (!APIRequest.instance.upPoint.steps[gameId + ""].result.ContainsKey(cauHoiCurrent.ToString()))
+                {
+                    APIRequest.instance.upPoint.steps[gameId + ""].result.Add(cauHoiCurrent.ToString(), APIRequest.instance.CreateInfoPerRound(listGame2New[cauHoiCurrent].content[item.transform.GetSiblingIndex()], Diem));
+                }
                 if (cauHoiCurrent < tongCauHoi - 1)
                 {
                     Debug.Log(Diem);
-                    // Only the first result per question is stored, so an idle-timeout entry for
-                    // the same index is never overwritten.
-                    if (!APIRequest.instance.upPoint.steps[gameId + ""].result.ContainsKey(cauHoiCurrent.ToString()))
-                    {
-                        APIRequest.instance.upPoint.steps[gameId + ""].result.Add(cauHoiCurrent.ToString(), APIRequest.instance.CreateInfoPerRound(listGame2New[cauHoiCurrent].content[item.transform.GetSiblingIndex()], Diem));
-                    }
                     // The index is advanced before waiting, so another tap during the voice
                     // feedback is scored against the next question.
                     cauHoiCurrent += 1;
@@ -375,7 +383,8 @@ public class Game2NewController : MonoBehaviour
                     // Integer average of per-question scores; e.g. 300 over 4 questions gives 75.
                     APIRequest.instance.upPoint.steps[gameId + ""].point = _diemTong / tongCauHoi;
                     yield return new WaitUntil(() => checkDoneVoice == true);
-                    PrepareSource.instance.NextStep();
+                    if (FromHome) PrepareSource.instance.NextStep();
+                    else LoadSingleGame.instance.NextStep();
                 }
             }
 
@@ -540,13 +549,13 @@ public class Game2NewController : MonoBehaviour
             SoundManager.instance.PlayClip(listGame2New[indexCauHoi].voiceCauHoi);
         }
         yield return new WaitForSeconds(2);
+        if (!APIRequest.instance.upPoint.steps[gameId + ""].result.ContainsKey(indexCauHoi.ToString()))
+        {
+            APIRequest.instance.upPoint.steps[gameId + ""].result.Add(indexCauHoi.ToString(), APIRequest.instance.CreateInfoPerRound(listGame2New[indexCauHoi].content[0], 0));
+        }
         // Uses cauHoiCurrent rather than indexCauHoi to decide whether a question remains.
         if (cauHoiCurrent < tongCauHoi - 1)
         {
-            if (!APIRequest.instance.upPoint.steps[gameId + ""].result.ContainsKey(indexCauHoi.ToString()))
-            {
-                APIRequest.instance.upPoint.steps[gameId + ""].result.Add(indexCauHoi.ToString(), APIRequest.instance.CreateInfoPerRound(listGame2New[indexCauHoi].content[0], 0));
-            }
             cauHoiCurrent += 1;
             // Setting this releases any tap coroutine still waiting on voice feedback.
             checkDoneVoice = true;
@@ -555,7 +564,8 @@ public class Game2NewController : MonoBehaviour
         else
         {
             APIRequest.instance.upPoint.steps[gameId + ""].point = _diemTong / tongCauHoi;
-            PrepareSource.instance.NextStep();
+            if (FromHome) PrepareSource.instance.NextStep();
+            else LoadSingleGame.instance.NextStep();
         }
         
     }

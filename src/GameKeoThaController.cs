@@ -47,9 +47,17 @@ public class GameKeoThaController : MonoBehaviour
     public int TimeOutHandGuide = 3;
     public GameObject LopPhu;
     Tween tweenHandGuide;
+
+    /// <summary>
+    /// The data comes from the loader that prepared the game: PrepareSource in Home,
+    /// LoadSingleGame in GamePlay.
+    /// </summary>
+    private static bool FromHome { get { return PrepareSource.instance != null; } }
+    private static Dictionary<string, GameKeoTha> Loaded { get { return FromHome ? PrepareSource.instance.listGameKeoTha : LoadSingleGame.instance.listGameKeoTha; } }
+
     void OnEnable()
     {
-        PrepareSource.instance.indexCurrentGameKeoTha++;
+        if (FromHome) PrepareSource.instance.indexCurrentGameKeoTha++;
     }
     void Awake()
     {
@@ -96,94 +104,86 @@ public class GameKeoThaController : MonoBehaviour
     void Start()
     {
 
-        Debug.Log("SO GAME KEO THA " + PrepareSource.instance.listGameKeoTha.Count);
-        if (PrepareSource.instance.listGameKeoTha[gameId.ToString()].BGGameKeoTha != null)
+        Debug.Log("SO GAME KEO THA " + Loaded.Count);
+        if (Loaded[gameId.ToString()].BGGameKeoTha != null)
         {
-            AnhNenOrVideo.texture = PrepareSource.instance.listGameKeoTha[gameId.ToString()].BGGameKeoTha;
+            AnhNenOrVideo.texture = Loaded[gameId.ToString()].BGGameKeoTha;
         }
         else
         {
             AnhNenOrVideo.texture = videoRenderTexture;
-            AnhNenOrVideo.gameObject.GetComponent<VideoPlayer>().url = PrepareSource.instance.listGameKeoTha[gameId.ToString()].pathVideo;
+            AnhNenOrVideo.gameObject.GetComponent<VideoPlayer>().url = Loaded[gameId.ToString()].pathVideo;
             AnhNenOrVideo.gameObject.GetComponent<VideoPlayer>().Play();
         }
-        for (int i = 0; i < PrepareSource.instance.listGameKeoTha[gameId.ToString()].audioQuesGameKeoTha.Length; i++)
+        for (int i = 0; i < Loaded[gameId.ToString()].audioQuesGameKeoTha.Length; i++)
         {
             DataGameKeoTha data = new DataGameKeoTha();
-            data.localPosVungChon = PrepareSource.instance.listGameKeoTha[gameId.ToString()].localPosVungChon[i];
-            data.spriteVungChon = PrepareSource.instance.listGameKeoTha[gameId.ToString()].spriteVungChon[i];
-            data.voiceCauHoi = PrepareSource.instance.listGameKeoTha[gameId.ToString()].audioQuesGameKeoTha[i];
-            // An empty content list means no question has a label and each gets an empty string;
-            // otherwise content must hold at least one entry per question.
-            if (PrepareSource.instance.listGameKeoTha[gameId.ToString()].content.Count > 0)
-            {
-                data.content = PrepareSource.instance.listGameKeoTha[gameId.ToString()].content[i];
-            }
-            else
-            {
-                data.content = "";
-            }
+            data.localPosVungChon = Loaded[gameId.ToString()].localPosVungChon[i];
+            data.spriteVungChon = Loaded[gameId.ToString()].spriteVungChon[i];
+            data.voiceCauHoi = Loaded[gameId.ToString()].audioQuesGameKeoTha[i];
+            // The round's label is the text of its right answer.
+            data.content = APIRequest.instance.dicData[gameId.ToString()].data.answers[i].resource.Find(r => r.value).text;
             // addPhanTu walks flat answer arrays shared by all questions; question i takes as many
             // consecutive entries as its answer resource count. Example: counts 2 and 3 give
             // entries 0-1 to question 0 and 2-4 to question 1.
             for (int j = 0; j < APIRequest.instance.dicData[gameId.ToString()].data.answers[i].resource.Count; j++)
             {
-                data.sprite.Add(PrepareSource.instance.listGameKeoTha[gameId.ToString()].spriteGameKeoTha[addPhanTu]);
-                data.voice.Add(PrepareSource.instance.listGameKeoTha[gameId.ToString()].audioAnswerGameKeoTha[addPhanTu]);
-                data.localPos.Add(PrepareSource.instance.listGameKeoTha[gameId.ToString()].localPosGameKeoTha[addPhanTu]);
-                data.value.Add(PrepareSource.instance.listGameKeoTha[gameId.ToString()].valueGameKeoTha[addPhanTu]);
+                data.sprite.Add(Loaded[gameId.ToString()].spriteGameKeoTha[addPhanTu]);
+                data.voice.Add(Loaded[gameId.ToString()].audioAnswerGameKeoTha[addPhanTu]);
+                data.localPos.Add(Loaded[gameId.ToString()].localPosGameKeoTha[addPhanTu]);
+                data.value.Add(Loaded[gameId.ToString()].valueGameKeoTha[addPhanTu]);
                 addPhanTu++;
             }
             listDataGameKeoTha.Add(data);
         }
         // chars
-        for (int i = 0; i < PrepareSource.instance.listGameKeoTha[gameId.ToString()].idCharacter.Count; i++)
+        for (int i = 0; i < Loaded[gameId.ToString()].idCharacter.Count; i++)
         {
             DataCharacter e = new DataCharacter();
-            e.id = PrepareSource.instance.listGameKeoTha[gameId.ToString()].idCharacter[i];
-            e.name = PrepareSource.instance.listGameKeoTha[gameId.ToString()].nameCharacter[i];
-            e.localPos = PrepareSource.instance.listGameKeoTha[gameId.ToString()].localPosCharacter[i];
-            for (int j = 0; j < PrepareSource.instance.listGameKeoTha[gameId.ToString()].nameStatus[i].Count; j++)
+            e.id = Loaded[gameId.ToString()].idCharacter[i];
+            e.name = Loaded[gameId.ToString()].nameCharacter[i];
+            e.localPos = Loaded[gameId.ToString()].localPosCharacter[i];
+            for (int j = 0; j < Loaded[gameId.ToString()].nameStatus[i].Count; j++)
             {
                 animationCharacter _character = new animationCharacter();
-                _character.status = PrepareSource.instance.listGameKeoTha[gameId.ToString()].nameStatus[i][j];
-                _character.action = PrepareSource.instance.listGameKeoTha[gameId.ToString()].nameAction[i][j];
-                _character.scale = PrepareSource.instance.listGameKeoTha[gameId.ToString()].scale[i][j];
-                _character.targetPos = PrepareSource.instance.listGameKeoTha[gameId.ToString()].targetPos[i][j];
-                _character.anpha = PrepareSource.instance.listGameKeoTha[gameId.ToString()].anpha[i][j];
+                _character.status = Loaded[gameId.ToString()].nameStatus[i][j];
+                _character.action = Loaded[gameId.ToString()].nameAction[i][j];
+                _character.scale = Loaded[gameId.ToString()].scale[i][j];
+                _character.targetPos = Loaded[gameId.ToString()].targetPos[i][j];
+                _character.anpha = Loaded[gameId.ToString()].anpha[i][j];
                 e.listAnimation.Add(_character);
             }
             listDataCharacterGameKeoTha.Add(e);
         }
         //selection
-        for (int i = 0; i < PrepareSource.instance.listGameKeoTha[gameId.ToString()].idSelection.Count; i++)
+        for (int i = 0; i < Loaded[gameId.ToString()].idSelection.Count; i++)
         {
             DataSelection e = new DataSelection();
-            e.id = PrepareSource.instance.listGameKeoTha[gameId.ToString()].idSelection[i];
-            for (int j = 0; j < PrepareSource.instance.listGameKeoTha[gameId.ToString()].imageSelection[i].Length; j++)
+            e.id = Loaded[gameId.ToString()].idSelection[i];
+            for (int j = 0; j < Loaded[gameId.ToString()].imageSelection[i].Length; j++)
             {
-                e.image.Add(PrepareSource.instance.listGameKeoTha[gameId.ToString()].imageSelection[i][j]);
-                e.localPos.Add(PrepareSource.instance.listGameKeoTha[gameId.ToString()].localPosSelection[i][j]);
+                e.image.Add(Loaded[gameId.ToString()].imageSelection[i][j]);
+                e.localPos.Add(Loaded[gameId.ToString()].localPosSelection[i][j]);
             }
             ListSelection.Add(e);
         }
-        tongCauHoi = PrepareSource.instance.listGameKeoTha[gameId.ToString()].audioQuesGameKeoTha.Length;
+        tongCauHoi = Loaded[gameId.ToString()].audioQuesGameKeoTha.Length;
         // Integer division, so 3 questions give 33 each. Zero questions would throw here.
         diem1Cau = 100 / tongCauHoi;
 
-        Debug.Log("count index: " + PrepareSource.instance.listGameKeoTha[gameId.ToString()].listIndex.Count);
+        Debug.Log("count index: " + Loaded[gameId.ToString()].listIndex.Count);
         // index order des
-        if (PrepareSource.instance.listGameKeoTha[gameId.ToString()].listIndex[0] != 0)
+        if (Loaded[gameId.ToString()].listIndex[0] != 0)
         {
-            transformAns.SetSiblingIndex(PrepareSource.instance.listGameKeoTha[gameId.ToString()].listIndex[0] + 1);
+            transformAns.SetSiblingIndex(Loaded[gameId.ToString()].listIndex[0] + 1);
         }
-        if (PrepareSource.instance.listGameKeoTha[gameId.ToString()].listIndex[1] != 0)
+        if (Loaded[gameId.ToString()].listIndex[1] != 0)
         {
-            CharacterTransform.SetSiblingIndex(PrepareSource.instance.listGameKeoTha[gameId.ToString()].listIndex[1] + 1);
+            CharacterTransform.SetSiblingIndex(Loaded[gameId.ToString()].listIndex[1] + 1);
         }
-        if (PrepareSource.instance.listGameKeoTha[gameId.ToString()].listIndex[2] != 0)
+        if (Loaded[gameId.ToString()].listIndex[2] != 0)
         {
-            SlectionTranform.SetSiblingIndex(PrepareSource.instance.listGameKeoTha[gameId.ToString()].listIndex[2] + 1);
+            SlectionTranform.SetSiblingIndex(Loaded[gameId.ToString()].listIndex[2] + 1);
         }
 
 
@@ -766,7 +766,8 @@ public class GameKeoThaController : MonoBehaviour
     IEnumerator delayGameOver()
     {
         yield return new WaitForSeconds(1);
-        PrepareSource.instance.NextStep();
+        if (FromHome) PrepareSource.instance.NextStep();
+        else LoadSingleGame.instance.NextStep();
     }
 
     void OnDestroy()

@@ -72,6 +72,14 @@ public class GameSpeechController : MonoBehaviour {
     private Vector3 localPosOwlStart;
     public bool isChamDiemLuon = false;
 
+    /// <summary>
+    /// The data comes from the loader that prepared the game: PrepareSource in Home,
+    /// LoadSingleGame in GamePlay.
+    /// </summary>
+    private static bool FromHome { get { return PrepareSource.instance != null; } }
+    private static Dictionary<string, GameSpeech> Loaded { get { return FromHome ? PrepareSource.instance.listGameSpeech : LoadSingleGame.instance.listGameSpeech; } }
+    private static Dictionary<string, GameSpeechLoai2> LoadedLoai2 { get { return FromHome ? PrepareSource.instance.listGameSpeechLoai2 : LoadSingleGame.instance.listGameSpeechLoai2; } }
+
     private UnityWebGLSpeechDetection.ISpeechDetectionPlugin _mSpeechDetectionPlugin;
 
     [DllImport("user32.dll", EntryPoint = "ShowWindow")]
@@ -97,7 +105,7 @@ public class GameSpeechController : MonoBehaviour {
     {
         // This runs on every enable, not just once, so re-enabling the object advances the shared
         // counter again.
-        PrepareSource.instance.indexCurrentGameSpeech++;
+        if (FromHome) PrepareSource.instance.indexCurrentGameSpeech++;
     }
 
     void Start()
@@ -111,43 +119,43 @@ public class GameSpeechController : MonoBehaviour {
         {
             // The number of question audio files sets the number of rounds. The end-of-game checks
             // compare indexCauHoi with the same length.
-            tongCauHoi = PrepareSource.instance.listGameSpeech[gameId.ToString()].audioQuesGameSpeech.Length;
+            tongCauHoi = Loaded[gameId.ToString()].audioQuesGameSpeech.Length;
             Round.text = 1 + "/" + tongCauHoi;
 
-            item.sprite = PrepareSource.instance.listGameSpeech[gameId.ToString()].itemGameSpeech[indexCauHoi];
-            item.transform.localPosition = PrepareSource.instance.listGameSpeech[gameId.ToString()].localPosItem[indexCauHoi];
+            item.sprite = Loaded[gameId.ToString()].itemGameSpeech[indexCauHoi];
+            item.transform.localPosition = Loaded[gameId.ToString()].localPosItem[indexCauHoi];
             item.SetNativeSize();
 
             // A background texture takes priority. Without one, the scene plays the video at
             // pathVideo instead.
-            if (PrepareSource.instance.listGameSpeech[gameId.ToString()].BgGameSpeech != null)
+            if (Loaded[gameId.ToString()].BgGameSpeech != null)
             {
-                BG.texture = PrepareSource.instance.listGameSpeech[gameId.ToString()].BgGameSpeech;
+                BG.texture = Loaded[gameId.ToString()].BgGameSpeech;
             }
             else
             {
                 Video.SetActive(true);
-                Video.transform.GetChild(0).GetComponent<VideoPlayer>().url = PrepareSource.instance.listGameSpeech[gameId.ToString()].pathVideo;
+                Video.transform.GetChild(0).GetComponent<VideoPlayer>().url = Loaded[gameId.ToString()].pathVideo;
                 Video.transform.GetChild(0).GetComponent<VideoPlayer>().Play();
             }
 
             // The character arrays are parallel and indexed by i. nameStatus, nameAction, scale
             // and targetPos are indexed [i][j] and must have matching lengths.
-            for (int i = 0; i < PrepareSource.instance.listGameSpeech[gameId.ToString()].idCharacter.Count; i++)
+            for (int i = 0; i < Loaded[gameId.ToString()].idCharacter.Count; i++)
             {
                 DataCharacter dataCharacter = new DataCharacter();
-                dataCharacter.id = PrepareSource.instance.listGameSpeech[gameId.ToString()].idCharacter[i];
-                dataCharacter.name = PrepareSource.instance.listGameSpeech[gameId.ToString()].nameCharacter[i];
-                dataCharacter.localPos = PrepareSource.instance.listGameSpeech[gameId.ToString()].localPosCharacter[i];
+                dataCharacter.id = Loaded[gameId.ToString()].idCharacter[i];
+                dataCharacter.name = Loaded[gameId.ToString()].nameCharacter[i];
+                dataCharacter.localPos = Loaded[gameId.ToString()].localPosCharacter[i];
 
-                for (int j = 0; j < PrepareSource.instance.listGameSpeech[gameId.ToString()].nameStatus[i].Count; j++)
+                for (int j = 0; j < Loaded[gameId.ToString()].nameStatus[i].Count; j++)
                 {
                     animationCharacter animation = new animationCharacter();
 
-                    animation.status = PrepareSource.instance.listGameSpeech[gameId.ToString()].nameStatus[i][j];
-                    animation.action = PrepareSource.instance.listGameSpeech[gameId.ToString()].nameAction[i][j];
-                    animation.scale = PrepareSource.instance.listGameSpeech[gameId.ToString()].scale[i][j];
-                    animation.targetPos = PrepareSource.instance.listGameSpeech[gameId.ToString()].targetPos[i][j];
+                    animation.status = Loaded[gameId.ToString()].nameStatus[i][j];
+                    animation.action = Loaded[gameId.ToString()].nameAction[i][j];
+                    animation.scale = Loaded[gameId.ToString()].scale[i][j];
+                    animation.targetPos = Loaded[gameId.ToString()].targetPos[i][j];
 
                     dataCharacter.listAnimation.Add(animation);
                 }
@@ -157,39 +165,39 @@ public class GameSpeechController : MonoBehaviour {
         }
         else
         {
-            tongCauHoi = PrepareSource.instance.listGameSpeechLoai2[gameId.ToString()].audioQuesGameSpeech.Length;
+            tongCauHoi = LoadedLoai2[gameId.ToString()].audioQuesGameSpeech.Length;
             Round.text = 1 + "/" + tongCauHoi;
 
-            item.sprite = PrepareSource.instance.listGameSpeechLoai2[gameId.ToString()].itemGameSpeech[indexCauHoi];
-            item.transform.localPosition = PrepareSource.instance.listGameSpeechLoai2[gameId.ToString()].localPosItem[indexCauHoi];
+            item.sprite = LoadedLoai2[gameId.ToString()].itemGameSpeech[indexCauHoi];
+            item.transform.localPosition = LoadedLoai2[gameId.ToString()].localPosItem[indexCauHoi];
             item.SetNativeSize();
 
-            if (PrepareSource.instance.listGameSpeechLoai2[gameId.ToString()].BgGameSpeech != null)
+            if (LoadedLoai2[gameId.ToString()].BgGameSpeech != null)
             {
-                BG.texture = PrepareSource.instance.listGameSpeechLoai2[gameId.ToString()].BgGameSpeech;
+                BG.texture = LoadedLoai2[gameId.ToString()].BgGameSpeech;
             }
             else
             {
                 Video.SetActive(true);
-                Video.transform.GetChild(0).GetComponent<VideoPlayer>().url = PrepareSource.instance.listGameSpeechLoai2[gameId.ToString()].pathVideo;
+                Video.transform.GetChild(0).GetComponent<VideoPlayer>().url = LoadedLoai2[gameId.ToString()].pathVideo;
                 Video.transform.GetChild(0).GetComponent<VideoPlayer>().Play();
             }
 
-            for (int i = 0; i < PrepareSource.instance.listGameSpeechLoai2[gameId.ToString()].idCharacter.Count; i++)
+            for (int i = 0; i < LoadedLoai2[gameId.ToString()].idCharacter.Count; i++)
             {
                 DataCharacter dataCharacter = new DataCharacter();
-                dataCharacter.id = PrepareSource.instance.listGameSpeechLoai2[gameId.ToString()].idCharacter[i];
-                dataCharacter.name = PrepareSource.instance.listGameSpeechLoai2[gameId.ToString()].nameCharacter[i];
-                dataCharacter.localPos = PrepareSource.instance.listGameSpeechLoai2[gameId.ToString()].localPosCharacter[i];
+                dataCharacter.id = LoadedLoai2[gameId.ToString()].idCharacter[i];
+                dataCharacter.name = LoadedLoai2[gameId.ToString()].nameCharacter[i];
+                dataCharacter.localPos = LoadedLoai2[gameId.ToString()].localPosCharacter[i];
 
-                for (int j = 0; j < PrepareSource.instance.listGameSpeechLoai2[gameId.ToString()].nameStatus[i].Count; j++)
+                for (int j = 0; j < LoadedLoai2[gameId.ToString()].nameStatus[i].Count; j++)
                 {
                     animationCharacter animation = new animationCharacter();
 
-                    animation.status = PrepareSource.instance.listGameSpeechLoai2[gameId.ToString()].nameStatus[i][j];
-                    animation.action = PrepareSource.instance.listGameSpeechLoai2[gameId.ToString()].nameAction[i][j];
-                    animation.scale = PrepareSource.instance.listGameSpeechLoai2[gameId.ToString()].scale[i][j];
-                    animation.targetPos = PrepareSource.instance.listGameSpeechLoai2[gameId.ToString()].targetPos[i][j];
+                    animation.status = LoadedLoai2[gameId.ToString()].nameStatus[i][j];
+                    animation.action = LoadedLoai2[gameId.ToString()].nameAction[i][j];
+                    animation.scale = LoadedLoai2[gameId.ToString()].scale[i][j];
+                    animation.targetPos = LoadedLoai2[gameId.ToString()].targetPos[i][j];
 
                     dataCharacter.listAnimation.Add(animation);
                 }
@@ -202,15 +210,15 @@ public class GameSpeechController : MonoBehaviour {
         var TuTim = "";
         if (ISpeakLoai1)
         {
-            for (int i = 0; i < PrepareSource.instance.listGameSpeech[gameId.ToString()].listStringDapAnGameSpeech.Count; i++)
+            for (int i = 0; i < Loaded[gameId.ToString()].listStringDapAnGameSpeech.Count; i++)
             {
-                if (i < PrepareSource.instance.listGameSpeech[gameId.ToString()].listStringDapAnGameSpeech.Count - 1)
+                if (i < Loaded[gameId.ToString()].listStringDapAnGameSpeech.Count - 1)
                 {
-                    TuTim = TuTim + PrepareSource.instance.listGameSpeech[gameId.ToString()].listStringDapAnGameSpeech[i] + ",";
+                    TuTim = TuTim + Loaded[gameId.ToString()].listStringDapAnGameSpeech[i] + ",";
                 }
                 else
                 {
-                    TuTim += PrepareSource.instance.listGameSpeech[gameId.ToString()].listStringDapAnGameSpeech[i];
+                    TuTim += Loaded[gameId.ToString()].listStringDapAnGameSpeech[i];
                 }
             }
 
@@ -281,7 +289,7 @@ public class GameSpeechController : MonoBehaviour {
             else
             {
                 SoundManager.instance.PlayClip(audioNotBad);
-                // The final question hands control to PrepareSource after a 2-second pause.
+                // The final question hands control to the loader after a 2-second pause.
                 StartCoroutine(delayGameOver());
             }
         }
@@ -448,11 +456,11 @@ public class GameSpeechController : MonoBehaviour {
 
         if (ISpeakLoai1)
         {
-            item.sprite = PrepareSource.instance.listGameSpeech[gameId.ToString()].itemGameSpeech[indexCauHoi];
-            item.transform.localPosition = PrepareSource.instance.listGameSpeech[gameId.ToString()].localPosItem[indexCauHoi];
+            item.sprite = Loaded[gameId.ToString()].itemGameSpeech[indexCauHoi];
+            item.transform.localPosition = Loaded[gameId.ToString()].localPosItem[indexCauHoi];
             item.SetNativeSize();
 
-            strCauHoi = PrepareSource.instance.listGameSpeech[gameId.ToString()].listStringDapAnGameSpeech[indexCauHoi];
+            strCauHoi = Loaded[gameId.ToString()].listStringDapAnGameSpeech[indexCauHoi];
             // The question is treated as a sentence if the expected text contains a space. A
             // single word is scored letter by letter.
             if (strCauHoi.Split(' ').Length > 1)
@@ -466,11 +474,11 @@ public class GameSpeechController : MonoBehaviour {
         }
         else
         {
-            item.sprite = PrepareSource.instance.listGameSpeechLoai2[gameId.ToString()].itemGameSpeech[indexCauHoi];
-            item.transform.localPosition = PrepareSource.instance.listGameSpeechLoai2[gameId.ToString()].localPosItem[indexCauHoi];
+            item.sprite = LoadedLoai2[gameId.ToString()].itemGameSpeech[indexCauHoi];
+            item.transform.localPosition = LoadedLoai2[gameId.ToString()].localPosItem[indexCauHoi];
             item.SetNativeSize();
 
-            LisDA = PrepareSource.instance.listGameSpeechLoai2[gameId.ToString()].listStringDapAnGameSpeech[indexCauHoi];
+            LisDA = LoadedLoai2[gameId.ToString()].listStringDapAnGameSpeech[indexCauHoi];
             // In type 2 only the first accepted answer decides between word scoring and sentence
             // scoring for the whole list.
             if (LisDA[0].Split(' ').Length > 1)
@@ -618,11 +626,11 @@ public class GameSpeechController : MonoBehaviour {
         int _timeOut = 7;
         if (ISpeakLoai1)
         {
-            _timeOut = PrepareSource.instance.listGameSpeech[gameId.ToString()].listTimeOut[indexCauHoi];
+            _timeOut = Loaded[gameId.ToString()].listTimeOut[indexCauHoi];
         }
         else
         {
-            _timeOut = PrepareSource.instance.listGameSpeechLoai2[gameId.ToString()].listTimeOut[indexCauHoi];
+            _timeOut = LoadedLoai2[gameId.ToString()].listTimeOut[indexCauHoi];
         }
 
         countTimeTinhDiemLuon = true;
@@ -718,14 +726,14 @@ public class GameSpeechController : MonoBehaviour {
             else
             {
                 // Check tu dong am: only type 1 fetches sound-alikes, for its own answers.
-                if (ISpeakLoai1 && APIRequest.instance.jsonTuDongAm.tuDongAmIspeak[PrepareSource.instance.listGameSpeech[gameId.ToString()].listStringDapAnGameSpeech[indexCauHoi].ToLower()] != null)
+                if (ISpeakLoai1 && APIRequest.instance.jsonTuDongAm.tuDongAmIspeak[Loaded[gameId.ToString()].listStringDapAnGameSpeech[indexCauHoi].ToLower()] != null)
                 {
                     //Right
-                    for (int i = 0; i < APIRequest.instance.jsonTuDongAm.tuDongAmIspeak[PrepareSource.instance.listGameSpeech[gameId.ToString()].listStringDapAnGameSpeech[indexCauHoi].ToLower()].right.Count; i++)
+                    for (int i = 0; i < APIRequest.instance.jsonTuDongAm.tuDongAmIspeak[Loaded[gameId.ToString()].listStringDapAnGameSpeech[indexCauHoi].ToLower()].right.Count; i++)
                     {
                         // The right sound-alikes give 100. The approximate list is checked
                         // afterwards, so a word found in both lists ends at 80.
-                        if (str == (APIRequest.instance.jsonTuDongAm.tuDongAmIspeak[PrepareSource.instance.listGameSpeech[gameId.ToString()].listStringDapAnGameSpeech[indexCauHoi].ToLower()].right[i].ToLower()))
+                        if (str == (APIRequest.instance.jsonTuDongAm.tuDongAmIspeak[Loaded[gameId.ToString()].listStringDapAnGameSpeech[indexCauHoi].ToLower()].right[i].ToLower()))
                         {
                             checkTuDongAm = true;
                             diem = 100;
@@ -733,9 +741,9 @@ public class GameSpeechController : MonoBehaviour {
                         }
                     }
                     //Approximate
-                    for (int i = 0; i < APIRequest.instance.jsonTuDongAm.tuDongAmIspeak[PrepareSource.instance.listGameSpeech[gameId.ToString().ToLower()].listStringDapAnGameSpeech[indexCauHoi].ToLower()].approximate.Count; i++)
+                    for (int i = 0; i < APIRequest.instance.jsonTuDongAm.tuDongAmIspeak[Loaded[gameId.ToString().ToLower()].listStringDapAnGameSpeech[indexCauHoi].ToLower()].approximate.Count; i++)
                     {
-                        if (str == (APIRequest.instance.jsonTuDongAm.tuDongAmIspeak[PrepareSource.instance.listGameSpeech[gameId.ToString()].listStringDapAnGameSpeech[indexCauHoi].ToLower()].approximate[i].ToLower()))
+                        if (str == (APIRequest.instance.jsonTuDongAm.tuDongAmIspeak[Loaded[gameId.ToString()].listStringDapAnGameSpeech[indexCauHoi].ToLower()].approximate[i].ToLower()))
                         {
                             checkTuDongAm = true;
                             diem = 80;
@@ -1010,18 +1018,18 @@ public class GameSpeechController : MonoBehaviour {
             {
                 // Only the first result for a question id is stored. A question that is already
                 // present keeps its earlier entry.
-                if (APIRequest.instance.upPoint.steps[gameId.ToString()].result.ContainsKey(PrepareSource.instance.listGameSpeech[gameId.ToString()].idCauHoi[indexCauHoi].ToString()) == false)
+                if (APIRequest.instance.upPoint.steps[gameId.ToString()].result.ContainsKey(Loaded[gameId.ToString()].idCauHoi[indexCauHoi].ToString()) == false)
                 {
                     // The value stored is the field diem, which the scoring methods set just
                     // before calling this.
-                    APIRequest.instance.upPoint.steps[gameId.ToString()].result.Add(PrepareSource.instance.listGameSpeech[gameId.ToString()].idCauHoi[indexCauHoi].ToString(), APIRequest.instance.CreateInfoPerRound(PrepareSource.instance.listGameSpeech[gameId.ToString()].listStringDapAnGameSpeech[indexCauHoi].ToString(), diem));
+                    APIRequest.instance.upPoint.steps[gameId.ToString()].result.Add(Loaded[gameId.ToString()].idCauHoi[indexCauHoi].ToString(), APIRequest.instance.CreateInfoPerRound(Loaded[gameId.ToString()].listStringDapAnGameSpeech[indexCauHoi].ToString(), diem));
                 }
             }
             else
             {
-                if (APIRequest.instance.upPoint.steps[gameId.ToString()].result.ContainsKey(PrepareSource.instance.listGameSpeechLoai2[gameId.ToString()].idCauHoi[indexCauHoi].ToString()) == false)
+                if (APIRequest.instance.upPoint.steps[gameId.ToString()].result.ContainsKey(LoadedLoai2[gameId.ToString()].idCauHoi[indexCauHoi].ToString()) == false)
                 {
-                    APIRequest.instance.upPoint.steps[gameId.ToString()].result.Add(PrepareSource.instance.listGameSpeechLoai2[gameId.ToString()].idCauHoi[indexCauHoi].ToString(), APIRequest.instance.CreateInfoPerRound(PrepareSource.instance.listGameSpeechLoai2[gameId.ToString()].listStringDapAnGameSpeech[indexCauHoi].ToString(), diem));
+                    APIRequest.instance.upPoint.steps[gameId.ToString()].result.Add(LoadedLoai2[gameId.ToString()].idCauHoi[indexCauHoi].ToString(), APIRequest.instance.CreateInfoPerRound(LoadedLoai2[gameId.ToString()].listStringDapAnGameSpeech[indexCauHoi][0], diem));
                 }
             }
 
@@ -1029,7 +1037,7 @@ public class GameSpeechController : MonoBehaviour {
             indexCauHoi++;
             if (ISpeakLoai1)
             {
-                if (indexCauHoi == PrepareSource.instance.listGameSpeech[gameId.ToString()].audioQuesGameSpeech.Length)
+                if (indexCauHoi == Loaded[gameId.ToString()].audioQuesGameSpeech.Length)
                 {
                     Debug.Log("Game Overrrrrrrrrrrrrrrrrrrrrrrrrrrrrrrr");
                     Debug.Log("Diem trung binh game Ispeak: " + diemTrungBinh / tongCauHoi);
@@ -1062,7 +1070,7 @@ public class GameSpeechController : MonoBehaviour {
             }
             else
             {
-                if (indexCauHoi == PrepareSource.instance.listGameSpeechLoai2[gameId.ToString()].audioQuesGameSpeech.Length)
+                if (indexCauHoi == LoadedLoai2[gameId.ToString()].audioQuesGameSpeech.Length)
                 {
                     Debug.Log("Game Overrrrrrrrrrrrrrrrrrrrrrrrrrrrrrrr");
                     Debug.Log("Diem trung binh game Ispeak: " + diemTrungBinh / tongCauHoi);
@@ -1097,22 +1105,22 @@ public class GameSpeechController : MonoBehaviour {
             diemTrungBinh += diem;
             if (ISpeakLoai1)
             {
-                if (APIRequest.instance.upPoint.steps[gameId.ToString()].result.ContainsKey(PrepareSource.instance.listGameSpeech[gameId.ToString()].idCauHoi[indexCauHoi].ToString()) == false)
+                if (APIRequest.instance.upPoint.steps[gameId.ToString()].result.ContainsKey(Loaded[gameId.ToString()].idCauHoi[indexCauHoi].ToString()) == false)
                 {
-                    APIRequest.instance.upPoint.steps[gameId.ToString()].result.Add(PrepareSource.instance.listGameSpeech[gameId.ToString()].idCauHoi[indexCauHoi].ToString(), APIRequest.instance.CreateInfoPerRound(PrepareSource.instance.listGameSpeech[gameId.ToString()].listStringDapAnGameSpeech[indexCauHoi].ToString(), diem));
+                    APIRequest.instance.upPoint.steps[gameId.ToString()].result.Add(Loaded[gameId.ToString()].idCauHoi[indexCauHoi].ToString(), APIRequest.instance.CreateInfoPerRound(Loaded[gameId.ToString()].listStringDapAnGameSpeech[indexCauHoi].ToString(), diem));
                 }
             }
             else
             {
-                if (APIRequest.instance.upPoint.steps[gameId.ToString()].result.ContainsKey(PrepareSource.instance.listGameSpeechLoai2[gameId.ToString()].idCauHoi[indexCauHoi].ToString()) == false)
+                if (APIRequest.instance.upPoint.steps[gameId.ToString()].result.ContainsKey(LoadedLoai2[gameId.ToString()].idCauHoi[indexCauHoi].ToString()) == false)
                 {
-                    APIRequest.instance.upPoint.steps[gameId.ToString()].result.Add(PrepareSource.instance.listGameSpeechLoai2[gameId.ToString()].idCauHoi[indexCauHoi].ToString(), APIRequest.instance.CreateInfoPerRound(PrepareSource.instance.listGameSpeechLoai2[gameId.ToString()].listStringDapAnGameSpeech[indexCauHoi].ToString(), diem));
+                    APIRequest.instance.upPoint.steps[gameId.ToString()].result.Add(LoadedLoai2[gameId.ToString()].idCauHoi[indexCauHoi].ToString(), APIRequest.instance.CreateInfoPerRound(LoadedLoai2[gameId.ToString()].listStringDapAnGameSpeech[indexCauHoi][0], diem));
                 }
             }
             indexCauHoi++;
             if (ISpeakLoai1)
             {
-                if (indexCauHoi == PrepareSource.instance.listGameSpeech[gameId.ToString()].audioQuesGameSpeech.Length)
+                if (indexCauHoi == Loaded[gameId.ToString()].audioQuesGameSpeech.Length)
                 {
                     Debug.Log("Game Overrrrrrrrrrrrrrrrrrrrrrrrrrrrrrrr");
                     Debug.Log("Diem trung binh game Ispeak: " + diemTrungBinh / tongCauHoi);
@@ -1142,7 +1150,7 @@ public class GameSpeechController : MonoBehaviour {
             }
             else
             {
-                if (indexCauHoi == PrepareSource.instance.listGameSpeechLoai2[gameId.ToString()].audioQuesGameSpeech.Length)
+                if (indexCauHoi == LoadedLoai2[gameId.ToString()].audioQuesGameSpeech.Length)
                 {
                     Debug.Log("Game Overrrrrrrrrrrrrrrrrrrrrrrrrrrrrrrr");
                     Debug.Log("Diem trung binh game Ispeak: " + diemTrungBinh / tongCauHoi);
@@ -1177,22 +1185,22 @@ public class GameSpeechController : MonoBehaviour {
             diemTrungBinh += diem;
             if (ISpeakLoai1)
             {
-                if (APIRequest.instance.upPoint.steps[gameId.ToString()].result.ContainsKey(PrepareSource.instance.listGameSpeech[gameId.ToString()].idCauHoi[indexCauHoi].ToString()) == false)
+                if (APIRequest.instance.upPoint.steps[gameId.ToString()].result.ContainsKey(Loaded[gameId.ToString()].idCauHoi[indexCauHoi].ToString()) == false)
                 {
-                    APIRequest.instance.upPoint.steps[gameId.ToString()].result.Add(PrepareSource.instance.listGameSpeech[gameId.ToString()].idCauHoi[indexCauHoi].ToString(), APIRequest.instance.CreateInfoPerRound(PrepareSource.instance.listGameSpeech[gameId.ToString()].listStringDapAnGameSpeech[indexCauHoi].ToString(), diem));
+                    APIRequest.instance.upPoint.steps[gameId.ToString()].result.Add(Loaded[gameId.ToString()].idCauHoi[indexCauHoi].ToString(), APIRequest.instance.CreateInfoPerRound(Loaded[gameId.ToString()].listStringDapAnGameSpeech[indexCauHoi].ToString(), diem));
                 }
             }
             else
             {
-                if (APIRequest.instance.upPoint.steps[gameId.ToString()].result.ContainsKey(PrepareSource.instance.listGameSpeechLoai2[gameId.ToString()].idCauHoi[indexCauHoi].ToString()) == false)
+                if (APIRequest.instance.upPoint.steps[gameId.ToString()].result.ContainsKey(LoadedLoai2[gameId.ToString()].idCauHoi[indexCauHoi].ToString()) == false)
                 {
-                    APIRequest.instance.upPoint.steps[gameId.ToString()].result.Add(PrepareSource.instance.listGameSpeechLoai2[gameId.ToString()].idCauHoi[indexCauHoi].ToString(), APIRequest.instance.CreateInfoPerRound(PrepareSource.instance.listGameSpeechLoai2[gameId.ToString()].listStringDapAnGameSpeech[indexCauHoi].ToString(), diem));
+                    APIRequest.instance.upPoint.steps[gameId.ToString()].result.Add(LoadedLoai2[gameId.ToString()].idCauHoi[indexCauHoi].ToString(), APIRequest.instance.CreateInfoPerRound(LoadedLoai2[gameId.ToString()].listStringDapAnGameSpeech[indexCauHoi][0], diem));
                 }
             }
             indexCauHoi++;
             if (ISpeakLoai1)
             {
-                if (indexCauHoi == PrepareSource.instance.listGameSpeech[gameId.ToString()].audioQuesGameSpeech.Length)
+                if (indexCauHoi == Loaded[gameId.ToString()].audioQuesGameSpeech.Length)
                 {
                     Debug.Log("Game Overrrrrrrrrrrrrrrrrrrrrrrrrrrrrrrr");
                     Debug.Log("Diem trung binh game Ispeak: " + diemTrungBinh / tongCauHoi);
@@ -1206,7 +1214,7 @@ public class GameSpeechController : MonoBehaviour {
             }
             else
             {
-                if (indexCauHoi == PrepareSource.instance.listGameSpeechLoai2[gameId.ToString()].audioQuesGameSpeech.Length)
+                if (indexCauHoi == LoadedLoai2[gameId.ToString()].audioQuesGameSpeech.Length)
                 {
                     Debug.Log("Game Overrrrrrrrrrrrrrrrrrrrrrrrrrrrrrrr");
                     Debug.Log("Diem trung binh game Ispeak: " + diemTrungBinh / tongCauHoi);
@@ -1234,23 +1242,23 @@ public class GameSpeechController : MonoBehaviour {
                 {
                     if (ISpeakLoai1)
                     {
-                        if (APIRequest.instance.upPoint.steps[gameId.ToString()].result.ContainsKey(PrepareSource.instance.listGameSpeech[gameId.ToString()].idCauHoi[indexCauHoi].ToString()) == false)
+                        if (APIRequest.instance.upPoint.steps[gameId.ToString()].result.ContainsKey(Loaded[gameId.ToString()].idCauHoi[indexCauHoi].ToString()) == false)
                         {
-                            APIRequest.instance.upPoint.steps[gameId.ToString()].result.Add(PrepareSource.instance.listGameSpeech[gameId.ToString()].idCauHoi[indexCauHoi].ToString(), APIRequest.instance.CreateInfoPerRound(PrepareSource.instance.listGameSpeech[gameId.ToString()].listStringDapAnGameSpeech[indexCauHoi].ToString(), diem));
+                            APIRequest.instance.upPoint.steps[gameId.ToString()].result.Add(Loaded[gameId.ToString()].idCauHoi[indexCauHoi].ToString(), APIRequest.instance.CreateInfoPerRound(Loaded[gameId.ToString()].listStringDapAnGameSpeech[indexCauHoi].ToString(), diem));
                         }
                     }
                     else
                     {
-                        if (APIRequest.instance.upPoint.steps[gameId.ToString()].result.ContainsKey(PrepareSource.instance.listGameSpeechLoai2[gameId.ToString()].idCauHoi[indexCauHoi].ToString()) == false)
+                        if (APIRequest.instance.upPoint.steps[gameId.ToString()].result.ContainsKey(LoadedLoai2[gameId.ToString()].idCauHoi[indexCauHoi].ToString()) == false)
                         {
-                            APIRequest.instance.upPoint.steps[gameId.ToString()].result.Add(PrepareSource.instance.listGameSpeechLoai2[gameId.ToString()].idCauHoi[indexCauHoi].ToString(), APIRequest.instance.CreateInfoPerRound(PrepareSource.instance.listGameSpeechLoai2[gameId.ToString()].listStringDapAnGameSpeech[indexCauHoi].ToString(), diem));
+                            APIRequest.instance.upPoint.steps[gameId.ToString()].result.Add(LoadedLoai2[gameId.ToString()].idCauHoi[indexCauHoi].ToString(), APIRequest.instance.CreateInfoPerRound(LoadedLoai2[gameId.ToString()].listStringDapAnGameSpeech[indexCauHoi][0], diem));
                         }
                     }
                     
                     indexCauHoi++;
                     if (ISpeakLoai1)
                     {
-                        if (indexCauHoi == PrepareSource.instance.listGameSpeech[gameId.ToString()].audioQuesGameSpeech.Length)
+                        if (indexCauHoi == Loaded[gameId.ToString()].audioQuesGameSpeech.Length)
                         {
                             Debug.Log("Game Overrrrrrrrrrrrrrrrrrrrrrrrrrrrrrrr");
                             Debug.Log("Diem trung binh game Ispeak: " + diemTrungBinh / tongCauHoi);
@@ -1264,7 +1272,7 @@ public class GameSpeechController : MonoBehaviour {
                     }
                     else
                     {
-                        if (indexCauHoi == PrepareSource.instance.listGameSpeechLoai2[gameId.ToString()].audioQuesGameSpeech.Length)
+                        if (indexCauHoi == LoadedLoai2[gameId.ToString()].audioQuesGameSpeech.Length)
                         {
                             Debug.Log("Game Overrrrrrrrrrrrrrrrrrrrrrrrrrrrrrrr");
                             Debug.Log("Diem trung binh game Ispeak: " + diemTrungBinh / tongCauHoi);
@@ -1284,22 +1292,22 @@ public class GameSpeechController : MonoBehaviour {
                     diemTrungBinh += diem;
                     if (ISpeakLoai1)
                     {
-                        if (APIRequest.instance.upPoint.steps[gameId.ToString()].result.ContainsKey(PrepareSource.instance.listGameSpeech[gameId.ToString()].idCauHoi[indexCauHoi].ToString()) == false)
+                        if (APIRequest.instance.upPoint.steps[gameId.ToString()].result.ContainsKey(Loaded[gameId.ToString()].idCauHoi[indexCauHoi].ToString()) == false)
                         {
-                            APIRequest.instance.upPoint.steps[gameId.ToString()].result.Add(PrepareSource.instance.listGameSpeech[gameId.ToString()].idCauHoi[indexCauHoi].ToString(), APIRequest.instance.CreateInfoPerRound(PrepareSource.instance.listGameSpeech[gameId.ToString()].listStringDapAnGameSpeech[indexCauHoi].ToString(), diem));
+                            APIRequest.instance.upPoint.steps[gameId.ToString()].result.Add(Loaded[gameId.ToString()].idCauHoi[indexCauHoi].ToString(), APIRequest.instance.CreateInfoPerRound(Loaded[gameId.ToString()].listStringDapAnGameSpeech[indexCauHoi].ToString(), diem));
                         }
                     }
                     else
                     {
-                        if (APIRequest.instance.upPoint.steps[gameId.ToString()].result.ContainsKey(PrepareSource.instance.listGameSpeechLoai2[gameId.ToString()].idCauHoi[indexCauHoi].ToString()) == false)
+                        if (APIRequest.instance.upPoint.steps[gameId.ToString()].result.ContainsKey(LoadedLoai2[gameId.ToString()].idCauHoi[indexCauHoi].ToString()) == false)
                         {
-                            APIRequest.instance.upPoint.steps[gameId.ToString()].result.Add(PrepareSource.instance.listGameSpeechLoai2[gameId.ToString()].idCauHoi[indexCauHoi].ToString(), APIRequest.instance.CreateInfoPerRound(PrepareSource.instance.listGameSpeechLoai2[gameId.ToString()].listStringDapAnGameSpeech[indexCauHoi].ToString(), diem));
+                            APIRequest.instance.upPoint.steps[gameId.ToString()].result.Add(LoadedLoai2[gameId.ToString()].idCauHoi[indexCauHoi].ToString(), APIRequest.instance.CreateInfoPerRound(LoadedLoai2[gameId.ToString()].listStringDapAnGameSpeech[indexCauHoi][0], diem));
                         }
                     }
                     indexCauHoi++;
                     if (ISpeakLoai1)
                     {
-                        if (indexCauHoi == PrepareSource.instance.listGameSpeech[gameId.ToString()].audioQuesGameSpeech.Length)
+                        if (indexCauHoi == Loaded[gameId.ToString()].audioQuesGameSpeech.Length)
                         {
                             Debug.Log("Game Overrrrrrrrrrrrrrrrrrrrrrrrrrrrrrrr");
                             Debug.Log("Diem trung binh game Ispeak: " + diemTrungBinh / tongCauHoi);
@@ -1313,7 +1321,7 @@ public class GameSpeechController : MonoBehaviour {
                     }
                     else
                     {
-                        if (indexCauHoi == PrepareSource.instance.listGameSpeechLoai2[gameId.ToString()].audioQuesGameSpeech.Length)
+                        if (indexCauHoi == LoadedLoai2[gameId.ToString()].audioQuesGameSpeech.Length)
                         {
                             Debug.Log("Game Overrrrrrrrrrrrrrrrrrrrrrrrrrrrrrrr");
                             Debug.Log("Diem trung binh game Ispeak: " + diemTrungBinh / tongCauHoi);
@@ -1341,7 +1349,8 @@ public class GameSpeechController : MonoBehaviour {
     {
         yield return new WaitForSeconds(2f);
         
-        PrepareSource.instance.NextStep();
+        if (FromHome) PrepareSource.instance.NextStep();
+        else LoadSingleGame.instance.NextStep();
     }
 
     IEnumerator animationThu()

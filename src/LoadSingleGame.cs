@@ -1909,9 +1909,10 @@ public class LoadSingleGame : MonoBehaviour
         item_Getdata.audioQuesGameSpeech = new AudioClip[data.questions.Count];
         for (int i = 0; i < data.questions.Count; i++)
         {
-            StartCoroutine(LoadAudioClip(item_Getdata.audioQuesGameSpeech, LocalPathUtils.domain + data.questions[i].voice, i));
+            StartCoroutine(LoadAudioSpeech(LocalPathUtils.domain + data.questions[i].voice, exerciseid + i.ToString()));
             StartCoroutine(
                 LoadImage(item_Getdata.itemGameSpeech, LocalPathUtils.domain + data.questions[i].image, i));
+            item_Getdata.localPosItem.Add(data.questions[i].localPos);
         }
 
         for (int i = 0; i < data.answers.Count; i++)

@@ -48,11 +48,18 @@ public class NumberController : MonoBehaviour
 
     Coroutine cortinWaiting;
 
+    /// <summary>
+    /// The data comes from the loader that prepared the game: PrepareSource in Home,
+    /// LoadSingleGame in GamePlay.
+    /// </summary>
+    private static bool FromHome { get { return PrepareSource.instance != null; } }
+    private static Dictionary<string, GameVietChu> Loaded { get { return FromHome ? PrepareSource.instance.listGameVietChu : LoadSingleGame.instance.listGameVietChu; } }
+
     private void OnEnable()
     {
         // Runs on every enable, so disabling and re-enabling this object advances the shared
         // counter again.
-        PrepareSource.instance.indexCurrentGameVietChu++;
+        if (FromHome) PrepareSource.instance.indexCurrentGameVietChu++;
     }
     private void Awake()
     {
@@ -62,20 +69,20 @@ public class NumberController : MonoBehaviour
     {
         // A texture background takes priority; the video is used only when no texture is
         // configured.
-        if (PrepareSource.instance.listGameVietChu[gameId.ToString()].BGGameVietChu != null)
+        if (Loaded[gameId.ToString()].BGGameVietChu != null)
         {
-            AnhNenOrVideo.texture = PrepareSource.instance.listGameVietChu[gameId.ToString()].BGGameVietChu;
+            AnhNenOrVideo.texture = Loaded[gameId.ToString()].BGGameVietChu;
         }
         else
         {
             AnhNenOrVideo.texture = videoRenderTexture;
-            AnhNenOrVideo.gameObject.GetComponent<VideoPlayer>().url = PrepareSource.instance.listGameVietChu[gameId.ToString()].pathVideo;
+            AnhNenOrVideo.gameObject.GetComponent<VideoPlayer>().url = Loaded[gameId.ToString()].pathVideo;
             AnhNenOrVideo.gameObject.GetComponent<VideoPlayer>().Play();
         }
 
         // Only the first answer string picks the letter; every round of this game reuses the same
         // letter prefab.
-        chuPrefab = PrepareSource.instance.listGameVietChu[gameId.ToString()].textAns[0];
+        chuPrefab = Loaded[gameId.ToString()].textAns[0];
 
         // Each case index must match the order of listObjectWordPrefab; a letter with no case
         // leaves the game unloaded and indexChuPrefab at 0.
@@ -294,21 +301,21 @@ public class NumberController : MonoBehaviour
 
         // Character data is built after loadGame has already spawned characters, so the first
         // round's characters are looked up from a still-empty list.
-        for (int i = 0; i < PrepareSource.instance.listGameVietChu[gameId.ToString()].idCharacter.Count; i++)
+        for (int i = 0; i < Loaded[gameId.ToString()].idCharacter.Count; i++)
         {
             DataCharacter dataCharacter = new DataCharacter();
-            dataCharacter.id = PrepareSource.instance.listGameVietChu[gameId.ToString()].idCharacter[i];
-            dataCharacter.name = PrepareSource.instance.listGameVietChu[gameId.ToString()].nameCharacter[i];
-            dataCharacter.localPos = PrepareSource.instance.listGameVietChu[gameId.ToString()].localPosCharacter[i];
+            dataCharacter.id = Loaded[gameId.ToString()].idCharacter[i];
+            dataCharacter.name = Loaded[gameId.ToString()].nameCharacter[i];
+            dataCharacter.localPos = Loaded[gameId.ToString()].localPosCharacter[i];
             // nameStatus, nameAction, scale and targetPos must all have matching lengths per
             // character, or the inner loop indexes out of range.
-            for (int j = 0; j < PrepareSource.instance.listGameVietChu[gameId.ToString()].nameStatus[i].Count; j++)
+            for (int j = 0; j < Loaded[gameId.ToString()].nameStatus[i].Count; j++)
             {
                 animationCharacter animation = new animationCharacter();
-                animation.status = PrepareSource.instance.listGameVietChu[gameId.ToString()].nameStatus[i][j];
-                animation.action = PrepareSource.instance.listGameVietChu[gameId.ToString()].nameAction[i][j];
-                animation.scale = PrepareSource.instance.listGameVietChu[gameId.ToString()].scale[i][j];
-                animation.targetPos = PrepareSource.instance.listGameVietChu[gameId.ToString()].targetPos[i][j];
+                animation.status = Loaded[gameId.ToString()].nameStatus[i][j];
+                animation.action = Loaded[gameId.ToString()].nameAction[i][j];
+                animation.scale = Loaded[gameId.ToString()].scale[i][j];
+                animation.targetPos = Loaded[gameId.ToString()].targetPos[i][j];
                 dataCharacter.listAnimation.Add(animation);
             }
             listDataCharacterGameVietChu.Add(dataCharacter);
@@ -396,7 +403,7 @@ public class NumberController : MonoBehaviour
 
         // roundHienTai was already incremented, so this compares the next round's index against
         // the round count.
-        if (roundHienTai < PrepareSource.instance.listGameVietChu[gameId.ToString()].itemGameVietChu.Length)
+        if (roundHienTai < Loaded[gameId.ToString()].itemGameVietChu.Length)
         {
             // The round key is only added once; a result already stored for that key is kept.
             if (!APIRequest.instance.upPoint.steps[gameId.ToString()].result.ContainsKey(roundHienTai.ToString()))
@@ -413,7 +420,8 @@ public class NumberController : MonoBehaviour
             }
             // The step's total is the last round's score, not a sum over rounds.
             APIRequest.instance.upPoint.steps[gameId.ToString()].point = Diem;
-            PrepareSource.instance.NextStep();
+            if (FromHome) PrepareSource.instance.NextStep();
+            else LoadSingleGame.instance.NextStep();
             Debug.Log("DONE GAME VIET CHU");
         }
     }
@@ -438,7 +446,7 @@ public class NumberController : MonoBehaviour
             {
                 // Every stroke piece is given this round's picture, so the item array length sets
                 // the number of rounds.
-                z.GetComponent<UnityEngine.UI.Image>().sprite = PrepareSource.instance.listGameVietChu[gameId.ToString()].itemGameVietChu[roundHienTai];
+                z.GetComponent<UnityEngine.UI.Image>().sprite = Loaded[gameId.ToString()].itemGameVietChu[roundHienTai];
             }
         }
 
@@ -459,11 +467,11 @@ public class NumberController : MonoBehaviour
         Progress.transform.GetChild(1).GetComponent<Slider>().value = 1f;
 
 
-        Round.text = (roundHienTai + 1).ToString() + "/" + PrepareSource.instance.listGameVietChu[gameId.ToString()].itemGameVietChu.Length;
+        Round.text = (roundHienTai + 1).ToString() + "/" + Loaded[gameId.ToString()].itemGameVietChu.Length;
 
 
-        SoundManager.instance.fxSource.clip = PrepareSource.instance.listGameVietChu[gameId.ToString()].audioAnswerGameVietChu[roundHienTai];
-        SoundManager.instance.PlayClip(PrepareSource.instance.listGameVietChu[gameId.ToString()].audioQuestGameVietChu[roundHienTai]);
+        SoundManager.instance.fxSource.clip = Loaded[gameId.ToString()].audioAnswerGameVietChu[roundHienTai];
+        SoundManager.instance.PlayClip(Loaded[gameId.ToString()].audioQuestGameVietChu[roundHienTai]);
 
         playAniWaiting();
 
@@ -478,7 +486,7 @@ public class NumberController : MonoBehaviour
             {
                 Progress.SetActive(true);
 
-                SoundManager.instance.PlayClip(PrepareSource.instance.listGameVietChu[gameId.ToString()].audioQuestGameVietChu[roundHienTai]);
+                SoundManager.instance.PlayClip(Loaded[gameId.ToString()].audioQuestGameVietChu[roundHienTai]);
 
                 Progress.transform.GetChild(0).GetComponent<Slider>().value = 1f;
                 Progress.transform.GetChild(1).GetComponent<Slider>().value = 1f;
@@ -492,7 +500,7 @@ public class NumberController : MonoBehaviour
                     roundHienTai++;
                     Diem = 0;
 
-                    if (roundHienTai < PrepareSource.instance.listGameVietChu[gameId.ToString()].itemGameVietChu.Length)
+                    if (roundHienTai < Loaded[gameId.ToString()].itemGameVietChu.Length)
                     {
                         if (!APIRequest.instance.upPoint.steps[gameId.ToString()].result.ContainsKey(roundHienTai.ToString()))
                         {
@@ -507,7 +515,8 @@ public class NumberController : MonoBehaviour
                             APIRequest.instance.upPoint.steps[gameId.ToString()].result.Add(roundHienTai.ToString(), APIRequest.instance.CreateInfoPerRound(chuPrefab, Diem));
                         }
                         APIRequest.instance.upPoint.steps[gameId.ToString()].point = Diem;
-                        PrepareSource.instance.NextStep();
+                        if (FromHome) PrepareSource.instance.NextStep();
+                        else LoadSingleGame.instance.NextStep();
                     }
 
                 });

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
 using UnityWebGLSpeechDetection;
 using Xunit;
 
@@ -11,7 +12,7 @@ namespace Tests
 {
     /// <summary>The other games played in a part from the Home scene on the server stand-in:
     /// drag and drop (3, 10), letter tracing (6), video (7), speaking (8, 11), with pointer events
-    /// on their items and what the speech stand-in hears.</summary>
+    /// on their items and what the speech stand-in hears; and every platform alone in GamePlay.</summary>
     [Collection("Engine")]
     public class GameTests : Session
     {
@@ -20,6 +21,7 @@ namespace Tests
 
         static Dictionary<string, StepInfo> Steps { get { return APIRequest.instance.upPoint.steps; } }
         static int[] Points(int id) { return Steps[id.ToString()].result.Values.Select(r => (int)r.point).ToArray(); }
+        static string[] Labels(int id) { return Steps[id.ToString()].result.Values.Select(r => r.content).ToArray(); }
 
         /// <summary>A trial user opens level 1 in Home; the first part of its first lesson now
         /// holds the given games. Plays the part (see OpenPart).</summary>
@@ -64,7 +66,7 @@ namespace Tests
         {
             PrepareSource part = PlayPart(603);
             GameKeoThaController game = part.listGame[0].GetComponent<GameKeoThaController>();
-            // Round 1 (apple right, banana wrong): the wrong item first, then the right one.
+            // Round 1 (apple right, pear wrong): the wrong item first, then the right one.
             Wait(() => game.CheckKeoItem);
             Drag(game.transformAns.GetChild(1), game.PlaceVungChon);
             Drag(game.transformAns.GetChild(0), game.PlaceVungChon);
@@ -73,6 +75,7 @@ namespace Tests
             Drag(game.transformAns.GetChild(1), game.PlaceVungChon);
             Wait(() => part.step == 1);
             Assert.Equal(new[] { 50, 100 }, Points(603));
+            Assert.Equal(new[] { "apple", "banana" }, Labels(603));
             Assert.Equal(75, Steps["603"].point);
         }
 
@@ -170,6 +173,7 @@ namespace Tests
             Wait(() => part.step == 2);
             Assert.Equal(90, Steps["608"].point);
             Assert.Equal(100, Steps["611"].point);
+            Assert.Equal(new[] { "hello", "good morning" }, Labels(611));
 
             // Again: a wrong word scores its letters, silence 0; "hi" is the best answer though
             // not the first.
@@ -180,6 +184,80 @@ namespace Tests
             sentences = part.listGame[1].GetComponent<GameSpeechController>();
             Wait(() => part.step == 1);
             Assert.Equal(100, Say(sentences, "hi"));
+        }
+
+        /// <summary>Opens the GamePlay scene with the exercise handed in (UsingFirebaseAuth's game
+        /// id) and returns its game once LoadSingleGame shows it.</summary>
+        static T Alone<T>(int id) where T : Component
+        {
+            UsingFirebaseAuth.instance.mTypeGameID = id;
+            SceneManager.LoadScene("GamePlay");
+            Wait(() => UnityEngine.Object.FindObjectOfType<T>() != null);
+            return UnityEngine.Object.FindObjectOfType<T>();
+        }
+
+        /// <summary>Waits until the game's NextStep ends LoadSingleGame; the game's point.</summary>
+        static float End(int id)
+        {
+            Wait(() => LoadSingleGame.instance == null);
+            return Steps[id.ToString()].point;
+        }
+
+        /// <summary>Each platform LoadSingleGame loads (Game 4: PartTests) plays alone in GamePlay,
+        /// opened after Home, to its end through the loader, with its score; the picture games
+        /// (1, 2, 12) show the loader's pictures.</summary>
+        [Fact]
+        public void EveryPlatformPlaysAloneInGamePlay()
+        {
+            SignUp("device-alone");
+            LoadHome();
+            var game1 = Alone<Game_1_Demo.BindingDatasGame1>(601);
+            PartTests.Pictures(game1.form, new[] { 0 }, new[] { 1 });
+            Assert.Contains(game1.form.image[1].sprite, LoadSingleGame.instance.allSprite["601step2"]);
+            Assert.Equal(100, End(601));
+            var game2 = Alone<Game_2.BindingDatasGame2>(602);
+            PartTests.Pictures(game2.form, new[] { 0, 2 }, new[] { 1 });
+            Assert.Contains(game2.form.image[1].sprite, LoadSingleGame.instance.allSprite_2["602step2"]);
+            Assert.Equal(100, End(602));
+            var game12 = Alone<BindingDatasGame12>(612);
+            PartTests.Pictures(game12.form, new[] { 1 }, new[] { 0 });
+            Assert.Contains(game12.form.image[0].sprite, LoadSingleGame.instance.allSprite_12["612step2"]);
+            Assert.Equal(100, End(612));
+
+            var game3 = Alone<GameKeoThaController>(603);
+            Wait(() => game3.CheckKeoItem);
+            Drag(game3.transformAns.GetChild(0), game3.PlaceVungChon);
+            Wait(() => game3.cauHoiHienTai == 1 && game3.CheckKeoItem);
+            Drag(game3.transformAns.GetChild(1), game3.PlaceVungChon);
+            Assert.Equal(100, End(603));
+            var game6 = Alone<NumberController>(606);
+            for (int round = 0; round < 2; round++)
+            {
+                Wait(() => game6.roundHienTai == round && game6.netCurrent == 0 && game6.word != null && game6.word.transform.parent == game6.transform);
+                Trace(game6);
+                Trace(game6);
+            }
+            Assert.Equal(100, End(606));
+            Alone<VideoGame>(516);
+            Assert.Equal(100, End(516));
+            var words = Alone<GameSpeechController>(608);
+            Say(words, "cat");
+            Say(words, "dog");
+            Assert.Equal(100, End(608));
+            var sentences = Alone<GameSpeechController>(611);
+            Say(sentences, "hello");
+            Say(sentences, "good morning");
+            Assert.Equal(100, End(611));
+            var game10 = Alone<GameKeoThaNewController>(610);
+            Wait(() => game10.CheckKeoItem);
+            Drag(game10.transformItem.GetChild(0), game10.PlaceVungChon);
+            Wait(() => game10.Round.text == "2/2" && game10.CheckKeoItem);
+            Drag(game10.transformItem.GetChild(1), game10.PlaceVungChon);
+            Assert.Equal(100, End(610));
+            var game13 = Alone<Game2NewController>(613);
+            Wait(() => game13.ItemTranform.childCount == 2);
+            game13.ItemTranform.GetChild(0).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            Assert.Equal(100, End(613));
         }
     }
 }

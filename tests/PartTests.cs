@@ -43,7 +43,7 @@ namespace Tests
 
         /// <summary>Plays a picture game (1, 2, 12) round by round: in each round, once its
         /// first button is enabled, taps the buttons given, one after another's feedback.</summary>
-        static void Pictures(dynamic form, params int[][] rounds)
+        internal static void Pictures(dynamic form, params int[][] rounds)
         {
             for (int r = 0; r < rounds.Length; r++)
             {
@@ -150,6 +150,7 @@ namespace Tests
             }
             StepInfo step = Finish(source, 613);
             Assert.Equal(100f, step.point);
+            Assert.Equal("ball", step.result["0"].content);
         }
 
         [Fact]

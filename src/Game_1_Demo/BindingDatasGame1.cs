@@ -27,6 +27,14 @@ namespace Game_1_Demo
         private bool checkCoolDown;
         private bool checkTimeToHelp;
 
+        /// <summary>
+        /// The resources come from the loader that prepared the game: PrepareSource in Home,
+        /// LoadSingleGame in GamePlay.
+        /// </summary>
+        private static bool FromHome { get { return PrepareSource.instance != null; } }
+        private static Dictionary<string, List<Sprite>> Sprites { get { return FromHome ? PrepareSource.instance.allSprite : LoadSingleGame.instance.allSprite; } }
+        private static Dictionary<string, List<AudioClip>> Clips { get { return FromHome ? PrepareSource.instance.allAudioClip : LoadSingleGame.instance.allAudioClip; } }
+
         private void Awake()
         {
             // Reads the round data keyed by gameID, so gameID must already hold its value when
@@ -338,7 +346,7 @@ namespace Game_1_Demo
 
                 // The background sprite is looked up under gameID + "bg", and the first sprite in
                 // that list is used.
-                if (PrepareSource.instance.allSprite.TryGetValue((gameID + "bg"), out getBgSprite))
+                if (Sprites.TryGetValue((gameID + "bg"), out getBgSprite))
                 {
                     bgImage.sprite = getBgSprite[0];
                 }
@@ -352,7 +360,7 @@ namespace Game_1_Demo
 
                 // The video URL is the first string stored under gameID + "video"; the player
                 // streams it onto the texture set up just before.
-                if (PrepareSource.instance.clip_PLA1.TryGetValue((gameID + "video"), out getVideoStr))
+                if ((FromHome ? PrepareSource.instance.clip_PLA1 : LoadSingleGame.instance.clip_PLA1).TryGetValue((gameID + "video"), out getVideoStr))
                 {
                     form.videoRoot.SetActive(true);
 
@@ -385,7 +393,7 @@ namespace Game_1_Demo
 
             if (step >= 0)
             {
-                if (PrepareSource.instance.allSprite.TryGetValue((gameID + "step" + step), out getSprite))
+                if (Sprites.TryGetValue((gameID + "step" + step), out getSprite))
                 {
                     for (int i = 0; i < getSprite.Count; i++)
                     {
@@ -415,7 +423,8 @@ namespace Game_1_Demo
 
         public void ExitGame()
         {
-            PrepareSource.instance.NextStep();
+            if (FromHome) PrepareSource.instance.NextStep();
+            else LoadSingleGame.instance.NextStep();
         }
 
         /// <summary>
@@ -426,7 +435,7 @@ namespace Game_1_Demo
         {
             List<AudioClip> getAllAudioClip = new List<AudioClip>();
 
-            if (PrepareSource.instance.allAudioClip.TryGetValue((gameID + "audio"), out getAllAudioClip))
+            if (Clips.TryGetValue((gameID + "audio"), out getAllAudioClip))
             {
                 for (int i = 0; i < getAllAudioClip.Count; i++)
                 {
@@ -459,7 +468,7 @@ namespace Game_1_Demo
         {
             List<AudioClip> getAllAudioClip = new List<AudioClip>();
 
-            if (PrepareSource.instance.allAudioClip.TryGetValue((gameID + "step" + step), out getAllAudioClip))
+            if (Clips.TryGetValue((gameID + "step" + step), out getAllAudioClip))
             {
                 for (int i = 0; i < getAllAudioClip.Count; i++)
                 {
@@ -622,7 +631,7 @@ namespace Game_1_Demo
         #region Characters
         private void SetCharacters(Character req)
         {
-            List<GameObject> prefabs = PrepareSource.instance.listCharacter;
+            List<GameObject> prefabs = FromHome ? PrepareSource.instance.listCharacter : LoadSingleGame.instance.listCharacter;
 
             // Characters are reused by GameObject name, which is set to req.code when the object
             // is first created, so each code gets one instance.
@@ -957,7 +966,7 @@ namespace Game_1_Demo
 
             // Selection sprites are found under gameID + "select" + round and matched by their
             // position name.
-            if (PrepareSource.instance.allSprite.TryGetValue((gameID + "select" + round), out getSprite))
+            if (Sprites.TryGetValue((gameID + "select" + round), out getSprite))
             {
                 for (int i = 0; i < getSprite.Count; i++)
                 {

@@ -27,6 +27,14 @@ namespace Game_2
         private int repeatTime;
         private int counter = -1;
         private string content = "";
+
+        /// <summary>
+        /// The resources come from the loader that prepared the game: PrepareSource in Home,
+        /// LoadSingleGame in GamePlay.
+        /// </summary>
+        private static bool FromHome { get { return PrepareSource.instance != null; } }
+        private static Dictionary<string, List<Sprite>> Sprites { get { return FromHome ? PrepareSource.instance.allSprite_2 : LoadSingleGame.instance.allSprite_2; } }
+        private static Dictionary<string, List<AudioClip>> Clips { get { return FromHome ? PrepareSource.instance.allAudioClip_2 : LoadSingleGame.instance.allAudioClip_2; } }
         
         private bool checkCoolDown;
         private bool checkTimeToHelp;
@@ -71,7 +79,7 @@ namespace Game_2
             if (!string.IsNullOrEmpty(data.image))
             {
                 Image bg = form.bg.GetComponent<Image>();
-                if (PrepareSource.instance.allSprite_2.TryGetValue(gameID + "bg", out var listBGs))
+                if (Sprites.TryGetValue(gameID + "bg", out var listBGs))
                 {
                     bg.sprite = listBGs[0];
                 }
@@ -81,7 +89,7 @@ namespace Game_2
             {
                 SetupTextureForVideo();
 
-                if (PrepareSource.instance.clip_PLA2.TryGetValue(gameID + "video", out var clip))
+                if ((FromHome ? PrepareSource.instance.clip_PLA2 : LoadSingleGame.instance.clip_PLA2).TryGetValue(gameID + "video", out var clip))
                 {
                     form.videoRoot.SetActive(true);
                     form.videoRoot.transform.GetChild(0).GetComponent<UnityEngine.Video.VideoPlayer>().url = clip[0];
@@ -361,7 +369,7 @@ namespace Game_2
         {
             if (round >= 0)
             {
-                if (PrepareSource.instance.allSprite_2.TryGetValue(gameID + "step" + round, out var list))
+                if (Sprites.TryGetValue(gameID + "step" + round, out var list))
                 {
                     for (int i = 0; i < list.Count; i++)
                     {
@@ -383,13 +391,14 @@ namespace Game_2
 
         public void ExitGame()
         {
-            PrepareSource.instance.NextStep();
+            if (FromHome) PrepareSource.instance.NextStep();
+            else LoadSingleGame.instance.NextStep();
         }
 
         AudioClip SetQuestionAudioClip(int pos)
         {
             List<AudioClip> listCLips = new List<AudioClip>();
-            if (PrepareSource.instance.allAudioClip_2.TryGetValue(gameID + "audio", out listCLips))
+            if (Clips.TryGetValue(gameID + "audio", out listCLips))
             {
                 for (int i = 0; i < listCLips.Count; i++)
                 {
@@ -421,7 +430,7 @@ namespace Game_2
         AudioClip SetAnswerAudioClip(int pos, int name)
         {
             List<AudioClip> listClips = new List<AudioClip>();
-            if (PrepareSource.instance.allAudioClip_2.TryGetValue(gameID + "step" + pos,
+            if (Clips.TryGetValue(gameID + "step" + pos,
                 out listClips))
             {
                 for (int i = 0; i < listClips.Count; i++)
@@ -639,7 +648,7 @@ namespace Game_2
         /// </summary>
         private void SetCharacters(Character req)
         {
-            var listPrefabs = PrepareSource.instance.listCharacter;
+            var listPrefabs = FromHome ? PrepareSource.instance.listCharacter : LoadSingleGame.instance.listCharacter;
             if (characters.Exists((a => a.name.Equals(req.code))))
             {
                 for (int i = 0; i < characters.Count; i++)
@@ -899,7 +908,7 @@ namespace Game_2
 
         Sprite SetSpriteSelectionDirect(int round, int pos)
         {
-            if (PrepareSource.instance.allSprite_2.TryGetValue(gameID + "select" + round, out var list))
+            if (Sprites.TryGetValue(gameID + "select" + round, out var list))
             {
                 for (int i = 0; i < list.Count; i++)
                 {
