@@ -256,6 +256,14 @@ public class LoadSingleGame : MonoBehaviour
                 }
             }
         }
+
+        // While doneLoading's final slider tween is running, the percentage text keeps following
+        // the slider; the flag clears once the text shows the full slider.
+        if (boolSliderDone)
+        {
+            PanelLoading.instance.textLoading.text = "Loading..." + (int)(PanelLoading.instance._slider.value * 100) + "%";
+            boolSliderDone = PanelLoading.instance._slider.value < 1;
+        }
     }
 
     /// <summary>
@@ -509,7 +517,7 @@ public class LoadSingleGame : MonoBehaviour
             PanelLoading.instance.FillFake.GetComponent<Image>().DOKill();
 
             StopCoroutine(cortinFakeLoading);
-            PanelLoading.instance._slider.DOValue(1, 1).OnComplete(() => { boolSliderDone = false;});
+            PanelLoading.instance._slider.DOValue(1, 1);
             PanelLoading.instance.FillFake.GetComponent<Image>().DOFillAmount(1, 1);
             // Uses absolute x values. Whichever of owl and ship sits further from the centre is
             // sent back, and the other moves forward.

@@ -250,11 +250,12 @@ public class PrepareSource : MonoBehaviour
         }
 
         // While doneLoading's final slider tween is running, the percentage text keeps following
-        // the slider. The tween's OnComplete clears this flag.
+        // the slider; the flag clears once the text shows the full slider.
         if (boolSliderDone)
         {
             PanelLoading.instance.textLoading.text =
                 "Loading..." + (int) (PanelLoading.instance._slider.value * 100) + "%";
+            boolSliderDone = PanelLoading.instance._slider.value < 1;
         }
     }
 
@@ -368,7 +369,7 @@ public class PrepareSource : MonoBehaviour
 
             DOTween.Kill(PanelLoading.instance.FillFake.GetComponent<Image>());
             StopCoroutine(cortinFakeLoading);
-            PanelLoading.instance._slider.DOValue(1, 1).OnComplete(() => { boolSliderDone = false; });
+            PanelLoading.instance._slider.DOValue(1, 1);
             PanelLoading.instance.FillFake.GetComponent<Image>().DOFillAmount(1, 1);
             // These compare how far the owl and the ship are from x = 0, taking the absolute
             // value. For example, the owl at -120 and the ship at 80 counts as the owl being

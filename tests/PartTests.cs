@@ -23,7 +23,7 @@ namespace Tests
         /// <summary>A trial user opens lesson 1 of level 1 in Home and taps its first part, whose
         /// games the server now lists as given. Every question gets an image and every answer a
         /// voice, which the loaders must count only where they load them. Waits until the part
-        /// is loaded and its first game shows.</summary>
+        /// is loaded (its label at 100%) and its first game shows.</summary>
         PrepareSource PlayPart(params int[] games)
         {
             foreach (int id in games)
@@ -38,6 +38,7 @@ namespace Tests
             PrepareSource source = PrepareSource.instance;
             Assert.Equal(1f, source.percent);
             Assert.Equal(source.totalFileLoad, source.fileLoaded);
+            Assert.Equal("Loading...100%", PanelLoading.instance.textLoading.text);
             return source;
         }
 
@@ -186,6 +187,7 @@ namespace Tests
             SceneManager.LoadScene("GamePlay");
             Wait(() => UnityEngine.Object.FindObjectOfType<Game_4.BindingDatasGame4>() != null);
             LoadSingleGame loader = LoadSingleGame.instance;
+            Assert.Equal("Loading...100%", PanelLoading.instance.textLoading.text);
             var game = UnityEngine.Object.FindObjectOfType<Game_4.BindingDatasGame4>();
             Wait(() => game.form.rootPre.listPre.Count > 0, 30);
             Assert.Contains(game.form.rootPre.listPre[0].GetComponent<UnityEngine.UI.Image>().sprite, loader.allSprite_4["604step1"]);
