@@ -262,7 +262,7 @@ public class HomeManager : MonoBehaviour
     LevelInfo ProfileLevelInfo()
     {
         ProfileUserData data = APIRequest.instance.profileUser == null ? null : APIRequest.instance.profileUser.data;
-        return data != null && data.levelInfos.ContainsKey(idLevel.ToString()) ? data.levelInfos[idLevel.ToString()] : null;
+        return data != null && data.levelInfos != null && data.levelInfos.ContainsKey(idLevel.ToString()) ? data.levelInfos[idLevel.ToString()] : null;
     }
 
     public void CallApiListPart(int id, Action<bool> callback)
