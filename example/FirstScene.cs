@@ -144,14 +144,15 @@ public static class FirstScene
         c.cancelConfirmPhone = Host.Spawn<ConfirmPanel4th>("ConfirmPanel4th", c.transform, false);
     }
 
-    /// <summary>An OTP field whose OTPInput shows the typed digits on its own text.</summary>
+    /// <summary>An OTP field whose OTPInput shows the typed digits on its own text (a listener the
+    /// scene file holds, so copies of a prefab keep it).</summary>
     static TMP_InputField Otp(Transform parent)
     {
         return Host.Spawn("OTP", parent, true, g =>
         {
             OTPInput digits = g.GetComponent<OTPInput>();
             digits.input = Scenes.Text("Digits", g);
-            g.GetComponent<TMP_InputField>().onValueChanged.AddListener(digits.OnValueChanged);
+            Host.AddPersistentListener(g.GetComponent<TMP_InputField>().onValueChanged, digits.OnValueChanged);
         }, typeof(TMP_InputField), typeof(OTPInput)).GetComponent<TMP_InputField>();
     }
 

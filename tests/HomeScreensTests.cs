@@ -329,6 +329,10 @@ namespace Tests
             Assert.Equal(30, HomeManager.vipDay);
             Assert.True(Home.checkVipDay);
             Assert.Equal("30 ngày VIP", area.daysVipText.text);
+            code.OnClickClosePanelKickHoatThanhCong();
+            ConfirmInfomation ci = Find<ConfirmInfomation>();
+            ci.panel_3rd.inputOTP.text = "1234";
+            Assert.Equal("<mspace=140>1234</mspace>", ci.panel_3rd.inputOTP.GetComponent<OTPInput>().input.text);
         }
 
         [Fact]

@@ -11,12 +11,17 @@ namespace UnityEngine.Events
 
     public abstract class UnityEventBase
     {
+        /// <summary>Listeners that a scene file holds (set in the editor; the host's
+        /// Host.AddPersistentListener): Instantiate copies them, pointed at the clone.</summary>
+        internal readonly List<Delegate> persistent = new List<Delegate>();
+        internal abstract void Add(Delegate call);
     }
     [Serializable]
     public class UnityEvent : UnityEventBase
     {
         readonly List<UnityAction> listeners = new List<UnityAction>();
         public void AddListener(UnityAction call) { listeners.Add(call); }
+        internal override void Add(Delegate call) { AddListener((UnityAction)call); }
         public void RemoveAllListeners() { listeners.Clear(); }
         public void Invoke() { foreach (UnityAction a in listeners.ToArray()) a(); }
     }
@@ -25,6 +30,7 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
+        internal override void Add(Delegate call) { AddListener((UnityAction<T0>)call); }
         public void RemoveAllListeners() { listeners.Clear(); }
         public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in listeners.ToArray()) a(arg0); }
     }

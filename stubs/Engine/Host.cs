@@ -37,6 +37,14 @@ namespace StandIns
         public static void RegisterScene(string name, Action build) { scenes[name] = build; }
         public static void SetResource(string path, Object asset) { resources[path] = asset; }
 
+        /// <summary>A listener as a scene or prefab file holds it: unlike one added at run time,
+        /// Instantiate keeps it in the clone, calling the clone of its target.</summary>
+        public static void AddPersistentListener<T0>(UnityEngine.Events.UnityEvent<T0> e, UnityEngine.Events.UnityAction<T0> call)
+        {
+            e.persistent.Add(call);
+            e.AddListener(call);
+        }
+
         /// <summary>Creates a scene object with its components, lets the setup fill what
         /// placeholders can't, fills the reference fields still empty with placeholders, then
         /// activates it (Awake, OnEnable) when active is true.</summary>

@@ -84,7 +84,7 @@ namespace UnityEngine
             GameObject clone = CloneTree(srcGo, map);
             clone.name = srcGo.name + "(Clone)";
             foreach (var pair in map.ToList())
-                if (pair.Value is Component c) Remap(c, map);
+                if (pair.Value is Component c) { Remap(c, map); KeepPersistentListeners((Component)pair.Key, c, map); }
             if (parent != null) clone.transform.SetParent(parent, false);
             if (position.HasValue) clone.transform.position = position.Value;
             if (rotation.HasValue) clone.transform.rotation = rotation.Value;
@@ -131,6 +131,21 @@ namespace UnityEngine
                 foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     if (typeof(Events.UnityEventBase).IsAssignableFrom(f.FieldType) && f.GetValue(c) is object e)
                         f.SetValue(c, Activator.CreateInstance(e.GetType()));
+        }
+
+        /// <summary>Listeners that the scene file holds are serialized: the clone's events get
+        /// them back, each pointed at the clone of its target.</summary>
+        static void KeepPersistentListeners(Component src, Component clone, Dictionary<Object, Object> map)
+        {
+            for (Type type = src.GetType(); type != null && type != typeof(Component); type = type.BaseType)
+                foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (f.GetValue(src) is Events.UnityEventBase e && f.GetValue(clone) is Events.UnityEventBase ce)
+                        foreach (Delegate d in e.persistent)
+                        {
+                            Delegate call = d.Target is Object o && map.TryGetValue(o, out Object n) ? Delegate.CreateDelegate(d.GetType(), n, d.Method) : d;
+                            ce.persistent.Add(call);
+                            ce.Add(call);
+                        }
         }
 
         /// <summary>Instantiate copies only what Unity serializes: a field of the game's own
