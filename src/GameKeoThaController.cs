@@ -121,8 +121,16 @@ public class GameKeoThaController : MonoBehaviour
             data.localPosVungChon = Loaded[gameId.ToString()].localPosVungChon[i];
             data.spriteVungChon = Loaded[gameId.ToString()].spriteVungChon[i];
             data.voiceCauHoi = Loaded[gameId.ToString()].audioQuesGameKeoTha[i];
-            // The round's label is the text of its right answer.
-            data.content = APIRequest.instance.dicData[gameId.ToString()].data.answers[i].resource.Find(r => r.value).text;
+            // An empty content list means no question has a label and each gets an empty string;
+            // otherwise content must hold at least one entry per question.
+            if (Loaded[gameId.ToString()].content.Count > 0)
+            {
+                data.content = Loaded[gameId.ToString()].content[i];
+            }
+            else
+            {
+                data.content = "";
+            }
             // addPhanTu walks flat answer arrays shared by all questions; question i takes as many
             // consecutive entries as its answer resource count. Example: counts 2 and 3 give
             // entries 0-1 to question 0 and 2-4 to question 1.

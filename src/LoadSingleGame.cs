@@ -1764,9 +1764,8 @@ public class LoadSingleGame : MonoBehaviour
                     data.answers[i].resource[j].localPos[0].y, data.answers[i].resource[j].localPos[0].z);
                 item_GameKeoTha.localPosGameKeoTha.Add(vectorKeoTha);
                 item_GameKeoTha.valueGameKeoTha.Add(data.answers[i].resource[j].value);
-                // Texts are added only when not empty, so content can be shorter than the flat
-                // slot list.
-                if (!string.IsNullOrEmpty(data.answers[i].resource[j].text))
+                // Only a right answer's text is added: it labels its question's round.
+                if (data.answers[i].resource[j].value && !string.IsNullOrEmpty(data.answers[i].resource[j].text))
                 {
                     item_GameKeoTha.content.Add(data.answers[i].resource[j].text);
                 }

@@ -1010,9 +1010,8 @@ public class PrepareSource : MonoBehaviour
                     data.answers[i].resource[j].localPos[0].y, data.answers[i].resource[j].localPos[0].z);
                 gameKeoTha.localPosGameKeoTha.Add(C);
                 gameKeoTha.valueGameKeoTha.Add(data.answers[i].resource[j].value);
-                // Text is added only when it is present, so content may have fewer entries than
-                // the sprite array and is not index-aligned with it.
-                if (!string.IsNullOrEmpty(data.answers[i].resource[j].text))
+                // Only a right answer's text is added: it labels its question's round.
+                if (data.answers[i].resource[j].value && !string.IsNullOrEmpty(data.answers[i].resource[j].text))
                 {
                     gameKeoTha.content.Add(data.answers[i].resource[j].text);
                 }
