@@ -27,7 +27,8 @@ public static class GamePlayScene
     }
 
     /// <summary>Home's gameplay panel (the prefab HomeManager instantiates): tagged
-    /// "PanelGamePlay", its games, loading screen and pause button inside it.</summary>
+    /// "PanelGamePlay", its games, loading screen and pause button (which opens the pause menu)
+    /// inside it.</summary>
     public static void GamePlayPanel(GameObject panel)
     {
         panel.tag = "PanelGamePlay";
@@ -35,6 +36,7 @@ public static class GamePlayScene
         source.Canvas = Child("Games", panel.transform);
         source.Loadding = Child("Loading", panel.transform).gameObject;
         source.buttonPause = Child("ButtonPause", panel.transform).gameObject;
+        Host.AddPersistentListener(source.buttonPause.AddComponent<Button>().onClick, source.OnClickPause);
         source.GameType = GameTypes();
         LoadingPieces(panel.GetComponent<PanelLoading>(), source.Loadding.transform);
     }

@@ -498,7 +498,7 @@ namespace Tests
             PanelQuit Pause()
             {
                 Wait(() => PrepareSource.instance != null && PrepareSource.instance.listGame.Count > 0 && !PrepareSource.instance.Loadding.activeSelf);
-                PrepareSource.instance.OnClickPause();
+                PrepareSource.instance.buttonPause.GetComponent<Button>().onClick.Invoke();
                 Loop.Frame();
                 Assert.Equal(0f, Time.timeScale);
                 PanelQuit quit = Find<PanelQuit>();

@@ -44,6 +44,11 @@ namespace StandIns
             e.persistent.Add(call);
             e.AddListener(call);
         }
+        public static void AddPersistentListener(UnityEngine.Events.UnityEvent e, UnityEngine.Events.UnityAction call)
+        {
+            e.persistent.Add(call);
+            e.AddListener(call);
+        }
 
         /// <summary>Creates a scene object with its components, lets the setup fill what
         /// placeholders can't, fills the reference fields still empty with placeholders, then
