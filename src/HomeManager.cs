@@ -98,6 +98,8 @@ public class HomeManager : MonoBehaviour
     public bool isClickPart;
     public bool isClickPartReport;
     public bool isStartPartNew;
+    public bool isStartParUnlockNew;
+    public List<int> lessonFinishedInSession = new List<int>();
 
     private void Awake()
     {
@@ -207,7 +209,8 @@ public class HomeManager : MonoBehaviour
     /// Fills what earlier sessions left on the server's profile for the level: each finished
     /// lesson without a total has its part list asked for, so that its parts' points become part
     /// totals and their mean the lesson's total (its stars; it opens past the weekly limit).
-    /// pointAvg is the sum of the finished lessons' totals: its readers divide it by their number.
+    /// pointAvg is the sum of the totals of these lessons and of those the lesson report counted
+    /// in this session: its readers divide it by their number.
     /// </summary>
     public IEnumerator FillTotalsFromProfile()
     {
@@ -218,7 +221,7 @@ public class HomeManager : MonoBehaviour
         {
             Home_Lesson lesson = item.GetComponent<Home_Lesson>();
             string keyLesson = lesson.idLevel.ToString() + lesson.idUnit.ToString() + lesson.idLesson.ToString();
-            if (!info.lessonFinished.Contains(lesson.idLesson)) continue;
+            if (!info.lessonFinished.Contains(lesson.idLesson) && !lessonFinishedInSession.Contains(lesson.idLesson)) continue;
             if (!dicTotalLesson.ContainsKey(keyLesson))
             {
                 // The part list the user opened stays APIRequest's.
@@ -362,8 +365,6 @@ public class HomeManager : MonoBehaviour
             idLevel.ToString(), idUnit.ToString(), idLesson.ToString(), idPart.ToString(), Mathf.RoundToInt(point).ToString(),
             JsonConvert.SerializeObject(steps), PlayerPrefs.GetInt(DataInfo.KEY_USER_ID, -1).ToString(),
             (isDone, message) => Debug.Log("UpPoint " + isDone + " " + message)));
-        // The results screen reads the server's profile: it is asked for again with this part.
-        yield return StartCoroutine(APIRequest.instance.ApiProfileUser(PlayerPrefs.GetInt(DataInfo.KEY_PROFILE_ID, -1).ToString(), PlayerPrefs.GetString(DataInfo.KEY_TOKEN, ""), isDone => { }));
 
         string keyLesson = idLevel.ToString() + idUnit.ToString() + idLesson.ToString();
         dicTotalPart[keyLesson + idPart.ToString()] = point.ToString();

@@ -225,6 +225,8 @@ public class Home_Part : MonoBehaviour
     }
     void LoadBaiHoc()
     {
+        // A new last part finishes the lesson and unlocks the next one: the lesson report counts it.
+        HomeManager.instance.isStartParUnlockNew = !ImgComplete.activeSelf && transform.GetSiblingIndex() == APIRequest.instance.dataPart.data.Count - 1;
 
         if (HomeManager.vipDay > 0)
         {

@@ -90,12 +90,14 @@ public class PanelLessonReport : MonoBehaviour
 
             // Totals only grow when this flag is set, and it is cleared once they have, so reopening
             // the same report does not count its words, sentences and lesson twice.
-            if (HomeManager.instance.isStartPartNew)
+            if (HomeManager.instance.isStartParUnlockNew)
             {
-                HomeManager.instance.isStartPartNew = false;
+                HomeManager.instance.isStartParUnlockNew = false;
                 HomeManager.instance.totalWordLearned += APIRequest.instance.lessonReport.data.totalWord;
                 HomeManager.instance.totalSentenceLearned += APIRequest.instance.lessonReport.data.totalSentence;
                 HomeManager.instance.lessonFinished += 1;
+                HomeManager.instance.lessonFinishedInSession.Add(HomeManager.idLesson);
+                HomeManager.instance.StartCoroutine(HomeManager.instance.FillTotalsFromProfile());
             }
             
             // Shows the running total, not just this lesson, against the vocabulary count of the

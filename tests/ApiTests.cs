@@ -49,13 +49,13 @@ namespace Tests
             Assert.True(api.userInfo.info.days_vip > 0);
 
             // Points sent with uppoint come back in profile/info.
-            var up = Call(cb => api.ApiUpPoint(demo.profile.ToString(), demo.token, "1", "11", "101", "1001", "80",
+            var up = Call(cb => api.ApiUpPoint(demo.profile.ToString(), demo.token, "24", "11", "101", "1001", "80",
                 "{\"601\":{\"point\":80,\"result\":{\"1\":{\"content\":\"cat\",\"point\":80}}}}", demo.user.ToString(), cb));
             Assert.True(up.ok);
             bool? profile = null;
             api.StartCoroutine(api.ApiProfileUser(demo.profile.ToString(), demo.token, ok => profile = ok));
             Wait(() => profile != null);
-            Assert.Equal(80f, api.profileUser.data.levelInfos["1"].partPoints["1001"]);
+            Assert.Equal(80f, api.profileUser.data.levelInfos["24"].partPoints["1001"]);
         }
 
         [Fact]

@@ -73,6 +73,26 @@ namespace Tests
             return Find<PanelAccountDetail>();
         }
 
+        /// <summary>Opens the learning results from the parent area.</summary>
+        static PanelKetQuaHocTap Results()
+        {
+            ParentArea().OnClickKetQuaHocTap();
+            Loop.Frame();
+            return PanelKetQuaHocTap.instance;
+        }
+
+        /// <summary>Opens the report of the open lesson's part and closes it: its words learned.</summary>
+        static string Learned(int part)
+        {
+            Home.ContentPart.GetComponentsInChildren<PartReport>()[part].OnclickPartReport();
+            Wait(() => Find<PanelLessonReport>() != null);
+            Loop.Frame();
+            string text = Find<PanelLessonReport>().textDaHoc.text;
+            Find<PanelLessonReport>().OnBackLessonReport();
+            Loop.Frame();
+            return text;
+        }
+
         /// <summary>The lessons at these positions of level 1 now hold one part each, a video
         /// (which plays to its end by itself).</summary>
         void OneVideoPart(params int[] lessons)
@@ -156,9 +176,7 @@ namespace Tests
             Play("1002", 70, ("612", "I am Bin", 70));
             LoadHome(withLevels: true);
 
-            ParentArea().OnClickKetQuaHocTap();
-            Loop.Frame();
-            PanelKetQuaHocTap results = PanelKetQuaHocTap.instance;
+            PanelKetQuaHocTap results = Results();
             Assert.Equal(new[] { "1", "8", "2" }, new[] { results.textDiemTuanBaiHoc, results.textDiemTuanTuVung, results.textDiemTuanMauCau }.Select(t => t.text));
             Assert.Equal("<b>1</b> Bài học", results.textDiemTongBaiHoc.text);
             Assert.Equal("<b>8</b> Từ vựng", results.textDiemTongTuVung.text);
@@ -178,18 +196,18 @@ namespace Tests
         [Fact]
         public void LearningResultsRightAfterAPartCarryItsPointsAndAverage()
         {
-            // Part 1002 was played in an earlier session (70); part 1001, a video (100), ends the
+            // Part 1001 was played in an earlier session (70); part 1002, a video (100), ends the
             // lesson in this one.
-            server.Course["levels"][0]["units"][0]["lessons"][0]["parts"][0]["games"] = new JArray(516);
+            server.Course["levels"][0]["units"][0]["lessons"][0]["parts"][1]["games"] = new JArray(516);
             SignUpAndLoadHome();
-            Play("1002", 70, ("612", "I am Bin", 70));
+            Play("1001", 70, ("601", "cat", 70));
             LoadHome(withLevels: true);
-            PlayPartOfLesson1(0);
+            PlayPartOfLesson1(1);
+            Assert.Equal("Đã học: 8/120", Learned(1));
 
-            ParentArea().OnClickKetQuaHocTap();
-            Loop.Frame();
-            PanelKetQuaHocTap results = PanelKetQuaHocTap.instance;
-            Assert.Equal("1", results.textDiemTuanBaiHoc.text);
+            PanelKetQuaHocTap results = Results();
+            // The week's figures are the server's, as read when Home started.
+            Assert.Equal("0", results.textDiemTuanBaiHoc.text);
             Assert.Equal("<b>1</b> Bài học", results.textDiemTongBaiHoc.text);
             // The lesson's total is the mean of its parts' points.
             Assert.Equal("85", results.textDiemTrungBinh.text);
@@ -199,21 +217,21 @@ namespace Tests
         }
 
         [Fact]
-        public void ReopeningTheLessonReportKeepsItsCount()
+        public void TheLessonReportCountsTheLessonOnceWhenItsLastNewPartEnds()
         {
+            server.Course["levels"][0]["units"][0]["lessons"][0]["parts"][1]["games"] = new JArray(516);
             SignUpOnLevel1("device-screens", new[] { 516 });
+            // Lesson 101 holds 8 words: a new part that leaves the lesson unfinished counts none,
+            // its last part counts them once however often its report is opened.
             PlayPartOfLesson1(0);
-            PartReport part = Home.ContentPart.GetComponentsInChildren<PartReport>()[0];
-            for (int i = 0; i < 2; i++)
-            {
-                part.OnclickPartReport();
-                Wait(() => Find<PanelLessonReport>() != null);
-                Loop.Frame();
-                // The part started new counts the lesson's 8 words, once.
-                Assert.Equal("Đã học: 8/120", Find<PanelLessonReport>().textDaHoc.text);
-                Find<PanelLessonReport>().OnBackLessonReport();
-                Loop.Frame();
-            }
+            Assert.Equal("Đã học: 0/120", Learned(0));
+            PlayPartOfLesson1(1);
+            Assert.Equal("Đã học: 8/120", Learned(1));
+            Assert.Equal("Đã học: 8/120", Learned(1));
+            PanelKetQuaHocTap results = Results();
+            Assert.Equal("<b>1</b> Bài học", results.textDiemTongBaiHoc.text);
+            Assert.Equal("<b>2</b> Mẫu câu", results.textDiemTongMauCau.text);
+            Assert.Equal("100", results.textDiemTrungBinh.text);
         }
 
         [Fact]

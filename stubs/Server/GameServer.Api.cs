@@ -695,9 +695,11 @@ namespace StandIns
             List<Points> latest = LatestPoints(p.id);
             var finished = FinishedLessons(latest);
             var levelInfos = new JObject();
-            foreach (var group in latest.GroupBy(x => x.levelId))
+            // Every level of the course has its entry, with zeros where nothing was played.
+            foreach (int levelId in Levels.Select(l => (int)l["id"]))
             {
-                JObject info = Statistics(finished.Where(f => f.levelId == group.Key));
+                var group = latest.Where(x => x.levelId == levelId).ToList();
+                JObject info = Statistics(finished.Where(f => f.levelId == levelId));
                 info["partPoints"] = new JObject(group.Select(x => new JProperty(x.partId.ToString(), x.point)));
                 var steps = group.SelectMany(StepPoints).ToList();
                 foreach (string skill in new[] { "listen", "speak", "read", "write" })
@@ -705,7 +707,7 @@ namespace StandIns
                     var mine = steps.Where(s => SkillOf(s.exercise) == skill).ToList();
                     info[skill] = mine.Count == 0 ? 0f : (float)Math.Round(mine.Average(s => s.point), 2);
                 }
-                levelInfos[group.Key.ToString()] = info;
+                levelInfos[levelId.ToString()] = info;
             }
             JObject reply = Ok("");
             reply["data"] = new JObject
