@@ -255,16 +255,15 @@ public class ConfirmInfomation : MonoBehaviour
                 {
                     if (res)
                     {
-                        // The second request starts inside this callback, so HideCycle on the next
-                        // line hides the spinner while the update is still in flight.
+                        // The spinner stays up while the update runs; AcceptPhoneSuccess hides it.
                         ActiveCodeUpdateInfo();
                     }
                     else
                     {
                         panel_3rd.errorOTP.text = res2;
                         panel_3rd.errorOTP.gameObject.SetActive(true);
+                        WaitingCycle.HideCycle();
                     }
-                    WaitingCycle.HideCycle();
                 }));
             }
             else

@@ -20,8 +20,8 @@ public class ConfirmPanel3rd : MonoBehaviour
 
     public void SetTime(float _time)
     {
-        // Seconds are not zero-padded: 5 shows as "00:5s", and 60 would show as "00:0s".
-        string result = "00:" + _time % 60 + "s";
+        // Seconds are zero-padded to two digits: 5 shows as "00:05s".
+        string result = "00:" + (_time % 60).ToString("00") + "s";
         timer.text = result;
     }
 

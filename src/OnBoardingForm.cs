@@ -94,15 +94,15 @@ public class OnBoardingForm : MonoBehaviour
             _mSpeechDetectionPlugin = ProxySpeechDetectionPlugin.GetInstance();
         }
 
-        _mSpeechDetectionPlugin.ManagementLaunchProxy();
-
-        System.Diagnostics.Process.Start("CHROME.EXE", "http://localhost:5000");
-
         if (_mSpeechDetectionPlugin == null)
         {
             Debug.LogError("WebGL Speech khong duoc set");
             yield break;
         }
+
+        _mSpeechDetectionPlugin.ManagementLaunchProxy();
+
+        System.Diagnostics.Process.Start("CHROME.EXE", "http://localhost:5000");
 
         // Waits a frame at a time until the plugin is ready; this never times out.
         while (!_mSpeechDetectionPlugin.IsAvailable())

@@ -163,7 +163,7 @@ public class PCRegisterLogin : MonoBehaviour
         {
             if (!string.IsNullOrEmpty(res1))
             {
-
+                PopupManager.PopUpDialog("Thông báo", res1, "Đóng", "", "", PopupManager.DialogType.OkDialog);
             }
         }
     }

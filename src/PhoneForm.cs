@@ -24,8 +24,8 @@ public class PhoneForm : MonoBehaviour
 
     public void SetTime(float _time)
     {
-        // Unpadded seconds: 7 shows as "00:7s".
-        string result = "00:" + _time % 60 + "s";
+        // Padded seconds: 7 shows as "00:07s".
+        string result = "00:" + (_time % 60).ToString("00") + "s";
         timer.text = result;
     }
 

@@ -34,8 +34,8 @@ public class PhoneNumbersController : MonoBehaviour
 
     public void SetTime(float _time)
     {
-        // Seconds are not zero-padded, so 9 shows as "00:9s".
-        string result = "00:" + _time % 60 + "s";
+        // Seconds are zero-padded, so 9 shows as "00:09s".
+        string result = "00:" + (_time % 60).ToString("00") + "s";
         timer.text = result;
     }
 

@@ -89,6 +89,7 @@ public class RegisterLoginController : MonoBehaviour
         if (existUserId >= 0 && !string.IsNullOrEmpty(existToken))
         {
             ActiveWhenChooseLevel();
+            WaitingCycle.HideCycle();
         }
         else
         {
@@ -97,12 +98,12 @@ public class RegisterLoginController : MonoBehaviour
             StartCoroutine(APIRequest.instance.ApiCreateNewUser(birthday, GetDeviceID(),
                        levelProfile, GetDeviceModel(), GetOperatingSystem(), StartConfirmPhone));
         }
-        // This runs right after the coroutine starts, not when the server replies.
-        WaitingCycle.HideCycle();
     }
 
     private void StartConfirmPhone(bool result)
     {
+        // The waiting cycle stays up until the server replies.
+        WaitingCycle.HideCycle();
         if (result)
             ActiveWhenChooseLevel();
     }
@@ -295,7 +296,17 @@ public class RegisterLoginController : MonoBehaviour
 
     private void AuthenticateDone(bool res, string res1, int res2)
     {
-        GoToHomeScene();
+        if (res)
+        {
+            GoToHomeScene();
+        }
+        else
+        {
+            PhoneForm phone = form.profile.phone;
+            phone.errorOTP.text = res1;
+            phone.errorOTP.gameObject.SetActive(true);
+            WaitingCycle.HideCycle();
+        }
     }
 
     private bool ValidateInputText(string text)
@@ -1002,7 +1013,7 @@ public class RegisterLoginController : MonoBehaviour
 
     public void MakePhoneCall()
     {
-        Application.OpenURL("tel: // +84900000000");
+        Application.OpenURL("tel:+84900000000");
     }
 }
 
