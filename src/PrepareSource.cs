@@ -1148,13 +1148,22 @@ public class PrepareSource : MonoBehaviour
 
             yield return www;
 
-            // The folder is created before the file is written, since WriteAllBytes does not
-            // create missing folders.
-            Directory.CreateDirectory(Path.GetDirectoryName(gameKeoThaNew.pathVideo)!);
-            File.WriteAllBytes(gameKeoThaNew.pathVideo, www.bytes);
-            // The video is counted once its bytes are written, with no error check on the request.
-            fileLoaded++;
-            Debug.Log("PATH VIDEO GAME NEN GAME KEO THA: " + gameKeoThaNew.pathVideo);
+            // A failed request is only logged: nothing is written or counted, so the load ends
+            // with the retry dialog.
+            if (!string.IsNullOrEmpty(www.error))
+            {
+                Debug.Log(www.error);
+            }
+            else
+            {
+                // The folder is created before the file is written, since WriteAllBytes does not
+                // create missing folders.
+                Directory.CreateDirectory(Path.GetDirectoryName(gameKeoThaNew.pathVideo)!);
+                File.WriteAllBytes(gameKeoThaNew.pathVideo, www.bytes);
+                // The video is counted once its bytes are written.
+                fileLoaded++;
+                Debug.Log("PATH VIDEO GAME NEN GAME KEO THA: " + gameKeoThaNew.pathVideo);
+            }
         }
         else
         {
@@ -2226,8 +2235,8 @@ public class PrepareSource : MonoBehaviour
         var data = APIRequest.instance.dicData[exerciseid].data;
         switch (mPlatformId)
         {
-            // Platform 6 counts answer voices for every resource, although the loader fetches only
-            // the first resource of each answer.
+            // Platform 6 counts the first resource of each answer, the only one its loader fetches,
+            // and no question image.
             case 6:
                 if (!string.IsNullOrEmpty(data.image))
                 {
@@ -2245,16 +2254,11 @@ public class PrepareSource : MonoBehaviour
                     {
                         totalFileLoad += 1;
                     }
-
-                    if (!string.IsNullOrEmpty(data.questions[j].image))
-                    {
-                        totalFileLoad += 1;
-                    }
                 }
 
                 for (int i = 0; i < data.answers.Count; i++)
                 {
-                    for (int j = 0; j < data.answers[i].resource.Count; j++)
+                    for (int j = 0; j < Math.Min(1, data.answers[i].resource.Count); j++)
                     {
                         if (!string.IsNullOrEmpty(data.answers[i].resource[j].file_path))
                         {
@@ -2421,8 +2425,8 @@ public class PrepareSource : MonoBehaviour
                 }
 
                 break;
-            // Platform 8 counts question voices and images, and answer images, but not answer
-            // voices.
+            // Platform 8 counts question voices and the first image of each answer, as its loader
+            // fetches them, but no question image or answer voice.
             case 8:
                 if (!string.IsNullOrEmpty(data.image))
                 {
@@ -2440,16 +2444,11 @@ public class PrepareSource : MonoBehaviour
                     {
                         totalFileLoad += 1;
                     }
-
-                    if (!string.IsNullOrEmpty(data.questions[j].image))
-                    {
-                        totalFileLoad += 1;
-                    }
                 }
 
                 for (int i = 0; i < data.answers.Count; i++)
                 {
-                    for (int j = 0; j < data.answers[i].resource.Count; j++)
+                    for (int j = 0; j < Math.Min(1, data.answers[i].resource.Count); j++)
                     {
                         if (!string.IsNullOrEmpty(data.answers[i].resource[j].file_path))
                         {

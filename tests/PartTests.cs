@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -198,6 +199,33 @@ namespace Tests
             Drag(game.form, (0, 0), (1, 1), (2, 2));
             Wait(() => loader == null);
             Assert.Equal(100f, api.upPoint.steps["604"].point);
+        }
+
+        [Fact]
+        public void PartOfWritingAndSpeakingGamesCountsOnlyWhatTheyRead()
+        {
+            // A second resource to each answer: both games read only the first, and no question
+            // image (PlayPart gives each one).
+            foreach (string id in new[] { "606", "608" })
+            {
+                foreach (JToken a in server.Course["exercises"][id]["data"]["answers"]) ((JArray)a["resource"]).Add(a["resource"][0].DeepClone());
+            }
+            PlayPart(606, 608);
+        }
+
+        [Fact]
+        public void PartWhoseBackgroundVideoFailsEndsWithTheRetryDialog()
+        {
+            JToken data = server.Course["exercises"]["610"]["data"];
+            data["image"] = "";
+            data["video"] = "/media/missing.mp4";
+            SignUpOnLevel1("device-part", new[] { 610 });
+            OpenLesson1()[0].OnclickPart();
+            // Nothing is written or counted for the failed video, so the load stops at 99%.
+            Wait(() => PopupManager.Instance.noLabel.text == "Thử lại", 300);
+            Assert.True(PopupManager.Instance.yesNoDialogObject.activeSelf);
+            Assert.Equal(PrepareSource.instance.totalFileLoad - 1, PrepareSource.instance.fileLoaded);
+            Assert.False(File.Exists(Application.persistentDataPath + "/VideoGame/610.mp4"));
         }
     }
 }

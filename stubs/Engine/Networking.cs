@@ -570,6 +570,17 @@ namespace UnityEngine
         }
 
         public bool isDone { get { return request.isDone; } }
+        /// <summary>Null while running and after a success; else the network error, or the HTTP
+        /// status and its reason.</summary>
+        public string error
+        {
+            get
+            {
+                if (!isDone) return null;
+                if (request.isNetworkError) return request.error;
+                return request.isHttpError ? request.responseCode + " " + request.reason : null;
+            }
+        }
         public override bool keepWaiting { get { return !isDone; } }
 
         public byte[] bytes
