@@ -11,8 +11,8 @@ public static class NAudioPlayer
     public static AudioClip FromMp3Data(byte[] data)
     {
         MemoryStream mp3Stream = new MemoryStream(data);
-        Mp3FileReader mp3Audio = new Mp3FileReader(mp3Stream);
-        WaveStream waveStream = WaveFormatConversionStream.CreatePcmStream(mp3Audio);
+        using Mp3FileReader mp3Audio = new Mp3FileReader(mp3Stream);
+        using WaveStream waveStream = WaveFormatConversionStream.CreatePcmStream(mp3Audio);
         // Wrapping the PCM data in a WAV container lets WAV read the sample count and frequency.
         WAV wav = new WAV(AudioMemStream(waveStream).ToArray());
         Debug.Log(wav);
@@ -29,10 +29,10 @@ public static class NAudioPlayer
         {
             byte[] bytes = new byte[waveStream.Length];
             waveStream.Position = 0;
-            // Reads the whole PCM stream in one call. Convert.ToInt32 throws OverflowException
-            // above int.MaxValue bytes.
-            waveStream.Read(bytes, 0, Convert.ToInt32(waveStream.Length));
-            waveFileWriter.Write(bytes, 0, bytes.Length);
+            // Reads the whole PCM stream in one call; Length is an estimate, so only the bytes
+            // read are written. Convert.ToInt32 throws OverflowException above int.MaxValue bytes.
+            int read = waveStream.Read(bytes, 0, Convert.ToInt32(waveStream.Length));
+            waveFileWriter.Write(bytes, 0, read);
             waveFileWriter.Flush();
         }
         return outputStream;
