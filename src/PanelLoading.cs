@@ -68,6 +68,12 @@ public class PanelLoading : MonoBehaviour, IPointerDownHandler
 
     public void OnPointerDown(PointerEventData eventData)
     {
+        // OnDisable destroyed the root, and Start does not run again once the panel is enabled.
+        if (_HeartParent == null)
+        {
+            _HeartParent = new GameObject("HeartParent");
+        }
+
         GameObject _heart = Instantiate(HeartFrefab, _HeartParent.transform);
         // A z of 10 puts the heart 10 units in front of the main camera; with a z of 0 a
         // perspective camera would return its own position.
