@@ -80,7 +80,7 @@ public class APIRequest : MonoBehaviour
             // a download depends on it being recorded elsewhere. dicData must already hold this
             // id, otherwise the indexer throws KeyNotFoundException.
             if (dicData[exerciseid].data.video != PlayerPrefs.GetString("pathVideo" + exerciseid,"")) {
-                UnityWebRequest www = UnityWebRequest.Get(LocalPathUtils.domain + dicData[exerciseid].data.video);
+                using UnityWebRequest www = UnityWebRequest.Get(LocalPathUtils.domain + dicData[exerciseid].data.video);
                 // The folder is created before the handler opens the file. CreateDirectory does
                 // nothing if the folder already exists.
                 System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(localPath));

@@ -738,16 +738,23 @@ public class PrepareSource : MonoBehaviour
             using (UnityWebRequest www = UnityWebRequestTexture.GetTexture(LocalPathUtils.domain + data.image))
             {
                 yield return www.SendWebRequest();
-                var texture = new Texture2D(1, 1);
-                // The placeholder 1x1 texture is replaced at once by the downloaded texture. This
-                // branch checks no error and counts the file no matter what.
-                texture = DownloadHandlerTexture.GetContent(www);
-                newGame2.BG = texture;
 
-                long timeFinish = Utils.instance.UnixTimeNow() - timeStart;
-                Debug.Log("Loaddone Image: " + LocalPathUtils.domain + data.image + "Time: " + timeFinish);
-                texture = null;
-                fileLoaded++;
+                if (www.isNetworkError || www.isHttpError)
+                {
+                    Debug.Log(www.error);
+                }
+                else
+                {
+                    var texture = new Texture2D(1, 1);
+                    // The placeholder 1x1 texture is replaced at once by the downloaded texture.
+                    texture = DownloadHandlerTexture.GetContent(www);
+                    newGame2.BG = texture;
+
+                    long timeFinish = Utils.instance.UnixTimeNow() - timeStart;
+                    Debug.Log("Loaddone Image: " + LocalPathUtils.domain + data.image + "Time: " + timeFinish);
+                    texture = null;
+                    fileLoaded++;
+                }
             }
         }
 
@@ -1143,7 +1150,7 @@ public class PrepareSource : MonoBehaviour
         {
             gameKeoThaNew.pathVideo = $"{Application.persistentDataPath}/{"VideoGame"}/{exerciseid.ToString()}.{"mp4"}";
 
-            WWW www =
+            using WWW www =
                 new WWW(LocalPathUtils.domain + data.video);
 
             yield return www;
@@ -1173,14 +1180,22 @@ public class PrepareSource : MonoBehaviour
                 new WWW(LocalPathUtils.domain + data.image))
             {
                 yield return www;
-                var texture = new Texture2D(1, 1);
-                www.LoadImageIntoTexture(texture);
-                gameKeoThaNew.BG = texture;
 
-                long timeFinish = Utils.instance.UnixTimeNow() - timeStart;
-                Debug.Log("Loaddone Image: " + LocalPathUtils.domain + data.image + "Time: " + timeFinish);
-                texture = null;
-                fileLoaded++;
+                if (!string.IsNullOrEmpty(www.error))
+                {
+                    Debug.Log(www.error);
+                }
+                else
+                {
+                    var texture = new Texture2D(1, 1);
+                    www.LoadImageIntoTexture(texture);
+                    gameKeoThaNew.BG = texture;
+
+                    long timeFinish = Utils.instance.UnixTimeNow() - timeStart;
+                    Debug.Log("Loaddone Image: " + LocalPathUtils.domain + data.image + "Time: " + timeFinish);
+                    texture = null;
+                    fileLoaded++;
+                }
             }
         }
 
@@ -2127,7 +2142,7 @@ public class PrepareSource : MonoBehaviour
     IEnumerator LoadAudioSpeech(string urlClip, string nameFile)
     {
         string FilePath = $"{Application.persistentDataPath}/{"AudioClip"}/{nameFile}.{"mp3"}";
-        UnityWebRequest audioClipRequest = UnityWebRequest.Get(urlClip);
+        using UnityWebRequest audioClipRequest = UnityWebRequest.Get(urlClip);
         Directory.CreateDirectory(Path.GetDirectoryName(FilePath)!);
         ToFileDownloadHandler toFile = new ToFileDownloadHandler(new byte[65536], FilePath, nameFile, false, true);
         audioClipRequest.downloadHandler = toFile;
@@ -2137,15 +2152,20 @@ public class PrepareSource : MonoBehaviour
 
     /// <summary>
     /// Polls each frame until the request finishes, then decodes the bytes as MP3 with NAudio.
-    /// Nothing is checked for errors, and fileLoaded is raised even when the download fails.
+    /// A failed download is only logged, and not counted.
     /// </summary>
     IEnumerator LoadAudioClip(AudioClip[] listClip, string urlClip, int index)
     {
         long timeStart = Utils.instance.UnixTimeNow();
-        var www1 = new WWW(urlClip);
+        using var www1 = new WWW(urlClip);
         while (!www1.isDone)
         {
             yield return 0;
+        }
+        if (!string.IsNullOrEmpty(www1.error))
+        {
+            Debug.Log(www1.error);
+            yield break;
         }
         AudioClip myAudioClip = NAudioPlayer.FromMp3Data(www1.bytes);
         listClip[index] = myAudioClip;
@@ -2209,16 +2229,22 @@ public class PrepareSource : MonoBehaviour
     }
 
     /// <summary>
-    /// Downloads and decodes an MP3 and names the clip by id. The callback always receives true. It
-    /// is the callbacks that raise fileLoaded, not this method.
+    /// Downloads and decodes an MP3 and names the clip by id. The callback always receives true; a
+    /// failed download is only logged, with no callback. It is the callbacks that raise
+    /// fileLoaded, not this method.
     /// </summary>
     IEnumerator DownloadAudioClipFromURL(string url, string id, Action<AudioClip, bool> audio)
     {
         long timeStart = Utils.instance.UnixTimeNow();
-        var www1 = new WWW(url);
+        using var www1 = new WWW(url);
         while (!www1.isDone)
         {
             yield return 0;
+        }
+        if (!string.IsNullOrEmpty(www1.error))
+        {
+            Debug.Log(www1.error);
+            yield break;
         }
         AudioClip myAudioClip = NAudioPlayer.FromMp3Data(www1.bytes);
         myAudioClip.name = id;
@@ -2748,7 +2774,7 @@ public class PrepareSource : MonoBehaviour
 
                 var VideoPath1 =
                     $"{Application.persistentDataPath}/{"VideoGame1"}/{exerciseid.ToString()}.{"mp4"}";
-                UnityWebRequest www = UnityWebRequest.Get(LocalPathUtils.domain + data.video);
+                using UnityWebRequest www = UnityWebRequest.Get(LocalPathUtils.domain + data.video);
                 Directory.CreateDirectory(Path.GetDirectoryName(VideoPath1)!);
                 // ToFileDownloadHandler writes the video to disk in 64 KB chunks. This method
                 // never adds to fileLoaded after a download, so counting the finished download
@@ -2794,7 +2820,7 @@ public class PrepareSource : MonoBehaviour
                 {
                     var VideoPath =
                         $"{Application.persistentDataPath}/{"VideoGame"}/{exerciseid.ToString()}.{"mp4"}";
-                    UnityWebRequest www = UnityWebRequest.Get(LocalPathUtils.domain + data.video);
+                    using UnityWebRequest www = UnityWebRequest.Get(LocalPathUtils.domain + data.video);
                     Directory.CreateDirectory(Path.GetDirectoryName(VideoPath)!);
                     var toFile = new ToFileDownloadHandler(new byte[65536], VideoPath, exerciseid, false, isVideoInGame);
                     www.downloadHandler = toFile;
@@ -2814,7 +2840,7 @@ public class PrepareSource : MonoBehaviour
             {
                 var VideoPath =
                     $"{Application.persistentDataPath}/{"VideoGame"}/{exerciseid.ToString()}.{"mp4"}";
-                UnityWebRequest www = UnityWebRequest.Get(LocalPathUtils.domain + data.video);
+                using UnityWebRequest www = UnityWebRequest.Get(LocalPathUtils.domain + data.video);
                 Directory.CreateDirectory(Path.GetDirectoryName(VideoPath)!);
                 var toFile = new ToFileDownloadHandler(new byte[65536], VideoPath, exerciseid, false, isVideoInGame);
                 www.downloadHandler = toFile;
