@@ -204,8 +204,8 @@ namespace Tests
         [Fact]
         public void PartOfWritingAndSpeakingGamesCountsOnlyWhatTheyRead()
         {
-            // A second resource to each answer: both games read only the first, and no question
-            // image (PlayPart gives each one).
+            // Each answer gets a second resource, which neither game reads, as neither reads the
+            // image PlayPart gives each question.
             foreach (string id in new[] { "606", "608" })
             {
                 foreach (JToken a in server.Course["exercises"][id]["data"]["answers"]) ((JArray)a["resource"]).Add(a["resource"][0].DeepClone());
