@@ -429,6 +429,10 @@ public class GameKeoThaController : MonoBehaviour
         }
         else
         {
+            if (!APIRequest.instance.upPoint.steps[gameId.ToString()].result.ContainsKey(cauHoiHienTai.ToString()))
+            {
+                APIRequest.instance.upPoint.steps[gameId.ToString()].result.Add(cauHoiHienTai.ToString(), APIRequest.instance.CreateInfoPerRound(listDataGameKeoTha[cauHoiHienTai].content, 0));
+            }
 
             // The average is integer division of the summed round scores. Example: 100 + 50 + 0
             // over 3 rounds gives 50.
@@ -569,6 +573,8 @@ public class GameKeoThaController : MonoBehaviour
 
 
     public Coroutine cortinTrue;
+    // Characters of the round still playing their "true" steps; the last to finish ends the round.
+    int nhanVatDangDien;
     //phat animation 1 lan
     public void playAniTrue()
     {
@@ -603,19 +609,21 @@ public class GameKeoThaController : MonoBehaviour
             }
         }
         int indexCharacter = 0;
+        nhanVatDangDien = 0;
         foreach (DataCharacter data in listDataCharacterGameKeoTha)
         {
             if (data.id == cauHoiHienTai + 1)
             {
+                if (data.listAnimation.Exists(a => a.status == "true")) nhanVatDangDien++;
                 cortinTrue = StartCoroutine(_playAniTrue(data, indexCharacter));
                 indexCharacter++;
             }
 
 
         }
-        // With no characters for this round, nothing else advances play, so delayTrue plays the
-        // sounds and then moves to the next round.
-        if (indexCharacter == 0)
+        // With no character playing a "true" step this round, nothing else advances play, so
+        // delayTrue plays the sounds and then moves to the next round.
+        if (nhanVatDangDien == 0)
         {
             if (cortinTrueSound != null)
             {
@@ -714,20 +722,22 @@ public class GameKeoThaController : MonoBehaviour
                         }
                     }
                 }
-                // Play advances after every "true" step, so a character with several "true"
-                // entries, or several characters in one round, each call PlayGame and can skip
-                // rounds.
-                if (cauHoiHienTai < listDataGameKeoTha.Count - 1)
-                {
-                    cauHoiHienTai++;
-                    PlayGame(cauHoiHienTai);
-                }
-                else
-                {
-                    Debug.Log("Diem trung binh game 3:  " + diem / tongCauHoi);
-                    APIRequest.instance.upPoint.steps[gameId.ToString()].point = diem / tongCauHoi;
-                    GameOver();
-                }
+            }
+        }
+        // Play advances once a round: after this character's last "true" step, when it is the
+        // last character of the round still playing.
+        if (item.listAnimation.Exists(a => a.status == "true") && --nhanVatDangDien == 0)
+        {
+            if (cauHoiHienTai < listDataGameKeoTha.Count - 1)
+            {
+                cauHoiHienTai++;
+                PlayGame(cauHoiHienTai);
+            }
+            else
+            {
+                Debug.Log("Diem trung binh game 3:  " + diem / tongCauHoi);
+                APIRequest.instance.upPoint.steps[gameId.ToString()].point = diem / tongCauHoi;
+                GameOver();
             }
         }
     }

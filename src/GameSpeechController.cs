@@ -81,6 +81,7 @@ public class GameSpeechController : MonoBehaviour {
     private static Dictionary<string, GameSpeechLoai2> LoadedLoai2 { get { return FromHome ? PrepareSource.instance.listGameSpeechLoai2 : LoadSingleGame.instance.listGameSpeechLoai2; } }
 
     private UnityWebGLSpeechDetection.ISpeechDetectionPlugin _mSpeechDetectionPlugin;
+    private RenderTexture rt;
 
     [DllImport("user32.dll", EntryPoint = "ShowWindow")]
     private static extern bool ShowWindow(System.IntPtr hWnd, int nCmdShow);
@@ -95,7 +96,7 @@ public class GameSpeechController : MonoBehaviour {
     {
         // Each instance gets its own render texture, so the background video does not draw into a
         // texture shared with other scenes.
-        var rt = new RenderTexture(1334, 750, 0, UnityEngine.Experimental.Rendering.GraphicsFormat.R8G8B8A8_UNorm);
+        rt = new RenderTexture(1334, 750, 0, UnityEngine.Experimental.Rendering.GraphicsFormat.R8G8B8A8_UNorm);
         rt.Create();
         Video.transform.GetChild(0).GetComponent<RawImage>().texture = rt;
         Video.transform.GetChild(0).GetComponent<VideoPlayer>().targetTexture = rt;
@@ -263,6 +264,7 @@ public class GameSpeechController : MonoBehaviour {
     {
         Destroy(_pointStarObj);
         SpeechRecognizer.StopIfRecording();
+        Destroy(rt);
     }
 
     private void effectStar(int star, bool gameOver, bool excielient)
@@ -391,10 +393,10 @@ public class GameSpeechController : MonoBehaviour {
     {
         finalresultttt = result;
         Debug.Log("PARTIAL REULTS" + result);
-        // This scores at once as soon as an interim transcript equals the expected text, ignoring
-        // case. isChamDiemLuon stops a second call while scoring runs, and aniParticleStar clears
-        // it again.
-        if (result.ToLower() == strCauHoi.ToLower() && !isChamDiemLuon)
+        // This scores at once as soon as an interim transcript equals the expected text (in type 2
+        // any accepted answer), ignoring case. isChamDiemLuon stops a second call while scoring
+        // runs, and aniParticleStar clears it again.
+        if ((ISpeakLoai1 ? result.ToLower() == strCauHoi.ToLower() : LisDA.Exists(d => d.ToLower() == result.ToLower())) && !isChamDiemLuon)
         {
             isChamDiemLuon = true;
             Debug.Log("CHAM DIEM LUON");
@@ -529,14 +531,16 @@ public class GameSpeechController : MonoBehaviour {
     IEnumerator LoadAudioClip(string urlFile)
     {
         Debug.Log(urlFile);
-        WWW www = new WWW(urlFile);
-
-        while (!www.isDone)
+        AudioClip progressAssetBundle;
+        using (WWW www = new WWW(urlFile))
         {
-            yield return 0;
+            while (!www.isDone)
+            {
+                yield return 0;
+            }
+            // The file is MP3 bytes, decoded through NAudio into an AudioClip.
+            progressAssetBundle = NAudioPlayer.FromMp3Data(www.bytes);
         }
-        // The file is MP3 bytes, decoded through NAudio into an AudioClip.
-        AudioClip progressAssetBundle = NAudioPlayer.FromMp3Data(www.bytes);
         SoundManager.instance.PlayClip(progressAssetBundle);
         // Recording starts only after the question audio has finished, so the prompt is not picked
         // up as speech.
@@ -551,6 +555,8 @@ public class GameSpeechController : MonoBehaviour {
     /// </summary>
     IEnumerator ChamDiemLuon()
     {
+        // Scoring has started: a further tap must not score the question again.
+        btnVoice.interactable = false;
         SpeechRecognizer.StopIfRecording();
         DOTween.Kill(Voice.transform.GetChild(2));
         DOTween.Kill(Voice.transform.GetChild(2).GetComponent<UnityEngine.UI.ProceduralImage.ProceduralImage>());
@@ -655,6 +661,7 @@ public class GameSpeechController : MonoBehaviour {
         // seconds, followed by a 1.5-second spinner before scoring.
         yield return new WaitForSeconds(_timeOut - 1);
         ConHayDocTo.SetActive(false);
+        btnVoice.interactable = false;
 
         DOTween.Kill(Voice.transform.GetChild(2));
         DOTween.Kill(Voice.transform.GetChild(2).GetComponent<UnityEngine.UI.ProceduralImage.ProceduralImage>());

@@ -73,5 +73,6 @@ public class ItemDragDropGameKeoTha : MonoBehaviour, IDragHandler, IEndDragHandl
             transform.GetComponent<CanvasGroup>().blocksRaycasts = true;
         }
         GameKeoThaController.instance.PlaceVungChon.transform.DOKill();
+        GameKeoThaController.instance.PlaceVungChon.localScale = new Vector3(1, 1, 1);
     }
 }

@@ -80,6 +80,28 @@ public class NumberController : MonoBehaviour
             AnhNenOrVideo.gameObject.GetComponent<VideoPlayer>().Play();
         }
 
+        // Character data is built before the letter switch, as loadGame spawns the first round's
+        // characters from it.
+        for (int i = 0; i < Loaded[gameId.ToString()].idCharacter.Count; i++)
+        {
+            DataCharacter dataCharacter = new DataCharacter();
+            dataCharacter.id = Loaded[gameId.ToString()].idCharacter[i];
+            dataCharacter.name = Loaded[gameId.ToString()].nameCharacter[i];
+            dataCharacter.localPos = Loaded[gameId.ToString()].localPosCharacter[i];
+            // nameStatus, nameAction, scale and targetPos must all have matching lengths per
+            // character, or the inner loop indexes out of range.
+            for (int j = 0; j < Loaded[gameId.ToString()].nameStatus[i].Count; j++)
+            {
+                animationCharacter animation = new animationCharacter();
+                animation.status = Loaded[gameId.ToString()].nameStatus[i][j];
+                animation.action = Loaded[gameId.ToString()].nameAction[i][j];
+                animation.scale = Loaded[gameId.ToString()].scale[i][j];
+                animation.targetPos = Loaded[gameId.ToString()].targetPos[i][j];
+                dataCharacter.listAnimation.Add(animation);
+            }
+            listDataCharacterGameVietChu.Add(dataCharacter);
+        }
+
         // Only the first answer string picks the letter; every round of this game reuses the same
         // letter prefab.
         chuPrefab = Loaded[gameId.ToString()].textAns[0];
@@ -297,30 +319,6 @@ public class NumberController : MonoBehaviour
                 indexChuPrefab = 51;
                 break;
         }
-
-
-        // Character data is built after loadGame has already spawned characters, so the first
-        // round's characters are looked up from a still-empty list.
-        for (int i = 0; i < Loaded[gameId.ToString()].idCharacter.Count; i++)
-        {
-            DataCharacter dataCharacter = new DataCharacter();
-            dataCharacter.id = Loaded[gameId.ToString()].idCharacter[i];
-            dataCharacter.name = Loaded[gameId.ToString()].nameCharacter[i];
-            dataCharacter.localPos = Loaded[gameId.ToString()].localPosCharacter[i];
-            // nameStatus, nameAction, scale and targetPos must all have matching lengths per
-            // character, or the inner loop indexes out of range.
-            for (int j = 0; j < Loaded[gameId.ToString()].nameStatus[i].Count; j++)
-            {
-                animationCharacter animation = new animationCharacter();
-                animation.status = Loaded[gameId.ToString()].nameStatus[i][j];
-                animation.action = Loaded[gameId.ToString()].nameAction[i][j];
-                animation.scale = Loaded[gameId.ToString()].scale[i][j];
-                animation.targetPos = Loaded[gameId.ToString()].targetPos[i][j];
-                dataCharacter.listAnimation.Add(animation);
-            }
-            listDataCharacterGameVietChu.Add(dataCharacter);
-        }
-
     }
 
     /// <summary>

@@ -2,6 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Newtonsoft.Json.Linq;
+using StandIns;
+using Spine.Unity;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -95,6 +98,45 @@ namespace Tests
             Assert.Equal(75, Steps["610"].point);
         }
 
+        /// <summary>Characters in a game's data (code "girl", PrepareSource's character 0, with
+        /// the given round id and steps as status:action:scale).</summary>
+        static JArray Characters(params (int round, string steps)[] characters)
+        {
+            return new JArray(characters.Select(c => new JObject
+            {
+                ["id"] = c.round, ["code"] = "girl", ["localPos"] = new JArray(new JObject { ["x"] = 0, ["y"] = 0, ["z"] = 0 }),
+                ["resource"] = new JArray(c.steps.Split(' ').Select(s => s.Split(':')).Select(s => new JObject
+                {
+                    ["status"] = s[0], ["action"] = s[1], ["scale"] = float.Parse(s[2]), ["alpha"] = 100, ["map_action"] = 0, ["targetPos"] = new JArray(),
+                })),
+            }));
+        }
+
+        [Fact]
+        public void CharactersPlayTheirStepsOnceARound()
+        {
+            server.Course["exercises"]["603"]["data"]["characters"] = Characters((1, "idle:stand:1 true:jump:1 true:clap:1"), (1, "true:jump:1"), (2, "idle:stand:1"));
+            server.Course["exercises"]["606"]["data"]["characters"] = Characters((1, "idle:stand:1 waiting:wave:2"));
+            SignUpOnLevel1("device-characters", new[] { 603, 606 });
+            Home.GamePlayPrefab.GetComponent<PrepareSource>().listCharacter = new List<GameObject> { Host.Prefab("Girl", null, typeof(SkeletonGraphic), typeof(CanvasGroup)) };
+            PrepareSource part = OpenPart();
+            // Drag and drop: round 1's two characters (three "true" steps) end it once; round 2's
+            // character has no "true" step, and the round still ends.
+            GameKeoThaController game = part.listGame[0].GetComponent<GameKeoThaController>();
+            Wait(() => game.CheckKeoItem);
+            Drag(game.transformAns.GetChild(0), game.PlaceVungChon);
+            Wait(() => game.cauHoiHienTai == 1 && game.CheckKeoItem);
+            Assert.False(Loop.RunUntil(() => part.step != 0, 3));
+            Drag(game.transformAns.GetChild(1), game.PlaceVungChon);
+            Wait(() => part.step == 1);
+            Assert.Equal(new[] { 100, 100 }, Points(603));
+            // Tracing: the first round's character shows and plays its waiting step.
+            NumberController letters = part.listGame[1].GetComponent<NumberController>();
+            Wait(() => letters.word != null && letters.word.transform.parent == letters.transform);
+            Assert.Single(letters.listCharacter);
+            Assert.Equal(2, letters.listCharacter[0].transform.localScale.x);
+        }
+
         /// <summary>Drags along the letter's current stroke, from its first guide point through
         /// the others (or beside them).</summary>
         static void Trace(NumberController game, bool leaveTheGuide = false)
@@ -144,14 +186,20 @@ namespace Tests
         }
 
         /// <summary>A speaking round: while the game listens the microphone hears the words
-        /// (none: silence, which the game asks for again once); returns the round's point.</summary>
-        static int Say(GameSpeechController game, string words)
+        /// (none: silence, which the game asks for again once), and the voice button is tapped
+        /// as often as asked; returns the round's point.</summary>
+        static int Say(GameSpeechController game, string words, int taps = 0)
         {
             int rounds = Steps[game.gameId.ToString()].result.Count;
             if (words != null)
             {
                 Wait(() => game.LopPhu.activeSelf);
                 ProxySpeechDetectionPlugin.Hear(words);
+            }
+            for (int i = 0; i < taps; i++)
+            {
+                Loop.Frame();
+                game.btnVoice.OnPointerClick(new PointerEventData(null));
             }
             Wait(() => Steps[game.gameId.ToString()].result.Count > rounds);
             return Points(game.gameId).Last();
@@ -161,9 +209,10 @@ namespace Tests
         public void SpeakingScoresWordsSoundAlikesAndTheBestAnswer()
         {
             PrepareSource part = PlayPart(608, 611);
-            // Type 1 (cat, dog): the word itself, and a sound-alike that wordsInfo calls approximate.
+            // Type 1 (cat, dog): the word itself, scored at a tap (a second tap scores nothing
+            // more), and a sound-alike that wordsInfo calls approximate.
             GameSpeechController words = part.listGame[0].GetComponent<GameSpeechController>();
-            Assert.Equal(100, Say(words, "cat"));
+            Assert.Equal(100, Say(words, "cat", taps: 2));
             Assert.Equal(80, Say(words, "dot"));
             // Type 2: the best of the accepted answers ("hello" 100, "hi" 70), then a sentence.
             GameSpeechController sentences = part.listGame[1].GetComponent<GameSpeechController>();
