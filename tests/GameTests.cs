@@ -118,6 +118,7 @@ namespace Tests
             server.Course["exercises"]["603"]["data"]["characters"] = Characters((1, "idle:stand:1 true:jump:1 true:clap:1"), (1, "true:jump:1"), (2, "idle:stand:1"));
             server.Course["exercises"]["606"]["data"]["characters"] = Characters((1, "idle:stand:1 waiting:wave:2"));
             SignUpOnLevel1("device-characters", new[] { 603, 606 });
+            // The gameplay panel's character list, which the host leaves empty: one Spine figure.
             Home.GamePlayPrefab.GetComponent<PrepareSource>().listCharacter = new List<GameObject> { Host.Prefab("Girl", null, typeof(SkeletonGraphic), typeof(CanvasGroup)) };
             PrepareSource part = OpenPart();
             // Drag and drop: round 1's two characters (three "true" steps) end it once; round 2's
@@ -126,7 +127,7 @@ namespace Tests
             Wait(() => game.CheckKeoItem);
             Drag(game.transformAns.GetChild(0), game.PlaceVungChon);
             Wait(() => game.cauHoiHienTai == 1 && game.CheckKeoItem);
-            Assert.False(Loop.RunUntil(() => part.step != 0, 3));
+            Assert.False(Loop.RunUntil(() => part.step != 0, 3)); // round 2 waits for its drag
             Drag(game.transformAns.GetChild(1), game.PlaceVungChon);
             Wait(() => part.step == 1);
             Assert.Equal(new[] { 100, 100 }, Points(603));
