@@ -27,9 +27,9 @@ public class Home_Lesson : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        // The first child of the parent's parent is hidden only when this lesson's container is
-        // the last sibling. For example, the 3rd of 3 containers hides it and the 1st shows it.
-        if (gameObject.transform.parent.GetSiblingIndex() + 1 == gameObject.transform.parent.childCount)
+        // The container's first child (its path line) is hidden only when this lesson's container
+        // is the last sibling. For example, the 3rd of 3 containers hides it and the 1st shows it.
+        if (gameObject.transform.parent.GetSiblingIndex() + 1 == gameObject.transform.parent.parent.childCount)
         {
             gameObject.transform.parent.GetChild(0).gameObject.SetActive(false);
         }

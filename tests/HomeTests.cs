@@ -55,12 +55,20 @@ namespace Tests
         [Fact]
         public void BrowseLevelLessonPartWithTheDailyLimit()
         {
+            // The level's last two lessons make a second unit.
+            JObject level = (JObject)server.Course["levels"][0];
+            JArray lessons = (JArray)level["units"][0]["lessons"];
+            ((JArray)level["units"]).Add(new JObject { ["id"] = 12, ["name"] = "Unit 2", ["description"] = "", ["lessons"] = new JArray(lessons[3], lessons[4]) });
+            lessons[4].Remove();
+            lessons[3].Remove();
             SignUp("device-home");
             LoadHome();
             OpenLevel1();
-            JObject level = (JObject)server.Course["levels"][0];
+            Loop.Frame();
             Assert.True(Home.PanelUnit.activeSelf);
             Assert.Equal(level["units"].Select(u => (string)u["name"]), Home.ContentUnit.GetComponentsInChildren<Home_Unit>().Select(u => u.Name.text));
+            // The path line leads on from each unit but the last.
+            Assert.Equal(new[] { true, false }, Home.ContentUnit.GetComponentsInChildren<Home_Unit>().Select(u => u.transform.GetChild(0).gameObject.activeSelf));
             Assert.Equal(level["units"].SelectMany(u => u["lessons"]).Select(l => (string)l["name"]),
                 Home.listLesson.Select(l => l.GetComponent<Home_Lesson>().nameLesson.text));
 
