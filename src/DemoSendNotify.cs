@@ -161,9 +161,9 @@ public class DemoSendNotify : MonoBehaviour
         notification.Title = "Jalnenix: Kế hoạch học tập";
         notification.Body = "Tiếp tục học với Mr Pink nhé!";
         var time = System.DateTime.Today;
-        // Moves to Monday of the current week. On Wednesday (DayOfWeek 3) it goes back 2 days; on
-        // Sunday (0) it adds 1, giving the following Monday.
-        time = time.AddDays(-(int)System.DateTime.Today.DayOfWeek + 1);
+        // Moves to the following Monday. On Wednesday (DayOfWeek 3) it adds 5 days; on Sunday (0)
+        // it adds 1, and on Monday 7.
+        time = time.AddDays(7 - ((int)System.DateTime.Today.DayOfWeek + 6) % 7);
         // 20:00 marked as UTC, unlike the local 20:30 used by the daily reminders.
         time = new System.DateTime(time.Year, time.Month, time.Day, 20, 0, 0, System.DateTimeKind.Utc);
         notification.DeliveryTime = time;

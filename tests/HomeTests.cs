@@ -186,6 +186,7 @@ namespace Tests
             }
             IGameNotification reminder = Assert.Single(GameNotificationsManager.Scheduled, n => n.Group == DemoSendNotify.StudyReminderChannelId);
             Assert.Equal(DayOfWeek.Monday, reminder.DeliveryTime.Value.DayOfWeek);
+            Assert.InRange(reminder.DeliveryTime.Value, DateTime.Today.AddDays(1), DateTime.Today.AddDays(8));
         }
     }
 }
