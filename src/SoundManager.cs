@@ -107,7 +107,8 @@ public class SoundManager : MonoBehaviour {
     {
         if (boolPlayingFxSource)
         {
-            fxSource.Play();
+            // UnPause also resumes the paused one-shot effects, which Play would not.
+            fxSource.UnPause();
         }
         if (boolPlayingMusicSource)
         {

@@ -46,10 +46,11 @@ namespace UnityEngine
 
     public class AudioBehaviour : Behaviour { }
 
-    /// <summary>Plays nothing; a clip counts as playing for its length in simulated time.</summary>
+    /// <summary>Plays nothing; a clip counts as playing for its length in simulated time, and
+    /// UnPause goes on from where Pause stopped it.</summary>
     public class AudioSource : AudioBehaviour
     {
-        float startedAt = -1f;
+        float startedAt = -1f, pausedAfter = -1f;
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
         public bool loop { get; set; }
@@ -59,8 +60,9 @@ namespace UnityEngine
         }
         public void Play() { startedAt = Time.time; }
         public void PlayOneShot(AudioClip c) { }
-        public void Stop() { startedAt = -1f; }
-        public void Pause() { startedAt = -1f; }
+        public void Stop() { startedAt = -1f; pausedAfter = -1f; }
+        public void Pause() { pausedAfter = isPlaying ? Time.time - startedAt : -1f; startedAt = -1f; }
+        public void UnPause() { if (pausedAfter >= 0 && startedAt < 0) startedAt = Time.time - pausedAfter; pausedAfter = -1f; }
     }
 
     public class Animator : Behaviour
