@@ -72,17 +72,19 @@ public class EditProfileForm : MonoBehaviour
 
     IEnumerator GetImageFromURL(string url, System.Action<Sprite> sprite)
     {
-        UnityWebRequest uwr = new UnityWebRequest(url);
-        DownloadHandlerTexture texD = new DownloadHandlerTexture(true);
-        uwr.downloadHandler = texD;
-        yield return uwr.SendWebRequest();
-
-        if (!uwr.isNetworkError && !uwr.isHttpError)
+        using (UnityWebRequest uwr = new UnityWebRequest(url))
         {
-            Texture2D _t = texD.texture;
-            Sprite result = Sprite.Create(_t, new Rect(0, 0, _t.width, _t.height), (Vector2.one / 2));
-            sprite.Invoke(result);
+            DownloadHandlerTexture texD = new DownloadHandlerTexture(true);
+            uwr.downloadHandler = texD;
+            yield return uwr.SendWebRequest();
 
+            if (!uwr.isNetworkError && !uwr.isHttpError)
+            {
+                Texture2D _t = texD.texture;
+                Sprite result = Sprite.Create(_t, new Rect(0, 0, _t.width, _t.height), (Vector2.one / 2));
+                sprite.Invoke(result);
+
+            }
         }
 
     }
@@ -114,9 +116,11 @@ public class EditProfileForm : MonoBehaviour
                         return;
                     }
 
-                    // The picked image is copied, saved as the profile's temp image and shown as
-                    // the avatar; it goes to the server only when the profile is saved.
+                    // The picked image is copied (the loaded original is then destroyed), saved as
+                    // the profile's temp image and shown as the avatar; it goes to the server only
+                    // when the profile is saved.
                     Texture2D newTexture = ImagePersistor.DuplicateTexture(texture);
+                    Destroy(texture);
                     string _path = LocalPathUtils.GetTempImagePathForProfile(APIRequest.instance.profileData.profileid);
                     ImagePersistor.SaveTextureToFile(newTexture, _path);
                     Sprite texture2BSprite = ImagePersistor.SpriteFromTexture(newTexture);
