@@ -112,6 +112,8 @@ public class PanelBanner : MonoBehaviour
         using (WWW www = new WWW(urlImg))
         {
             yield return www;
+            // A failed download keeps the banner's own image.
+            if (!string.IsNullOrEmpty(www.error)) yield break;
             // LoadImageIntoTexture resizes the 1x1 placeholder to the downloaded image's size.
             Texture2D texture = new Texture2D(1, 1);
             www.LoadImageIntoTexture(texture);
@@ -125,6 +127,7 @@ public class PanelBanner : MonoBehaviour
         using (WWW www = new WWW(urlImg))
         {
             yield return www;
+            if (!string.IsNullOrEmpty(www.error)) yield break;
             Texture2D texture = new Texture2D(1, 1);
             www.LoadImageIntoTexture(texture);
             Sprite sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.one / 2);
@@ -135,13 +138,17 @@ public class PanelBanner : MonoBehaviour
     IEnumerator LoadAudioClip(string urlClip)
     {
 
-        WWW www = new WWW(urlClip);
-        // Polls each frame until the download finishes. The bytes are then decoded as MP3.
-        while (!www.isDone)
-            yield return 0;
-        AudioClip clip = NAudioPlayer.FromMp3Data(www.bytes);
-        Sound.clip = clip;
-        Sound.Play();
+        using (WWW www = new WWW(urlClip))
+        {
+            // Polls each frame until the download finishes. The bytes are then decoded as MP3,
+            // unless the download failed.
+            while (!www.isDone)
+                yield return 0;
+            if (!string.IsNullOrEmpty(www.error)) yield break;
+            AudioClip clip = NAudioPlayer.FromMp3Data(www.bytes);
+            Sound.clip = clip;
+            Sound.Play();
+        }
     }
     /// <summary>
     /// Runs on every exit path (VIP, no banner, countdown, button), telling SplashController the

@@ -555,6 +555,8 @@ public class PanelLessonReport : MonoBehaviour
         using (WWW www = new WWW(urlImg))
         {
             yield return www;
+            // A failed download keeps the avatar's own image.
+            if (!string.IsNullOrEmpty(www.error)) yield break;
             // The 1x1 texture is resized by LoadImageIntoTexture to match the downloaded image.
             Texture2D texture = new Texture2D(1, 1);
             www.LoadImageIntoTexture(texture);

@@ -33,6 +33,8 @@ public class Sticker1 : MonoBehaviour
         using (WWW www = new WWW(urlImg))
         {
             yield return www;
+            // A failed download keeps the sticker's own image.
+            if (!string.IsNullOrEmpty(www.error)) yield break;
             Texture2D t = new Texture2D(1, 1);
             www.LoadImageIntoTexture(t);
             Sprite sprite = Sprite.Create(t, new Rect(0.0f, 0.0f, t.width, t.height), Vector2.one / 2);
