@@ -38,25 +38,27 @@ public class NotifyCardController : MonoBehaviour
 
     private IEnumerator GetImageFromURL(string url, System.Action<Sprite> sprite)
     {
-        UnityWebRequest uwr = new UnityWebRequest(url);
-        DownloadHandlerTexture texD = new DownloadHandlerTexture(true);
-        uwr.downloadHandler = texD;
-
-        yield return uwr.SendWebRequest();
-
-        if (uwr.isNetworkError || uwr.isHttpError)
+        using (UnityWebRequest uwr = new UnityWebRequest(url))
         {
+            DownloadHandlerTexture texD = new DownloadHandlerTexture(true);
+            uwr.downloadHandler = texD;
 
-        }
-        else
-        {
-            // Get downloaded texture
-            Texture2D tex = texD.texture;
+            yield return uwr.SendWebRequest();
 
-            // Create Sprite from Texture2D
-            Sprite s = Sprite.Create(tex, new Rect(0f, 0f, tex.width, tex.height), Vector2.one / 2f);
+            if (uwr.isNetworkError || uwr.isHttpError)
+            {
 
-            sprite.Invoke(s);
+            }
+            else
+            {
+                // Get downloaded texture
+                Texture2D tex = texD.texture;
+
+                // Create Sprite from Texture2D
+                Sprite s = Sprite.Create(tex, new Rect(0f, 0f, tex.width, tex.height), Vector2.one / 2f);
+
+                sprite.Invoke(s);
+            }
         }
     }
 }
