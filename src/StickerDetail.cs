@@ -16,6 +16,7 @@ public class StickerDetail : MonoBehaviour
     public AudioSource audioSource;
     public int id;
     private bool check;
+    private Sprite imgLoaded;
     public GameObject LapLanhAnimation;
 
     public static GameObject aniLapLanh;
@@ -58,7 +59,7 @@ public class StickerDetail : MonoBehaviour
         using (UnityWebRequest www = UnityWebRequestMultimedia.GetAudioClip(urlClip, AudioType.MPEG))
         {
             yield return www.Send();
-            if (www.isNetworkError)
+            if (www.isNetworkError || www.isHttpError)
             {
                 Debug.Log(www.error);
             }
@@ -86,7 +87,13 @@ public class StickerDetail : MonoBehaviour
                 
                 Texture2D t = texD.texture;
                 Sprite sprite = Sprite.Create(t, new Rect(0.0f, 0.0f, t.width, t.height), Vector2.one / 2);
-                gameObject.GetComponent<UnityEngine.UI.Image>().sprite = sprite;
+                // The image loaded on an earlier enable is replaced, so it is destroyed.
+                if (imgLoaded != null)
+                {
+                    Destroy(imgLoaded.texture);
+                    Destroy(imgLoaded);
+                }
+                gameObject.GetComponent<UnityEngine.UI.Image>().sprite = imgLoaded = sprite;
                 gameObject.GetComponent<UnityEngine.UI.Button>().enabled = true;
                 sprite = null;
                 t = null;
@@ -112,6 +119,8 @@ public class StickerDetail : MonoBehaviour
 
     public void SinhLaplanh()
     {
+        // Only one animation at a time: an earlier one is destroyed first.
+        DestroyLaplanh();
         aniLapLanh = Instantiate(LapLanhAnimation);
     }
 
