@@ -122,8 +122,8 @@ public class PanelAddSticker : MonoBehaviour
 				}
 				pSticker = ImageFake ;
 				
-				// This listener is added again in DelayTime2, so a tap can start DelayTime1 more
-				// than once.
+				// DelayTime2 replaces this listener with its own once the sticker is out, so it is
+				// not doubled.
 				pSticker.GetComponent<Button>().onClick.AddListener(() =>
 				{
 					OnClickSticker();
@@ -170,6 +170,8 @@ public class PanelAddSticker : MonoBehaviour
 
 		pSticker.transform.DOMoveY(1.6f, 0.5f, false).SetLoops(-1, LoopType.Yoyo);
 
+		// The caller has added the same listener already: it is replaced, not doubled.
+		pSticker.GetComponent<Button>().onClick.RemoveAllListeners();
 		pSticker.GetComponent<Button>().onClick.AddListener(() =>
 		{
 			OnClickSticker();
