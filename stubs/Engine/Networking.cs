@@ -583,19 +583,6 @@ namespace UnityEngine
         }
         public override bool keepWaiting { get { return !isDone; } }
 
-        /// <summary>null while running and on success; the network error, or "404 Not Found" for
-        /// an HTTP error.</summary>
-        public string error
-        {
-            get
-            {
-                if (!isDone) return null;
-                if (request.isNetworkError) return request.error;
-                if (request.responseCode >= 400) return request.responseCode + " " + request.reason;
-                return null;
-            }
-        }
-
         public byte[] bytes
         {
             get
