@@ -38,6 +38,8 @@ public static class GamePlayScene
         source.buttonPause = Child("ButtonPause", panel.transform).gameObject;
         Host.AddPersistentListener(source.buttonPause.AddComponent<Button>().onClick, source.OnClickPause);
         source.GameType = GameTypes();
+        // The characters' prefabs in CharacterID.TypeChar's order: the girl, the first apple.
+        source.listCharacter = new List<GameObject> { Host.Prefab("girl", null, typeof(Image)), Host.Prefab("apple_1", null, typeof(Image)) };
         LoadingPieces(panel.GetComponent<PanelLoading>(), source.Loadding.transform);
     }
 
@@ -62,7 +64,14 @@ public static class GamePlayScene
     {
         var list = new List<GameObject>(new GameObject[14]);
         list[1] = PictureGame<Game_1_Demo.BindingDatasGame1, Game_1_Demo.Game1Form>("Game1", 4, (b, f) => b.form = f, (f, btn) => { f.btn = btn; f.image = Images(btn); f.questsCount = Scenes.Text("Count", f.gameObject); });
-        list[2] = PictureGame<Game_2.BindingDatasGame2, Game_2.Game2Form>("Game2", 6, (b, f) => b.form = f, (f, btn) => { f.btn = btn; f.image = Images(btn); f.questsCount = Scenes.Text("Count", f.gameObject); });
+        list[2] = PictureGame<Game_2.BindingDatasGame2, Game_2.Game2Form>("Game2", 6, (b, f) => b.form = f, (f, btn) =>
+        {
+            f.btn = btn;
+            f.image = Images(btn);
+            f.questsCount = Scenes.Text("Count", f.gameObject);
+            // The progress bar shows only when a round's countdown ends.
+            f.fillbar = Host.Spawn<FillBar>("FillBar", f.transform, true, bar => bar.progress = Host.Spawn("Progress", bar.transform, false, null));
+        });
         list[12] = PictureGame<BindingDatasGame12, Game12Form>("Game12", 4, (b, f) => b.form = f, (f, btn) =>
         {
             f.btn = btn;

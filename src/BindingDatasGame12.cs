@@ -170,6 +170,7 @@ public class BindingDatasGame12 : MonoBehaviour
             if (!CheckHelperExist())
             {
                 Debug.Log("Wait for helper!");
+                checkTimeToHelp = false;
                 StartCoroutine(WaitForShowHelp(ShowHelper));
             }
         }
@@ -974,7 +975,7 @@ public class BindingDatasGame12 : MonoBehaviour
     private int GetCharacterIndexPerRound(int round)
     {
         var index = -1;
-        var character = data.characters.Where(a => a.id == round).FirstOrDefault();
+        var character = data.characters?.Where(a => a.id == round).FirstOrDefault();
         if (character != null)
         {
             if (character.index != null && int.TryParse(character.index.ToString(), out var valInt))
@@ -989,7 +990,7 @@ public class BindingDatasGame12 : MonoBehaviour
     private int GetSelectionIndexPerRound(int round)
     {
         var index = -1;
-        var ss = data.selections.Where(a => a.id == round).FirstOrDefault();
+        var ss = data.selections?.Where(a => a.id == round).FirstOrDefault();
         if (ss != null)
         {
             if (ss.index != null && int.TryParse(ss.index.ToString(), out var valInt))

@@ -363,6 +363,12 @@ public class Game2NewController : MonoBehaviour
             cortinTrue = StartCoroutine(SoundTrue(item, cauHoiCurrent)); 
             if (countSoCauDung == tongSoCauDungTrongRound)
             {
+                // The question is done: its idle watcher must not skip past it while the
+                // feedback voice plays.
+                if (cortineKhongTuongTac != null)
+                {
+                    StopCoroutine(cortineKhongTuongTac);
+                }
                 // Only the first result per question is stored, so an idle-timeout entry for
                 // the same index is never overwritten.
                 if (!APIRequest.instance.upPoint.steps[gameId + ""].result.ContainsKey(cauHoiCurrent.ToString()))

@@ -89,24 +89,58 @@ namespace Tests
         [Fact]
         public void Game1PictureChoiceScoresByTaps()
         {
+            // Data with no characters list, and a third round as the second.
+            JToken data = server.Course["exercises"]["601"]["data"];
+            data["characters"] = null;
+            foreach (string list in new[] { "questions", "answers" })
+            {
+                JToken round = data[list][1].DeepClone();
+                round["id"] = 3;
+                ((JArray)data[list]).Add(round);
+            }
             PrepareSource source = PlayPart(601);
             var game = source.listGame[0].GetComponent<Game_1_Demo.BindingDatasGame1>();
             // Right first (cat); then a wrong one (bird) before the right one (fish): 100 / 2.
-            Pictures(game.form, new[] { 0 }, new[] { 0, 1 });
+            Pictures(game.form, new[] { 0 }, new[] { 0, 1 }, new int[0]);
+            // The hint hand shows on the right picture after 3 idle seconds, though earlier
+            // rounds were tapped at once.
+            Loop.RunFor(3.5f);
+            Assert.NotNull(game.form.btn[1].GetComponentInChildren<Sign>());
+            // Two wrong ones in turn stay off once their clips end; then the right one: 0.
+            game.form.OnClickButton_0();
+            Loop.RunFor(0.2f);
+            game.form.OnClickButton_2();
+            Loop.RunFor(3);
+            Assert.False(game.form.btn[0].enabled || game.form.btn[2].enabled);
+            game.form.OnClickButton_1();
             StepInfo step = Finish(source, 601);
-            Assert.Equal(new[] { 100f, 50f }, Rounds(step));
-            Assert.Equal(75f, step.point);
-            Assert.Contains("point=75", Asked("/api/uppoint"));
+            Assert.Equal(new[] { 100f, 50f, 0f }, Rounds(step));
+            Assert.Equal(50f, step.point);
+            Assert.Contains("point=50", Asked("/api/uppoint"));
         }
 
         [Fact]
         public void Game2ListenAndChooseScoresTheRightPicturesFound()
         {
+            // The girl and the first apple in both rounds.
+            server.Course["exercises"]["602"]["data"]["characters"] = new JArray(
+                from id in new[] { 1, 2 }
+                from code in new[] { "girl", "apple_1" }
+                select JObject.FromObject(new { id, code, localPos = new[] { new { x = 0, y = 0, z = 0 } }, resource = new[] { new { status = "idle", action = "idle", scale = 1 } } }));
             PrepareSource source = PlayPart(602);
             var game = source.listGame[0].GetComponent<Game_2.BindingDatasGame2>();
             // Both reds; then a wrong one (one) before two. A round ends once its every right
             // picture is found, and wrong taps don't lower its point (the game's rule).
-            Pictures(game.form, new[] { 0, 2 }, new[] { 0, 1 });
+            Pictures(game.form, new[] { 0, 2 }, new int[0]);
+            // 29 idle seconds into the second round: both its characters show, the hint hand
+            // points at two, and the first round's countdown shows no progress bar.
+            Loop.RunFor(29);
+            Assert.Equal(2, game.form.characterRoot.transform.Cast<Transform>().Count(c => c.gameObject.activeSelf));
+            Assert.NotNull(game.form.btn[1].GetComponentInChildren<Sign>());
+            Assert.False(game.form.fillbar.progress.activeSelf);
+            game.form.OnClickButton_0();
+            Loop.RunFor(3);
+            game.form.OnClickButton_1();
             StepInfo step = Finish(source, 602);
             Assert.Equal(new[] { 100f, 100f }, Rounds(step));
             Assert.Equal(100f, step.point);
@@ -131,7 +165,14 @@ namespace Tests
         {
             PrepareSource source = PlayPart(612);
             var game = source.listGame[0].GetComponent<BindingDatasGame12>();
-            Pictures(game.form, new[] { 1 }, new[] { 1, 0 });
+            Pictures(game.form, new[] { 1 }, new int[0]);
+            // Though the first round was tapped at once, the hint hand shows on the right picture
+            // after 3 idle seconds.
+            Loop.RunFor(3.5f);
+            Assert.NotNull(game.form.btn[0].GetComponentInChildren<Sign>());
+            game.form.OnClickButton_1();
+            Loop.RunFor(3);
+            game.form.OnClickButton_0();
             StepInfo step = Finish(source, 612);
             Assert.Equal(new[] { 100f, 50f }, Rounds(step));
             Assert.Equal(75f, step.point);
@@ -140,18 +181,30 @@ namespace Tests
         [Fact]
         public void Game13FindsEveryRightItem()
         {
+            // A second question as the first.
+            JToken data = server.Course["exercises"]["613"]["data"];
+            foreach (string list in new[] { "questions", "answers" })
+            {
+                JToken question = data[list][0].DeepClone();
+                question["id"] = 2;
+                ((JArray)data[list]).Add(question);
+            }
             PrepareSource source = PlayPart(613);
             var game = source.listGame[0].GetComponent<Game2NewController>();
             Wait(() => game.ItemTranform.childCount == 2, 30);
-            // A wrong item (kite), then the right one (ball).
-            foreach (int item in new[] { 1, 0 })
-            {
-                game.ItemTranform.GetChild(item).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
-                Loop.RunFor(1);
-            }
+            float shown = Time.time;
+            // A wrong item (kite), then the right one (ball), its feedback still playing when the
+            // question's 38 idle seconds end; then the next question's ball.
+            Action<int> tap = item => game.ItemTranform.GetChild(item).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            tap(1);
+            Loop.RunFor(37.7f - (Time.time - shown));
+            tap(0);
+            Wait(() => game.Round.text == "2/2", 5);
+            Loop.RunFor(1);
+            tap(0);
             StepInfo step = Finish(source, 613);
             Assert.Equal(100f, step.point);
-            Assert.Equal("ball", step.result["0"].content);
+            Assert.Equal(new[] { "ball", "ball" }, step.result.Values.Select(r => r.content));
         }
 
         [Fact]

@@ -185,6 +185,7 @@ namespace Game_1_Demo
                 if (!CheckHelperExist())
                 {
                     Debug.Log("Wait for helper!");
+                    checkTimeToHelp = false;
                     StartCoroutine(WaitForShowHelp(ShowHelper));
                 }
             }
@@ -198,7 +199,7 @@ namespace Game_1_Demo
                     APIRequest.instance.upPoint.steps[this.gameID.ToString()].point = ResultQA.point / answers.Count;
                 }
 
-                StartCoroutine(WaitTime(1f));
+                yield return StartCoroutine(WaitTime(1f));
                 ExitGame();
             }
         }
@@ -325,12 +326,13 @@ namespace Game_1_Demo
                 yield return StartCoroutine(PlayAnswerClip(idQuesAns, result,
                                                            () =>
                                                            {
-                                                               // The other buttons come back only after the answer
-                                                               // clip ends, so taps made while it plays are not
-                                                               // counted.
+                                                               // After the answer clip the other buttons come back,
+                                                               // but not those of pictures already tapped wrong (their
+                                                               // animator stopped), and none once the right one is
+                                                               // tapped.
                                                                for (int i = 0; i < data.answers[temp - 1].resource.Count; i++)
                                                                {
-                                                                   if (i != result) form.btn[i].enabled = true;
+                                                                   if (i != result && form.btn[ResultQA.res].enabled && form.image[i].GetComponent<Animator>().enabled) form.btn[i].enabled = true;
                                                                }
                                                            }));
             }
@@ -1015,7 +1017,7 @@ namespace Game_1_Demo
         private int GetCharacterIndexPerRound(int round)
         {
             int index = -1;
-            var resultCharac = data.characters.Where(a => a.id == round).FirstOrDefault();
+            var resultCharac = data.characters?.Where(a => a.id == round).FirstOrDefault();
 
             if (resultCharac != null && resultCharac.index != null && int.TryParse(resultCharac.index.ToString(), out int res))
             {
@@ -1028,7 +1030,7 @@ namespace Game_1_Demo
         private int GetSelectionIndexPerRound(int round)
         {
             int index = -1;
-            var resultSelect = data.selections.Where(a => a.id == round).FirstOrDefault();
+            var resultSelect = data.selections?.Where(a => a.id == round).FirstOrDefault();
 
             if (resultSelect != null && resultSelect.index != null && int.TryParse(resultSelect.index.ToString(), out int res))
             {

@@ -217,6 +217,7 @@ namespace Game_2
                 if (!CheckHelperExist())
                 {
                     Debug.Log("Wait for helper!");
+                    checkTimeToHelp = false;
                     StartCoroutine(WaitForShowHelp(ShowHelper));   
                 }
             }
@@ -302,6 +303,12 @@ namespace Game_2
                 SoundManager.instance.PlayFxSound("right");
                 number += 1;
                 CalcPoint();
+                if (number >= counter)
+                {
+                    // This ends the running TimerCountdown now: Binding, which clears the flag
+                    // for the next round's, runs only after the answer voice.
+                    checkCoolDown = true;
+                }
                 yield return new WaitForSeconds(0.5f);
                 SetAllTrueAnim(idQuesAns);
                 yield return StartCoroutine(PlayAnswerClip(idQuesAns, result, () =>
@@ -312,8 +319,6 @@ namespace Game_2
                 if (number >= counter)
                 {
                     Debug.Log("AaA");
-                    // This ends the running TimerCountdown before Binding starts a new one.
-                    checkCoolDown = true;
                     StartCoroutine(Binding());
                 }
             }
@@ -563,8 +568,7 @@ namespace Game_2
         public void EnableCoolDown()
         {
             canPlayQuestionVoice = false;
-            // checkTimeToHelp is never cleared in this class, so after the first tap the hint wait
-            // always ends without showing the hand.
+            // Ends this round's hint wait; Binding clears it when the next round's wait starts.
             checkTimeToHelp = true;
         }
 
@@ -643,8 +647,8 @@ namespace Game_2
         }
 
         /// <summary>
-        /// Characters are reused by name: the requested one is moved and shown, and any other
-        /// character that comes before it in the list is hidden.
+        /// Characters are reused by name: the requested one is moved and shown, and any character
+        /// not listed for the round on screen is hidden.
         /// </summary>
         private void SetCharacters(Character req)
         {
@@ -675,7 +679,7 @@ namespace Game_2
                                 .DOLocalMove(new Vector3(idleAnim.targetPos[0].x, idleAnim.targetPos[0].y, -1f), 2f);
                         }
                     }
-                    else
+                    else if (!listNameChars[idQuesAns].Exists(a => a.code.Equals(characters[i].name)))
                     {
                         characters[i].SetActive(false);
                     }
@@ -850,7 +854,7 @@ namespace Game_2
             foreach (var roundID in listTempGameID)
             {
                 List<Character> listCharacter = new List<Character>();
-                for (int j = 0; j < data.characters.Count; j++)
+                for (int j = 0; j < data.characters?.Count; j++)
                 {
                     if (data.characters[j].id == roundID)
                     {
@@ -955,7 +959,7 @@ namespace Game_2
         int GetCharacterIndexPerRound(int round)
         {
             int result = -1;
-            var obj = data.characters.Where((a => a.id == round)).FirstOrDefault();
+            var obj = data.characters?.Where((a => a.id == round)).FirstOrDefault();
             if (obj != null && obj.index != null && Int32.TryParse(obj.index.ToString(), out int index))
             {
                 result = index;
@@ -967,7 +971,7 @@ namespace Game_2
         int GetSelectionIndexPerRound(int round)
         {
             int result = -1;
-            var obj = data.selections.Where((a => a.id == round)).FirstOrDefault();
+            var obj = data.selections?.Where((a => a.id == round)).FirstOrDefault();
             if (obj != null && obj.index != null && Int32.TryParse(obj.index.ToString(), out int index))
             {
                 result = index;
