@@ -149,6 +149,8 @@ namespace Tests
         [Fact]
         public void Game4PiecesGoOnlyOntoTheirSlots()
         {
+            // Data with no characters list.
+            server.Course["exercises"]["604"]["data"]["characters"] = null;
             PrepareSource source = PlayPart(604);
             var game = source.listGame[0].GetComponent<Game_4.BindingDatasGame4>();
             Drag(game.form, (1, 0));
@@ -163,6 +165,8 @@ namespace Tests
         [Fact]
         public void Game12PictureQuizScoresByTaps()
         {
+            // Data with no characters list.
+            server.Course["exercises"]["612"]["data"]["characters"] = null;
             PrepareSource source = PlayPart(612);
             var game = source.listGame[0].GetComponent<BindingDatasGame12>();
             Pictures(game.form, new[] { 1 }, new int[0]);

@@ -823,7 +823,7 @@ namespace Game_4
             foreach (var itemId in tempList_0)
             {
                 var itemList = new List<Character>();
-                for (int i = 0; i < data.characters.Count; i++)
+                for (int i = 0; i < data.characters?.Count; i++)
                 {
                     if (data.characters[i].id == itemId)
                     {
@@ -922,7 +922,7 @@ namespace Game_4
         private int GetCharacterIndexPerRound(int round)
         {
             int rs = -1;
-            var answer = data.characters.Where(a => a.id == round).FirstOrDefault();
+            var answer = data.characters?.Where(a => a.id == round).FirstOrDefault();
             if (answer != null && answer.index != null)
             {
                 if (Int32.TryParse(answer.index.ToString(), out int result))
@@ -936,7 +936,7 @@ namespace Game_4
         private int GetSelectionIndexPerRound(int round)
         {
             int rs = -1;
-            var answer = data.selections.Where(a => a.id == round).FirstOrDefault();
+            var answer = data.selections?.Where(a => a.id == round).FirstOrDefault();
             if (answer != null && answer.index != null)
             {
                 if (Int32.TryParse(answer.index.ToString(), out int result))
