@@ -28,6 +28,7 @@ public class BindingDatasGame12 : MonoBehaviour
 
     private bool checkCoolDown;
     private bool checkTimeToHelp;
+    private RenderTexture rt;
 
     private int temp;
 
@@ -61,6 +62,12 @@ public class BindingDatasGame12 : MonoBehaviour
         StartCoroutine(Binding());
 
         ResultQA.point = 0;
+    }
+
+    void OnDestroy()
+    {
+        // The video's render texture goes with the game.
+        if (rt != null) Destroy(rt);
     }
 
     public IEnumerator Binding()
@@ -313,7 +320,7 @@ public class BindingDatasGame12 : MonoBehaviour
     {
         // Fixed 1334 by 750 target shared by the raw image and the video player, so the video
         // draws at that size whatever the screen.
-        RenderTexture rt = new RenderTexture(1334,750,0, GraphicsFormat.R8G8B8A8_UNorm);
+        rt = new RenderTexture(1334,750,0, GraphicsFormat.R8G8B8A8_UNorm);
         rt.Create();
 
         //add render to raw image of video UI

@@ -26,6 +26,7 @@ namespace Game_1_Demo
         private string content = "";
         private bool checkCoolDown;
         private bool checkTimeToHelp;
+        private RenderTexture renderTexture;
 
         /// <summary>
         /// The resources come from the loader that prepared the game: PrepareSource in Home,
@@ -60,6 +61,12 @@ namespace Game_1_Demo
             // The reset comes after Binding1 starts, but Binding1 first yields on the question
             // clip, so no tap can add points before this line runs.
             ResultQA.point = 0;
+        }
+
+        private void OnDestroy()
+        {
+            // The video's render texture goes with the game.
+            if (renderTexture != null) Destroy(renderTexture);
         }
 
         IEnumerator DelayTime()
@@ -378,7 +385,7 @@ namespace Game_1_Demo
         {
             // A new 1334x750 RGBA target is created on every call, and both the RawImage and the
             // VideoPlayer on child 0 share it.
-            RenderTexture renderTexture = new RenderTexture(1334, 750, 0, UnityEngine.Experimental.Rendering.GraphicsFormat.R8G8B8A8_UNorm);
+            renderTexture = new RenderTexture(1334, 750, 0, UnityEngine.Experimental.Rendering.GraphicsFormat.R8G8B8A8_UNorm);
             renderTexture.Create();
 
             form.videoRoot.transform.GetChild(0).GetComponent<RawImage>().texture = renderTexture;

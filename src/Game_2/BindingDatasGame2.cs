@@ -38,6 +38,7 @@ namespace Game_2
         
         private bool checkCoolDown;
         private bool checkTimeToHelp;
+        private UnityEngine.RenderTexture m_RenderTexture;
         private int countAns;
         private void Awake()
         {
@@ -64,6 +65,12 @@ namespace Game_2
         private void Update()
         {
             CheckToPlayRepeat();
+        }
+
+        private void OnDestroy()
+        {
+            // The video's render texture goes with the game.
+            if (m_RenderTexture != null) Destroy(m_RenderTexture);
         }
 
         IEnumerator DelayTime()
@@ -100,7 +107,6 @@ namespace Game_2
 
         private void SetupTextureForVideo()
         {
-            UnityEngine.RenderTexture m_RenderTexture;
             m_RenderTexture = new UnityEngine.RenderTexture(1334, 750, 0,
                 UnityEngine.Experimental.Rendering.GraphicsFormat.R8G8B8A8_UNorm);
             m_RenderTexture.Create();

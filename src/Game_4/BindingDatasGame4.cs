@@ -22,6 +22,7 @@ namespace Game_4
         private bool checkCoolDown;
         [HideInInspector] public int temp;
         private bool isEnd;
+        private RenderTexture renderTexture;
 
         /// <summary>
         /// The resources come from the loader that prepared the game: PrepareSource in Home,
@@ -50,6 +51,12 @@ namespace Game_4
 
             GetAllCharacterInfo();
             StartCoroutine(Binding());
+        }
+
+        private void OnDestroy()
+        {
+            // The video's render texture goes with the game.
+            if (renderTexture != null) Destroy(renderTexture);
         }
 
         private void Update()
@@ -103,7 +110,7 @@ namespace Game_4
         /// </summary>
         private void SetupTextureForVideo()
         {
-            var renderTexture = new RenderTexture(1334, 750, 0, UnityEngine.Experimental.Rendering.GraphicsFormat.R8G8B8A8_UNorm);
+            renderTexture = new RenderTexture(1334, 750, 0, UnityEngine.Experimental.Rendering.GraphicsFormat.R8G8B8A8_UNorm);
             renderTexture.Create();
             form.videoRoot.transform.GetChild(0).GetComponent<RawImage>().texture = renderTexture;
             form.videoRoot.transform.GetChild(0).GetComponent<VideoPlayer>().targetTexture = renderTexture;
@@ -504,7 +511,8 @@ namespace Game_4
         /// </summary>
         private IEnumerator CreateHelper()
         {
-            var guides = Instantiate(new GameObject(), transform);
+            var guides = new GameObject();
+            guides.transform.SetParent(transform, false);
             guides.AddComponent<Sign>();
 
             var line = Instantiate(form.helper.lineRenderer, guides.transform);
