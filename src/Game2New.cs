@@ -409,6 +409,7 @@ public class Game2NewController : MonoBehaviour
         if (item.GetComponent<ItemGame2New>().mapAction != 0)
         {
             int index = 0;
+            int question = cauHoiCurrent;
             if (cortinTrue != null)
             {
                 StopCoroutine(cortinTrue);
@@ -477,6 +478,11 @@ public class Game2NewController : MonoBehaviour
                                     if (mytween != null)
                                     {
                                         yield return mytween.WaitForCompletion();
+                                    }
+                                    // A new question has rebuilt listCharacter meanwhile.
+                                    if (question != cauHoiCurrent)
+                                    {
+                                        yield break;
                                     }
                                     for (int j = 0; j < character.listAnimation.Count; j++)
                                     {
