@@ -569,7 +569,7 @@ public class Game2NewController : MonoBehaviour
         if (cauHoiCurrent < tongCauHoi - 1)
         {
             cauHoiCurrent += 1;
-            // Setting this releases any tap coroutine still waiting on voice feedback.
+            // No tap waits on this here: a question's last right tap stops this watcher.
             checkDoneVoice = true;
             PlayGame(cauHoiCurrent);
         }
