@@ -28,6 +28,7 @@ public class BindingDatasGame12 : MonoBehaviour
 
     private bool checkCoolDown;
     private bool checkTimeToHelp;
+    private RenderTexture rt;
 
     private int temp;
 
@@ -61,6 +62,12 @@ public class BindingDatasGame12 : MonoBehaviour
         StartCoroutine(Binding());
 
         ResultQA.point = 0;
+    }
+
+    void OnDestroy()
+    {
+        // The video's render texture goes with the game.
+        if (rt != null) Destroy(rt);
     }
 
     public IEnumerator Binding()
@@ -170,6 +177,7 @@ public class BindingDatasGame12 : MonoBehaviour
             if (!CheckHelperExist())
             {
                 Debug.Log("Wait for helper!");
+                checkTimeToHelp = false;
                 StartCoroutine(WaitForShowHelp(ShowHelper));
             }
         }
@@ -312,7 +320,7 @@ public class BindingDatasGame12 : MonoBehaviour
     {
         // Fixed 1334 by 750 target shared by the raw image and the video player, so the video
         // draws at that size whatever the screen.
-        RenderTexture rt = new RenderTexture(1334,750,0, GraphicsFormat.R8G8B8A8_UNorm);
+        rt = new RenderTexture(1334,750,0, GraphicsFormat.R8G8B8A8_UNorm);
         rt.Create();
 
         //add render to raw image of video UI
@@ -974,7 +982,7 @@ public class BindingDatasGame12 : MonoBehaviour
     private int GetCharacterIndexPerRound(int round)
     {
         var index = -1;
-        var character = data.characters.Where(a => a.id == round).FirstOrDefault();
+        var character = data.characters?.Where(a => a.id == round).FirstOrDefault();
         if (character != null)
         {
             if (character.index != null && int.TryParse(character.index.ToString(), out var valInt))
@@ -989,7 +997,7 @@ public class BindingDatasGame12 : MonoBehaviour
     private int GetSelectionIndexPerRound(int round)
     {
         var index = -1;
-        var ss = data.selections.Where(a => a.id == round).FirstOrDefault();
+        var ss = data.selections?.Where(a => a.id == round).FirstOrDefault();
         if (ss != null)
         {
             if (ss.index != null && int.TryParse(ss.index.ToString(), out var valInt))

@@ -363,6 +363,12 @@ public class Game2NewController : MonoBehaviour
             cortinTrue = StartCoroutine(SoundTrue(item, cauHoiCurrent)); 
             if (countSoCauDung == tongSoCauDungTrongRound)
             {
+                // The question is done: its idle watcher must not skip past it while the
+                // feedback voice plays.
+                if (cortineKhongTuongTac != null)
+                {
+                    StopCoroutine(cortineKhongTuongTac);
+                }
                 // Only the first result per question is stored, so an idle-timeout entry for
                 // the same index is never overwritten.
                 if (!APIRequest.instance.upPoint.steps[gameId + ""].result.ContainsKey(cauHoiCurrent.ToString()))
@@ -403,6 +409,7 @@ public class Game2NewController : MonoBehaviour
         if (item.GetComponent<ItemGame2New>().mapAction != 0)
         {
             int index = 0;
+            int question = cauHoiCurrent;
             if (cortinTrue != null)
             {
                 StopCoroutine(cortinTrue);
@@ -471,6 +478,11 @@ public class Game2NewController : MonoBehaviour
                                     if (mytween != null)
                                     {
                                         yield return mytween.WaitForCompletion();
+                                    }
+                                    // A new question has rebuilt listCharacter meanwhile.
+                                    if (question != cauHoiCurrent)
+                                    {
+                                        yield break;
                                     }
                                     for (int j = 0; j < character.listAnimation.Count; j++)
                                     {
@@ -557,7 +569,7 @@ public class Game2NewController : MonoBehaviour
         if (cauHoiCurrent < tongCauHoi - 1)
         {
             cauHoiCurrent += 1;
-            // Setting this releases any tap coroutine still waiting on voice feedback.
+            // No tap waits on this here: a question's last right tap stops this watcher.
             checkDoneVoice = true;
             PlayGame(cauHoiCurrent);
         }

@@ -26,6 +26,7 @@ namespace Game_1_Demo
         private string content = "";
         private bool checkCoolDown;
         private bool checkTimeToHelp;
+        private RenderTexture renderTexture;
 
         /// <summary>
         /// The resources come from the loader that prepared the game: PrepareSource in Home,
@@ -60,6 +61,12 @@ namespace Game_1_Demo
             // The reset comes after Binding1 starts, but Binding1 first yields on the question
             // clip, so no tap can add points before this line runs.
             ResultQA.point = 0;
+        }
+
+        private void OnDestroy()
+        {
+            // The video's render texture goes with the game.
+            if (renderTexture != null) Destroy(renderTexture);
         }
 
         IEnumerator DelayTime()
@@ -185,6 +192,7 @@ namespace Game_1_Demo
                 if (!CheckHelperExist())
                 {
                     Debug.Log("Wait for helper!");
+                    checkTimeToHelp = false;
                     StartCoroutine(WaitForShowHelp(ShowHelper));
                 }
             }
@@ -198,7 +206,7 @@ namespace Game_1_Demo
                     APIRequest.instance.upPoint.steps[this.gameID.ToString()].point = ResultQA.point / answers.Count;
                 }
 
-                StartCoroutine(WaitTime(1f));
+                yield return StartCoroutine(WaitTime(1f));
                 ExitGame();
             }
         }
@@ -325,12 +333,13 @@ namespace Game_1_Demo
                 yield return StartCoroutine(PlayAnswerClip(idQuesAns, result,
                                                            () =>
                                                            {
-                                                               // The other buttons come back only after the answer
-                                                               // clip ends, so taps made while it plays are not
-                                                               // counted.
+                                                               // After the answer clip the other buttons come back,
+                                                               // but not those of pictures already tapped wrong (their
+                                                               // animator stopped), and none once the right one is
+                                                               // tapped.
                                                                for (int i = 0; i < data.answers[temp - 1].resource.Count; i++)
                                                                {
-                                                                   if (i != result) form.btn[i].enabled = true;
+                                                                   if (i != result && form.btn[ResultQA.res].enabled && form.image[i].GetComponent<Animator>().enabled) form.btn[i].enabled = true;
                                                                }
                                                            }));
             }
@@ -376,7 +385,7 @@ namespace Game_1_Demo
         {
             // A new 1334x750 RGBA target is created on every call, and both the RawImage and the
             // VideoPlayer on child 0 share it.
-            RenderTexture renderTexture = new RenderTexture(1334, 750, 0, UnityEngine.Experimental.Rendering.GraphicsFormat.R8G8B8A8_UNorm);
+            renderTexture = new RenderTexture(1334, 750, 0, UnityEngine.Experimental.Rendering.GraphicsFormat.R8G8B8A8_UNorm);
             renderTexture.Create();
 
             form.videoRoot.transform.GetChild(0).GetComponent<RawImage>().texture = renderTexture;
@@ -1015,7 +1024,7 @@ namespace Game_1_Demo
         private int GetCharacterIndexPerRound(int round)
         {
             int index = -1;
-            var resultCharac = data.characters.Where(a => a.id == round).FirstOrDefault();
+            var resultCharac = data.characters?.Where(a => a.id == round).FirstOrDefault();
 
             if (resultCharac != null && resultCharac.index != null && int.TryParse(resultCharac.index.ToString(), out int res))
             {
@@ -1028,7 +1037,7 @@ namespace Game_1_Demo
         private int GetSelectionIndexPerRound(int round)
         {
             int index = -1;
-            var resultSelect = data.selections.Where(a => a.id == round).FirstOrDefault();
+            var resultSelect = data.selections?.Where(a => a.id == round).FirstOrDefault();
 
             if (resultSelect != null && resultSelect.index != null && int.TryParse(resultSelect.index.ToString(), out int res))
             {

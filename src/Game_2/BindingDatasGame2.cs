@@ -38,6 +38,7 @@ namespace Game_2
         
         private bool checkCoolDown;
         private bool checkTimeToHelp;
+        private UnityEngine.RenderTexture m_RenderTexture;
         private int countAns;
         private void Awake()
         {
@@ -64,6 +65,12 @@ namespace Game_2
         private void Update()
         {
             CheckToPlayRepeat();
+        }
+
+        private void OnDestroy()
+        {
+            // The video's render texture goes with the game.
+            if (m_RenderTexture != null) Destroy(m_RenderTexture);
         }
 
         IEnumerator DelayTime()
@@ -100,7 +107,6 @@ namespace Game_2
 
         private void SetupTextureForVideo()
         {
-            UnityEngine.RenderTexture m_RenderTexture;
             m_RenderTexture = new UnityEngine.RenderTexture(1334, 750, 0,
                 UnityEngine.Experimental.Rendering.GraphicsFormat.R8G8B8A8_UNorm);
             m_RenderTexture.Create();
@@ -217,6 +223,7 @@ namespace Game_2
                 if (!CheckHelperExist())
                 {
                     Debug.Log("Wait for helper!");
+                    checkTimeToHelp = false;
                     StartCoroutine(WaitForShowHelp(ShowHelper));   
                 }
             }
@@ -302,6 +309,12 @@ namespace Game_2
                 SoundManager.instance.PlayFxSound("right");
                 number += 1;
                 CalcPoint();
+                if (number >= counter)
+                {
+                    // This ends the running TimerCountdown now: Binding, which clears the flag
+                    // for the next round's, runs only after the answer voice.
+                    checkCoolDown = true;
+                }
                 yield return new WaitForSeconds(0.5f);
                 SetAllTrueAnim(idQuesAns);
                 yield return StartCoroutine(PlayAnswerClip(idQuesAns, result, () =>
@@ -312,8 +325,6 @@ namespace Game_2
                 if (number >= counter)
                 {
                     Debug.Log("AaA");
-                    // This ends the running TimerCountdown before Binding starts a new one.
-                    checkCoolDown = true;
                     StartCoroutine(Binding());
                 }
             }
@@ -563,8 +574,7 @@ namespace Game_2
         public void EnableCoolDown()
         {
             canPlayQuestionVoice = false;
-            // checkTimeToHelp is never cleared in this class, so after the first tap the hint wait
-            // always ends without showing the hand.
+            // Ends this round's hint wait; Binding clears it when the next round's wait starts.
             checkTimeToHelp = true;
         }
 
@@ -643,8 +653,8 @@ namespace Game_2
         }
 
         /// <summary>
-        /// Characters are reused by name: the requested one is moved and shown, and any other
-        /// character that comes before it in the list is hidden.
+        /// Characters are reused by name: the requested one is moved and shown, and any character
+        /// not listed for the round on screen is hidden.
         /// </summary>
         private void SetCharacters(Character req)
         {
@@ -675,7 +685,7 @@ namespace Game_2
                                 .DOLocalMove(new Vector3(idleAnim.targetPos[0].x, idleAnim.targetPos[0].y, -1f), 2f);
                         }
                     }
-                    else
+                    else if (!listNameChars[idQuesAns].Exists(a => a.code.Equals(characters[i].name)))
                     {
                         characters[i].SetActive(false);
                     }
@@ -850,7 +860,7 @@ namespace Game_2
             foreach (var roundID in listTempGameID)
             {
                 List<Character> listCharacter = new List<Character>();
-                for (int j = 0; j < data.characters.Count; j++)
+                for (int j = 0; j < data.characters?.Count; j++)
                 {
                     if (data.characters[j].id == roundID)
                     {
@@ -955,7 +965,7 @@ namespace Game_2
         int GetCharacterIndexPerRound(int round)
         {
             int result = -1;
-            var obj = data.characters.Where((a => a.id == round)).FirstOrDefault();
+            var obj = data.characters?.Where((a => a.id == round)).FirstOrDefault();
             if (obj != null && obj.index != null && Int32.TryParse(obj.index.ToString(), out int index))
             {
                 result = index;
@@ -967,7 +977,7 @@ namespace Game_2
         int GetSelectionIndexPerRound(int round)
         {
             int result = -1;
-            var obj = data.selections.Where((a => a.id == round)).FirstOrDefault();
+            var obj = data.selections?.Where((a => a.id == round)).FirstOrDefault();
             if (obj != null && obj.index != null && Int32.TryParse(obj.index.ToString(), out int index))
             {
                 result = index;
