@@ -38,8 +38,8 @@ public static class GamePlayScene
         source.buttonPause = Child("ButtonPause", panel.transform).gameObject;
         Host.AddPersistentListener(source.buttonPause.AddComponent<Button>().onClick, source.OnClickPause);
         source.GameType = GameTypes();
-        // The characters' prefabs in CharacterID.TypeChar's order: the girl, the first apple.
-        source.listCharacter = new List<GameObject> { Host.Prefab("girl", null, typeof(Image)), Host.Prefab("apple_1", null, typeof(Image)) };
+        // The characters' prefabs in CharacterID.TypeChar's order: the girl, the first apple (Spine figures).
+        source.listCharacter = new List<GameObject> { Host.Prefab("girl", null, typeof(Spine.Unity.SkeletonGraphic), typeof(CanvasGroup)), Host.Prefab("apple_1", null, typeof(Spine.Unity.SkeletonGraphic), typeof(CanvasGroup)) };
         LoadingPieces(panel.GetComponent<PanelLoading>(), source.Loadding.transform);
     }
 

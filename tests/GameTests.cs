@@ -118,8 +118,6 @@ namespace Tests
             server.Course["exercises"]["603"]["data"]["characters"] = Characters((1, "idle:stand:1 true:jump:1 true:clap:1"), (1, "true:jump:1"), (2, "idle:stand:1"));
             server.Course["exercises"]["606"]["data"]["characters"] = Characters((1, "idle:stand:1 waiting:wave:2"));
             SignUpOnLevel1("device-characters", new[] { 603, 606 });
-            // The gameplay panel's character list, which the host leaves empty: one Spine figure.
-            Home.GamePlayPrefab.GetComponent<PrepareSource>().listCharacter = new List<GameObject> { Host.Prefab("Girl", null, typeof(SkeletonGraphic), typeof(CanvasGroup)) };
             PrepareSource part = OpenPart();
             // Drag and drop: round 1's two characters (three "true" steps) end it once; round 2's
             // character has no "true" step, and the round still ends.
