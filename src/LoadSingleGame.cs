@@ -180,15 +180,14 @@ public class LoadSingleGame : MonoBehaviour
             }
         }
 
-        // With totalFileLoad still 0 the ratio would divide by zero, so nothing happens until
-        // files have been counted.
-        if (isStartGame && totalFileLoad != 0)
+        if (isStartGame)
         {
             if (percent < 1)
             {
                 // Example: 3 of 12 files loaded gives 0.25. The cast to float keeps integer
-                // division from rounding this down to 0.
-                percent = (float) fileLoaded / (float) totalFileLoad;
+                // division from rounding this down to 0. With no file counted (codes 5 and 9, or
+                // an exercise without files) loading is done at once.
+                percent = totalFileLoad == 0 ? 1 : (float) fileLoaded / (float) totalFileLoad;
                 Debug.Log(fileLoaded + "/" + totalFileLoad);
 
                 // Test builds show the real ratio directly. Normal builds show the animated fake
@@ -335,8 +334,8 @@ public class LoadSingleGame : MonoBehaviour
         // platform_code comes as a string. A non-numeric value makes int.Parse throw.
         int platform_code = int.Parse(data.platform_code);
         CreateJsonUpPoint(exerciseid, platform_code);
-        // Set before downloads start so Update begins tracking progress. It only acts once
-        // totalFileLoad is above 0.
+        // Set before downloads start so Update begins tracking progress. The files are counted
+        // below, in this same call, before Update runs again.
         isStartGame = true;
         // The counting call must come before the filler in every case. Otherwise early callbacks
         // could push fileLoaded up to totalFileLoad while the count is still partial.
@@ -2044,7 +2043,8 @@ public class LoadSingleGame : MonoBehaviour
     /// <summary>
     /// Adds to totalFileLoad the files one platform will download. It adds rather than resets, so
     /// it should run once per exercise. The checks for each code should match what that code's
-    /// filler loads, or the ratio in Update will not land on 1.
+    /// filler loads, or the ratio in Update will not land on 1. Codes 3, 6, 8, 10, 11 and 13 load
+    /// the video only in place of a missing background image.
     /// </summary>
     private void CountingTotalFiles(string exerciseid, int mPlatformId)
     {
@@ -2060,7 +2060,7 @@ public class LoadSingleGame : MonoBehaviour
                     totalFileLoad += 1;
                 }
 
-                if (!string.IsNullOrEmpty(data.video))
+                if (!string.IsNullOrEmpty(data.video) && string.IsNullOrEmpty(data.image))
                 {
                     totalFileLoad += 1;
                 }
@@ -2071,17 +2071,13 @@ public class LoadSingleGame : MonoBehaviour
                     {
                         totalFileLoad += 1;
                     }
-
-                    if (!string.IsNullOrEmpty(data.questions[i].image))
-                    {
-                        totalFileLoad += 1;
-                    }
                 }
 
 
+                // The letter game shows each answer's first resource only.
                 for (int i = 0; i < data.answers.Count; i++)
                 {
-                    for (int j = 0; j < data.answers[i].resource.Count; j++)
+                    for (int j = 0; j < Math.Min(1, data.answers[i].resource.Count); j++)
                     {
                         if (!string.IsNullOrEmpty(data.answers[i].resource[j].file_path))
                         {
@@ -2109,7 +2105,7 @@ public class LoadSingleGame : MonoBehaviour
                     totalFileLoad += 1;
                 }
 
-                if (!string.IsNullOrEmpty(data.video))
+                if (!string.IsNullOrEmpty(data.video) && string.IsNullOrEmpty(data.image))
                 {
                     totalFileLoad += 1;
                 }
@@ -2284,7 +2280,7 @@ public class LoadSingleGame : MonoBehaviour
                     totalFileLoad += 1;
                 }
 
-                if (!string.IsNullOrEmpty(data.video))
+                if (!string.IsNullOrEmpty(data.video) && string.IsNullOrEmpty(data.image))
                 {
                     totalFileLoad += 1;
                 }
@@ -2295,17 +2291,12 @@ public class LoadSingleGame : MonoBehaviour
                     {
                         totalFileLoad += 1;
                     }
-
-                    if (!string.IsNullOrEmpty(data.questions[i].image))
-                    {
-                        totalFileLoad += 1;
-                    }
                 }
 
-                // Speech type 1 counts answer images but not voices.
+                // Speech type 1 counts each answer's first image, the one it shows, but no voices.
                 for (int i = 0; i < data.answers.Count; i++)
                 {
-                    for (int j = 0; j < data.answers[i].resource.Count; j++)
+                    for (int j = 0; j < Math.Min(1, data.answers[i].resource.Count); j++)
                     {
                         if (!string.IsNullOrEmpty(data.answers[i].resource[j].file_path))
                         {
@@ -2383,45 +2374,12 @@ public class LoadSingleGame : MonoBehaviour
 
             #region GAME VIDEO
 
+            // The video exercise plays its video alone, so only the video is counted.
             case 7:
             {
-                if (!string.IsNullOrEmpty(data.image))
-                {
-                    totalFileLoad += 1;
-                }
-
                 if (!string.IsNullOrEmpty(data.video))
                 {
                     totalFileLoad += 1;
-                }
-
-                for (int i = 0; i < data.questions.Count; i++)
-                {
-                    if (!string.IsNullOrEmpty(data.questions[i].voice))
-                    {
-                        totalFileLoad += 1;
-                    }
-
-                    if (!string.IsNullOrEmpty(data.questions[i].image))
-                    {
-                        totalFileLoad += 1;
-                    }
-                }
-
-                for (int i = 0; i < data.answers.Count; i++)
-                {
-                    for (int j = 0; j < data.answers[i].resource.Count; j++)
-                    {
-                        if (!string.IsNullOrEmpty(data.answers[i].resource[j].file_path))
-                        {
-                            totalFileLoad += 1;
-                        }
-
-                        if (!string.IsNullOrEmpty(data.answers[i].resource[j].voice_path))
-                        {
-                            totalFileLoad += 1;
-                        }
-                    }
                 }
 
                 break;
@@ -2439,7 +2397,7 @@ public class LoadSingleGame : MonoBehaviour
                     totalFileLoad += 1;
                 }
 
-                if (!string.IsNullOrEmpty(data.video))
+                if (!string.IsNullOrEmpty(data.video) && string.IsNullOrEmpty(data.image))
                 {
                     totalFileLoad += 1;
                 }
@@ -2471,7 +2429,7 @@ public class LoadSingleGame : MonoBehaviour
                     totalFileLoad += 1;
                 }
 
-                if (!string.IsNullOrEmpty(data.video))
+                if (!string.IsNullOrEmpty(data.video) && string.IsNullOrEmpty(data.image))
                 {
                     totalFileLoad += 1;
                 }
@@ -2515,7 +2473,7 @@ public class LoadSingleGame : MonoBehaviour
                     totalFileLoad += 1;
                 }
 
-                if (!string.IsNullOrEmpty(data.video))
+                if (!string.IsNullOrEmpty(data.video) && string.IsNullOrEmpty(data.image))
                 {
                     totalFileLoad += 1;
                 }

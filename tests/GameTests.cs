@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -205,10 +206,27 @@ namespace Tests
 
         /// <summary>Each platform LoadSingleGame loads (Game 4: PartTests) plays alone in GamePlay,
         /// opened after Home, to its end through the loader, with its score; the picture games
-        /// (1, 2, 12) show the loader's pictures.</summary>
+        /// (1, 2, 12) show the loader's pictures. The data also holds files no game reads, which
+        /// the loader must not wait for; and a video exercise with no file opens too.</summary>
         [Fact]
         public void EveryPlatformPlaysAloneInGamePlay()
         {
+            JToken ex = server.Course["exercises"];
+            // A video exercise listing no file at all.
+            ex["520"] = ex["516"].DeepClone();
+            ex["520"]["data"]["video"] = "";
+            // The video exercise plays only its video: not an image, questions or answers.
+            ex["516"]["data"]["image"] = "/media/blank.png";
+            ex["516"]["data"]["questions"] = ex["603"]["data"]["questions"].DeepClone();
+            ex["516"]["data"]["answers"] = ex["603"]["data"]["answers"].DeepClone();
+            // Letters (6) and words (8) show each answer's first resource and no question image.
+            foreach (string id in new[] { "606", "608" })
+            {
+                foreach (var q in ex[id]["data"]["questions"]) q["image"] = "/media/blank.png";
+                foreach (var a in ex[id]["data"]["answers"]) ((JArray)a["resource"]).Add(a["resource"][0].DeepClone());
+            }
+            // A background image shows in place of the video.
+            foreach (string id in new[] { "603", "606", "608", "610", "611", "613" }) ex[id]["data"]["video"] = "/media/clip.mp4";
             SignUp("device-alone");
             LoadHome();
             var game1 = Alone<Game_1_Demo.BindingDatasGame1>(601);
@@ -258,6 +276,8 @@ namespace Tests
             Wait(() => game13.ItemTranform.childCount == 2);
             game13.ItemTranform.GetChild(0).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
             Assert.Equal(100, End(613));
+            Alone<VideoGame>(520);
+            Assert.Equal(100, End(520));
         }
     }
 }
