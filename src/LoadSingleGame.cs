@@ -159,14 +159,15 @@ public class LoadSingleGame : MonoBehaviour
     private void Update()
     {
         // Runs only while the loading panel is visible and the device reports no connection. The
-        // timer adds up frames spent offline.
+        // timer adds up one unbroken stretch offline; it starts again when the connection is back.
         if (!CheckInternetConnection.CheckConnectionNow() &&Loadding.activeSelf)
         {
             timer += Time.deltaTime;
             // After 30 seconds offline, the partly written video folder is deleted so a broken mp4
-            // is not reused later. The player is then sent home with a popup.
+            // is not reused later. The player is then sent home with a popup, once per 30 seconds.
             if (timer >= 30)
             {
+                timer = 0;
                 DirectoryInfo directory = new DirectoryInfo(Application.persistentDataPath + "/VideoGame");
                 if (directory.Exists)
                 {
@@ -178,6 +179,10 @@ public class LoadSingleGame : MonoBehaviour
                 panelp.GetComponent<PanelPopUpThongBaoUnLock>().popUp1.SetActive(true);
                 panelp.GetComponent<PanelPopUpThongBaoUnLock>().textPopUp1.text = "Mất kết nối mạng, vui lòng kiểm tra lại!";
             }
+        }
+        else
+        {
+            timer = 0;
         }
 
         if (isStartGame)

@@ -279,5 +279,29 @@ namespace Tests
             Alone<VideoGame>(520);
             Assert.Equal(100, End(520));
         }
+
+        /// <summary>Offline while LoadSingleGame loads (a picture the server lacks): two short
+        /// stretches don't add up; 30 s in one show the lost-connection popup once.</summary>
+        [Fact]
+        public void LoadingAloneOfflineWarnsOnceAfterThirtySeconds()
+        {
+            server.Course["exercises"]["601"]["data"]["answers"][0]["resource"][0]["file_path"] = "/media/none.png";
+            SignUp("device-offline");
+            LoadHome();
+            UsingFirebaseAuth.instance.mTypeGameID = 601;
+            SceneManager.LoadScene("GamePlay");
+            Wait(() => LoadSingleGame.instance != null);
+            Func<float, int> offline = seconds =>
+            {
+                Application.internetReachability = NetworkReachability.NotReachable;
+                try { Loop.RunFor(seconds); }
+                finally { Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork; }
+                Loop.RunFor(1);
+                return UnityEngine.Object.FindObjectsOfType<PanelPopUpThongBaoUnLock>().Length;
+            };
+            offline(20);
+            Assert.Equal(0, offline(20));
+            Assert.Equal(1, offline(40));
+        }
     }
 }
