@@ -2609,7 +2609,7 @@ public class LoadSingleGame : MonoBehaviour
     }
 
     /// <summary>
-    /// Texture download for the background. It retries straight away on a network or HTTP error, so
+    /// Texture download for the background. It retries 5 seconds after a network or HTTP error, so
     /// the callback runs only on success.
     /// </summary>
     IEnumerator DownloadAssetsFromURL(string url, Action<Sprite, bool> sprite)
@@ -2623,6 +2623,7 @@ public class LoadSingleGame : MonoBehaviour
         if (uwr.isNetworkError || uwr.isHttpError)
         {
             Debug.Log(uwr.error);
+            yield return new WaitForSeconds(5);
             StartCoroutine(DownloadAssetsFromURL(url, sprite));
         }
         else
@@ -2654,6 +2655,7 @@ public class LoadSingleGame : MonoBehaviour
         if (uwr.isNetworkError || uwr.isHttpError)
         {
             Debug.Log(uwr.error);
+            yield return new WaitForSeconds(5);
             StartCoroutine(DownloadAssetsFromURL(url, index, sprite));
         }
         else
@@ -2695,8 +2697,8 @@ public class LoadSingleGame : MonoBehaviour
 
     /// <summary>
     /// Fills listSpr[index] directly, so arrays keep their order no matter when downloads finish.
-    /// On error it starts a fresh attempt for the same slot, so fileLoaded rises once per
-    /// successful file.
+    /// On error it starts a fresh attempt for the same slot 5 seconds later, so fileLoaded rises
+    /// once per successful file.
     /// </summary>
     IEnumerator LoadImage(Sprite[] listSpr, string urlImg, int index)
     {
@@ -2709,6 +2711,7 @@ public class LoadSingleGame : MonoBehaviour
             yield return request.SendWebRequest();
             if (request.isNetworkError || request.isHttpError)
             {
+                yield return new WaitForSeconds(5);
                 StartCoroutine(LoadImage(listSpr, urlImg, index));
             }
             else
