@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
-using StandIns;
-using Spine.Unity;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -253,10 +251,27 @@ namespace Tests
 
         /// <summary>Each platform LoadSingleGame loads (Game 4: PartTests) plays alone in GamePlay,
         /// opened after Home, to its end through the loader, with its score; the picture games
-        /// (1, 2, 12) show the loader's pictures.</summary>
+        /// (1, 2, 12) show the loader's pictures. The data also holds files no game reads, which
+        /// the loader must not wait for; and a video exercise with no file opens too.</summary>
         [Fact]
         public void EveryPlatformPlaysAloneInGamePlay()
         {
+            JToken ex = server.Course["exercises"];
+            // A video exercise listing no file at all.
+            ex["520"] = ex["516"].DeepClone();
+            ex["520"]["data"]["video"] = "";
+            // The video exercise plays only its video: not an image, questions or answers.
+            ex["516"]["data"]["image"] = "/media/blank.png";
+            ex["516"]["data"]["questions"] = ex["603"]["data"]["questions"].DeepClone();
+            ex["516"]["data"]["answers"] = ex["603"]["data"]["answers"].DeepClone();
+            // Letters (6) and words (8) show each answer's first resource and no question image.
+            foreach (string id in new[] { "606", "608" })
+            {
+                foreach (var q in ex[id]["data"]["questions"]) q["image"] = "/media/blank.png";
+                foreach (var a in ex[id]["data"]["answers"]) ((JArray)a["resource"]).Add(a["resource"][0].DeepClone());
+            }
+            // A background image shows in place of the video.
+            foreach (string id in new[] { "603", "606", "608", "610", "611", "613" }) ex[id]["data"]["video"] = "/media/clip.mp4";
             SignUp("device-alone");
             LoadHome();
             var game1 = Alone<Game_1_Demo.BindingDatasGame1>(601);
@@ -306,6 +321,32 @@ namespace Tests
             Wait(() => game13.ItemTranform.childCount == 2);
             game13.ItemTranform.GetChild(0).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
             Assert.Equal(100, End(613));
+            Alone<VideoGame>(520);
+            Assert.Equal(100, End(520));
+        }
+
+        /// <summary>Offline while LoadSingleGame loads (a picture the server lacks): two short
+        /// stretches don't add up; 30 s in one show the lost-connection popup once.</summary>
+        [Fact]
+        public void LoadingAloneOfflineWarnsOnceAfterThirtySeconds()
+        {
+            server.Course["exercises"]["601"]["data"]["answers"][0]["resource"][0]["file_path"] = "/media/none.png";
+            SignUp("device-offline");
+            LoadHome();
+            UsingFirebaseAuth.instance.mTypeGameID = 601;
+            SceneManager.LoadScene("GamePlay");
+            Wait(() => LoadSingleGame.instance != null);
+            Func<float, int> offline = seconds =>
+            {
+                Application.internetReachability = NetworkReachability.NotReachable;
+                try { Loop.RunFor(seconds); }
+                finally { Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork; }
+                Loop.RunFor(1);
+                return UnityEngine.Object.FindObjectsOfType<PanelPopUpThongBaoUnLock>().Length;
+            };
+            offline(20);
+            Assert.Equal(0, offline(20));
+            Assert.Equal(1, offline(40));
         }
     }
 }
