@@ -150,8 +150,8 @@ public class PrepareSource : MonoBehaviour
             Loadding.activeSelf)
         {
             timer += Time.deltaTime;
-            // timer is never reset in the code shown, so the 30 seconds add up over every offline
-            // stretch during a load, not just one continuous outage.
+            // The 30 seconds are one unbroken offline stretch: timer starts again when the
+            // connection is back.
             if (timer >= 30)
             {
                 DirectoryInfo VideoInGame = new DirectoryInfo(Application.persistentDataPath + "/VideoGame");
@@ -169,6 +169,10 @@ public class PrepareSource : MonoBehaviour
                     "Mất kết nối mạng, vui lòng kiểm tra lại!";
                 Destroy(GameObject.FindGameObjectWithTag("PanelGamePlay"));
             }
+        }
+        else
+        {
+            timer = 0;
         }
 
         if (isStartGame)
@@ -2254,7 +2258,8 @@ public class PrepareSource : MonoBehaviour
     /// <summary>
     /// Adds this exercise's expected file count to totalFileLoad, one for each non-empty path. The
     /// total builds up across exercises and is never reset. For example, one image, two question
-    /// voices and three answer images add 6.
+    /// voices and three answer images add 6. Codes 3, 6, 8, 10, 11 and 13 load the video only in
+    /// place of a missing background image, and code 7 loads its video alone.
     /// </summary>
     private void CountingTotalFiles(string exerciseid, int mPlatformId)
     {
@@ -2269,7 +2274,7 @@ public class PrepareSource : MonoBehaviour
                     totalFileLoad += 1;
                 }
 
-                if (!string.IsNullOrEmpty(data.video))
+                if (!string.IsNullOrEmpty(data.video) && string.IsNullOrEmpty(data.image))
                 {
                     totalFileLoad += 1;
                 }
@@ -2305,7 +2310,7 @@ public class PrepareSource : MonoBehaviour
                     totalFileLoad += 1;
                 }
 
-                if (!string.IsNullOrEmpty(data.video))
+                if (!string.IsNullOrEmpty(data.video) && string.IsNullOrEmpty(data.image))
                 {
                     totalFileLoad += 1;
                 }
@@ -2459,7 +2464,7 @@ public class PrepareSource : MonoBehaviour
                     totalFileLoad += 1;
                 }
 
-                if (!string.IsNullOrEmpty(data.video))
+                if (!string.IsNullOrEmpty(data.video) && string.IsNullOrEmpty(data.image))
                 {
                     totalFileLoad += 1;
                 }
@@ -2539,44 +2544,11 @@ public class PrepareSource : MonoBehaviour
                 }
 
                 break;
+            // The video exercise plays its video alone, so only the video is counted.
             case 7:
-                if (!string.IsNullOrEmpty(data.image))
-                {
-                    totalFileLoad += 1;
-                }
-
                 if (!string.IsNullOrEmpty(data.video))
                 {
                     totalFileLoad += 1;
-                }
-
-                for (int j = 0; j < data.questions.Count; j++)
-                {
-                    if (!string.IsNullOrEmpty(data.questions[j].voice))
-                    {
-                        totalFileLoad += 1;
-                    }
-
-                    if (!string.IsNullOrEmpty(data.questions[j].image))
-                    {
-                        totalFileLoad += 1;
-                    }
-                }
-
-                for (int i = 0; i < data.answers.Count; i++)
-                {
-                    for (int j = 0; j < data.answers[i].resource.Count; j++)
-                    {
-                        if (!string.IsNullOrEmpty(data.answers[i].resource[j].file_path))
-                        {
-                            totalFileLoad += 1;
-                        }
-
-                        if (!string.IsNullOrEmpty(data.answers[i].resource[j].voice_path))
-                        {
-                            totalFileLoad += 1;
-                        }
-                    }
                 }
 
                 break;
@@ -2588,7 +2560,7 @@ public class PrepareSource : MonoBehaviour
                     totalFileLoad += 1;
                 }
 
-                if (!string.IsNullOrEmpty(data.video))
+                if (!string.IsNullOrEmpty(data.video) && string.IsNullOrEmpty(data.image))
                 {
                     totalFileLoad += 1;
                 }
@@ -2614,7 +2586,7 @@ public class PrepareSource : MonoBehaviour
                     totalFileLoad += 1;
                 }
 
-                if (!string.IsNullOrEmpty(data.video))
+                if (!string.IsNullOrEmpty(data.video) && string.IsNullOrEmpty(data.image))
                 {
                     totalFileLoad += 1;
                 }
@@ -2650,7 +2622,7 @@ public class PrepareSource : MonoBehaviour
                     totalFileLoad += 1;
                 }
 
-                if (!string.IsNullOrEmpty(data.video))
+                if (!string.IsNullOrEmpty(data.video) && string.IsNullOrEmpty(data.image))
                 {
                     totalFileLoad += 1;
                 }

@@ -259,15 +259,18 @@ namespace Tests
         }
 
         [Fact]
-        public void PartOfWritingAndSpeakingGamesCountsOnlyWhatTheyRead()
+        public void PartOfWritingSpeakingAndVideoGamesCountsOnlyWhatTheyRead()
         {
             // Each answer gets a second resource, which neither game reads, as neither reads the
-            // image PlayPart gives each question.
+            // image PlayPart gives each question, nor a video beside its background image. The
+            // video game plays its video alone, whatever image its data holds.
             foreach (string id in new[] { "606", "608" })
             {
                 foreach (JToken a in server.Course["exercises"][id]["data"]["answers"]) ((JArray)a["resource"]).Add(a["resource"][0].DeepClone());
+                server.Course["exercises"][id]["data"]["video"] = "/media/clip.mp4";
             }
-            PlayPart(606, 608);
+            server.Course["exercises"]["516"]["data"]["image"] = "/media/blank.png";
+            PlayPart(606, 608, 516);
         }
 
         [Fact]
