@@ -127,7 +127,7 @@ namespace Tests
             server.Course["exercises"]["602"]["data"]["characters"] = new JArray(
                 from id in new[] { 1, 2 }
                 from code in new[] { "girl", "apple_1" }
-                select JObject.FromObject(new { id, code, localPos = new[] { new { x = 0, y = 0, z = 0 } }, resource = new[] { new { status = "idle", action = "idle", scale = 1 } } }));
+                select JObject.FromObject(new { id, code, localPos = new[] { new { x = 0, y = 0, z = 0 } }, resource = new[] { "idle", "true", "false" }.Select(status => new { status, action = status, scale = 1 }) }));
             PrepareSource source = PlayPart(602);
             var game = source.listGame[0].GetComponent<Game_2.BindingDatasGame2>();
             // Both reds; then a wrong one (one) before two. A round ends once its every right

@@ -55,6 +55,8 @@ namespace Tests
         /// the level list, if asked).</summary>
         protected void LoadHome(bool withLevels = false)
         {
+            // Objects made in the last frame start first, while the profile is still there.
+            Loop.Frame();
             api.profileUser = null;
             if (withLevels) api.dataHome = null;
             SceneManager.LoadScene("Home");
