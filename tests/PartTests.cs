@@ -281,6 +281,15 @@ namespace Tests
             data["video"] = "/media/missing.mp4";
             SignUpOnLevel1("device-part", new[] { 610 });
             OpenLesson1()[0].OnclickPart();
+            // Two offline stretches of 20 s each are no 30 s outage: the load goes on.
+            for (int i = 0; i < 2; i++)
+            {
+                Application.internetReachability = NetworkReachability.NotReachable;
+                try { Loop.RunFor(20); }
+                finally { Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork; }
+                Loop.RunFor(1);
+            }
+            Assert.Empty(UnityEngine.Object.FindObjectsOfType<PanelPopUpThongBaoUnLock>());
             // Nothing is written or counted for the failed video, so the load stops at 99%.
             Wait(() => PopupManager.Instance.noLabel.text == "Thử lại", 300);
             Assert.True(PopupManager.Instance.yesNoDialogObject.activeSelf);
