@@ -336,17 +336,9 @@ namespace Tests
             UsingFirebaseAuth.instance.mTypeGameID = 601;
             SceneManager.LoadScene("GamePlay");
             Wait(() => LoadSingleGame.instance != null);
-            Func<float, int> offline = seconds =>
-            {
-                Application.internetReachability = NetworkReachability.NotReachable;
-                try { Loop.RunFor(seconds); }
-                finally { Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork; }
-                Loop.RunFor(1);
-                return UnityEngine.Object.FindObjectsOfType<PanelPopUpThongBaoUnLock>().Length;
-            };
-            offline(20);
-            Assert.Equal(0, offline(20));
-            Assert.Equal(1, offline(40));
+            Offline(20);
+            Assert.Equal(0, Offline(20));
+            Assert.Equal(1, Offline(40));
         }
     }
 }

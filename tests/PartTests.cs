@@ -282,14 +282,8 @@ namespace Tests
             SignUpOnLevel1("device-part", new[] { 610 });
             OpenLesson1()[0].OnclickPart();
             // Two offline stretches of 20 s each are no 30 s outage: the load goes on.
-            for (int i = 0; i < 2; i++)
-            {
-                Application.internetReachability = NetworkReachability.NotReachable;
-                try { Loop.RunFor(20); }
-                finally { Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork; }
-                Loop.RunFor(1);
-            }
-            Assert.Empty(UnityEngine.Object.FindObjectsOfType<PanelPopUpThongBaoUnLock>());
+            Offline(20);
+            Assert.Equal(0, Offline(20));
             // Nothing is written or counted for the failed video, so the load stops at 99%.
             Wait(() => PopupManager.Instance.noLabel.text == "Thử lại", 300);
             Assert.True(PopupManager.Instance.yesNoDialogObject.activeSelf);

@@ -42,6 +42,17 @@ namespace Tests
 
         protected static HomeManager Home { get { return HomeManager.instance; } }
 
+        /// <summary>Runs the given simulated seconds offline, then one online; returns how many
+        /// lost-connection popups show.</summary>
+        protected static int Offline(float seconds)
+        {
+            Application.internetReachability = NetworkReachability.NotReachable;
+            try { Loop.RunFor(seconds); }
+            finally { Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork; }
+            Loop.RunFor(1);
+            return UnityEngine.Object.FindObjectsOfType<PanelPopUpThongBaoUnLock>().Length;
+        }
+
         /// <summary>Signs up a trial user (free, no VIP days), as the first scene does.</summary>
         protected void SignUp(string device)
         {
