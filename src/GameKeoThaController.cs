@@ -414,14 +414,14 @@ public class GameKeoThaController : MonoBehaviour
         // Only the first slider's tween is awaited; the second has the same 10 s duration.
         yield return tweenCountDown[0].WaitForCompletion();
 
+        // The first result recorded for a round wins, so a later timeout never overwrites a
+        // score already given.
+        if (!APIRequest.instance.upPoint.steps[gameId.ToString()].result.ContainsKey(cauHoiHienTai.ToString()))
+        {
+            APIRequest.instance.upPoint.steps[gameId.ToString()].result.Add(cauHoiHienTai.ToString(), APIRequest.instance.CreateInfoPerRound(listDataGameKeoTha[cauHoiHienTai].content, 0));
+        }
         if (cauHoiHienTai < tongCauHoi-1)
         {
-            // The first result recorded for a round wins, so a later timeout never overwrites a
-            // score already given.
-            if (!APIRequest.instance.upPoint.steps[gameId.ToString()].result.ContainsKey(cauHoiHienTai.ToString()))
-            {
-                APIRequest.instance.upPoint.steps[gameId.ToString()].result.Add(cauHoiHienTai.ToString(), APIRequest.instance.CreateInfoPerRound(listDataGameKeoTha[cauHoiHienTai].content, 0));
-            }
             cauHoiHienTai++;
 
             PlayGame(cauHoiHienTai);
@@ -429,11 +429,6 @@ public class GameKeoThaController : MonoBehaviour
         }
         else
         {
-            if (!APIRequest.instance.upPoint.steps[gameId.ToString()].result.ContainsKey(cauHoiHienTai.ToString()))
-            {
-                APIRequest.instance.upPoint.steps[gameId.ToString()].result.Add(cauHoiHienTai.ToString(), APIRequest.instance.CreateInfoPerRound(listDataGameKeoTha[cauHoiHienTai].content, 0));
-            }
-
             // The average is integer division of the summed round scores. Example: 100 + 50 + 0
             // over 3 rounds gives 50.
             Debug.Log("Diem trung binh game 3:  " + diem / tongCauHoi);
