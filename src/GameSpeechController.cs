@@ -531,7 +531,7 @@ public class GameSpeechController : MonoBehaviour {
     IEnumerator LoadAudioClip(string urlFile)
     {
         Debug.Log(urlFile);
-        AudioClip progressAssetBundle;
+        AudioClip audioClip;
         using (WWW www = new WWW(urlFile))
         {
             while (!www.isDone)
@@ -539,9 +539,9 @@ public class GameSpeechController : MonoBehaviour {
                 yield return 0;
             }
             // The file is MP3 bytes, decoded through NAudio into an AudioClip.
-            progressAssetBundle = NAudioPlayer.FromMp3Data(www.bytes);
+            audioClip = NAudioPlayer.FromMp3Data(www.bytes);
         }
-        SoundManager.instance.PlayClip(progressAssetBundle);
+        SoundManager.instance.PlayClip(audioClip);
         // Recording starts only after the question audio has finished, so the prompt is not picked
         // up as speech.
         yield return new WaitForSeconds(SoundManager.instance.musicSource.clip.length);
@@ -821,8 +821,7 @@ public class GameSpeechController : MonoBehaviour {
                                 // For an int range the upper bound is exclusive, so a perfect
                                 // letter match becomes a random 90 to 100. This keeps it apart
                                 // from an exact word match, which is always 100.
-                                var HeSo = UnityEngine.Random.RandomRange(90, 101);
-                                diem = HeSo;
+                                diem = UnityEngine.Random.RandomRange(90, 101);
                             }
                         }
                         else
@@ -860,8 +859,7 @@ public class GameSpeechController : MonoBehaviour {
 
                             if (diem == 100)
                             {
-                                var HeSo = UnityEngine.Random.RandomRange(90, 101);
-                                diem = HeSo;
+                                diem = UnityEngine.Random.RandomRange(90, 101);
                             }
                         }
                         else
@@ -1107,8 +1105,8 @@ public class GameSpeechController : MonoBehaviour {
         else if (_diem > 50 && _diem <= 70)
         {
             checkDiemDuoi30 = 0;
-            int a = UnityEngine.Random.RandomRange(1, 11);
-            diem = _diem + a;
+            int bonus = UnityEngine.Random.RandomRange(1, 11);
+            diem = _diem + bonus;
             diemTrungBinh += diem;
             if (ISpeakLoai1)
             {
@@ -1187,8 +1185,8 @@ public class GameSpeechController : MonoBehaviour {
         else if (_diem > 30 && _diem <= 50)
         {
             checkDiemDuoi30 = 0;
-            int a = UnityEngine.Random.RandomRange(10, 21);
-            diem = _diem + a;
+            int bonus = UnityEngine.Random.RandomRange(10, 21);
+            diem = _diem + bonus;
             diemTrungBinh += diem;
             if (ISpeakLoai1)
             {
@@ -1294,8 +1292,7 @@ public class GameSpeechController : MonoBehaviour {
                 }
                 else
                 {
-                    int a = UnityEngine.Random.RandomRange(30, 51);
-                    diem = a;
+                    diem = UnityEngine.Random.RandomRange(30, 51);
                     diemTrungBinh += diem;
                     if (ISpeakLoai1)
                     {
@@ -1397,16 +1394,16 @@ public class GameSpeechController : MonoBehaviour {
 
     IEnumerator AnimationDot()
     {
-        var tempV2 = Voice.transform.GetChild(3).GetChild(3).GetChild(0).localPosition.y;
+        var dotY = Voice.transform.GetChild(3).GetChild(3).GetChild(0).localPosition.y;
         // The three dots bounce 10 units and fade, each started 0.2 seconds after the one before,
         // in an endless yoyo.
-        Voice.transform.GetChild(3).GetChild(3).GetChild(0).DOLocalMoveY(tempV2 + 10, 0.5f).SetEase(Ease.Linear).SetLoops(-1, LoopType.Yoyo);
+        Voice.transform.GetChild(3).GetChild(3).GetChild(0).DOLocalMoveY(dotY + 10, 0.5f).SetEase(Ease.Linear).SetLoops(-1, LoopType.Yoyo);
         Voice.transform.GetChild(3).GetChild(3).GetChild(0).GetComponent<UnityEngine.UI.ProceduralImage.ProceduralImage>().DOFade(0.1f, 0.5f).SetEase(Ease.Linear).SetLoops(-1, LoopType.Yoyo);
         yield return new WaitForSeconds(0.2f);
-        Voice.transform.GetChild(3).GetChild(3).GetChild(1).DOLocalMoveY(tempV2 + 10, 0.5f).SetEase(Ease.Linear).SetLoops(-1, LoopType.Yoyo);
+        Voice.transform.GetChild(3).GetChild(3).GetChild(1).DOLocalMoveY(dotY + 10, 0.5f).SetEase(Ease.Linear).SetLoops(-1, LoopType.Yoyo);
         Voice.transform.GetChild(3).GetChild(3).GetChild(1).GetComponent<UnityEngine.UI.ProceduralImage.ProceduralImage>().DOFade(0.1f, 0.5f).SetEase(Ease.Linear).SetLoops(-1, LoopType.Yoyo);
         yield return new WaitForSeconds(0.2f);
-        Voice.transform.GetChild(3).GetChild(3).GetChild(2).DOLocalMoveY(tempV2 + 10, 0.5f).SetEase(Ease.Linear).SetLoops(-1, LoopType.Yoyo);
+        Voice.transform.GetChild(3).GetChild(3).GetChild(2).DOLocalMoveY(dotY + 10, 0.5f).SetEase(Ease.Linear).SetLoops(-1, LoopType.Yoyo);
         Voice.transform.GetChild(3).GetChild(3).GetChild(2).GetComponent<UnityEngine.UI.ProceduralImage.ProceduralImage>().DOFade(0.1f, 0.5f).SetEase(Ease.Linear).SetLoops(-1, LoopType.Yoyo);
     }
 
@@ -1475,21 +1472,21 @@ public class GameSpeechController : MonoBehaviour {
             // data for other rounds.
             if (item.id == round)
             {
-                var a = Instantiate(PrepareSource.instance.SwitchCharacter(item.name), this.transform);
-                a.transform.localPosition = new Vector3(item.localPos.x, item.localPos.y, -1);
-                listCharacter.Add(a);
+                var character = Instantiate(PrepareSource.instance.SwitchCharacter(item.name), this.transform);
+                character.transform.localPosition = new Vector3(item.localPos.x, item.localPos.y, -1);
+                listCharacter.Add(character);
 
                 for (int j = 0; j < item.listAnimation.Count; j++)
                 {
                     if (item.listAnimation[j].status == "idle")
                     {
-                        a.GetComponent<SkeletonGraphic>().AnimationState.SetAnimation(0, item.listAnimation[j].action, true);
-                        a.transform.localScale = Vector3.one * item.listAnimation[j].scale;
+                        character.GetComponent<SkeletonGraphic>().AnimationState.SetAnimation(0, item.listAnimation[j].action, true);
+                        character.transform.localScale = Vector3.one * item.listAnimation[j].scale;
                         // A target of (9999, 9999, 9999) means "do not move". Any other value
                         // tweens the character there over 2 seconds.
                         if (item.listAnimation[j].targetPos != new Vector3(9999, 9999, 9999))
                         {
-                            a.transform.DOLocalMove(item.listAnimation[j].targetPos, 2);
+                            character.transform.DOLocalMove(item.listAnimation[j].targetPos, 2);
                         }
                     }
                     
@@ -1519,7 +1516,7 @@ public class GameSpeechController : MonoBehaviour {
         {
             if (item.listAnimation[j].status == "waiting")
             {
-                var a = listCharacter[index].GetComponent<SkeletonGraphic>().AnimationState.SetAnimation(0, item.listAnimation[j].action, false);
+                var trackEntry = listCharacter[index].GetComponent<SkeletonGraphic>().AnimationState.SetAnimation(0, item.listAnimation[j].action, false);
                 listCharacter[index].transform.localScale = Vector3.one * item.listAnimation[j].scale;
                 if (item.listAnimation[j].targetPos != new Vector3(9999, 9999, 9999))
                 {
@@ -1527,7 +1524,7 @@ public class GameSpeechController : MonoBehaviour {
                 }
                 // The "waiting" animations play one after another, each waiting for the Spine
                 // animation before it to complete.
-                yield return new WaitForSpineAnimationComplete(a);
+                yield return new WaitForSpineAnimationComplete(trackEntry);
             }
         }
     }
@@ -1590,20 +1587,17 @@ public class GameSpeechController : MonoBehaviour {
         }
 
 
-        var result = detectionResult.results;
-
-
-        foreach (var speechRecognitionResult in result)
+        foreach (var speechRecognitionResult in detectionResult.results)
         {
             if (speechRecognitionResult.alternatives != null)
             {
-                foreach (var q in speechRecognitionResult.alternatives)
+                foreach (var alternative in speechRecognitionResult.alternatives)
                 {
                     // Empty transcripts are skipped, so they never clear a transcript that was
                     // already stored.
-                    if (!string.IsNullOrEmpty(q.transcript))
+                    if (!string.IsNullOrEmpty(alternative.transcript))
                     {
-                        Debug.Log("LAN: " + q.transcript);
+                        Debug.Log("LAN: " + alternative.transcript);
                         // Results count only while a round is open. PlayGame sets isPlaying to
                         // true. The first final transcript clears it, so later final transcripts
                         // in the same round are ignored. Interim transcripts just overwrite
@@ -1612,13 +1606,13 @@ public class GameSpeechController : MonoBehaviour {
                         {
                             if (speechRecognitionResult.isFinal)
                             {
-                                finalresultttt = q.transcript;
-                                Debug.Log("finalresultttt" + q.transcript);
+                                finalresultttt = alternative.transcript;
+                                Debug.Log("finalresultttt" + alternative.transcript);
                                 isPlaying = false;
                             }
                             else
                             {
-                                finalresultttt = q.transcript;
+                                finalresultttt = alternative.transcript;
                             }
                         }
                     }
