@@ -147,33 +147,33 @@ public class GameKeoThaController : MonoBehaviour
         // chars
         for (int i = 0; i < Loaded[gameId.ToString()].idCharacter.Count; i++)
         {
-            DataCharacter e = new DataCharacter();
-            e.id = Loaded[gameId.ToString()].idCharacter[i];
-            e.name = Loaded[gameId.ToString()].nameCharacter[i];
-            e.localPos = Loaded[gameId.ToString()].localPosCharacter[i];
+            DataCharacter dataCharacter = new DataCharacter();
+            dataCharacter.id = Loaded[gameId.ToString()].idCharacter[i];
+            dataCharacter.name = Loaded[gameId.ToString()].nameCharacter[i];
+            dataCharacter.localPos = Loaded[gameId.ToString()].localPosCharacter[i];
             for (int j = 0; j < Loaded[gameId.ToString()].nameStatus[i].Count; j++)
             {
-                animationCharacter _character = new animationCharacter();
-                _character.status = Loaded[gameId.ToString()].nameStatus[i][j];
-                _character.action = Loaded[gameId.ToString()].nameAction[i][j];
-                _character.scale = Loaded[gameId.ToString()].scale[i][j];
-                _character.targetPos = Loaded[gameId.ToString()].targetPos[i][j];
-                _character.anpha = Loaded[gameId.ToString()].anpha[i][j];
-                e.listAnimation.Add(_character);
+                animationCharacter animation = new animationCharacter();
+                animation.status = Loaded[gameId.ToString()].nameStatus[i][j];
+                animation.action = Loaded[gameId.ToString()].nameAction[i][j];
+                animation.scale = Loaded[gameId.ToString()].scale[i][j];
+                animation.targetPos = Loaded[gameId.ToString()].targetPos[i][j];
+                animation.anpha = Loaded[gameId.ToString()].anpha[i][j];
+                dataCharacter.listAnimation.Add(animation);
             }
-            listDataCharacterGameKeoTha.Add(e);
+            listDataCharacterGameKeoTha.Add(dataCharacter);
         }
         //selection
         for (int i = 0; i < Loaded[gameId.ToString()].idSelection.Count; i++)
         {
-            DataSelection e = new DataSelection();
-            e.id = Loaded[gameId.ToString()].idSelection[i];
+            DataSelection selection = new DataSelection();
+            selection.id = Loaded[gameId.ToString()].idSelection[i];
             for (int j = 0; j < Loaded[gameId.ToString()].imageSelection[i].Length; j++)
             {
-                e.image.Add(Loaded[gameId.ToString()].imageSelection[i][j]);
-                e.localPos.Add(Loaded[gameId.ToString()].localPosSelection[i][j]);
+                selection.image.Add(Loaded[gameId.ToString()].imageSelection[i][j]);
+                selection.localPos.Add(Loaded[gameId.ToString()].localPosSelection[i][j]);
             }
-            ListSelection.Add(e);
+            ListSelection.Add(selection);
         }
         tongCauHoi = Loaded[gameId.ToString()].audioQuesGameKeoTha.Length;
         // Integer division, so 3 questions give 33 each. Zero questions would throw here.
@@ -285,13 +285,13 @@ public class GameKeoThaController : MonoBehaviour
         PlaceVungChon.localPosition = listDataGameKeoTha[cauHoiHienTai].localPosVungChon;
         for (int i = 0; i < listDataGameKeoTha[cauHoiHienTai].sprite.Count; i++)
         {
-            GameObject cauHoi = Instantiate(ItemGameKeoThaPrefab, transformAns);
-            cauHoi.GetComponent<Image>().sprite = listDataGameKeoTha[cauHoiHienTai].sprite[i];
-            cauHoi.transform.localPosition = listDataGameKeoTha[cauHoiHienTai].localPos[i];
-            cauHoi.transform.GetChild(0).GetComponent<Text>().text = listDataGameKeoTha[cauHoiHienTai].value[i].ToString();
-            cauHoi.GetComponent<ItemDragDropGameKeoTha>().startPos = listDataGameKeoTha[cauHoiHienTai].localPos[i];
-            cauHoi.GetComponent<Image>().SetNativeSize();
-            cauHoi.transform.DOScale(new Vector3(0.9f, 0.9f, 0.9f), 0.8f).SetLoops(-1, LoopType.Yoyo).SetEase(Ease.InOutQuad);
+            GameObject item = Instantiate(ItemGameKeoThaPrefab, transformAns);
+            item.GetComponent<Image>().sprite = listDataGameKeoTha[cauHoiHienTai].sprite[i];
+            item.transform.localPosition = listDataGameKeoTha[cauHoiHienTai].localPos[i];
+            item.transform.GetChild(0).GetComponent<Text>().text = listDataGameKeoTha[cauHoiHienTai].value[i].ToString();
+            item.GetComponent<ItemDragDropGameKeoTha>().startPos = listDataGameKeoTha[cauHoiHienTai].localPos[i];
+            item.GetComponent<Image>().SetNativeSize();
+            item.transform.DOScale(new Vector3(0.9f, 0.9f, 0.9f), 0.8f).SetLoops(-1, LoopType.Yoyo).SetEase(Ease.InOutQuad);
         }
 
 
