@@ -39,9 +39,9 @@ public class ItemDragDropGameKeoTha : MonoBehaviour, IDragHandler, IEndDragHandl
     public void OnEndDrag(PointerEventData eventData)
     {
         canvasGroup.alpha = 1;
-        foreach (Transform transform in GameKeoThaController.instance.transformAns)
+        foreach (Transform child in GameKeoThaController.instance.transformAns)
         {
-            transform.GetComponent<CanvasGroup>().blocksRaycasts = true;
+            child.GetComponent<CanvasGroup>().blocksRaycasts = true;
         }
         // _onDrop is reset on pointer down and set only by a correct drop, so any other release
         // returns the tile to startPos.
@@ -57,20 +57,20 @@ public class ItemDragDropGameKeoTha : MonoBehaviour, IDragHandler, IEndDragHandl
         // Pointer down precedes OnDrop, so this clears the previous tile's result before the new
         // drag is judged.
         PlaceDropGameKeoTha.instance._onDrop = false;
-        foreach (Transform transform in GameKeoThaController.instance.transformAns)
+        foreach (Transform child in GameKeoThaController.instance.transformAns)
         {
             // Tiles stop blocking raycasts while held so the drop target under the pointer
             // receives OnDrop.
-            transform.GetComponent<CanvasGroup>().blocksRaycasts = false;
+            child.GetComponent<CanvasGroup>().blocksRaycasts = false;
         }
         // Infinite yoyo pulse; it must be killed on release or the target keeps scaling.
         GameKeoThaController.instance.PlaceVungChon.DOScale(new Vector3(1.2f, 1.2f, 1.2f), 0.5f).SetLoops(-1, LoopType.Yoyo);
     }
     public void OnPointerUp(PointerEventData eventData)
     {
-        foreach (Transform transform in GameKeoThaController.instance.transformAns)
+        foreach (Transform child in GameKeoThaController.instance.transformAns)
         {
-            transform.GetComponent<CanvasGroup>().blocksRaycasts = true;
+            child.GetComponent<CanvasGroup>().blocksRaycasts = true;
         }
         GameKeoThaController.instance.PlaceVungChon.transform.DOKill();
         GameKeoThaController.instance.PlaceVungChon.localScale = new Vector3(1, 1, 1);
