@@ -440,11 +440,11 @@ public class NumberController : MonoBehaviour
         word.transform.SetSiblingIndex(1);
         for (int i = 0; i < word.transform.GetChild(1).childCount; i++)
         {
-            foreach (Transform z in word.transform.GetChild(1).GetChild(i))
+            foreach (Transform piece in word.transform.GetChild(1).GetChild(i))
             {
                 // Every stroke piece is given this round's picture, so the item array length sets
                 // the number of rounds.
-                z.GetComponent<UnityEngine.UI.Image>().sprite = Loaded[gameId.ToString()].itemGameVietChu[roundHienTai];
+                piece.GetComponent<UnityEngine.UI.Image>().sprite = Loaded[gameId.ToString()].itemGameVietChu[roundHienTai];
             }
         }
 
@@ -540,21 +540,21 @@ public class NumberController : MonoBehaviour
             if (item.id == round)
             {
                 // Characters go under the first child so they draw behind the letter.
-                GameObject obj = Instantiate(PrepareSource.instance.SwitchCharacter(item.name), transform.GetChild(0));
-                obj.transform.localPosition = new Vector3(item.localPos.x, item.localPos.y, -1);
-                listCharacter.Add(obj);
+                GameObject character = Instantiate(PrepareSource.instance.SwitchCharacter(item.name), transform.GetChild(0));
+                character.transform.localPosition = new Vector3(item.localPos.x, item.localPos.y, -1);
+                listCharacter.Add(character);
 
                 for (int i = 0; i < item.listAnimation.Count; i++)
                 {
                     if (item.listAnimation[i].status == "idle")
                     {
-                        TrackEntry track = obj.GetComponent<SkeletonGraphic>().AnimationState.SetAnimation(0, item.listAnimation[i].action, true);
-                        obj.transform.localScale = Vector3.one * item.listAnimation[i].scale;
+                        TrackEntry track = character.GetComponent<SkeletonGraphic>().AnimationState.SetAnimation(0, item.listAnimation[i].action, true);
+                        character.transform.localScale = Vector3.one * item.listAnimation[i].scale;
                         // A target of (9999, 9999, 9999) means the character stays where it was
                         // placed.
                         if (item.listAnimation[i].targetPos != new Vector3(9999, 9999, 9999))
                         {
-                            obj.transform.DOLocalMove(item.listAnimation[i].targetPos, 2f);
+                            character.transform.DOLocalMove(item.listAnimation[i].targetPos, 2f);
                         }
                     }
                 }
