@@ -474,8 +474,8 @@ public class LoadSingleGame : MonoBehaviour
                 PanelLoading.instance.PhiThuyen.transform.DOLocalMove(PanelLoading.instance.PointFrom.localPosition, 2.5f).SetEase(curveLui);
                 // Waits about a third of the 2.5-second move before the one-shot animation starts.
                 yield return new WaitForSeconds(0.85f);
-                var DD =PanelLoading.instance.Owl.transform.GetChild(0).GetComponent<SkeletonAnimation>().AnimationState.SetAnimation(0,"fly_2", false);
-                yield return new WaitForSpineAnimationComplete(DD);
+                var trackEntry =PanelLoading.instance.Owl.transform.GetChild(0).GetComponent<SkeletonAnimation>().AnimationState.SetAnimation(0,"fly_2", false);
+                yield return new WaitForSpineAnimationComplete(trackEntry);
                 PanelLoading.instance.Owl.transform.GetChild(0).GetComponent<SkeletonAnimation>().AnimationState.SetAnimation(0, "fly_1", true);
 
             }
@@ -485,8 +485,8 @@ public class LoadSingleGame : MonoBehaviour
                 PanelLoading.instance.Owl.transform
                     .DOLocalMove(PanelLoading.instance.PointFrom.localPosition, 2.5f).SetEase(curveLui);
                 PanelLoading.instance.PhiThuyen.transform.DOLocalMove(PanelLoading.instance.PointTo.localPosition, 2.5f).SetEase(curveLen);
-                var DD =PanelLoading.instance.Owl.transform.GetChild(0).GetComponent<SkeletonAnimation>().AnimationState.SetAnimation(0,"fly_2", false);
-                yield return new WaitForSpineAnimationComplete(DD);
+                var trackEntry =PanelLoading.instance.Owl.transform.GetChild(0).GetComponent<SkeletonAnimation>().AnimationState.SetAnimation(0,"fly_2", false);
+                yield return new WaitForSpineAnimationComplete(trackEntry);
                 PanelLoading.instance.Owl.transform.GetChild(0).GetComponent<SkeletonAnimation>().AnimationState.SetAnimation(0, "fly_1", true);
             }
 
@@ -691,10 +691,10 @@ public class LoadSingleGame : MonoBehaviour
             // The background comes from the overload without an index. Its callback adds the "bg"
             // key only after the download succeeds.
             StartCoroutine(DownloadAssetsFromURL(LocalPathUtils.GetURLString(data.image),
-                (res, res_2) =>
+                (sprite, success) =>
                 {
                     List<Sprite> list = new List<Sprite>();
-                    list.Add(res);
+                    list.Add(sprite);
 
                     allSprite.Add(exerciseid + "bg", list);
                     fileLoaded++;
@@ -730,11 +730,11 @@ public class LoadSingleGame : MonoBehaviour
                 {
                     StartCoroutine(DownloadAssetsFromURL(LocalPathUtils.GetURLString(node[i].file_path),
                             index.ToString(),
-                            (res, res_2) =>
+                            (sprite, success) =>
                             {
-                                if (res_2)
+                                if (success)
                                 {
-                                    spriteList.Add(res);
+                                    spriteList.Add(sprite);
                                     fileLoaded++;
                                 }
                             })
@@ -762,11 +762,11 @@ public class LoadSingleGame : MonoBehaviour
                     {
                         StartCoroutine(DownloadAssetsFromURL(LocalPathUtils.GetURLString(mappingInfo[i].image),
                                 index.ToString(),
-                                (res, res_2) =>
+                                (sprite, success) =>
                                 {
-                                    if (res_2)
+                                    if (success)
                                     {
-                                        addSpriteList.Add(res);
+                                        addSpriteList.Add(sprite);
                                         fileLoaded++;
                                     }
                                 })
@@ -790,11 +790,11 @@ public class LoadSingleGame : MonoBehaviour
                 {
                     StartCoroutine(DownloadAudioClipFromURL(LocalPathUtils.GetURLString(node[i].voice_path),
                             index.ToString(),
-                            (res, res_2) =>
+                            (clip, success) =>
                             {
-                                if (res_2)
+                                if (success)
                                 {
-                                    audioClipList.Add(res);
+                                    audioClipList.Add(clip);
                                     fileLoaded++;
                                 }
                             })
@@ -815,11 +815,11 @@ public class LoadSingleGame : MonoBehaviour
             {
                 StartCoroutine(DownloadAudioClipFromURL(LocalPathUtils.GetURLString(question[i].voice),
                         question[i].id.ToString(),
-                        (res, res_2) =>
+                        (clip, success) =>
                         {
-                            if (res_2)
+                            if (success)
                             {
-                                audioClipListquest.Add(res);
+                                audioClipListquest.Add(clip);
                                 fileLoaded++;
                             }
                         })
@@ -843,10 +843,10 @@ public class LoadSingleGame : MonoBehaviour
         if (!string.IsNullOrEmpty(data.image))
         {
             StartCoroutine(DownloadAssetsFromURL(LocalPathUtils.GetURLString(data.image),
-                (res, res_2) =>
+                (sprite, success) =>
                 {
                     List<Sprite> list = new List<Sprite>();
-                    list.Add(res);
+                    list.Add(sprite);
 
                     allSprite_2.Add(exerciseid + "bg", list);
                     fileLoaded++;
@@ -879,11 +879,11 @@ public class LoadSingleGame : MonoBehaviour
                 {
                     StartCoroutine(DownloadAssetsFromURL(LocalPathUtils.GetURLString(node[i].file_path),
                             index.ToString(),
-                            (res, res_2) =>
+                            (sprite, success) =>
                             {
-                                if (res_2)
+                                if (success)
                                 {
-                                    spriteList.Add(res);
+                                    spriteList.Add(sprite);
                                     fileLoaded++;
                                 }
                             })
@@ -910,11 +910,11 @@ public class LoadSingleGame : MonoBehaviour
                     {
                         StartCoroutine(DownloadAssetsFromURL(LocalPathUtils.GetURLString(mappingInfo[i].image),
                                 index.ToString(),
-                                (res, res_2) =>
+                                (sprite, success) =>
                                 {
-                                    if (res_2)
+                                    if (success)
                                     {
-                                        addSpriteList.Add(res);
+                                        addSpriteList.Add(sprite);
                                         fileLoaded++;
                                     }
                                 })
@@ -938,11 +938,11 @@ public class LoadSingleGame : MonoBehaviour
                 {
                     StartCoroutine(DownloadAudioClipFromURL(LocalPathUtils.GetURLString(node[i].voice_path),
                             index.ToString(),
-                            (res, res_2) =>
+                            (clip, success) =>
                             {
-                                if (res_2)
+                                if (success)
                                 {
-                                    audioClipList.Add(res);
+                                    audioClipList.Add(clip);
                                     fileLoaded++;
                                 }
                             })
@@ -962,11 +962,11 @@ public class LoadSingleGame : MonoBehaviour
             {
                 StartCoroutine(DownloadAudioClipFromURL(LocalPathUtils.GetURLString(question[i].voice),
                         question[i].id.ToString(),
-                        (res, res_2) =>
+                        (clip, success) =>
                         {
-                            if (res_2)
+                            if (success)
                             {
-                                audioClipListquest.Add(res);
+                                audioClipListquest.Add(clip);
                                 fileLoaded++;
                             }
                         })
@@ -991,10 +991,10 @@ public class LoadSingleGame : MonoBehaviour
         if (!string.IsNullOrEmpty(data.image))
         {
             StartCoroutine(DownloadAssetsFromURL(LocalPathUtils.GetURLString(data.image),
-                (res, res_2) =>
+                (sprite, success) =>
                 {
                     List<Sprite> list = new List<Sprite>();
-                    list.Add(res);
+                    list.Add(sprite);
 
                     allSprite_4.Add(exerciseid + "bg", list);
                     fileLoaded++;
@@ -1025,11 +1025,11 @@ public class LoadSingleGame : MonoBehaviour
             {
                 StartCoroutine(DownloadAssetsFromURL(LocalPathUtils.GetURLString(question[i].image),
                         question[i].id.ToString(),
-                        (res, res_2) =>
+                        (sprite, success) =>
                         {
-                            if (res_2)
+                            if (success)
                             {
-                                _listQues.Add(res);
+                                _listQues.Add(sprite);
                                 fileLoaded++;
                             }
                         })
@@ -1064,11 +1064,11 @@ public class LoadSingleGame : MonoBehaviour
                 {
                     StartCoroutine(DownloadAssetsFromURL(LocalPathUtils.GetURLString(nodes[i].file_path),
                             index.ToString(),
-                            (res, res_2) =>
+                            (sprite, success) =>
                             {
-                                if (res_2)
+                                if (success)
                                 {
-                                    _list.Add(res);
+                                    _list.Add(sprite);
                                     fileLoaded++;
                                 }
                             })
@@ -1097,11 +1097,11 @@ public class LoadSingleGame : MonoBehaviour
                 {
                     StartCoroutine(DownloadAssetsFromURL(LocalPathUtils.GetURLString(nodesTouch[i].file_path),
                             index.ToString(),
-                            (res, res_2) =>
+                            (sprite, success) =>
                             {
-                                if (res_2)
+                                if (success)
                                 {
-                                    _listTouch.Add(res);
+                                    _listTouch.Add(sprite);
                                     fileLoaded++;
                                 }
                             })
@@ -1128,11 +1128,11 @@ public class LoadSingleGame : MonoBehaviour
                     {
                         StartCoroutine(DownloadAssetsFromURL(LocalPathUtils.GetURLString(mappingInfo[i].image),
                                 index.ToString(),
-                                (res, res_2) =>
+                                (sprite, success) =>
                                 {
-                                    if (res_2)
+                                    if (success)
                                     {
-                                        addSpriteList.Add(res);
+                                        addSpriteList.Add(sprite);
                                         fileLoaded++;
                                     }
                                 })
@@ -1153,11 +1153,11 @@ public class LoadSingleGame : MonoBehaviour
             {
                 StartCoroutine(DownloadAudioClipFromURL(LocalPathUtils.GetURLString(question[i].voice),
                         question[i].id.ToString(),
-                        (res, res_2) =>
+                        (clip, success) =>
                         {
-                            if (res_2)
+                            if (success)
                             {
-                                _listAudio.Add(res);
+                                _listAudio.Add(clip);
                                 fileLoaded++;
                             }
                         })
@@ -1181,11 +1181,11 @@ public class LoadSingleGame : MonoBehaviour
                 {
                     StartCoroutine(DownloadAudioClipFromURL(LocalPathUtils.GetURLString(node[i].voice_path),
                             index.ToString(),
-                            (res, res_2) =>
+                            (clip, success) =>
                             {
-                                if (res_2)
+                                if (success)
                                 {
-                                    audioClipList.Add(res);
+                                    audioClipList.Add(clip);
                                     fileLoaded++;
                                 }
                             })
@@ -1210,10 +1210,10 @@ public class LoadSingleGame : MonoBehaviour
         if (!string.IsNullOrEmpty(data.image))
         {
             StartCoroutine(DownloadAssetsFromURL(LocalPathUtils.GetURLString(data.image),
-                (res, res_2) =>
+                (sprite, success) =>
                 {
                     List<Sprite> list = new List<Sprite>();
-                    list.Add(res);
+                    list.Add(sprite);
 
                     allSprite_12.Add(exerciseid + "bg", list);
                     fileLoaded++;
@@ -1244,11 +1244,11 @@ public class LoadSingleGame : MonoBehaviour
                 {
                     StartCoroutine(DownloadAssetsFromURL(LocalPathUtils.GetURLString(node[i].file_path),
                             index.ToString(),
-                            (res, res_2) =>
+                            (sprite, success) =>
                             {
-                                if (res_2)
+                                if (success)
                                 {
-                                    spriteList.Add(res);
+                                    spriteList.Add(sprite);
                                     fileLoaded++;
                                 }
                             })
@@ -1275,11 +1275,11 @@ public class LoadSingleGame : MonoBehaviour
                     {
                         StartCoroutine(DownloadAssetsFromURL(LocalPathUtils.GetURLString(mappingInfo[i].image),
                                 index.ToString(),
-                                (res, res_2) =>
+                                (sprite, success) =>
                                 {
-                                    if (res_2)
+                                    if (success)
                                     {
-                                        addSpriteList.Add(res);
+                                        addSpriteList.Add(sprite);
                                         fileLoaded++;
                                     }
                                 })
@@ -1303,11 +1303,11 @@ public class LoadSingleGame : MonoBehaviour
                 {
                     StartCoroutine(DownloadAudioClipFromURL(LocalPathUtils.GetURLString(node[i].voice_path),
                             index.ToString(),
-                            (res, res_2) =>
+                            (clip, success) =>
                             {
-                                if (res_2)
+                                if (success)
                                 {
-                                    audioClipList.Add(res);
+                                    audioClipList.Add(clip);
                                     fileLoaded++;
                                 }
                             })
@@ -1326,11 +1326,11 @@ public class LoadSingleGame : MonoBehaviour
             {
                 StartCoroutine(DownloadAudioClipFromURL(LocalPathUtils.GetURLString(question[i].voice),
                         question[i].id.ToString(),
-                        (res, res_2) =>
+                        (clip, success) =>
                         {
-                            if (res_2)
+                            if (success)
                             {
-                                audioClipListquest.Add(res);
+                                audioClipListquest.Add(clip);
                                 fileLoaded++;
                             }
                         })
@@ -1358,9 +1358,9 @@ public class LoadSingleGame : MonoBehaviour
         else
         {
             StartCoroutine(DownloadBgTexture(LocalPathUtils.domain + data.image,
-                (res, res2) =>
+                (success, texture) =>
                 {
-                    item_Game2New.BG = res2;
+                    item_Game2New.BG = texture;
                     fileLoaded++;
                 }));
         }
@@ -1559,9 +1559,9 @@ public class LoadSingleGame : MonoBehaviour
         else
         {
             StartCoroutine(DownloadBgTexture(LocalPathUtils.domain + data.image,
-                (res, res2) =>
+                (success, texture) =>
                 {
-                    item_GameKeoThaNew.BG = res2;
+                    item_GameKeoThaNew.BG = texture;
                     fileLoaded++;
                 }));
         }
@@ -1626,9 +1626,9 @@ public class LoadSingleGame : MonoBehaviour
         else
         {
             StartCoroutine(DownloadBgTexture(LocalPathUtils.domain + data.image,
-                (res, res2) =>
+                (success, texture) =>
                 {
-                    item_Getdata.BgGameSpeech = res2;
+                    item_Getdata.BgGameSpeech = texture;
                     fileLoaded++;
                 }));
         }
@@ -1717,9 +1717,9 @@ public class LoadSingleGame : MonoBehaviour
         else
         {
             StartCoroutine(DownloadBgTexture(LocalPathUtils.domain + data.image,
-                (res, res2) =>
+                (success, texture) =>
                 {
-                    item_GameKeoTha.BGGameKeoTha = res2;
+                    item_GameKeoTha.BGGameKeoTha = texture;
                     fileLoaded++;
                 }));
         }
@@ -1908,9 +1908,9 @@ public class LoadSingleGame : MonoBehaviour
         else
         {
             StartCoroutine(DownloadBgTexture(LocalPathUtils.domain + data.image,
-                (res, res2) =>
+                (success, texture) =>
                 {
-                    item_Getdata.BgGameSpeech = res2;
+                    item_Getdata.BgGameSpeech = texture;
                     fileLoaded++;
                 }));
         }
@@ -1930,13 +1930,13 @@ public class LoadSingleGame : MonoBehaviour
         {
             item_Getdata.idCauHoi.Add((int) data.answers[i].id);
 
-            List<string> id = new List<string>();
+            List<string> texts = new List<string>();
             for (int j = 0; j < data.answers[i].resource.Count; j++)
             {
-                id.Add(data.answers[i].resource[j].text);
+                texts.Add(data.answers[i].resource[j].text);
             }
 
-            item_Getdata.listStringDapAnGameSpeech.Add(id);
+            item_Getdata.listStringDapAnGameSpeech.Add(texts);
 
             // The timeout comes from the first resource, with 4 used by default, so every answer
             // needs at least one resource.
@@ -1973,9 +1973,9 @@ public class LoadSingleGame : MonoBehaviour
         else
         {
             StartCoroutine(DownloadBgTexture(LocalPathUtils.domain + data.image,
-                (res, res2) =>
+                (success, texture) =>
                 {
-                    item_GameVietChu.BGGameVietChu = res2;
+                    item_GameVietChu.BGGameVietChu = texture;
                     fileLoaded++;
                 }));
         }
@@ -2592,27 +2592,27 @@ public class LoadSingleGame : MonoBehaviour
     /// on with true.
     /// </summary>
     IEnumerator DownloadAudioClipFromURL(string url, string id,
-        Action<AudioClip, bool> audio)
+        Action<AudioClip, bool> callback)
     {
         var timeStart = Utils.instance.UnixTimeNow();
 
-        WWW www1 = new WWW(url);
+        WWW www = new WWW(url);
 
-        while (!www1.isDone)
+        while (!www.isDone)
         {
             yield return 0;
         }
     
-        AudioClip aud = NAudioPlayer.FromMp3Data(www1.bytes);
+        AudioClip aud = NAudioPlayer.FromMp3Data(www.bytes);
         aud.name = id;
-        audio.Invoke(aud, true);
+        callback.Invoke(aud, true);
     }
 
     /// <summary>
     /// Texture download for the background. It retries 5 seconds after a network or HTTP error, so
     /// the callback runs only on success.
     /// </summary>
-    IEnumerator DownloadAssetsFromURL(string url, Action<Sprite, bool> sprite)
+    IEnumerator DownloadAssetsFromURL(string url, Action<Sprite, bool> callback)
     {
         var timeStart = Utils.instance.UnixTimeNow();
 
@@ -2624,7 +2624,7 @@ public class LoadSingleGame : MonoBehaviour
         {
             Debug.Log(uwr.error);
             yield return new WaitForSeconds(5);
-            StartCoroutine(DownloadAssetsFromURL(url, sprite));
+            StartCoroutine(DownloadAssetsFromURL(url, callback));
         }
         else
         {
@@ -2634,9 +2634,9 @@ public class LoadSingleGame : MonoBehaviour
             Texture2D texture = texD.texture;
 
             // The sprite covers the whole texture with a centred pivot.
-            Sprite Sprite1 = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height),
+            Sprite sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height),
                 Vector2.one / 2);
-            sprite.Invoke(Sprite1, true);
+            callback.Invoke(sprite, true);
         }
     }
 
@@ -2644,7 +2644,7 @@ public class LoadSingleGame : MonoBehaviour
     /// Same as the overload above, but the sprite is named with the given index so the receiver can
     /// put sprites back in order.
     /// </summary>
-    IEnumerator DownloadAssetsFromURL(string url, string index, Action<Sprite, bool> sprite)
+    IEnumerator DownloadAssetsFromURL(string url, string index, Action<Sprite, bool> callback)
     {
         var timeStart = Utils.instance.UnixTimeNow();
 
@@ -2656,7 +2656,7 @@ public class LoadSingleGame : MonoBehaviour
         {
             Debug.Log(uwr.error);
             yield return new WaitForSeconds(5);
-            StartCoroutine(DownloadAssetsFromURL(url, index, sprite));
+            StartCoroutine(DownloadAssetsFromURL(url, index, callback));
         }
         else
         {
@@ -2665,10 +2665,10 @@ public class LoadSingleGame : MonoBehaviour
 
             Texture2D texture = texD.texture;
 
-            Sprite Sprite1 = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height),
+            Sprite sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height),
                 Vector2.one / 2);
-            Sprite1.name = index;
-            sprite.Invoke(Sprite1, true);
+            sprite.name = index;
+            callback.Invoke(sprite, true);
         }
     }
 
@@ -2717,10 +2717,10 @@ public class LoadSingleGame : MonoBehaviour
             else
             {
                 Texture2D texture = texD.texture;
-                Sprite Sprite1 = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height),
+                Sprite sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height),
                     Vector2.one / 2);
-                listSpr[index] = Sprite1;
-                Sprite1 = null;
+                listSpr[index] = sprite;
+                sprite = null;
                 texture = null;
                 fileLoaded += 1;
                 var diff = Utils.instance.UnixTimeNow() - timeStart;
@@ -2749,14 +2749,14 @@ public class LoadSingleGame : MonoBehaviour
     {
         var timeStart = Utils.instance.UnixTimeNow();
 
-        WWW www1 = new WWW(urlClip);
+        WWW www = new WWW(urlClip);
 
-        while (!www1.isDone)
+        while (!www.isDone)
         {
             yield return 0;
         }
 
-        AudioClip aud = NAudioPlayer.FromMp3Data(www1.bytes);
+        AudioClip aud = NAudioPlayer.FromMp3Data(www.bytes);
         listClip[index] = aud;
         fileLoaded += 1;
     }
@@ -2777,13 +2777,13 @@ public class LoadSingleGame : MonoBehaviour
         // before downloading again.
         if (exerciseid == "516" || exerciseid == "517" || exerciseid == "518" || exerciseid == "519")
         {
-            var localPathV519 = Application.persistentDataPath + "/" + "VideoGame1" + "/" + exerciseid + "." + "mp4";
+            var localPathVideoGame1 = Application.persistentDataPath + "/" + "VideoGame1" + "/" + exerciseid + "." + "mp4";
             var videoKey = PlayerPrefs.GetInt("Video" + exerciseid , 0);
             if (videoKey != 1)
             {
-                if (File.Exists(localPathV519))
+                if (File.Exists(localPathVideoGame1))
                 {
-                    File.Delete(localPathV519);
+                    File.Delete(localPathVideoGame1);
                 }
                 string path = string.Format("{0}/{1}/{2}.{3}", Application.persistentDataPath, "VideoGame1", exerciseid, "mp4");
                 var www = UnityWebRequest.Get(LocalPathUtils.domain + data.video);
@@ -2803,7 +2803,7 @@ public class LoadSingleGame : MonoBehaviour
             }
             else
             {
-                item_Getdata.pathVideoLocal = localPathV519;
+                item_Getdata.pathVideoLocal = localPathVideoGame1;
                 fileLoaded += 1;
 
                 listGameVideo.Add(exerciseid, item_Getdata);
