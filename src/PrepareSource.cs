@@ -133,10 +133,10 @@ public class PrepareSource : MonoBehaviour
 
         // Deletes the speech audio files left from an earlier run, because LoadAudioSpeech reuses
         // the same names.
-        DirectoryInfo VideoInGame = new DirectoryInfo(Application.persistentDataPath + "/AudioClip");
-        if (VideoInGame.Exists)
+        DirectoryInfo audioClipDirectory = new DirectoryInfo(Application.persistentDataPath + "/AudioClip");
+        if (audioClipDirectory.Exists)
         {
-            VideoInGame.Delete(true);
+            audioClipDirectory.Delete(true);
         }
     }
 
@@ -582,17 +582,17 @@ public class PrepareSource : MonoBehaviour
         // Any active speech recording is stopped before the screen changes so that it cannot carry
         // over into the next game.
         KKSpeech.SpeechRecognizer.StopIfRecording();
-        for (var idd = 0; idd < listGame.Count; idd++)
+        for (var i = 0; i < listGame.Count; i++)
         {
             // Once step goes past the last screen, the cache is cleared and the score is uploaded.
             // The break makes that happen only once per call, even when the list has several
             // screens.
             if (step < listGame.Count)
             {
-                if (idd == step)
+                if (i == step)
                 {
-                    listGame[idd].SetActive(true);
-                    if (listGame[idd].tag == "Video")
+                    listGame[i].SetActive(true);
+                    if (listGame[i].tag == "Video")
                     {
                         buttonPause.SetActive(false);
                     }
@@ -603,7 +603,7 @@ public class PrepareSource : MonoBehaviour
                 }
                 else
                 {
-                    listGame[idd].SetActive(false);
+                    listGame[i].SetActive(false);
                 }
             }
             else
@@ -1017,9 +1017,9 @@ public class PrepareSource : MonoBehaviour
                 }
 
                 Debug.Log(data.answers[i].resource[j].file_path);
-                var C = new Vector3(data.answers[i].resource[j].localPos[0].x,
+                var vectorKeoTha = new Vector3(data.answers[i].resource[j].localPos[0].x,
                     data.answers[i].resource[j].localPos[0].y, data.answers[i].resource[j].localPos[0].z);
-                gameKeoTha.localPosGameKeoTha.Add(C);
+                gameKeoTha.localPosGameKeoTha.Add(vectorKeoTha);
                 gameKeoTha.valueGameKeoTha.Add(data.answers[i].resource[j].value);
                 // Only a right answer's text is added: it labels its question's round.
                 if (data.answers[i].resource[j].value && !string.IsNullOrEmpty(data.answers[i].resource[j].text))
@@ -1045,49 +1045,49 @@ public class PrepareSource : MonoBehaviour
             gameKeoTha.idCharacter.Add(data.characters[i].id);
             gameKeoTha.nameCharacter.Add(data.characters[i].code);
             gameKeoTha.localPosCharacter.Add(data.characters[i].localPos[0]);
-            var date = new List<string>();
-            var date2 = new List<string>();
-            var date3 = new List<float>();
-            var date4 = new List<Vector3>();
-            var date5 = new List<float>();
+            var cacheNameStatus = new List<string>();
+            var cacheNameAction = new List<string>();
+            var cacheScale = new List<float>();
+            var cachePos = new List<Vector3>();
+            var cacheAlpha = new List<float>();
             for (int j = 0; j < data.characters[i].resource.Count; j++)
             {
-                date.Add(data.characters[i].resource[j].status);
-                date2.Add(data.characters[i].resource[j].action);
-                date3.Add(data.characters[i].resource[j].scale);
-                date5.Add((float) data.characters[i].resource[j].alpha / 100f);
+                cacheNameStatus.Add(data.characters[i].resource[j].status);
+                cacheNameAction.Add(data.characters[i].resource[j].action);
+                cacheScale.Add(data.characters[i].resource[j].scale);
+                cacheAlpha.Add((float) data.characters[i].resource[j].alpha / 100f);
                 if (data.characters[i].resource[j].targetPos != null &&
                     data.characters[i].resource[j].targetPos.Count > 0)
                 {
-                    date4.Add(data.characters[i].resource[j].targetPos[0]);
+                    cachePos.Add(data.characters[i].resource[j].targetPos[0]);
                 }
                 else
                 {
-                    date4.Add(new Vector3(9999, 9999, 9999));
+                    cachePos.Add(new Vector3(9999, 9999, 9999));
                 }
             }
 
-            gameKeoTha.nameStatus.Add(date);
-            gameKeoTha.nameAction.Add(date2);
-            gameKeoTha.scale.Add(date3);
-            gameKeoTha.targetPos.Add(date4);
-            gameKeoTha.anpha.Add(date5);
+            gameKeoTha.nameStatus.Add(cacheNameStatus);
+            gameKeoTha.nameAction.Add(cacheNameAction);
+            gameKeoTha.scale.Add(cacheScale);
+            gameKeoTha.targetPos.Add(cachePos);
+            gameKeoTha.anpha.Add(cacheAlpha);
         }
 
         for (int i = 0; i < data.selections.Count; i++)
         {
             gameKeoTha.idSelection.Add(data.selections[i].id);
             Sprite[] cacheLazySprites = new Sprite[data.selections[i].resource.Count];
-            List<Vector3> date = new List<Vector3>();
+            List<Vector3> cacheLocalPos = new List<Vector3>();
             for (int j = 0; j < data.selections[i].resource.Count; j++)
             {
                 StartCoroutine(LoadImage(cacheLazySprites,
                     LocalPathUtils.domain + data.selections[i].resource[j].image, j));
-                date.Add(data.selections[i].resource[j].localPos);
+                cacheLocalPos.Add(data.selections[i].resource[j].localPos);
             }
 
             gameKeoTha.imageSelection.Add(cacheLazySprites);
-            gameKeoTha.localPosSelection.Add(date);
+            gameKeoTha.localPosSelection.Add(cacheLocalPos);
         }
 
         if (data.answers.Count > 0)
@@ -1322,30 +1322,30 @@ public class PrepareSource : MonoBehaviour
             newGameSpeech.idCharacter.Add(data.characters[i].id);
             newGameSpeech.nameCharacter.Add(data.characters[i].code);
             newGameSpeech.localPosCharacter.Add(data.characters[i].localPos[0]);
-            var date = new List<string>();
-            var date2 = new List<string>();
-            var date3 = new List<float>();
-            var date4 = new List<Vector3>();
+            var cacheNameStatus = new List<string>();
+            var cacheNameAction = new List<string>();
+            var cacheScale = new List<float>();
+            var cachePos = new List<Vector3>();
             for (int j = 0; j < data.characters[i].resource.Count; j++)
             {
-                date.Add(data.characters[i].resource[j].status);
-                date2.Add(data.characters[i].resource[j].action);
-                date3.Add(data.characters[i].resource[j].scale);
+                cacheNameStatus.Add(data.characters[i].resource[j].status);
+                cacheNameAction.Add(data.characters[i].resource[j].action);
+                cacheScale.Add(data.characters[i].resource[j].scale);
                 if (data.characters[i].resource[j].targetPos != null &&
                     data.characters[i].resource[j].targetPos.Count > 0)
                 {
-                    date4.Add(data.characters[i].resource[j].targetPos[0]);
+                    cachePos.Add(data.characters[i].resource[j].targetPos[0]);
                 }
                 else
                 {
-                    date4.Add(new Vector3(9999, 9999, 9999));
+                    cachePos.Add(new Vector3(9999, 9999, 9999));
                 }
             }
 
-            newGameSpeech.nameStatus.Add(date);
-            newGameSpeech.nameAction.Add(date2);
-            newGameSpeech.scale.Add(date3);
-            newGameSpeech.targetPos.Add(date4);
+            newGameSpeech.nameStatus.Add(cacheNameStatus);
+            newGameSpeech.nameAction.Add(cacheNameAction);
+            newGameSpeech.scale.Add(cacheScale);
+            newGameSpeech.targetPos.Add(cachePos);
         }
 
         listGameSpeech.Add(exerciseid.ToString(), newGameSpeech);
@@ -1406,13 +1406,13 @@ public class PrepareSource : MonoBehaviour
         for (int i = 0; i < data.answers.Count; i++)
         {
             newGameSpeech.idCauHoi.Add((int) data.answers[i].id);
-            List<string> date = new List<string>();
+            List<string> cacheText = new List<string>();
             for (int j = 0; j < data.answers[i].resource.Count; j++)
             {
-                date.Add(data.answers[i].resource[j].text);
+                cacheText.Add(data.answers[i].resource[j].text);
             }
 
-            newGameSpeech.listStringDapAnGameSpeech.Add(date);
+            newGameSpeech.listStringDapAnGameSpeech.Add(cacheText);
             // The timeout is read from the first resource, so each answer needs at least one
             // resource. When it is missing, 4 is used.
             if (data.answers[i].resource[0].timeout != null)
@@ -1439,13 +1439,13 @@ public class PrepareSource : MonoBehaviour
         if (!string.IsNullOrEmpty(data.image))
         {
             StartCoroutine(DownloadAssetsFromURL(LocalPathUtils.GetURLString(data.image), // bg
-                (res, res_2) =>
+                (sprite, success) =>
                 {
                     // The background callback creates its own list, so the "bg" key appears only
                     // after the download succeeds. Code that reads it earlier will not find it.
-                    var key = new List<Sprite>();
-                    key.Add(res);
-                    allSprite.Add(exerciseid + "bg", key);
+                    var list = new List<Sprite>();
+                    list.Add(sprite);
+                    allSprite.Add(exerciseid + "bg", list);
                     fileLoaded++;
                 }));
         }
@@ -1454,18 +1454,18 @@ public class PrepareSource : MonoBehaviour
         {
             StartCoroutine(LoadVideoPlayer(exerciseid, true));
 
-            var playListVideo = LocalPathUtils.GetVideoInGame(exerciseid);
-            var playVideo = new List<string> {playListVideo};
-            clip_PLA1.Add(exerciseid + "video", playVideo);
+            var pathVideo = LocalPathUtils.GetVideoInGame(exerciseid);
+            var list = new List<string> {pathVideo};
+            clip_PLA1.Add(exerciseid + "video", list);
         }
 
         var answers = data.answers;
-        foreach (var anser in answers)
+        foreach (var answer in answers)
         {
-            var resource = anser.resource;
-            var keyCheck = new List<Sprite>();
+            var resource = answer.resource;
+            var spriteList = new List<Sprite>();
 
-            allSprite.Add(exerciseid + "step" + anser.id, keyCheck);
+            allSprite.Add(exerciseid + "step" + answer.id, spriteList);
 
             for (int i = 0; i < resource.Count; i++)
             {
@@ -1474,11 +1474,11 @@ public class PrepareSource : MonoBehaviour
                     // Each sprite is named with its resource index, because the list's own order
                     // follows download completion, not resource order.
                     StartCoroutine(DownloadAssetsFromURL(LocalPathUtils.GetURLString(resource[i].file_path), i.ToString(),
-                        (res, res_2) =>
+                        (sprite, success) =>
                         {
-                            if (res_2)
+                            if (success)
                             {
-                                keyCheck.Add(res);
+                                spriteList.Add(sprite);
                                 fileLoaded++;
                             }
                         }));
@@ -1493,20 +1493,20 @@ public class PrepareSource : MonoBehaviour
             foreach (var item in selections)
             {
                 var resource = item.resource;
-                var keyCheck = new List<Sprite>();
+                var addSpriteList = new List<Sprite>();
 
-                allSprite.Add(exerciseid + "select" + item.id, keyCheck);
+                allSprite.Add(exerciseid + "select" + item.id, addSpriteList);
 
                 for (int i = 0; i < resource.Count; i++)
                 {
                     if (!string.IsNullOrEmpty(resource[i].image))
                     {
                         StartCoroutine(DownloadAssetsFromURL(LocalPathUtils.GetURLString(resource[i].image), i.ToString(),
-                            (res, res_2) =>
+                            (sprite, success) =>
                             {
-                                if (res_2)
+                                if (success)
                                 {
-                                    keyCheck.Add(res);
+                                    addSpriteList.Add(sprite);
                                     fileLoaded++;
                                 }
                             }));
@@ -1515,12 +1515,12 @@ public class PrepareSource : MonoBehaviour
             }
         }
 
-        foreach (var anser in answers)
+        foreach (var answer in answers)
         {
-            var resource = anser.resource;
-            var keyCheck = new List<AudioClip>();
+            var resource = answer.resource;
+            var audioClipList = new List<AudioClip>();
 
-            allAudioClip.Add(exerciseid + "step" + anser.id, keyCheck);
+            allAudioClip.Add(exerciseid + "step" + answer.id, audioClipList);
 
             for (int i = 0; i < resource.Count; i++)
             {
@@ -1528,11 +1528,11 @@ public class PrepareSource : MonoBehaviour
                 {
                     StartCoroutine(DownloadAudioClipFromURL(LocalPathUtils.GetURLString(resource[i].voice_path),
                         i.ToString(),
-                        (res, res_2) =>
+                        (clip, success) =>
                         {
-                            if (res_2)
+                            if (success)
                             {
-                                keyCheck.Add(res);
+                                audioClipList.Add(clip);
                                 fileLoaded++;
                             }
                         }));
@@ -1541,9 +1541,9 @@ public class PrepareSource : MonoBehaviour
         }
 
         var questions = data.questions;
-        var keyCheck2 = new List<AudioClip>();
+        var audioClipListquest = new List<AudioClip>();
 
-        allAudioClip.Add(exerciseid + "audio", keyCheck2);
+        allAudioClip.Add(exerciseid + "audio", audioClipListquest);
         for (int i = 0; i < questions.Count; i++)
         {
             if (!string.IsNullOrEmpty(questions[i].voice))
@@ -1552,11 +1552,11 @@ public class PrepareSource : MonoBehaviour
                 // what order they arrive in.
                 StartCoroutine(DownloadAudioClipFromURL(LocalPathUtils.GetURLString(questions[i].voice),
                     questions[i].id.ToString(),
-                    (res, res_2) =>
+                    (clip, success) =>
                     {
-                        if (res_2)
+                        if (success)
                         {
-                            keyCheck2.Add(res);
+                            audioClipListquest.Add(clip);
                             fileLoaded++;
                         }
                     }));
@@ -1573,11 +1573,11 @@ public class PrepareSource : MonoBehaviour
         if (!string.IsNullOrEmpty(data.image))
         {
             StartCoroutine(DownloadAssetsFromURL(LocalPathUtils.GetURLString(data.image), // bg
-                (res, res_2) =>
+                (sprite, success) =>
                 {
-                    var key = new List<Sprite>();
-                    key.Add(res);
-                    allSprite_2.Add(exerciseid + "bg", key);
+                    var list = new List<Sprite>();
+                    list.Add(sprite);
+                    allSprite_2.Add(exerciseid + "bg", list);
                     fileLoaded++;
                 }));
         }
@@ -1586,28 +1586,28 @@ public class PrepareSource : MonoBehaviour
         {
             StartCoroutine(LoadVideoPlayer(exerciseid, true));
 
-            var playListVideo = LocalPathUtils.GetVideoInGame(exerciseid);
-            var playVideo = new List<string> {playListVideo};
-            clip_PLA2.Add(exerciseid + "video", playVideo);
+            var pathVideo = LocalPathUtils.GetVideoInGame(exerciseid);
+            var list = new List<string> {pathVideo};
+            clip_PLA2.Add(exerciseid + "video", list);
         }
 
         var answers = data.answers;
-        foreach (var anser in answers)
+        foreach (var answer in answers)
         {
-            var resource = anser.resource;
-            var keyCheck = new List<Sprite>();
+            var resource = answer.resource;
+            var spriteList = new List<Sprite>();
 
-            allSprite_2.Add(exerciseid + "step" + anser.id, keyCheck);
+            allSprite_2.Add(exerciseid + "step" + answer.id, spriteList);
             for (int i = 0; i < resource.Count; i++)
             {
                 if (!string.IsNullOrEmpty(resource[i].file_path))
                 {
                     StartCoroutine(DownloadAssetsFromURL(LocalPathUtils.GetURLString(resource[i].file_path), i.ToString(),
-                        (res, res_2) =>
+                        (sprite, success) =>
                         {
-                            if (res_2)
+                            if (success)
                             {
-                                keyCheck.Add(res);
+                                spriteList.Add(sprite);
                                 fileLoaded++;
                             }
                         }));
@@ -1622,20 +1622,20 @@ public class PrepareSource : MonoBehaviour
             foreach (var item in selections)
             {
                 var resource = item.resource;
-                var keyCheck = new List<Sprite>();
+                var addSpriteList = new List<Sprite>();
 
-                allSprite_2.Add(exerciseid + "select" + item.id, keyCheck);
+                allSprite_2.Add(exerciseid + "select" + item.id, addSpriteList);
 
                 for (int i = 0; i < resource.Count; i++)
                 {
                     if (!string.IsNullOrEmpty(resource[i].image))
                     {
                         StartCoroutine(DownloadAssetsFromURL(LocalPathUtils.GetURLString(resource[i].image), i.ToString(),
-                            (res, res_2) =>
+                            (sprite, success) =>
                             {
-                                if (res_2)
+                                if (success)
                                 {
-                                    keyCheck.Add(res);
+                                    addSpriteList.Add(sprite);
                                     fileLoaded++;
                                 }
                             }));
@@ -1644,12 +1644,12 @@ public class PrepareSource : MonoBehaviour
             }
         }
 
-        foreach (var anser in answers)
+        foreach (var answer in answers)
         {
-            var resource = anser.resource;
-            var keyCheck = new List<AudioClip>();
+            var resource = answer.resource;
+            var audioClipList = new List<AudioClip>();
 
-            allAudioClip_2.Add(exerciseid + "step" + anser.id, keyCheck);
+            allAudioClip_2.Add(exerciseid + "step" + answer.id, audioClipList);
 
             for (int i = 0; i < resource.Count; i++)
             {
@@ -1657,11 +1657,11 @@ public class PrepareSource : MonoBehaviour
                 {
                     StartCoroutine(DownloadAudioClipFromURL(LocalPathUtils.GetURLString(resource[i].voice_path),
                         i.ToString(),
-                        (res, res_2) =>
+                        (clip, success) =>
                         {
-                            if (res_2)
+                            if (success)
                             {
-                                keyCheck.Add(res);
+                                audioClipList.Add(clip);
                                 fileLoaded++;
                             }
                         }));
@@ -1670,20 +1670,20 @@ public class PrepareSource : MonoBehaviour
         }
 
         var questions = data.questions;
-        var keyCheck2 = new List<AudioClip>();
+        var audioClipListquest = new List<AudioClip>();
 
-        allAudioClip_2.Add(exerciseid + "audio", keyCheck2);
+        allAudioClip_2.Add(exerciseid + "audio", audioClipListquest);
         for (int i = 0; i < questions.Count; i++)
         {
             if (!string.IsNullOrEmpty(questions[i].voice))
             {
                 StartCoroutine(DownloadAudioClipFromURL(LocalPathUtils.GetURLString(questions[i].voice),
                     questions[i].id.ToString(),
-                    (res, res_2) =>
+                    (clip, success) =>
                     {
-                        if (res_2)
+                        if (success)
                         {
-                            keyCheck2.Add(res);
+                            audioClipListquest.Add(clip);
                             fileLoaded++;
                         }
                     }));
@@ -1701,11 +1701,11 @@ public class PrepareSource : MonoBehaviour
         if (!string.IsNullOrEmpty(data.image))
         {
             StartCoroutine(DownloadAssetsFromURL(LocalPathUtils.GetURLString(data.image), // bg
-                (res, res_2) =>
+                (sprite, success) =>
                 {
-                    var key = new List<Sprite>();
-                    key.Add(res);
-                    allSprite_4.Add(exerciseid + "bg", key);
+                    var list = new List<Sprite>();
+                    list.Add(sprite);
+                    allSprite_4.Add(exerciseid + "bg", list);
                     fileLoaded++;
                 }));
         }
@@ -1714,9 +1714,9 @@ public class PrepareSource : MonoBehaviour
         {
             StartCoroutine(LoadVideoPlayer(exerciseid, true));
 
-            var playListVideo = LocalPathUtils.GetVideoInGame(exerciseid);
-            var playVideo = new List<string> {playListVideo};
-            clip_PLA4.Add(exerciseid + "video", playVideo);
+            var pathVideo = LocalPathUtils.GetVideoInGame(exerciseid);
+            var list = new List<string> {pathVideo};
+            clip_PLA4.Add(exerciseid + "video", list);
         }
 
         // Question images go into one list under "question", and each sprite is named by question
@@ -1731,11 +1731,11 @@ public class PrepareSource : MonoBehaviour
             {
                 StartCoroutine(DownloadAssetsFromURL(LocalPathUtils.GetURLString(questions[j].image),
                     questions[j].id.ToString(),
-                    (res, res_2) =>
+                    (sprite, success) =>
                     {
-                        if (res_2)
+                        if (success)
                         {
-                            keyQuestion.Add(res);
+                            keyQuestion.Add(sprite);
                             fileLoaded++;
                         }
                     }));
@@ -1743,63 +1743,63 @@ public class PrepareSource : MonoBehaviour
         }
 
         var answers = data.answers;
-        foreach (var anser in answers)
+        foreach (var answer in answers)
         {
-            var resource = anser.resource;
-            var resource_new = new List<Node>();
+            var resource = answer.resource;
+            var nodes = new List<Node>();
             for (int i = 0; i < resource.Count; i++)
             {
                 if (resource[i].value == true)
                 {
-                    resource_new.Add(resource[i]);
+                    nodes.Add(resource[i]);
                 }
             }
 
-            var keyCheck = new List<Sprite>();
+            var spriteList = new List<Sprite>();
 
-            allSprite_4.Add(exerciseid + "step" + anser.id, keyCheck);
+            allSprite_4.Add(exerciseid + "step" + answer.id, spriteList);
 
-            for (int i = 0; i < resource_new.Count; i++)
+            for (int i = 0; i < nodes.Count; i++)
             {
-                if (!string.IsNullOrEmpty(resource_new[i].file_path))
+                if (!string.IsNullOrEmpty(nodes[i].file_path))
                 {
-                    StartCoroutine(DownloadAssetsFromURL(LocalPathUtils.GetURLString(resource_new[i].file_path),
+                    StartCoroutine(DownloadAssetsFromURL(LocalPathUtils.GetURLString(nodes[i].file_path),
                         i.ToString(),
-                        (res, res_2) =>
+                        (sprite, success) =>
                         {
-                            if (res_2)
+                            if (success)
                             {
-                                keyCheck.Add(res);
+                                spriteList.Add(sprite);
                                 fileLoaded++;
                             }
                         }));
                 }
             }
 
-            var resource_new2 = new List<Node>();
+            var nodesTouch = new List<Node>();
             for (int i = 0; i < resource.Count; i++)
             {
                 if (resource[i].value == false)
                 {
-                    resource_new2.Add(resource[i]);
+                    nodesTouch.Add(resource[i]);
                 }
             }
 
-            var keyCheck2 = new List<Sprite>();
+            var touchSpriteList = new List<Sprite>();
 
-            allSprite_4.Add(exerciseid + "touch" + anser.id, keyCheck2);
+            allSprite_4.Add(exerciseid + "touch" + answer.id, touchSpriteList);
 
-            for (int i = 0; i < resource_new2.Count; i++)
+            for (int i = 0; i < nodesTouch.Count; i++)
             {
-                if (!string.IsNullOrEmpty(resource_new2[i].file_path))
+                if (!string.IsNullOrEmpty(nodesTouch[i].file_path))
                 {
-                    StartCoroutine(DownloadAssetsFromURL(LocalPathUtils.GetURLString(resource_new2[i].file_path),
+                    StartCoroutine(DownloadAssetsFromURL(LocalPathUtils.GetURLString(nodesTouch[i].file_path),
                         i.ToString(),
-                        (res, res_2) =>
+                        (sprite, success) =>
                         {
-                            if (res_2)
+                            if (success)
                             {
-                                keyCheck2.Add(res);
+                                touchSpriteList.Add(sprite);
                                 fileLoaded++;
                             }
                         }));
@@ -1814,20 +1814,20 @@ public class PrepareSource : MonoBehaviour
             foreach (var item in selections)
             {
                 var resource = item.resource;
-                var keyCheck = new List<Sprite>();
+                var addSpriteList = new List<Sprite>();
 
-                allSprite_4.Add(exerciseid + "select" + item.id, keyCheck);
+                allSprite_4.Add(exerciseid + "select" + item.id, addSpriteList);
 
                 for (int i = 0; i < resource.Count; i++)
                 {
                     if (!string.IsNullOrEmpty(resource[i].image))
                     {
                         StartCoroutine(DownloadAssetsFromURL(LocalPathUtils.GetURLString(resource[i].image), i.ToString(),
-                            (res, res_2) =>
+                            (sprite, success) =>
                             {
-                                if (res_2)
+                                if (success)
                                 {
-                                    keyCheck.Add(res);
+                                    addSpriteList.Add(sprite);
                                     fileLoaded++;
                                 }
                             }));
@@ -1836,31 +1836,31 @@ public class PrepareSource : MonoBehaviour
             }
         }
 
-        var keyCheck3 = new List<AudioClip>();
-        allAudioClip_4.Add(exerciseid + "audio", keyCheck3);
+        var audioClipListquest = new List<AudioClip>();
+        allAudioClip_4.Add(exerciseid + "audio", audioClipListquest);
         for (int j = 0; j < questions.Count; j++)
         {
             if (!string.IsNullOrEmpty(questions[j].voice))
             {
                 StartCoroutine(DownloadAudioClipFromURL(LocalPathUtils.GetURLString(questions[j].voice),
                     questions[j].id.ToString(),
-                    (res, res_2) =>
+                    (clip, success) =>
                     {
-                        if (res_2)
+                        if (success)
                         {
-                            keyCheck3.Add(res);
+                            audioClipListquest.Add(clip);
                             fileLoaded++;
                         }
                     }));
             }
         }
 
-        foreach (var anser in answers)
+        foreach (var answer in answers)
         {
-            var resource = anser.resource;
-            var keyCheck = new List<AudioClip>();
+            var resource = answer.resource;
+            var audioClipList = new List<AudioClip>();
 
-            allAudioClip_4.Add(exerciseid + "step" + anser.id, keyCheck);
+            allAudioClip_4.Add(exerciseid + "step" + answer.id, audioClipList);
 
             for (int i = 0; i < resource.Count; i++)
             {
@@ -1869,11 +1869,11 @@ public class PrepareSource : MonoBehaviour
                 {
                     StartCoroutine(DownloadAudioClipFromURL(LocalPathUtils.GetURLString(resource[i].voice_path),
                         i.ToString(),
-                        (res, res_2) =>
+                        (clip, success) =>
                         {
-                            if (res_2)
+                            if (success)
                             {
-                                keyCheck.Add(res);
+                                audioClipList.Add(clip);
                                 fileLoaded++;
                             }
                         }));
@@ -1891,11 +1891,11 @@ public class PrepareSource : MonoBehaviour
         if (!string.IsNullOrEmpty(data.image))
         {
             StartCoroutine(DownloadAssetsFromURL(LocalPathUtils.GetURLString(data.image), // bg
-                (res, res_2) =>
+                (sprite, success) =>
                 {
-                    var key = new List<Sprite>();
-                    key.Add(res);
-                    allSprite_12.Add(exerciseid + "bg", key);
+                    var list = new List<Sprite>();
+                    list.Add(sprite);
+                    allSprite_12.Add(exerciseid + "bg", list);
                     fileLoaded++;
                 }));
         }
@@ -1904,29 +1904,29 @@ public class PrepareSource : MonoBehaviour
         {
             StartCoroutine(LoadVideoPlayer(exerciseid, true));
 
-            var playListVideo = LocalPathUtils.GetVideoInGame(exerciseid);
-            var playVideo = new List<string> {playListVideo};
-            clip_PLA12.Add(exerciseid + "video", playVideo);
+            var pathVideo = LocalPathUtils.GetVideoInGame(exerciseid);
+            var list = new List<string> {pathVideo};
+            clip_PLA12.Add(exerciseid + "video", list);
         }
 
         var answers = data.answers;
-        foreach (var anser in answers)
+        foreach (var answer in answers)
         {
-            var resource = anser.resource;
-            var keyCheck = new List<Sprite>();
+            var resource = answer.resource;
+            var spriteList = new List<Sprite>();
 
-            allSprite_12.Add(exerciseid + "step" + anser.id, keyCheck);
+            allSprite_12.Add(exerciseid + "step" + answer.id, spriteList);
 
             for (int i = 0; i < resource.Count; i++)
             {
                 if (!string.IsNullOrEmpty(resource[i].file_path))
                 {
                     StartCoroutine(DownloadAssetsFromURL(LocalPathUtils.GetURLString(resource[i].file_path), i.ToString(),
-                        (res, res_2) =>
+                        (sprite, success) =>
                         {
-                            if (res_2)
+                            if (success)
                             {
-                                keyCheck.Add(res);
+                                spriteList.Add(sprite);
                                 fileLoaded++;
                             }
                         }));
@@ -1941,20 +1941,20 @@ public class PrepareSource : MonoBehaviour
             foreach (var item in selections)
             {
                 var resource = item.resource;
-                var keyCheck = new List<Sprite>();
+                var addSpriteList = new List<Sprite>();
 
-                allSprite_12.Add(exerciseid + "select" + item.id, keyCheck);
+                allSprite_12.Add(exerciseid + "select" + item.id, addSpriteList);
 
                 for (int i = 0; i < resource.Count; i++)
                 {
                     if (!string.IsNullOrEmpty(resource[i].image))
                     {
                         StartCoroutine(DownloadAssetsFromURL(LocalPathUtils.GetURLString(resource[i].image), i.ToString(),
-                            (res, res_2) =>
+                            (sprite, success) =>
                             {
-                                if (res_2)
+                                if (success)
                                 {
-                                    keyCheck.Add(res);
+                                    addSpriteList.Add(sprite);
                                     fileLoaded++;
                                 }
                             }));
@@ -1963,12 +1963,12 @@ public class PrepareSource : MonoBehaviour
             }
         }
 
-        foreach (var anser in answers)
+        foreach (var answer in answers)
         {
-            var resource = anser.resource;
-            var keyCheck = new List<AudioClip>();
+            var resource = answer.resource;
+            var audioClipList = new List<AudioClip>();
 
-            allAudioClip_12.Add(exerciseid + "step" + anser.id, keyCheck);
+            allAudioClip_12.Add(exerciseid + "step" + answer.id, audioClipList);
 
             for (int i = 0; i < resource.Count; i++)
             {
@@ -1976,11 +1976,11 @@ public class PrepareSource : MonoBehaviour
                 {
                     StartCoroutine(DownloadAudioClipFromURL(LocalPathUtils.GetURLString(resource[i].voice_path),
                         i.ToString(),
-                        (res, res_2) =>
+                        (clip, success) =>
                         {
-                            if (res_2)
+                            if (success)
                             {
-                                keyCheck.Add(res);
+                                audioClipList.Add(clip);
                                 fileLoaded++;
                             }
                         }));
@@ -1989,20 +1989,20 @@ public class PrepareSource : MonoBehaviour
         }
 
         var questions = data.questions;
-        var keyCheck2 = new List<AudioClip>();
+        var audioClipListquest = new List<AudioClip>();
 
-        allAudioClip_12.Add(exerciseid + "audio", keyCheck2);
+        allAudioClip_12.Add(exerciseid + "audio", audioClipListquest);
         for (int i = 0; i < questions.Count; i++)
         {
             if (!string.IsNullOrEmpty(questions[i].voice))
             {
                 StartCoroutine(DownloadAudioClipFromURL(LocalPathUtils.GetURLString(questions[i].voice),
                     questions[i].id.ToString(),
-                    (res, res_2) =>
+                    (clip, success) =>
                     {
-                        if (res_2)
+                        if (success)
                         {
-                            keyCheck2.Add(res);
+                            audioClipListquest.Add(clip);
                             fileLoaded++;
                         }
                     }));
@@ -2076,30 +2076,30 @@ public class PrepareSource : MonoBehaviour
             newGameVietChu.idCharacter.Add(data.characters[i].id);
             newGameVietChu.nameCharacter.Add(data.characters[i].code);
             newGameVietChu.localPosCharacter.Add(data.characters[i].localPos[0]);
-            var date = new List<string>();
-            var date2 = new List<string>();
-            var date3 = new List<float>();
-            var date4 = new List<Vector3>();
+            var cacheNameStatus = new List<string>();
+            var cacheNameAction = new List<string>();
+            var cacheScale = new List<float>();
+            var cachePos = new List<Vector3>();
             for (int j = 0; j < data.characters[i].resource.Count; j++)
             {
-                date.Add(data.characters[i].resource[j].status);
-                date2.Add(data.characters[i].resource[j].action);
-                date3.Add(data.characters[i].resource[j].scale);
+                cacheNameStatus.Add(data.characters[i].resource[j].status);
+                cacheNameAction.Add(data.characters[i].resource[j].action);
+                cacheScale.Add(data.characters[i].resource[j].scale);
                 if (data.characters[i].resource[j].targetPos != null &&
                     data.characters[i].resource[j].targetPos.Count > 0)
                 {
-                    date4.Add(data.characters[i].resource[j].targetPos[0]);
+                    cachePos.Add(data.characters[i].resource[j].targetPos[0]);
                 }
                 else
                 {
-                    date4.Add(new Vector3(9999, 9999, 9999));
+                    cachePos.Add(new Vector3(9999, 9999, 9999));
                 }
             }
 
-            newGameVietChu.nameStatus.Add(date);
-            newGameVietChu.nameAction.Add(date2);
-            newGameVietChu.scale.Add(date3);
-            newGameVietChu.targetPos.Add(date4);
+            newGameVietChu.nameStatus.Add(cacheNameStatus);
+            newGameVietChu.nameAction.Add(cacheNameAction);
+            newGameVietChu.scale.Add(cacheScale);
+            newGameVietChu.targetPos.Add(cachePos);
         }
 
         listGameVietChu.Add(exerciseid, newGameVietChu);
@@ -2125,13 +2125,13 @@ public class PrepareSource : MonoBehaviour
         }
         else
         {
-            Texture2D _t = texD.texture;
+            Texture2D texture = texD.texture;
             // The pivot is the sprite centre, at (0.5, 0.5).
-            Sprite sp = Sprite.Create(_t, new Rect(0.0f, 0.0f, _t.width, _t.height), Vector2.one / 2);
-            listSpr[index] = sp;
+            Sprite sprite = Sprite.Create(texture, new Rect(0.0f, 0.0f, texture.width, texture.height), Vector2.one / 2);
+            listSpr[index] = sprite;
 
-            sp = null;
-            _t = null;
+            sprite = null;
+            texture = null;
             fileLoaded++;
             long timeFinish = Utils.instance.UnixTimeNow() - timeStart;
             Debug.Log("Loaddone Image: " + urlImg + "Time: " + timeFinish);
@@ -2161,17 +2161,17 @@ public class PrepareSource : MonoBehaviour
     IEnumerator LoadAudioClip(AudioClip[] listClip, string urlClip, int index)
     {
         long timeStart = Utils.instance.UnixTimeNow();
-        using var www1 = new WWW(urlClip);
-        while (!www1.isDone)
+        using var www = new WWW(urlClip);
+        while (!www.isDone)
         {
             yield return 0;
         }
-        if (!string.IsNullOrEmpty(www1.error))
+        if (!string.IsNullOrEmpty(www.error))
         {
-            Debug.Log(www1.error);
+            Debug.Log(www.error);
             yield break;
         }
-        AudioClip myAudioClip = NAudioPlayer.FromMp3Data(www1.bytes);
+        AudioClip myAudioClip = NAudioPlayer.FromMp3Data(www.bytes);
         listClip[index] = myAudioClip;
         fileLoaded++;
     }
@@ -2180,7 +2180,7 @@ public class PrepareSource : MonoBehaviour
     /// Downloads a sprite and reports it through the callback. A failure restarts the download
     /// right away, so the callback runs only for a success and always with true.
     /// </summary>
-    IEnumerator DownloadAssetsFromURL(string url, Action<Sprite, bool> sprite)
+    IEnumerator DownloadAssetsFromURL(string url, Action<Sprite, bool> callback)
     {
         long timeStart = Utils.instance.UnixTimeNow();
         var uwr = new UnityWebRequest(url);
@@ -2192,15 +2192,15 @@ public class PrepareSource : MonoBehaviour
         {
             long timeFinish = Utils.instance.UnixTimeNow() - timeStart;
             Debug.Log("Loaddone Image: " + url + "Time: " + timeFinish);
-            Texture2D _t = texD.texture;
-            Sprite sp = Sprite.Create(_t, new Rect(0.0f, 0.0f, _t.width, _t.height), Vector2.one / 2);
+            Texture2D texture = texD.texture;
+            Sprite sprite = Sprite.Create(texture, new Rect(0.0f, 0.0f, texture.width, texture.height), Vector2.one / 2);
 
-            sprite?.Invoke(sp, true);
+            callback?.Invoke(sprite, true);
         }
         else
         {
             Debug.Log(uwr.error);
-            StartCoroutine(DownloadAssetsFromURL(url, sprite));
+            StartCoroutine(DownloadAssetsFromURL(url, callback));
         }
     }
 
@@ -2208,7 +2208,7 @@ public class PrepareSource : MonoBehaviour
     /// Same as the overload above, but the sprite is named by index so callers can put it back in
     /// order.
     /// </summary>
-    IEnumerator DownloadAssetsFromURL(string url, string index, Action<Sprite, bool> sprite)
+    IEnumerator DownloadAssetsFromURL(string url, string index, Action<Sprite, bool> callback)
     {
         long timeStart = Utils.instance.UnixTimeNow();
         var uwr = new UnityWebRequest(url);
@@ -2220,15 +2220,15 @@ public class PrepareSource : MonoBehaviour
         {
             long timeFinish = Utils.instance.UnixTimeNow() - timeStart;
             Debug.Log("Loaddone Image: " + url + "Time: " + timeFinish);
-            Texture2D _t = texD.texture;
-            Sprite sp = Sprite.Create(_t, new Rect(0.0f, 0.0f, _t.width, _t.height), Vector2.one / 2);
-            sp.name = index;
-            sprite?.Invoke(sp, true);
+            Texture2D texture = texD.texture;
+            Sprite sprite = Sprite.Create(texture, new Rect(0.0f, 0.0f, texture.width, texture.height), Vector2.one / 2);
+            sprite.name = index;
+            callback?.Invoke(sprite, true);
         }
         else
         {
             Debug.Log(uwr.error);
-            StartCoroutine(DownloadAssetsFromURL(url, index, sprite));
+            StartCoroutine(DownloadAssetsFromURL(url, index, callback));
         }
     }
 
@@ -2237,22 +2237,22 @@ public class PrepareSource : MonoBehaviour
     /// failed download is only logged, with no callback. It is the callbacks that raise
     /// fileLoaded, not this method.
     /// </summary>
-    IEnumerator DownloadAudioClipFromURL(string url, string id, Action<AudioClip, bool> audio)
+    IEnumerator DownloadAudioClipFromURL(string url, string id, Action<AudioClip, bool> callback)
     {
         long timeStart = Utils.instance.UnixTimeNow();
-        using var www1 = new WWW(url);
-        while (!www1.isDone)
+        using var www = new WWW(url);
+        while (!www.isDone)
         {
             yield return 0;
         }
-        if (!string.IsNullOrEmpty(www1.error))
+        if (!string.IsNullOrEmpty(www.error))
         {
-            Debug.Log(www1.error);
+            Debug.Log(www.error);
             yield break;
         }
-        AudioClip myAudioClip = NAudioPlayer.FromMp3Data(www1.bytes);
+        AudioClip myAudioClip = NAudioPlayer.FromMp3Data(www.bytes);
         myAudioClip.name = id;
-        audio?.Invoke(myAudioClip, true);
+        callback?.Invoke(myAudioClip, true);
     }
 
     /// <summary>
