@@ -73,7 +73,7 @@ public class APIRequest : MonoBehaviour
             // The file goes to <persistentDataPath>/VideoGame1/<id>.mp4, for example
             // ".../VideoGame1/516.mp4", so every exercise keeps a single file that is overwritten
             // on a new download.
-            string localPath = string.Format("{0}/{1}/{2}.{3}", Application.persistentDataPath, "VideoGame1", exerciseid + "", "mp4");
+            string localPath = string.Format("{0}/{1}/{2}.{3}", Application.persistentDataPath, "VideoGame1", exerciseid, "mp4");
             // The server's video path is compared with the last path recorded under
             // "pathVideo"+id; a download starts only when they differ, so an unchanged path reuses
             // the file already on the device. Nothing in this method writes that key, so skipping

@@ -192,7 +192,7 @@ public class LoadSingleGame : MonoBehaviour
                 // Example: 3 of 12 files loaded gives 0.25. The cast to float keeps integer
                 // division from rounding this down to 0. With no file counted (codes 5 and 9, or
                 // an exercise without files) loading is done at once.
-                percent = totalFileLoad == 0 ? 1 : (float) fileLoaded / (float) totalFileLoad;
+                percent = totalFileLoad == 0 ? 1 : (float) fileLoaded / totalFileLoad;
                 Debug.Log(fileLoaded + "/" + totalFileLoad);
 
                 // Test builds show the real ratio directly. Normal builds show the animated fake
@@ -1448,7 +1448,7 @@ public class LoadSingleGame : MonoBehaviour
                 idScale.Add(data.characters[i].resource[j].scale);
                 mapCharacter.Add(data.characters[i].resource[j].map_action);
                 // alpha arrives as a percent. Example: 50 becomes 0.5.
-                anpha.Add((float) data.characters[i].resource[j].alpha / 100);
+                anpha.Add(data.characters[i].resource[j].alpha / 100);
                 // (9999, 9999, 9999) marks a resource with no target position.
                 if (data.characters[i].resource[j].targetPos != null &&
                     data.characters[i].resource[j].targetPos.Count > 0)
@@ -1695,7 +1695,7 @@ public class LoadSingleGame : MonoBehaviour
             item_Getdata.targetPos.Add(targetPos);
         }
 
-        listGameSpeech.Add(exerciseid.ToString(), item_Getdata);
+        listGameSpeech.Add(exerciseid, item_Getdata);
     }
 
     /// <summary>
@@ -1802,7 +1802,7 @@ public class LoadSingleGame : MonoBehaviour
                 idStatus.Add(data.characters[i].resource[j].status);
                 idAction.Add(data.characters[i].resource[j].action);
                 idScale.Add(data.characters[i].resource[j].scale);
-                anpha.Add((float) data.characters[i].resource[j].alpha / 100);
+                anpha.Add(data.characters[i].resource[j].alpha / 100);
                 if (data.characters[i].resource[j].targetPos != null &&
                     data.characters[i].resource[j].targetPos.Count > 0)
                 {
@@ -1950,7 +1950,7 @@ public class LoadSingleGame : MonoBehaviour
             }
         }
 
-        listGameSpeechLoai2.Add(exerciseid.ToString(), item_Getdata);
+        listGameSpeechLoai2.Add(exerciseid, item_Getdata);
     }
 
     /// <summary>

@@ -190,7 +190,7 @@ public class PrepareSource : MonoBehaviour
                     // 30 of 40 files gives 0.75. totalFileLoad must be filled by
                     // CountingTotalFiles before the downloads raise fileLoaded, or the ratio could
                     // reach 1 too early.
-                    percent = (float) fileLoaded / (float) totalFileLoad;
+                    percent = (float) fileLoaded / totalFileLoad;
                     Debug.Log(fileLoaded + "/" + totalFileLoad);
                     if (HomeManager.instance.BuildTestGame)
                     {
@@ -733,7 +733,7 @@ public class PrepareSource : MonoBehaviour
         if (string.IsNullOrEmpty(data.image))
         {
             StartCoroutine(LoadVideoPlayer(exerciseid, true));
-            newGame2.pathVideo = $"{Application.persistentDataPath}/{"VideoGame"}/{exerciseid.ToString()}.{"mp4"}";
+            newGame2.pathVideo = $"{Application.persistentDataPath}/{"VideoGame"}/{exerciseid}.{"mp4"}";
         }
         else
         {
@@ -842,7 +842,7 @@ public class PrepareSource : MonoBehaviour
                 cacheMap.Add(data.characters[i].resource[j].map_action);
                 // Alpha is given as a percentage and turned into a fraction here, for example 50
                 // becomes 0.5.
-                cacheAlpha.Add((float) data.characters[i].resource[j].alpha / 100f);
+                cacheAlpha.Add(data.characters[i].resource[j].alpha / 100f);
 
                 if (data.characters[i].resource[j].targetPos != null && data.characters[i].resource[j].targetPos.Count > 0)
                 {
@@ -948,7 +948,7 @@ public class PrepareSource : MonoBehaviour
         if (string.IsNullOrEmpty(data.image))
         {
             StartCoroutine(LoadVideoPlayer(exerciseid, true));
-            gameKeoTha.pathVideo = $"{Application.persistentDataPath}/{"VideoGame"}/{exerciseid.ToString()}.{"mp4"}";
+            gameKeoTha.pathVideo = $"{Application.persistentDataPath}/{"VideoGame"}/{exerciseid}.{"mp4"}";
         }
         else
         {
@@ -1055,7 +1055,7 @@ public class PrepareSource : MonoBehaviour
                 cacheNameStatus.Add(data.characters[i].resource[j].status);
                 cacheNameAction.Add(data.characters[i].resource[j].action);
                 cacheScale.Add(data.characters[i].resource[j].scale);
-                cacheAlpha.Add((float) data.characters[i].resource[j].alpha / 100f);
+                cacheAlpha.Add(data.characters[i].resource[j].alpha / 100f);
                 if (data.characters[i].resource[j].targetPos != null &&
                     data.characters[i].resource[j].targetPos.Count > 0)
                 {
@@ -1152,7 +1152,7 @@ public class PrepareSource : MonoBehaviour
 
         if (string.IsNullOrEmpty(data.image))
         {
-            gameKeoThaNew.pathVideo = $"{Application.persistentDataPath}/{"VideoGame"}/{exerciseid.ToString()}.{"mp4"}";
+            gameKeoThaNew.pathVideo = $"{Application.persistentDataPath}/{"VideoGame"}/{exerciseid}.{"mp4"}";
 
             using WWW www =
                 new WWW(LocalPathUtils.domain + data.video);
@@ -1258,7 +1258,7 @@ public class PrepareSource : MonoBehaviour
         if (string.IsNullOrEmpty(data.image))
         {
             StartCoroutine(LoadVideoPlayer(exerciseid, true));
-            newGameSpeech.pathVideo = $"{Application.persistentDataPath}/{"VideoGame"}/{exerciseid.ToString()}.{"mp4"}";
+            newGameSpeech.pathVideo = $"{Application.persistentDataPath}/{"VideoGame"}/{exerciseid}.{"mp4"}";
         }
         else
         {
@@ -1293,7 +1293,7 @@ public class PrepareSource : MonoBehaviour
             // These file downloads never add to fileLoaded, but CountingTotalFiles counts question
             // voices for platform 8. Progress therefore depends on the other files and on whatever
             // the download handler does.
-            StartCoroutine(LoadAudioSpeech(LocalPathUtils.domain + data.questions[i].voice, exerciseid.ToString() + i.ToString()));
+            StartCoroutine(LoadAudioSpeech(LocalPathUtils.domain + data.questions[i].voice, exerciseid + i.ToString()));
         }
 
 
@@ -1348,7 +1348,7 @@ public class PrepareSource : MonoBehaviour
             newGameSpeech.targetPos.Add(cachePos);
         }
 
-        listGameSpeech.Add(exerciseid.ToString(), newGameSpeech);
+        listGameSpeech.Add(exerciseid, newGameSpeech);
     }
 
     /// <summary>
@@ -1363,7 +1363,7 @@ public class PrepareSource : MonoBehaviour
         if (string.IsNullOrEmpty(data.image))
         {
             StartCoroutine(LoadVideoPlayer(exerciseid, true));
-            newGameSpeech.pathVideo = $"{Application.persistentDataPath}/{"VideoGame"}/{exerciseid.ToString()}.{"mp4"}";
+            newGameSpeech.pathVideo = $"{Application.persistentDataPath}/{"VideoGame"}/{exerciseid}.{"mp4"}";
         }
         else
         {
@@ -1397,7 +1397,7 @@ public class PrepareSource : MonoBehaviour
         for (int i = 0; i < data.questions.Count; i++)
         {
             StartCoroutine(LoadAudioSpeech(LocalPathUtils.domain + data.questions[i].voice,
-                exerciseid.ToString() + i.ToString()));
+                exerciseid + i.ToString()));
             StartCoroutine(LoadImage(newGameSpeech.itemGameSpeech, LocalPathUtils.domain + data.questions[i].image, i));
             // The question's picture is the item the game shows, at the question's place.
             newGameSpeech.localPosItem.Add(data.questions[i].localPos);
@@ -1425,7 +1425,7 @@ public class PrepareSource : MonoBehaviour
             }
         }
 
-        listGameSpeechLoai2.Add(exerciseid.ToString(), newGameSpeech);
+        listGameSpeechLoai2.Add(exerciseid, newGameSpeech);
     }
 
     /// <summary>
@@ -2022,7 +2022,7 @@ public class PrepareSource : MonoBehaviour
         if (string.IsNullOrEmpty(data.image))
         {
             StartCoroutine(LoadVideoPlayer(exerciseid, true));
-            newGameVietChu.pathVideo = $"{Application.persistentDataPath}/{"VideoGame"}/{exerciseid.ToString()}.{"mp4"}";
+            newGameVietChu.pathVideo = $"{Application.persistentDataPath}/{"VideoGame"}/{exerciseid}.{"mp4"}";
         }
         else
         {
@@ -2736,7 +2736,7 @@ public class PrepareSource : MonoBehaviour
         // The code shown here never sets that flag.
         if (exerciseid == "516" || exerciseid == "517" || exerciseid == "518" || exerciseid == "519")
         {
-            var oldVideoFileDir1 = Application.persistentDataPath + "/VideoGame1/" + exerciseid.ToString() + ".mp4";
+            var oldVideoFileDir1 = Application.persistentDataPath + "/VideoGame1/" + exerciseid + ".mp4";
             if (PlayerPrefs.GetInt("Video" + exerciseid, 0) != 1)
             {
                 if (File.Exists(oldVideoFileDir1))
@@ -2745,7 +2745,7 @@ public class PrepareSource : MonoBehaviour
                 }
 
                 var VideoPath1 =
-                    $"{Application.persistentDataPath}/{"VideoGame1"}/{exerciseid.ToString()}.{"mp4"}";
+                    $"{Application.persistentDataPath}/{"VideoGame1"}/{exerciseid}.{"mp4"}";
                 using UnityWebRequest www = UnityWebRequest.Get(LocalPathUtils.domain + data.video);
                 Directory.CreateDirectory(Path.GetDirectoryName(VideoPath1)!);
                 // ToFileDownloadHandler writes the video to disk in 64 KB chunks. This method
@@ -2776,7 +2776,7 @@ public class PrepareSource : MonoBehaviour
         }
         else
         {
-            var oldVideoFileDir = Application.persistentDataPath + "/VideoGame/" + exerciseid.ToString() + ".mp4";
+            var oldVideoFileDir = Application.persistentDataPath + "/VideoGame/" + exerciseid + ".mp4";
             // keyLoadVideo has three cases for an id: true means the file is ready to reuse, false
             // means download it again, and a missing key means it has never been downloaded.
             if (HomeManager.instance.keyLoadVideo.ContainsKey(exerciseid))
@@ -2791,7 +2791,7 @@ public class PrepareSource : MonoBehaviour
                 else
                 {
                     var VideoPath =
-                        $"{Application.persistentDataPath}/{"VideoGame"}/{exerciseid.ToString()}.{"mp4"}";
+                        $"{Application.persistentDataPath}/{"VideoGame"}/{exerciseid}.{"mp4"}";
                     using UnityWebRequest www = UnityWebRequest.Get(LocalPathUtils.domain + data.video);
                     Directory.CreateDirectory(Path.GetDirectoryName(VideoPath)!);
                     var toFile = new ToFileDownloadHandler(new byte[65536], VideoPath, exerciseid, false, isVideoInGame);
@@ -2811,7 +2811,7 @@ public class PrepareSource : MonoBehaviour
             else
             {
                 var VideoPath =
-                    $"{Application.persistentDataPath}/{"VideoGame"}/{exerciseid.ToString()}.{"mp4"}";
+                    $"{Application.persistentDataPath}/{"VideoGame"}/{exerciseid}.{"mp4"}";
                 using UnityWebRequest www = UnityWebRequest.Get(LocalPathUtils.domain + data.video);
                 Directory.CreateDirectory(Path.GetDirectoryName(VideoPath)!);
                 var toFile = new ToFileDownloadHandler(new byte[65536], VideoPath, exerciseid, false, isVideoInGame);
