@@ -733,7 +733,7 @@ public class PrepareSource : MonoBehaviour
         if (string.IsNullOrEmpty(data.image))
         {
             StartCoroutine(LoadVideoPlayer(exerciseid, true));
-            newGame2.pathVideo = $"{Application.persistentDataPath}/{"VideoGame"}/{exerciseid}.{"mp4"}";
+            newGame2.pathVideo = $"{Application.persistentDataPath}/VideoGame/{exerciseid}.mp4";
         }
         else
         {
@@ -948,7 +948,7 @@ public class PrepareSource : MonoBehaviour
         if (string.IsNullOrEmpty(data.image))
         {
             StartCoroutine(LoadVideoPlayer(exerciseid, true));
-            gameKeoTha.pathVideo = $"{Application.persistentDataPath}/{"VideoGame"}/{exerciseid}.{"mp4"}";
+            gameKeoTha.pathVideo = $"{Application.persistentDataPath}/VideoGame/{exerciseid}.mp4";
         }
         else
         {
@@ -1152,7 +1152,7 @@ public class PrepareSource : MonoBehaviour
 
         if (string.IsNullOrEmpty(data.image))
         {
-            gameKeoThaNew.pathVideo = $"{Application.persistentDataPath}/{"VideoGame"}/{exerciseid}.{"mp4"}";
+            gameKeoThaNew.pathVideo = $"{Application.persistentDataPath}/VideoGame/{exerciseid}.mp4";
 
             using WWW www =
                 new WWW(LocalPathUtils.domain + data.video);
@@ -1258,7 +1258,7 @@ public class PrepareSource : MonoBehaviour
         if (string.IsNullOrEmpty(data.image))
         {
             StartCoroutine(LoadVideoPlayer(exerciseid, true));
-            newGameSpeech.pathVideo = $"{Application.persistentDataPath}/{"VideoGame"}/{exerciseid}.{"mp4"}";
+            newGameSpeech.pathVideo = $"{Application.persistentDataPath}/VideoGame/{exerciseid}.mp4";
         }
         else
         {
@@ -1363,7 +1363,7 @@ public class PrepareSource : MonoBehaviour
         if (string.IsNullOrEmpty(data.image))
         {
             StartCoroutine(LoadVideoPlayer(exerciseid, true));
-            newGameSpeech.pathVideo = $"{Application.persistentDataPath}/{"VideoGame"}/{exerciseid}.{"mp4"}";
+            newGameSpeech.pathVideo = $"{Application.persistentDataPath}/VideoGame/{exerciseid}.mp4";
         }
         else
         {
@@ -2022,7 +2022,7 @@ public class PrepareSource : MonoBehaviour
         if (string.IsNullOrEmpty(data.image))
         {
             StartCoroutine(LoadVideoPlayer(exerciseid, true));
-            newGameVietChu.pathVideo = $"{Application.persistentDataPath}/{"VideoGame"}/{exerciseid}.{"mp4"}";
+            newGameVietChu.pathVideo = $"{Application.persistentDataPath}/VideoGame/{exerciseid}.mp4";
         }
         else
         {
@@ -2145,7 +2145,7 @@ public class PrepareSource : MonoBehaviour
     /// </summary>
     IEnumerator LoadAudioSpeech(string urlClip, string nameFile)
     {
-        string FilePath = $"{Application.persistentDataPath}/{"AudioClip"}/{nameFile}.{"mp3"}";
+        string FilePath = $"{Application.persistentDataPath}/AudioClip/{nameFile}.mp3";
         using UnityWebRequest audioClipRequest = UnityWebRequest.Get(urlClip);
         Directory.CreateDirectory(Path.GetDirectoryName(FilePath)!);
         ToFileDownloadHandler toFile = new ToFileDownloadHandler(new byte[65536], FilePath, nameFile, false, true);
@@ -2745,7 +2745,7 @@ public class PrepareSource : MonoBehaviour
                 }
 
                 var VideoPath1 =
-                    $"{Application.persistentDataPath}/{"VideoGame1"}/{exerciseid}.{"mp4"}";
+                    $"{Application.persistentDataPath}/VideoGame1/{exerciseid}.mp4";
                 using UnityWebRequest www = UnityWebRequest.Get(LocalPathUtils.domain + data.video);
                 Directory.CreateDirectory(Path.GetDirectoryName(VideoPath1)!);
                 // ToFileDownloadHandler writes the video to disk in 64 KB chunks. This method
@@ -2791,7 +2791,7 @@ public class PrepareSource : MonoBehaviour
                 else
                 {
                     var VideoPath =
-                        $"{Application.persistentDataPath}/{"VideoGame"}/{exerciseid}.{"mp4"}";
+                        $"{Application.persistentDataPath}/VideoGame/{exerciseid}.mp4";
                     using UnityWebRequest www = UnityWebRequest.Get(LocalPathUtils.domain + data.video);
                     Directory.CreateDirectory(Path.GetDirectoryName(VideoPath)!);
                     var toFile = new ToFileDownloadHandler(new byte[65536], VideoPath, exerciseid, false, isVideoInGame);
@@ -2811,7 +2811,7 @@ public class PrepareSource : MonoBehaviour
             else
             {
                 var VideoPath =
-                    $"{Application.persistentDataPath}/{"VideoGame"}/{exerciseid}.{"mp4"}";
+                    $"{Application.persistentDataPath}/VideoGame/{exerciseid}.mp4";
                 using UnityWebRequest www = UnityWebRequest.Get(LocalPathUtils.domain + data.video);
                 Directory.CreateDirectory(Path.GetDirectoryName(VideoPath)!);
                 var toFile = new ToFileDownloadHandler(new byte[65536], VideoPath, exerciseid, false, isVideoInGame);
