@@ -154,13 +154,13 @@ public class APIRequest : MonoBehaviour
             }
             else {
                 dataHome = new DataHome();
-                string k = www.downloadHandler.text;
-                Debug.Log("DataLevel:" + k);
+                string json = www.downloadHandler.text;
+                Debug.Log("DataLevel:" + json);
                 // A literal "{}" body is treated as no data. In that case the callback is never
                 // called, so callers must not wait on it for an empty reply.
-                if (k != "{}")
+                if (json != "{}")
                 {
-                    dataHome = JsonConvert.DeserializeObject<DataHome>(k);
+                    dataHome = JsonConvert.DeserializeObject<DataHome>(json);
                     callback(true);
                 }
                 else
@@ -196,10 +196,10 @@ public class APIRequest : MonoBehaviour
             {
                 jsonTuDongAm = new TuDongAm();
                 jsonTuDongAm.tuDongAmIspeak = new Dictionary<string, TrueFalse>();
-                string k = www.downloadHandler.text;
-                Debug.Log("tu dong am:" + k);
+                string json = www.downloadHandler.text;
+                Debug.Log("tu dong am:" + json);
                 // The dictionary set just above is replaced by the parsed result.
-                jsonTuDongAm.tuDongAmIspeak = JsonConvert.DeserializeObject<Dictionary<string, TrueFalse>>(k);
+                jsonTuDongAm.tuDongAmIspeak = JsonConvert.DeserializeObject<Dictionary<string, TrueFalse>>(json);
             }
         }
 
@@ -230,9 +230,9 @@ public class APIRequest : MonoBehaviour
             else
             {
                 dataUnit = new DataUnit();
-                string k = www.downloadHandler.text;
-                Debug.Log("DataUnit:" + k);
-                dataUnit = JsonConvert.DeserializeObject<DataUnit>(k);
+                string json = www.downloadHandler.text;
+                Debug.Log("DataUnit:" + json);
+                dataUnit = JsonConvert.DeserializeObject<DataUnit>(json);
                 callback(true, idLevel);
             }
         }
@@ -260,9 +260,9 @@ public class APIRequest : MonoBehaviour
             else
             {
                 dataPart = new DataPart();
-                string k = www.downloadHandler.text;
-                Debug.Log("DataLesson:" + k);
-                dataPart = JsonConvert.DeserializeObject<DataPart>(k);
+                string json = www.downloadHandler.text;
+                Debug.Log("DataLesson:" + json);
+                dataPart = JsonConvert.DeserializeObject<DataPart>(json);
 
                 callback(true);
             }
@@ -289,9 +289,9 @@ public class APIRequest : MonoBehaviour
             else
             {
                 dataListGame = new DataPartDetail();
-                string k = www.downloadHandler.text;
-                Debug.Log("ListGame:" + k);
-                dataListGame = JsonConvert.DeserializeObject<DataPartDetail>(k);
+                string json = www.downloadHandler.text;
+                Debug.Log("ListGame:" + json);
+                dataListGame = JsonConvert.DeserializeObject<DataPartDetail>(json);
 
                 callback(true);
             }
@@ -372,11 +372,11 @@ public class APIRequest : MonoBehaviour
             else {
 
                 ResponseMessage msg = new ResponseMessage();
-                string tempString = www.downloadHandler.text;
-                msg = JsonConvert.DeserializeObject<ResponseMessage>(tempString);
+                string json = www.downloadHandler.text;
+                msg = JsonConvert.DeserializeObject<ResponseMessage>(json);
                 if (msg.resultCode == 1)
                 {
-                    userInfo = JsonConvert.DeserializeObject<UserInfo>(tempString);
+                    userInfo = JsonConvert.DeserializeObject<UserInfo>(json);
                     PlayerPrefs.SetInt(DataInfo.KEY_USER_ID, userInfo.info.id);
                     PlayerPrefs.SetInt(DataInfo.KEY_PROFILE_ID, userInfo.users[0].id);
                     PlayerPrefs.SetString(DataInfo.KEY_TOKEN, userInfo.access_token[0].token);
@@ -421,11 +421,11 @@ public class APIRequest : MonoBehaviour
             {
 
                 ResponseMessage msg = new ResponseMessage();
-                string tempString = www.downloadHandler.text;
-                msg = JsonConvert.DeserializeObject<ResponseMessage>(tempString);
+                string json = www.downloadHandler.text;
+                msg = JsonConvert.DeserializeObject<ResponseMessage>(json);
                 if (msg.resultCode == 1)
                 {
-                    userInfo = JsonConvert.DeserializeObject<UserInfo>(tempString);
+                    userInfo = JsonConvert.DeserializeObject<UserInfo>(json);
                     PlayerPrefs.SetInt(DataInfo.KEY_USER_ID, userInfo.info.id);
                     PlayerPrefs.SetInt(DataInfo.KEY_PROFILE_ID, userInfo.users[0].id);
                     PlayerPrefs.SetString(DataInfo.KEY_TOKEN, userInfo.access_token[0].token);
@@ -458,11 +458,11 @@ public class APIRequest : MonoBehaviour
             else {
 
                 ResponseMessage msg = new ResponseMessage();
-                string tempString = www.downloadHandler.text;
-                msg = JsonConvert.DeserializeObject<ResponseMessage>(tempString);
+                string json = www.downloadHandler.text;
+                msg = JsonConvert.DeserializeObject<ResponseMessage>(json);
                 if (msg.resultCode == 1)
                 {
-                    userInfo = JsonConvert.DeserializeObject<UserInfo>(tempString);
+                    userInfo = JsonConvert.DeserializeObject<UserInfo>(json);
                     PlayerPrefs.SetInt(DataInfo.KEY_USER_ID, userInfo.info.id);
                     PlayerPrefs.SetInt(DataInfo.KEY_PROFILE_ID, userInfo.users[0].id);
                     PlayerPrefs.SetString(DataInfo.KEY_TOKEN, userInfo.access_token[0].token);
@@ -504,12 +504,12 @@ public class APIRequest : MonoBehaviour
             {
 
                 ResponseMessage msg = new ResponseMessage();
-                string tempString = www.downloadHandler.text;
+                string json = www.downloadHandler.text;
                 Debug.Log("ActiveCode:" + www.responseCode);
-                msg = JsonConvert.DeserializeObject<ResponseMessage>(tempString);
+                msg = JsonConvert.DeserializeObject<ResponseMessage>(json);
                 if (msg.resultCode == 1)
                 {
-                    userInfo = JsonConvert.DeserializeObject<UserInfo>(tempString);
+                    userInfo = JsonConvert.DeserializeObject<UserInfo>(json);
                     PlayerPrefs.SetInt(DataInfo.KEY_USER_ID, userInfo.info.id);
                     PlayerPrefs.SetInt(DataInfo.KEY_PROFILE_ID, userInfo.users[0].id);
                     PlayerPrefs.SetString(DataInfo.KEY_TOKEN, userInfo.access_token[0].token);
@@ -541,9 +541,9 @@ public class APIRequest : MonoBehaviour
             else
             {
                 dataPackage = new DataPackage();
-                string k = www.downloadHandler.text;
-                Debug.Log("ListPackage:" + k);
-                dataPackage = JsonConvert.DeserializeObject<DataPackage>(k);
+                string json = www.downloadHandler.text;
+                Debug.Log("ListPackage:" + json);
+                dataPackage = JsonConvert.DeserializeObject<DataPackage>(json);
 
                 callback(true);
             }
@@ -686,12 +686,12 @@ public class APIRequest : MonoBehaviour
             else {
 
                 ResponseMessage msg = new ResponseMessage();
-                string tempString = www.downloadHandler.text;
+                string json = www.downloadHandler.text;
                 Debug.Log("Active update:" + www.responseCode);
-                msg = JsonConvert.DeserializeObject<ResponseMessage>(tempString);
+                msg = JsonConvert.DeserializeObject<ResponseMessage>(json);
                 if (msg.resultCode == 1)
                 {
-                    userInfo = JsonConvert.DeserializeObject<UserInfo>(tempString);
+                    userInfo = JsonConvert.DeserializeObject<UserInfo>(json);
                     PlayerPrefs.SetInt(DataInfo.KEY_USER_ID, userInfo.info.id);
                     PlayerPrefs.SetInt(DataInfo.KEY_PROFILE_ID, userInfo.users[0].id);
                     PlayerPrefs.SetString(DataInfo.KEY_TOKEN, userInfo.access_token[0].token);
@@ -722,9 +722,9 @@ public class APIRequest : MonoBehaviour
             else
             {
                 profileUser = new ProfileUser();
-                string k = www.downloadHandler.text;
-                Debug.Log("Profile User:" + k);
-                profileUser = JsonConvert.DeserializeObject<ProfileUser>(k);
+                string json = www.downloadHandler.text;
+                Debug.Log("Profile User:" + json);
+                profileUser = JsonConvert.DeserializeObject<ProfileUser>(json);
                 callback(true);
             }
         }
@@ -751,9 +751,9 @@ public class APIRequest : MonoBehaviour
             else
             {
                 dataShareImage = new DataShareImage();
-                string k = www.downloadHandler.text;
-                Debug.Log("DataShareImage:" + k);
-                dataShareImage = JsonConvert.DeserializeObject<DataShareImage>(k);
+                string json = www.downloadHandler.text;
+                Debug.Log("DataShareImage:" + json);
+                dataShareImage = JsonConvert.DeserializeObject<DataShareImage>(json);
 
                 if (dataShareImage.resultCode == 1)
                 {
@@ -784,8 +784,8 @@ public class APIRequest : MonoBehaviour
             }
             else
             {
-                string k = www.downloadHandler.text;
-                Debug.Log("SaveLogReport:" + k);
+                string json = www.downloadHandler.text;
+                Debug.Log("SaveLogReport:" + json);
             }
         }
 
@@ -828,11 +828,11 @@ public class APIRequest : MonoBehaviour
             {
 
                 ResponseMessage msg = new ResponseMessage();
-                string tempString = www.downloadHandler.text;
-                msg = JsonConvert.DeserializeObject<ResponseMessage>(tempString);
+                string json = www.downloadHandler.text;
+                msg = JsonConvert.DeserializeObject<ResponseMessage>(json);
                 if (msg.resultCode == 1)
                 {
-                    userInfo = JsonConvert.DeserializeObject<UserInfo>(tempString);
+                    userInfo = JsonConvert.DeserializeObject<UserInfo>(json);
                     PlayerPrefs.SetInt(DataInfo.KEY_USER_ID, userInfo.info.id);
                     PlayerPrefs.SetInt(DataInfo.KEY_PROFILE_ID, userInfo.users[0].id);
                     PlayerPrefs.SetString(DataInfo.KEY_TOKEN, userInfo.access_token[0].token);
@@ -878,11 +878,11 @@ public class APIRequest : MonoBehaviour
             else
             {
                 ResponseMessage msg = new ResponseMessage();
-                string tempString = www.downloadHandler.text;
-                msg = JsonConvert.DeserializeObject<ResponseMessage>(tempString);
+                string json = www.downloadHandler.text;
+                msg = JsonConvert.DeserializeObject<ResponseMessage>(json);
                 if (msg.resultCode == 1)
                 {
-                    userInfo = JsonConvert.DeserializeObject<UserInfo>(tempString);
+                    userInfo = JsonConvert.DeserializeObject<UserInfo>(json);
                     PlayerPrefs.SetInt(DataInfo.KEY_USER_ID, userInfo.info.id);
                     PlayerPrefs.SetInt(DataInfo.KEY_PROFILE_ID, userInfo.users[0].id);
                     PlayerPrefs.SetString(DataInfo.KEY_TOKEN, userInfo.access_token[0].token);
@@ -940,13 +940,13 @@ public class APIRequest : MonoBehaviour
             else
             {
                 ResponseMessage msg = new ResponseMessage();
-                string tempString = www.downloadHandler.text;
-                msg = JsonConvert.DeserializeObject<ResponseMessage>(tempString);
+                string json = www.downloadHandler.text;
+                msg = JsonConvert.DeserializeObject<ResponseMessage>(json);
                 Debug.Log(msg.resultCode);
                 Debug.Log(msg.message);
                 if (msg.resultCode == 1)
                 {
-                    userInfo = JsonConvert.DeserializeObject<UserInfo>(tempString);
+                    userInfo = JsonConvert.DeserializeObject<UserInfo>(json);
                     PlayerPrefs.SetInt(DataInfo.KEY_USER_ID, userInfo.info.id);
                     PlayerPrefs.SetInt(DataInfo.KEY_PROFILE_ID, userInfo.users[0].id);
                     PlayerPrefs.SetString(DataInfo.KEY_TOKEN, userInfo.access_token[0].token);
@@ -977,9 +977,9 @@ public class APIRequest : MonoBehaviour
             else
             {
                 lessonReport = new LessonReport();
-                string k = www.downloadHandler.text;
-                Debug.Log("Lesson Report:" + k);
-                lessonReport = JsonConvert.DeserializeObject<LessonReport>(k);
+                string json = www.downloadHandler.text;
+                Debug.Log("Lesson Report:" + json);
+                lessonReport = JsonConvert.DeserializeObject<LessonReport>(json);
                 callback(true);
             }
         }
@@ -1008,8 +1008,8 @@ public class APIRequest : MonoBehaviour
                 var data = JsonConvert.DeserializeObject<Dictionary<string, object>>(www.downloadHandler.text);
                 // The nested objects are turned back into JSON text with ToString and then parsed
                 // again at each level.
-                var data1 = JsonConvert.DeserializeObject<Dictionary<string, object>>(data["data"].ToString());
-                dataBanner = JsonConvert.DeserializeObject<List<DataBanner>>(data1["banners"].ToString());
+                var replyData = JsonConvert.DeserializeObject<Dictionary<string, object>>(data["data"].ToString());
+                dataBanner = JsonConvert.DeserializeObject<List<DataBanner>>(replyData["banners"].ToString());
                 callback(true);
             }
         }
@@ -1039,9 +1039,9 @@ public class APIRequest : MonoBehaviour
             else
             {
                 dataConfig = new DataConfig();
-                string k = www.downloadHandler.text;
-                Debug.Log("Data Config:" + k);
-                dataConfig = JsonConvert.DeserializeObject<DataConfig>(k);
+                string json = www.downloadHandler.text;
+                Debug.Log("Data Config:" + json);
+                dataConfig = JsonConvert.DeserializeObject<DataConfig>(json);
                 callback(true);
             }
         }
@@ -1109,8 +1109,8 @@ public class APIRequest : MonoBehaviour
             else
             {
                 notifyDatas = new List<NotifyData>();
-                string url = www.downloadHandler.text;
-                notifyDatas = JsonConvert.DeserializeObject<List<NotifyData>>(url);
+                string json = www.downloadHandler.text;
+                notifyDatas = JsonConvert.DeserializeObject<List<NotifyData>>(json);
                 // An empty list is reported as false, the same as a network failure, so callers
                 // cannot tell "no notifications" from an error.
                 if (notifyDatas.Count > 0)
