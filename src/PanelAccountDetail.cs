@@ -108,7 +108,7 @@ public class PanelAccountDetail : MonoBehaviour
 	}
 	public void OnClickNotifyBtn()
 	{
-		GameObject myinbox = Instantiate(notifyPanelPrefab, gameObject.transform);
+		Instantiate(notifyPanelPrefab, gameObject.transform);
 	}
 	
 	public void OnClickCauHoiThuongGap()
