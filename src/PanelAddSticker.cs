@@ -222,9 +222,9 @@ public class PanelAddSticker : MonoBehaviour
 		StartCoroutine(APIRequest.instance.ApiUpdateProfileInfo(APIRequest.instance.userInfo.users[0].profile_name, APIRequest.instance.userInfo.users[0].birthday, choose,
 	   new byte[] { }, _profileID, _token, Callbackgender));
 	}
-	public void Callbackgender(bool b1,string s1)
+	public void Callbackgender(bool isDone,string message)
 	{
-		if(b1==true)
+		if(isDone==true)
 		{
 			Debug.Log("UPDATE THANH CONG GENDER");
 		}
