@@ -236,7 +236,7 @@ public class PanelKetQuaHocTap : MonoBehaviour
         Destroy(gameObject);
 
     }
-    IEnumerator LoadImage(string urlImg, GameObject pItemNotify)
+    IEnumerator LoadImage(string urlImg, GameObject imgTarget)
     {
         if (!urlImg.Contains("https://"))
         {
@@ -250,7 +250,7 @@ public class PanelKetQuaHocTap : MonoBehaviour
             www.LoadImageIntoTexture(texture);
             Debug.Log(urlImg);
             Sprite sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.one / 2);
-            pItemNotify.GetComponent<Image>().sprite = sprite;
+            imgTarget.GetComponent<Image>().sprite = sprite;
             sprite = null;
             texture = null;
         }

@@ -44,12 +44,12 @@ public class PanelLessonReport : MonoBehaviour
         // The avatar loads asynchronously, so the image updates after the rest of the report is
         // already shown.
         StartCoroutine(LoadImage(APIRequest.instance.userInfo.users[0].avatar, imgAvarta));
-        DateTime DoB = Convert.ToDateTime(APIRequest.instance.userInfo.users[0].created_at);
+        DateTime createdAt = Convert.ToDateTime(APIRequest.instance.userInfo.users[0].created_at);
         // Whole days since the account was created, so an account made today shows day 1 after the
         // +1 below.
-        TimeSpan ts = Convert.ToDateTime(DateTime.Now) - DoB;
-        int age = ts.Days;
-        textNgayHoc.text = "Ngày học: " + (age + 1).ToString();
+        TimeSpan ts = Convert.ToDateTime(DateTime.Now) - createdAt;
+        int days = ts.Days;
+        textNgayHoc.text = "Ngày học: " + (days + 1).ToString();
         textTitleLesson.text = HomeManager.instance.NameLesson.text;
 
         if(APIRequest.instance.lessonReport.data != null)
@@ -147,15 +147,15 @@ public class PanelLessonReport : MonoBehaviour
                 foreach (KeyValuePair<string, List<float>> entry in DicReportStudy)
                 {
                     float pointMerge = 0;
-                    int point1 = 0;
+                    int pointAverage = 0;
                     for(int j = 0; j < entry.Value.Count; j++)
                     {
                         pointMerge += entry.Value[j];
                     }
                     // Each content's average is truncated to an integer, so 70 and 75 give 72, not
                     // 72.5.
-                    point1 = (int)(pointMerge / entry.Value.Count);
-                    DicReport.Add(entry.Key, point1);
+                    pointAverage = (int)(pointMerge / entry.Value.Count);
+                    DicReport.Add(entry.Key, pointAverage);
                 }
 
                 foreach (KeyValuePair<string, float> entry in DicReport)
@@ -247,16 +247,16 @@ public class PanelLessonReport : MonoBehaviour
                 foreach (KeyValuePair<string, List<float>> entry in DicReportStudy)
                 {
                     float pointMerge = 0;
-                    int point1 = 0;
+                    int pointAverage = 0;
                     for (int j = 0; j < entry.Value.Count; j++)
                     {
                         pointMerge += entry.Value[j];
                     }
-                    point1 = (int)(pointMerge / entry.Value.Count);
-                    DicReport.Add(entry.Key, point1);
+                    pointAverage = (int)(pointMerge / entry.Value.Count);
+                    DicReport.Add(entry.Key, pointAverage);
                 }
 
-                int i3 = 0;
+                int indexAudio = 0;
                 foreach (KeyValuePair<string, float> entry in DicReport)
                 {
                     GameObject objLine = Instantiate(LineSpeakReport, Speaking.transform);
@@ -270,10 +270,10 @@ public class PanelLessonReport : MonoBehaviour
                     {
                         objLine.transform.GetChild(0).GetComponent<Text>().color = new Color32(63, 212, 63, 255);
                     }
-                    // i3 walks listAudio in step with the dictionary enumeration. This relies on
-                    // both collections keeping insertion order with no removals.
-                    objLine.transform.GetChild(3).GetComponent<ButtonPhatAmChuan>().urlAudio = listAudio[i3];
-                    i3 += 1;
+                    // indexAudio walks listAudio in step with the dictionary enumeration. This relies
+                    // on both collections keeping insertion order with no removals.
+                    objLine.transform.GetChild(3).GetComponent<ButtonPhatAmChuan>().urlAudio = listAudio[indexAudio];
+                    indexAudio += 1;
                 }
 
                 // Forces an immediate layout rebuild so the newly added lines get their sizes in
@@ -346,13 +346,13 @@ public class PanelLessonReport : MonoBehaviour
                 foreach (KeyValuePair<string, List<float>> entry in DicReportStudy)
                 {
                     float pointMerge = 0;
-                    int point1 = 0;
+                    int pointAverage = 0;
                     for (int j = 0; j < entry.Value.Count; j++)
                     {
                         pointMerge += entry.Value[j];
                     }
-                    point1 = (int)(pointMerge / entry.Value.Count);
-                    DicReport.Add(entry.Key, point1);
+                    pointAverage = (int)(pointMerge / entry.Value.Count);
+                    DicReport.Add(entry.Key, pointAverage);
                 }
 
                 foreach (KeyValuePair<string, float> entry in DicReport)
@@ -434,13 +434,13 @@ public class PanelLessonReport : MonoBehaviour
                 foreach (KeyValuePair<string, List<float>> entry in DicReportStudy)
                 {
                     float pointMerge = 0;
-                    int point1 = 0;
+                    int pointAverage = 0;
                     for (int j = 0; j < entry.Value.Count; j++)
                     {
                         pointMerge += entry.Value[j];
                     }
-                    point1 = (int)(pointMerge / entry.Value.Count);
-                    DicReport.Add(entry.Key, point1);
+                    pointAverage = (int)(pointMerge / entry.Value.Count);
+                    DicReport.Add(entry.Key, pointAverage);
                 }
 
                 foreach (KeyValuePair<string, float> entry in DicReport)
@@ -545,7 +545,7 @@ public class PanelLessonReport : MonoBehaviour
         return str.ToUpper();
     }
 
-    private IEnumerator LoadImage(string urlImg, GameObject pItemNotify)
+    private IEnumerator LoadImage(string urlImg, GameObject imgTarget)
     {
         // Relative paths get the LocalPathUtils domain prepended; a null urlImg throws here.
         if (!urlImg.Contains("https://"))
@@ -562,7 +562,7 @@ public class PanelLessonReport : MonoBehaviour
             www.LoadImageIntoTexture(texture);
             Debug.Log(urlImg);
             Sprite addImg = Sprite.Create(texture, new Rect(0.0f, 0.0f, texture.width, texture.height), Vector2.one / 2f);
-            pItemNotify.GetComponent<Image>().sprite = addImg;
+            imgTarget.GetComponent<Image>().sprite = addImg;
             addImg = null;
             texture = null;
         }
