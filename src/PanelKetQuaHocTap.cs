@@ -141,7 +141,7 @@ public class PanelKetQuaHocTap : MonoBehaviour
             float pointAvg = 0;
             if (baiHoc != 0)
             {
-                pointAvg = (HomeManager.instance.pointAvg) / (float)baiHoc;
+                pointAvg = (HomeManager.instance.pointAvg) / baiHoc;
                 Debug.Log(pointAvg);
             }
             textDiemTrungBinh.text = System.Math.Round(pointAvg, 1).ToString();

@@ -47,7 +47,7 @@ public class PanelLessonReport : MonoBehaviour
         DateTime createdAt = Convert.ToDateTime(APIRequest.instance.userInfo.users[0].created_at);
         // Whole days since the account was created, so an account made today shows day 1 after the
         // +1 below.
-        TimeSpan ts = Convert.ToDateTime(DateTime.Now) - createdAt;
+        TimeSpan ts = DateTime.Now - createdAt;
         int days = ts.Days;
         textNgayHoc.text = "Ngày học: " + (days + 1).ToString();
         textTitleLesson.text = HomeManager.instance.NameLesson.text;
