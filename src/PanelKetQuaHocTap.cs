@@ -141,7 +141,7 @@ public class PanelKetQuaHocTap : MonoBehaviour
             float pointAvg = 0;
             if (baiHoc != 0)
             {
-                pointAvg = (HomeManager.instance.pointAvg) / (float)baiHoc;
+                pointAvg = (HomeManager.instance.pointAvg) / baiHoc;
                 Debug.Log(pointAvg);
             }
             textDiemTrungBinh.text = System.Math.Round(pointAvg, 1).ToString();
@@ -236,7 +236,7 @@ public class PanelKetQuaHocTap : MonoBehaviour
         Destroy(gameObject);
 
     }
-    IEnumerator LoadImage(string urlImg, GameObject pItemNotify)
+    IEnumerator LoadImage(string urlImg, GameObject imgTarget)
     {
         if (!urlImg.Contains("https://"))
         {
@@ -250,7 +250,7 @@ public class PanelKetQuaHocTap : MonoBehaviour
             www.LoadImageIntoTexture(texture);
             Debug.Log(urlImg);
             Sprite sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.one / 2);
-            pItemNotify.GetComponent<Image>().sprite = sprite;
+            imgTarget.GetComponent<Image>().sprite = sprite;
             sprite = null;
             texture = null;
         }
