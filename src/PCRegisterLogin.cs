@@ -13,7 +13,7 @@ public class PCRegisterLogin : MonoBehaviour
     {
         string tmpDeviceID = "";
 
-        if ("n/a" != SystemInfo.deviceUniqueIdentifier)
+        if (SystemInfo.unsupportedIdentifier != SystemInfo.deviceUniqueIdentifier)
         {
             tmpDeviceID = SystemInfo.deviceUniqueIdentifier;
         }

@@ -64,16 +64,16 @@ public class SplashController : MonoBehaviour {
 	void CheckExistUser()
 	{
 		WaitingCycle.WaitingForResponse();
-		int i = PlayerPrefs.GetInt(DataInfo.KEY_USER_ID, -1);
-		string p = PlayerPrefs.GetString(DataInfo.KEY_TOKEN, "");
-		if (i >= 0 && !string.IsNullOrEmpty(p))
+		int userId = PlayerPrefs.GetInt(DataInfo.KEY_USER_ID, -1);
+		string token = PlayerPrefs.GetString(DataInfo.KEY_TOKEN, "");
+		if (userId >= 0 && !string.IsNullOrEmpty(token))
 		{
-			StartCoroutine(APIRequest.instance.ApiValidateToken(i, p, AfterRequest));
+			StartCoroutine(APIRequest.instance.ApiValidateToken(userId, token, AfterRequest));
 		}
 		else
 		{
 			Debug.Log("Switch scene failed!");
-			Demo2("FirstScene");
+			LoadScene("FirstScene");
 		}
 	}
 
@@ -81,18 +81,18 @@ public class SplashController : MonoBehaviour {
 	/// A valid token opens Home after the banner; a refused one opens Home without it, and Home
 	/// sends the user without an account back to the first screen.
 	/// </summary>
-	private void AfterRequest(bool res, string res2)
+	private void AfterRequest(bool res, string message)
 	{
 		if (res)
 		{
-			Debug.Log(res2);
+			Debug.Log(message);
 			Debug.Log("Switch scene done!");
-			StartCoroutine(Demo("Home"));
+			StartCoroutine(LoadSceneAfterBanner("Home"));
 		}
 		else
 		{
 			Debug.Log("Validate user failed!");
-			Demo2("Home");
+			LoadScene("Home");
 		}
 	}
 
@@ -108,12 +108,12 @@ public class SplashController : MonoBehaviour {
 	{
 		if (result)
 		{
-			StartCoroutine(Demo("Home"));
+			StartCoroutine(LoadSceneAfterBanner("Home"));
 
 		}
 	}
 
-	private void Demo2(string sceneName)
+	private void LoadScene(string sceneName)
     {
 		SceneManager.LoadSceneAsync(sceneName).completed += LoadSceneCompleted;
 	}
@@ -122,7 +122,7 @@ public class SplashController : MonoBehaviour {
 	/// Shows the banner and waits until the static isDoneBanner turns true before loading the
 	/// scene; if nothing sets that flag, the scene never loads.
 	/// </summary>
-	IEnumerator Demo(string sceneName) 
+	IEnumerator LoadSceneAfterBanner(string sceneName) 
 	{
 		Instantiate(PanelBanner,CanvasTranform);
 		yield return new WaitUntil(() => isDoneBanner);
@@ -154,7 +154,7 @@ public class SplashController : MonoBehaviour {
 		string result = "";
 		// Unity returns "n/a" for SystemInfo values the platform does not support; this method
 		// then returns an empty string.
-		if ("n/a" != SystemInfo.deviceUniqueIdentifier)
+		if (SystemInfo.unsupportedIdentifier != SystemInfo.deviceUniqueIdentifier)
 		{
 			result = SystemInfo.deviceUniqueIdentifier;
 			Debug.Log("deviceUniqueIdentifier: " + result);
@@ -181,7 +181,7 @@ public class SplashController : MonoBehaviour {
 		string result = "";
 		// The check is on the unique identifier, not on deviceModel, so the model is also left
 		// empty whenever the identifier is unavailable.
-		if ("n/a" != SystemInfo.deviceUniqueIdentifier)
+		if (SystemInfo.unsupportedIdentifier != SystemInfo.deviceUniqueIdentifier)
 		{
 			result = SystemInfo.deviceModel;
 			Debug.Log("deviceModel: " + result);
