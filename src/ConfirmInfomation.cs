@@ -99,7 +99,7 @@ public class ConfirmInfomation : MonoBehaviour
             if (ValidateInputPhoneNumbers(phoneNumbers))
             {
                 WaitingCycle.WaitingForResponse();
-                StartCoroutine(APIRequest.instance.ApiGetOTP(phoneNumbers, (res, res2) =>
+                StartCoroutine(APIRequest.instance.ApiGetOTP(phoneNumbers, (res, message) =>
                 {
                     if (res)
                     {
@@ -110,7 +110,7 @@ public class ConfirmInfomation : MonoBehaviour
                     }
                     else
                     {
-                        panel_1st.errorText.text = res2;
+                        panel_1st.errorText.text = message;
                         panel_1st.errorText.gameObject.SetActive(true);
                     }
                     // Hidden on both branches because the spinner was shown before the request.
@@ -161,7 +161,7 @@ public class ConfirmInfomation : MonoBehaviour
                 // number the user typed.
                 phoneNumbers = input;
                 WaitingCycle.WaitingForResponse();
-                StartCoroutine(APIRequest.instance.ApiGetOTP(phoneNumbers, (res, res2) =>
+                StartCoroutine(APIRequest.instance.ApiGetOTP(phoneNumbers, (res, message) =>
                 {
                     if (res)
                     {
@@ -174,12 +174,12 @@ public class ConfirmInfomation : MonoBehaviour
                     {
                         if (step == 0)
                         {
-                            panel_1st.errorText.text = res2;
+                            panel_1st.errorText.text = message;
                             panel_1st.errorText.gameObject.SetActive(true);
                         }
                         else
                         {
-                            panel_2nd.errorPhone.text = res2;
+                            panel_2nd.errorPhone.text = message;
                             panel_2nd.errorPhone.gameObject.SetActive(true);
                         }
                     }
@@ -220,11 +220,11 @@ public class ConfirmInfomation : MonoBehaviour
             WaitingCycle.WaitingForResponse();
             // Relies on phoneNumbers from the last successful OTP request; on success nothing
             // changes in the UI.
-            StartCoroutine(APIRequest.instance.ApiGetOTP(phoneNumbers, (res, res2) =>
+            StartCoroutine(APIRequest.instance.ApiGetOTP(phoneNumbers, (res, message) =>
             {
                 if (!res)
                 {
-                    panel_3rd.errorOTP.text = res2;
+                    panel_3rd.errorOTP.text = message;
                     panel_3rd.errorOTP.gameObject.SetActive(true);
                 }
                 WaitingCycle.HideCycle();
@@ -251,7 +251,7 @@ public class ConfirmInfomation : MonoBehaviour
             {
                 WaitingCycle.WaitingForResponse();
 
-                StartCoroutine(APIRequest.instance.ApiCheckOTP(phoneNumbers, otp, (res, res2) =>
+                StartCoroutine(APIRequest.instance.ApiCheckOTP(phoneNumbers, otp, (res, message) =>
                 {
                     if (res)
                     {
@@ -260,7 +260,7 @@ public class ConfirmInfomation : MonoBehaviour
                     }
                     else
                     {
-                        panel_3rd.errorOTP.text = res2;
+                        panel_3rd.errorOTP.text = message;
                         panel_3rd.errorOTP.gameObject.SetActive(true);
                         WaitingCycle.HideCycle();
                     }

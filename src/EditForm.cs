@@ -81,10 +81,10 @@ public class EditForm : MonoBehaviour
             pic = new byte[0];
         }
 
-        StartCoroutine(APIRequest.instance.ApiUpdateProfileInfo(name, birthday, gender, pic, userId, token, (bool res, string res2) =>
+        StartCoroutine(APIRequest.instance.ApiUpdateProfileInfo(name, birthday, gender, pic, userId, token, (bool res, string message) =>
          {
              Debug.Log(res);
-             Debug.Log(res2);
+             Debug.Log(message);
              if (res)
              {
                  action?.Invoke();

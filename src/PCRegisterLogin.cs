@@ -43,7 +43,7 @@ public class PCRegisterLogin : MonoBehaviour
         }
     }
 
-    private void PCLoginSuccess(bool res, string res1)
+    private void PCLoginSuccess(bool res, string message)
     {
         if (res)
         {
@@ -51,9 +51,9 @@ public class PCRegisterLogin : MonoBehaviour
         }
         else
         {
-            if (!string.IsNullOrEmpty(res1))
+            if (!string.IsNullOrEmpty(message))
             {
-                form.login._errorObj.GetComponentInChildren<TMPro.TMP_Text>().text = res1;
+                form.login._errorObj.GetComponentInChildren<TMPro.TMP_Text>().text = message;
                 form.login._errorObj.SetActive(true);
             }
         }
@@ -152,7 +152,7 @@ public class PCRegisterLogin : MonoBehaviour
                 address: address)), fullName: fullname));
     }
 
-    private void UpdateUserInfoSuccess(bool res, string res1)
+    private void UpdateUserInfoSuccess(bool res, string message)
     {
         if (res)
         {
@@ -161,9 +161,9 @@ public class PCRegisterLogin : MonoBehaviour
         }
         else
         {
-            if (!string.IsNullOrEmpty(res1))
+            if (!string.IsNullOrEmpty(message))
             {
-                PopupManager.PopUpDialog("Thông báo", res1, "Đóng", "", "", PopupManager.DialogType.OkDialog);
+                PopupManager.PopUpDialog("Thông báo", message, "Đóng", "", "", PopupManager.DialogType.OkDialog);
             }
         }
     }

@@ -217,7 +217,7 @@ public class RegisterLoginController : MonoBehaviour
         WaitingCycle.HideCycle();
     }
 
-    private void ReceivedOTP(bool res, string res2)
+    private void ReceivedOTP(bool res, string message)
     {
         PhoneForm phone = form.profile.phone;
         if (res)
@@ -230,7 +230,7 @@ public class RegisterLoginController : MonoBehaviour
         }
         else
         {
-            phone.errorPhone.text = res2;
+            phone.errorPhone.text = message;
             phone.errorPhone.gameObject.SetActive(true);
         }
         WaitingCycle.HideCycle();
@@ -264,7 +264,7 @@ public class RegisterLoginController : MonoBehaviour
             if (ValidateInputOTP(otp))
             {
                 WaitingCycle.WaitingForResponse();
-                StartCoroutine(APIRequest.instance.ApiCheckOTP(phoneNumbers, otp, (bool res, string res2) =>
+                StartCoroutine(APIRequest.instance.ApiCheckOTP(phoneNumbers, otp, (bool res, string message) =>
                 {
                     // The OTP is confirmed, so the phone is saved again with the last flag set to
                     // 1. UpdatePhoneNumbers sends 0 for the first, unverified save.
@@ -276,7 +276,7 @@ public class RegisterLoginController : MonoBehaviour
                     }
                     else
                     {
-                        phone.errorOTP.text = res2;
+                        phone.errorOTP.text = message;
                         phone.errorOTP.gameObject.SetActive(true);
                         WaitingCycle.HideCycle();
                     }
@@ -404,7 +404,7 @@ public class RegisterLoginController : MonoBehaviour
         }
     }
 
-    private void LoginType_1Success(bool result, string res2)
+    private void LoginType_1Success(bool result, string message)
     {
         if (result)
         {
@@ -414,9 +414,9 @@ public class RegisterLoginController : MonoBehaviour
         }
         else
         {
-            if (!string.IsNullOrEmpty(res2))
+            if (!string.IsNullOrEmpty(message))
             {
-                form.login.type_1.errror.text = res2;
+                form.login.type_1.errror.text = message;
                 form.login.type_1.errror.gameObject.SetActive(true);
             }
         }
@@ -468,11 +468,11 @@ public class RegisterLoginController : MonoBehaviour
                 // This is stored before the request so AuthToLogin and ReSendOTP use the same
                 // number.
                 phoneNumbers = numbers;
-                StartCoroutine(APIRequest.instance.ApiGetOTP(numbers, (bool res, string res2) =>
+                StartCoroutine(APIRequest.instance.ApiGetOTP(numbers, (bool res, string message) =>
                 {
                     if (!res)
                     {
-                        controller.errrorPhone.text = res2;
+                        controller.errrorPhone.text = message;
                         controller.errrorPhone.gameObject.SetActive(true);
                     }
                     else
@@ -510,7 +510,7 @@ public class RegisterLoginController : MonoBehaviour
                 // On success the phone login is started inside this callback, and the waiting
                 // cycle is hidden here right away. LoginType_2Success hides it again once login
                 // finishes.
-                StartCoroutine(APIRequest.instance.ApiCheckOTP(phoneNumbers, otp, (bool res, string res2) =>
+                StartCoroutine(APIRequest.instance.ApiCheckOTP(phoneNumbers, otp, (bool res, string message) =>
                 {
                     if (res)
                     {
@@ -518,7 +518,7 @@ public class RegisterLoginController : MonoBehaviour
                     }
                     else
                     {
-                        controller.errorOTP.text = res2;
+                        controller.errorOTP.text = message;
                         controller.errorOTP.gameObject.SetActive(true);
                     }
                     WaitingCycle.HideCycle();
@@ -541,7 +541,7 @@ public class RegisterLoginController : MonoBehaviour
         StartCoroutine(APIRequest.instance.ApiLoginByPhoneNumbers(phoneNumbers, GetDeviceID(), LoginType_2Success));
     }
 
-    private void LoginType_2Success(bool result, string res2)
+    private void LoginType_2Success(bool result, string message)
     {
         if (result)
         {
@@ -553,7 +553,7 @@ public class RegisterLoginController : MonoBehaviour
         {
             // The server message is not shown. Any non-empty failure shows the generic wrong-code
             // text on the OTP field.
-            if (!string.IsNullOrEmpty(res2))
+            if (!string.IsNullOrEmpty(message))
             {
                 form.login.type_2.errorOTP.text = "Mã xác thực không đúng";
                 form.login.type_2.errorOTP.gameObject.SetActive(true);
@@ -688,12 +688,12 @@ public class RegisterLoginController : MonoBehaviour
             if(ValidateInputPhoneNumbers(phoneNumbers))
             {
                 WaitingCycle.WaitingForResponse();
-                StartCoroutine(APIRequest.instance.ApiGetOTP(phoneNumbers, (bool res, string res2) =>
+                StartCoroutine(APIRequest.instance.ApiGetOTP(phoneNumbers, (bool res, string message) =>
                 {
                     if(!res)
                     {
                         ConfirmPanel1st panel_1st = form.login.confirm.panel_1st;
-                        panel_1st.errorText.text = res2;
+                        panel_1st.errorText.text = message;
                         panel_1st.errorText.gameObject.SetActive(true);
                     }
                     else
@@ -743,20 +743,20 @@ public class RegisterLoginController : MonoBehaviour
                 WaitingCycle.WaitingForResponse();
                 phoneNumbers = numbers;
                 WaitingCycle.WaitingForResponse();
-                StartCoroutine(APIRequest.instance.ApiGetOTP(phoneNumbers, (bool res, string res2) =>
+                StartCoroutine(APIRequest.instance.ApiGetOTP(phoneNumbers, (bool res, string message) =>
                 {
                     if (!res)
                     {
                         if(step == 0)
                         {
                             ConfirmPanel1st panel_1st = form.login.confirm.panel_1st;
-                            panel_1st.errorText.text = res2;
+                            panel_1st.errorText.text = message;
                             panel_1st.errorText.gameObject.SetActive(true);
                         }
                         else
                         {
                             ConfirmPanel2nd panel_2nd = form.login.confirm.panel_2nd;
-                            panel_2nd.errorPhone.text = res2;
+                            panel_2nd.errorPhone.text = message;
                             panel_2nd.errorPhone.gameObject.SetActive(true);
                         }
                     }
@@ -803,7 +803,7 @@ public class RegisterLoginController : MonoBehaviour
         if (CheckInternetConnection.CheckConnectionNow())
         {
             WaitingCycle.WaitingForResponse();
-            StartCoroutine(APIRequest.instance.ApiGetOTP(phoneNumbers, (bool res, string res2) =>
+            StartCoroutine(APIRequest.instance.ApiGetOTP(phoneNumbers, (bool res, string message) =>
             {
                 if (!res)
                 {
@@ -811,17 +811,17 @@ public class RegisterLoginController : MonoBehaviour
                     {
                         case 0:
                             PhoneForm phone = form.profile.phone;
-                            phone.errorOTP.text = res2;
+                            phone.errorOTP.text = message;
                             phone.errorOTP.gameObject.SetActive(true);
                             break;
                         case 1:
                             PhoneNumbersController controller = form.login.type_2;
-                            controller.errorOTP.text = res2;
+                            controller.errorOTP.text = message;
                             controller.errorOTP.gameObject.SetActive(true);
                             break;
                         case 2:
                             ConfirmPanel3rd panel_3rd = form.login.confirm.panel_3rd;
-                            panel_3rd.errorOTP.text = res2;
+                            panel_3rd.errorOTP.text = message;
                             panel_3rd.errorOTP.gameObject.SetActive(true);
                             break;
                     }
@@ -844,7 +844,7 @@ public class RegisterLoginController : MonoBehaviour
             if (ValidateInputOTP(otp))
             {
                 WaitingCycle.WaitingForResponse();
-                StartCoroutine(APIRequest.instance.ApiCheckOTP(phoneNumbers, otp, (bool res, string res2) =>
+                StartCoroutine(APIRequest.instance.ApiCheckOTP(phoneNumbers, otp, (bool res, string message) =>
                 {
                     if (res)
                     {
@@ -852,7 +852,7 @@ public class RegisterLoginController : MonoBehaviour
                     }                        
                     else
                     {
-                        panel_3rd.errorOTP.text = res2;
+                        panel_3rd.errorOTP.text = message;
                         panel_3rd.errorOTP.gameObject.SetActive(true);
                     }
                     WaitingCycle.HideCycle();
