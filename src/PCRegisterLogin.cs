@@ -11,18 +11,18 @@ public class PCRegisterLogin : MonoBehaviour
     /// <returns>The device unique identifier.</returns>
     private string GetDeviceID()
     {
-        string tmpDeviceID = "";
+        string deviceID = "";
 
         if (SystemInfo.unsupportedIdentifier != SystemInfo.deviceUniqueIdentifier)
         {
-            tmpDeviceID = SystemInfo.deviceUniqueIdentifier;
+            deviceID = SystemInfo.deviceUniqueIdentifier;
         }
         else
         {
             Debug.Log("Value returned by SystemInfo string properties which are not supported on the current platform.");
         }
 
-        return tmpDeviceID;
+        return deviceID;
     }
 
     public void PCLoginByUserNameAndPassword()

@@ -17,9 +17,9 @@ public class PopupManager : MonoBehaviour
                 _instance = FindObjectOfType<PopupManager>();
                 if (!_instance)
                 {
-                    GameObject t = (GameObject)Instantiate(Resources.Load("PopupManager"), GameObject.FindGameObjectWithTag("PopupRoot").transform);
-                    t.name = "PopupManager";
-                    _instance = t.GetComponent<PopupManager>();
+                    GameObject popupManager = (GameObject)Instantiate(Resources.Load("PopupManager"), GameObject.FindGameObjectWithTag("PopupRoot").transform);
+                    popupManager.name = "PopupManager";
+                    _instance = popupManager.GetComponent<PopupManager>();
                 }
             }
             return _instance;

@@ -14,10 +14,10 @@ public class WaitingCycle : MonoBehaviour
                 _instance = FindObjectOfType<WaitingCycle>();
                 if (!_instance)
                 {
-                    GameObject t = (GameObject)Instantiate(Resources.Load("CircleLoading"), GameObject.FindGameObjectWithTag("PopupRoot").transform);
-                    t.name = "CircleLoading";
-                    t.transform.SetAsLastSibling();
-                    _instance = t.GetComponent<WaitingCycle>();
+                    GameObject circleLoading = (GameObject)Instantiate(Resources.Load("CircleLoading"), GameObject.FindGameObjectWithTag("PopupRoot").transform);
+                    circleLoading.name = "CircleLoading";
+                    circleLoading.transform.SetAsLastSibling();
+                    _instance = circleLoading.GetComponent<WaitingCycle>();
                 }
             }
             return _instance;
