@@ -17,7 +17,6 @@ public static class ColorChange
         float b = ((hex & 0x0000ff00) >> 0x8) / 255.0f;
         float a = ((hex & 0x000000ff) >> 0x0) / 255.0f;
 
-        Color newColor = new Color(r, g, b, a);
-        return newColor;
+        return new Color(r, g, b, a);
     }
 }

@@ -73,19 +73,16 @@ public class ConfirmPanel1st : MonoBehaviour
         switch (state)
         {
             case 1:
-                string text_case_1 = string.Format("Tài khoản của bạn hiện chưa liên kết đến số điện thoại nào. Để đảm bảo an toàn cho tài khoản, vui lòng nhập số điện thoại của bạn.");
-                contentText.text = text_case_1;
+                contentText.text = string.Format("Tài khoản của bạn hiện chưa liên kết đến số điện thoại nào. Để đảm bảo an toàn cho tài khoản, vui lòng nhập số điện thoại của bạn.");
                 break;
 
             case 2:
                 // numbers fills {0}; a null number leaves the bold part empty.
-                string text_case_2 = string.Format("Tài khoản của bạn đang được liên kết đến SĐT <b>{0}</b>. Số điện thoại này đã được sử dụng trước đó, vui lòng xác thực lại đây là số của bạn.", numbers);
-                contentText.text = text_case_2;
+                contentText.text = string.Format("Tài khoản của bạn đang được liên kết đến SĐT <b>{0}</b>. Số điện thoại này đã được sử dụng trước đó, vui lòng xác thực lại đây là số của bạn.", numbers);
                 break;
 
             case 3:
-                string text_case_3 = string.Format("Tài khoản của bạn đang được liên kết đến SĐT <b>{0}</b>. Vui lòng xác nhận lại đây là số điện thoại của bạn.", numbers);
-                contentText.text = text_case_3;
+                contentText.text = string.Format("Tài khoản của bạn đang được liên kết đến SĐT <b>{0}</b>. Vui lòng xác nhận lại đây là số điện thoại của bạn.", numbers);
                 break;
 
             default:

@@ -21,8 +21,7 @@ public class ConfirmPanel3rd : MonoBehaviour
     public void SetTime(float _time)
     {
         // Seconds are zero-padded to two digits: 5 shows as "00:05s".
-        string result = "00:" + (_time % 60).ToString("00") + "s";
-        timer.text = result;
+        timer.text = "00:" + (_time % 60).ToString("00") + "s";
     }
 
 
@@ -74,7 +73,6 @@ public class ConfirmPanel3rd : MonoBehaviour
             output = new Regex(Regex.Escape("84")).Replace(output, "+84", 1);
         }
 
-        string text = string.Format("Nhập mã gồm 4 chữ số đã được gửi đến số điện thoại <b>{0}</b>.", output);
-        content.text = text;
+        content.text = string.Format("Nhập mã gồm 4 chữ số đã được gửi đến số điện thoại <b>{0}</b>.", output);
     }
 }

@@ -47,8 +47,7 @@ public class OnBoardingForm : MonoBehaviour
         }
 
         // Pages are zero-based, so page 0 is logged as "step1".
-        var onboarding_view = "step" + (HScr.CurrentPage + 1);
-        UsingFirebaseAnalytic.instance.OnboardingView(onboarding_view);
+        UsingFirebaseAnalytic.instance.OnboardingView("step" + (HScr.CurrentPage + 1));
     }
 
     private IEnumerator DelayTime()
@@ -81,8 +80,7 @@ public class OnBoardingForm : MonoBehaviour
         {
             StartCoroutine(DelayTime());
         }
-        var onboarding_view = "step" + (HScr.CurrentPage + 1);
-        UsingFirebaseAnalytic.instance.OnboardingView(onboarding_view);
+        UsingFirebaseAnalytic.instance.OnboardingView("step" + (HScr.CurrentPage + 1));
     }
 
     private System.Collections.IEnumerator InitSpeech()

@@ -145,8 +145,7 @@ public class PanelBanner : MonoBehaviour
             while (!www.isDone)
                 yield return 0;
             if (!string.IsNullOrEmpty(www.error)) yield break;
-            AudioClip clip = NAudioPlayer.FromMp3Data(www.bytes);
-            Sound.clip = clip;
+            Sound.clip = NAudioPlayer.FromMp3Data(www.bytes);
             Sound.Play();
         }
     }

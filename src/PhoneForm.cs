@@ -25,8 +25,7 @@ public class PhoneForm : MonoBehaviour
     public void SetTime(float _time)
     {
         // Padded seconds: 7 shows as "00:07s".
-        string result = "00:" + (_time % 60).ToString("00") + "s";
-        timer.text = result;
+        timer.text = "00:" + (_time % 60).ToString("00") + "s";
     }
 
     public IEnumerator StartCountdown()
@@ -70,7 +69,6 @@ public class PhoneForm : MonoBehaviour
             output = new Regex(Regex.Escape("84")).Replace(output, "+84", 1);
         }
 
-        string text = string.Format("Nhập mã gồm 4 chữ số đã được gửi đến số điện thoại <b>{0}</b>.", output);
-        toPhoneNumbers.text = text;
+        toPhoneNumbers.text = string.Format("Nhập mã gồm 4 chữ số đã được gửi đến số điện thoại <b>{0}</b>.", output);
     }
 }

@@ -35,8 +35,7 @@ public class PhoneNumbersController : MonoBehaviour
     public void SetTime(float _time)
     {
         // Seconds are zero-padded, so 9 shows as "00:09s".
-        string result = "00:" + (_time % 60).ToString("00") + "s";
-        timer.text = result;
+        timer.text = "00:" + (_time % 60).ToString("00") + "s";
     }
 
 
@@ -88,8 +87,7 @@ public class PhoneNumbersController : MonoBehaviour
             output = new Regex(Regex.Escape("84")).Replace(output, "+84", 1);
         }
 
-        string text = string.Format("Nhập mã gồm 4 chữ số đã được gửi đến số điện thoại <b>{0}</b>.", output);
-        toPhoneNumbers.text = text;
+        toPhoneNumbers.text = string.Format("Nhập mã gồm 4 chữ số đã được gửi đến số điện thoại <b>{0}</b>.", output);
     }
 
     public void CancelResend()
