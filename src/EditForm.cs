@@ -61,7 +61,7 @@ public class EditForm : MonoBehaviour
         string birthday = AgeCalculator.ReturnStandardFormat(editProfile.birthdayText.text.Trim());
         int gender = editProfile.ReturnGenderValue();
         // The id comes from KEY_PROFILE_ID and is -1 when nothing is stored.
-        int userId = PlayerPrefs.GetInt(DataInfo.KEY_PROFILE_ID, -1);
+        int profileId = PlayerPrefs.GetInt(DataInfo.KEY_PROFILE_ID, -1);
         string token = PlayerPrefs.GetString(DataInfo.KEY_TOKEN, "");
         // The photo picked from the gallery is read back from this file; it is decoded and
         // re-encoded as PNG, and an empty array is sent when there is no file.
@@ -81,7 +81,7 @@ public class EditForm : MonoBehaviour
             pic = new byte[0];
         }
 
-        StartCoroutine(APIRequest.instance.ApiUpdateProfileInfo(name, birthday, gender, pic, userId, token, (bool res, string message) =>
+        StartCoroutine(APIRequest.instance.ApiUpdateProfileInfo(name, birthday, gender, pic, profileId, token, (bool res, string message) =>
          {
              Debug.Log(res);
              Debug.Log(message);
