@@ -346,10 +346,9 @@ public class ConfirmInfomation : MonoBehaviour
 
     private void GoToHomeScene()
     {
-        var asynLoad = SceneManager.LoadSceneAsync("Home");
         // The spinner is hidden when loading completes, since this object is torn down with the
         // old scene.
-        asynLoad.completed += LoadSceneCompleted;
+        SceneManager.LoadSceneAsync("Home").completed += LoadSceneCompleted;
 
     }
 
