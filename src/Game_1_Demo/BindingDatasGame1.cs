@@ -78,33 +78,33 @@ namespace Game_1_Demo
             }
         }
 
-        int temp;
+        int roundIndex;
         private int idQuesAns;
         private int countAns;
         /// <summary>
-        /// Each call shows round "temp" and then increments it. Until the next call, temp - 1 is
+        /// Each call shows round "roundIndex" and then increments it. Until the next call, roundIndex - 1 is
         /// the index of the round on screen, and the tap handlers rely on that.
         /// </summary>
         public IEnumerator Binding1()
         {
             List<Answer> answers = data.answers;
             //Save previous point's round
-            if (temp > 0 && APIRequest.instance.upPoint.steps.ContainsKey(this.gameID.ToString()))
+            if (roundIndex > 0 && APIRequest.instance.upPoint.steps.ContainsKey(this.gameID.ToString()))
             {
-                // temp > 0 means a round has just finished. Its result is stored under that
+                // roundIndex > 0 means a round has just finished. Its result is stored under that
                 // round's answer id. Dictionary.Add throws if the same id is saved twice.
-                APIRequest.instance.upPoint.steps[this.gameID.ToString()].result.Add(data.answers[temp - 1].id.ToString(), CreateInfoPerRound(content, roundPoint));
+                APIRequest.instance.upPoint.steps[this.gameID.ToString()].result.Add(data.answers[roundIndex - 1].id.ToString(), CreateInfoPerRound(content, roundPoint));
             }
 
             // Clearing the flag lets the new round's 15 s timer run; a right answer sets it again
             // to stop that timer.
             checkCoolDown = false;
-            if (temp < answers.Count)
+            if (roundIndex < answers.Count)
             {
-                idQuesAns = answers[temp].id.Value;
-                countAns = answers[temp].resource.Count;
+                idQuesAns = answers[roundIndex].id.Value;
+                countAns = answers[roundIndex].resource.Count;
                 // The round's content is the first non-empty text among its answer nodes.
-                content = GetContentPerRound(answers[temp].resource);
+                content = GetContentPerRound(answers[roundIndex].resource);
 
                 //Set spine character in round
                 SetCharactersInRound(idQuesAns);
@@ -121,7 +121,7 @@ namespace Game_1_Demo
 
                 // Only 2, 3 or 4 answers get click handlers. Any other count leaves the buttons
                 // without them.
-                switch (answers[temp].resource.Count)
+                switch (answers[roundIndex].resource.Count)
                 {
                     case 2:
                         {
@@ -140,7 +140,7 @@ namespace Game_1_Demo
                         }
                 }
 
-                for (int i = 0; i < answers[temp].resource.Count; i++)
+                for (int i = 0; i < answers[roundIndex].resource.Count; i++)
                 {
                     //Sprite Type
                     form.image[i].sprite = SetSpriteQuestionDirect(idQuesAns, i);
@@ -149,7 +149,7 @@ namespace Game_1_Demo
                     // is applied.
                     form.image[i].SetNativeSize();
 
-                    form.image[i].rectTransform.localPosition = answers[temp].resource[i].localPos[0];
+                    form.image[i].rectTransform.localPosition = answers[roundIndex].resource[i].localPos[0];
 
                     // Child 0 is the marker shown on the right answer; it is hidden again at the
                     // start of every round.
@@ -162,7 +162,7 @@ namespace Game_1_Demo
                 AddSelectionItem(idQuesAns);
 
                 //Sorting index sibling int game
-                if (temp == 0) SortBySiblingIndex(idQuesAns);
+                if (roundIndex == 0) SortBySiblingIndex(idQuesAns);
 
                 ShowQuestNum();
 
@@ -171,18 +171,18 @@ namespace Game_1_Demo
                 yield return StartCoroutine(PlayQuestionClip(idQuesAns));
                 // The right answer index is set only after the clip ends. The helper hand also
                 // reads it to pick its button.
-                ResultQA.res = GetTrueAnswer(answers[temp].resource);
+                ResultQA.res = GetTrueAnswer(answers[roundIndex].resource);
                 form.fillbar.progress.SetActive(false);
 
                 btnClick = 0;
-                for (int i = 0; i < answers[temp].resource.Count; i++)
+                for (int i = 0; i < answers[roundIndex].resource.Count; i++)
                 {
                     form.btn[i].enabled = true;
                 }
 
 
-                // From here until the next call, the round on screen is temp - 1.
-                temp++;
+                // From here until the next call, the round on screen is roundIndex - 1.
+                roundIndex++;
 
                 roundPoint = 0;
                 StartCoroutine(TimerCoroutine(ShowProgress));
@@ -275,7 +275,7 @@ namespace Game_1_Demo
             if (ResultQA.res == result)
             {
 
-                for (int i = 0; i < data.answers[temp - 1].resource.Count; i++)
+                for (int i = 0; i < data.answers[roundIndex - 1].resource.Count; i++)
                 {
                     form.btn[i].enabled = false;
                 }
@@ -337,7 +337,7 @@ namespace Game_1_Demo
                                                                // but not those of pictures already tapped wrong (their
                                                                // animator stopped), and none once the right one is
                                                                // tapped.
-                                                               for (int i = 0; i < data.answers[temp - 1].resource.Count; i++)
+                                                               for (int i = 0; i < data.answers[roundIndex - 1].resource.Count; i++)
                                                                {
                                                                    if (i != result && form.btn[ResultQA.res].enabled && form.image[i].GetComponent<Animator>().enabled) form.btn[i].enabled = true;
                                                                }
@@ -419,10 +419,9 @@ namespace Game_1_Demo
 
         private void ShowQuestNum()
         {
-            // Shown before temp is incremented, so temp + 1 is the one-based number of the round
+            // Shown before roundIndex is incremented, so roundIndex + 1 is the one-based number of the round
             // on screen, e.g. "1/5" for the first round.
-            string value = (temp + 1) + "/" + data.answers.Count;
-            form.questsCount.text = value;
+            form.questsCount.text = (roundIndex + 1) + "/" + data.answers.Count;
         }
 
         public void ReloadScene()
@@ -886,17 +885,17 @@ namespace Game_1_Demo
         {
             if (data.characters != null && data.characters.Count > 0)
             {
-                List<int> lstRound1 = new List<int>();
+                List<int> rounds = new List<int>();
                 foreach (var item in data.answers)
                 {
-                    lstRound1.Add(item.id.Value);
+                    rounds.Add(item.id.Value);
                 }
-                foreach (var round1 in lstRound1)
+                foreach (var round in rounds)
                 {
                     List<Character> names = new List<Character>();
                     for (int i = 0; i < data.characters.Count; i++)
                     {
-                        if (data.characters[i].id.Equals(round1))
+                        if (data.characters[i].id.Equals(round))
                         {
                             names.Add(data.characters[i]);
                         }
@@ -904,7 +903,7 @@ namespace Game_1_Demo
 
                     // Every answer id gets a list, even an empty one. A duplicate answer id would
                     // make Add throw.
-                    listNameChars.Add(round1, names);
+                    listNameChars.Add(round, names);
                 }
             }
         }
