@@ -11,7 +11,7 @@ public static class ResultQA
     /// <summary>Index of the right answer of the round on screen.</summary>
     public static int res;
     /// <summary>Indexes of the right answers of the round on screen (Game 2).</summary>
-    public static List<int> res1 = new List<int>();
+    public static List<int> listRes = new List<int>();
     /// <summary>Point of each round, by round index (Game 2).</summary>
     public static List<float> pointPerRound = new List<float>();
 }

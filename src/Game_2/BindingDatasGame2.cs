@@ -18,7 +18,7 @@ namespace Game_2
         private List<GameObject> characters;
         private Dictionary<int, List<Character>> listNameChars;
         private List<GameObject> selection;
-        private int temp;
+        private int roundIndex;
         private int idQuesAns;
         private int number;
         private float roundPoint;
@@ -118,32 +118,31 @@ namespace Game_2
 
         public void ShowQuestNum()
         {
-            string countNum = temp + 1 + "/" + data.answers.Count;
-            form.questsCount.text = countNum;
+            form.questsCount.text = roundIndex + 1 + "/" + data.answers.Count;
         }
 
         IEnumerator Binding()
         {
             List<Answer> answers = data.answers;
 
-            // temp is the index of the next round to show, so temp - 1 is the round that just
-            // ended; on the first call temp is 0 and nothing is recorded yet.
-            if ((0 < temp) && APIRequest.instance.upPoint.steps.ContainsKey(gameID.ToString()))
+            // roundIndex is the index of the next round to show, so roundIndex - 1 is the round that just
+            // ended; on the first call roundIndex is 0 and nothing is recorded yet.
+            if ((0 < roundIndex) && APIRequest.instance.upPoint.steps.ContainsKey(gameID.ToString()))
             {
                 // Dictionary.Add throws if the same answer id is recorded twice, so Binding must
                 // run only once per finished round.
                 APIRequest.instance.upPoint.steps[gameID.ToString()].result.Add(
-                    data.answers[temp - 1].id.ToString(), CreateInfoPerRound(content, roundPoint));
+                    data.answers[roundIndex - 1].id.ToString(), CreateInfoPerRound(content, roundPoint));
             }
 
             // Clearing this lets the new round's TimerCountdown run; CheckCondition sets it again
             // when every correct answer has been tapped, which stops the old countdown.
             checkCoolDown = false;
-            if (temp < answers.Count)
+            if (roundIndex < answers.Count)
             {
-                idQuesAns = answers[temp].id.Value;
-                countAns = answers[temp].resource.Count;
-                content = GetContentPerRound(answers[temp].resource);
+                idQuesAns = answers[roundIndex].id.Value;
+                countAns = answers[roundIndex].resource.Count;
+                content = GetContentPerRound(answers[roundIndex].resource);
                 number = 0;
                 SetCharactersInRound(idQuesAns);
 
@@ -159,9 +158,7 @@ namespace Game_2
 
                 // Only 2 to 6 answer pictures are wired up; any other count leaves the buttons
                 // without click handlers.
-                int countRP = answers[temp].resource.Count;
-
-                switch (countRP)
+                switch (answers[roundIndex].resource.Count)
                 {
                     case 2:
                         form.Initialize(OnClicked_0, OnClicked_1, null, null, null, null);
@@ -181,12 +178,12 @@ namespace Game_2
                         break;
                 }
 
-                for (int i = 0; i < answers[temp].resource.Count; i++)
+                for (int i = 0; i < answers[roundIndex].resource.Count; i++)
                 {
                     form.image[i].sprite = SetSpriteQuestionDirect(idQuesAns, i);
                     form.image[i].type = Image.Type.Simple;
                     form.image[i].SetNativeSize();
-                    form.image[i].rectTransform.localPosition = answers[temp].resource[i].localPos[0];
+                    form.image[i].rectTransform.localPosition = answers[roundIndex].resource[i].localPos[0];
                     form.image[i].transform.GetChild(0).gameObject.SetActive(false);
                     form.image[i].GetComponent<Animator>().enabled = true;
                 }
@@ -194,7 +191,7 @@ namespace Game_2
                 AddSelectionItem(idQuesAns);
                 // Layer order is read from the first round only and then kept for every later
                 // round.
-                if (temp == 0)
+                if (roundIndex == 0)
                 {
                     SortBySiblingIndex(idQuesAns);
                 }
@@ -203,19 +200,19 @@ namespace Game_2
                 // Buttons stay disabled until the question voice has finished, so the child cannot
                 // answer before hearing it.
                 yield return StartCoroutine(PlayQuestionClip(idQuesAns));
-                // res1 holds the indices of the correct pictures, and counter is how many of them
+                // listRes holds the indices of the correct pictures, and counter is how many of them
                 // must be tapped to finish the round.
-                ResultQA.res1 = GetTrueAnswer(answers[temp].resource);
-                counter = ResultQA.res1.Count;
+                ResultQA.listRes = GetTrueAnswer(answers[roundIndex].resource);
+                counter = ResultQA.listRes.Count;
                 repeatTime = 0;
-                for (int i = 0; i < answers[temp].resource.Count; i++)
+                for (int i = 0; i < answers[roundIndex].resource.Count; i++)
                 {
                     form.btn[i].enabled = true;
                 }
 
-                // temp moves ahead only after the round is set up, so CalcPoint and
-                // GetAllTrueAnswersInStep use temp - 1 for the current round.
-                temp++;
+                // roundIndex moves ahead only after the round is set up, so CalcPoint and
+                // GetAllTrueAnswersInStep use roundIndex - 1 for the current round.
+                roundIndex++;
                 roundPoint = 0;
                 StartCoroutine(TimerCountdown(StartProgress));
                 // The hint hand is scheduled only when no Sign is already in the hierarchy, so at
@@ -343,9 +340,9 @@ namespace Game_2
 
         bool CheckMatchAnswer(int answer)
         {
-            for (int i = 0; i < ResultQA.res1.Count; i++)
+            for (int i = 0; i < ResultQA.listRes.Count; i++)
             {
-                if (ResultQA.res1[i] == answer)
+                if (ResultQA.listRes[i] == answer)
                 {
                     return true;
                 }
@@ -408,14 +405,14 @@ namespace Game_2
 
         AudioClip SetQuestionAudioClip(int pos)
         {
-            List<AudioClip> listCLips = new List<AudioClip>();
-            if (Clips.TryGetValue(gameID + "audio", out listCLips))
+            List<AudioClip> listClips = new List<AudioClip>();
+            if (Clips.TryGetValue(gameID + "audio", out listClips))
             {
-                for (int i = 0; i < listCLips.Count; i++)
+                for (int i = 0; i < listClips.Count; i++)
                 {
-                    if (listCLips[i].name.Equals(pos.ToString()))
+                    if (listClips[i].name.Equals(pos.ToString()))
                     {
-                        return listCLips[i];
+                        return listClips[i];
                     }
                 }
             }
@@ -474,14 +471,14 @@ namespace Game_2
             // 66.7. Wrong taps never lower it.
             if (number < counter)
             {
-                Debug.Log(temp); 
+                Debug.Log(roundIndex); 
                 roundPoint = ((float)number / counter) * 100;
-                ResultQA.pointPerRound[temp - 1] = roundPoint;
+                ResultQA.pointPerRound[roundIndex - 1] = roundPoint;
             }
             else if (number == counter)
             {
                 roundPoint = 100;
-                ResultQA.pointPerRound[temp - 1] = 100;
+                ResultQA.pointPerRound[roundIndex - 1] = 100;
             }
         }
 
@@ -490,7 +487,7 @@ namespace Game_2
             List<Answer> listAnswers = data.answers;
 
             int count = 0;
-            foreach (var item in listAnswers[temp - 1].resource)
+            foreach (var item in listAnswers[roundIndex - 1].resource)
             {
                 if (item.value)
                 {
@@ -593,7 +590,7 @@ namespace Game_2
             if (res)
             {
                 // The hand always points at the first correct picture.
-                GameObject hand = Instantiate(form.helper.handPoint, form.btn[ResultQA.res1[0]].transform);
+                GameObject hand = Instantiate(form.helper.handPoint, form.btn[ResultQA.listRes[0]].transform);
                 hand.transform.localPosition = new Vector3(102, -84, 0);
                 hand.AddComponent<Sign>();
                 hand.SetActive(true);
@@ -771,20 +768,20 @@ namespace Game_2
                 if (req.code.Equals(allCharacter[id].name))
                 {
                     AnimDescription idleAnim = req.resource.Find((a => a.status.Equals("idle")));
-                    AnimDescription falselAnim = req.resource.Find((a => a.status.Equals("false")));
-                    allCharacter[id].transform.localScale = Vector3.one * falselAnim.scale;
-                    if (falselAnim.targetPos != null && falselAnim.targetPos.Count > 0)
+                    AnimDescription falseAnim = req.resource.Find((a => a.status.Equals("false")));
+                    allCharacter[id].transform.localScale = Vector3.one * falseAnim.scale;
+                    if (falseAnim.targetPos != null && falseAnim.targetPos.Count > 0)
                     {
                         allCharacter[id].transform
-                            .DOLocalMove(new Vector3(falselAnim.targetPos[0].x, falselAnim.targetPos[0].y, -1f),
+                            .DOLocalMove(new Vector3(falseAnim.targetPos[0].x, falseAnim.targetPos[0].y, -1f),
                                 2f);
                     }
 
                     if (allCharacter[id].GetComponent<SkeletonGraphic>() != null &&
                         Array.Exists(characters[id].GetComponent<SkeletonGraphic>().Skeleton.Data.Animations.ToArray(),
-                            (a => a.Name.Equals(falselAnim.action))))
+                            (a => a.Name.Equals(falseAnim.action))))
                     {
-                        var anim = allCharacter[id].GetComponent<SkeletonGraphic>().AnimationState.SetAnimation(0, falselAnim.action,
+                        var anim = allCharacter[id].GetComponent<SkeletonGraphic>().AnimationState.SetAnimation(0, falseAnim.action,
                             false);
                         yield return new WaitForSpineAnimationComplete(anim);
                         allCharacter[id].GetComponent<SkeletonGraphic>().AnimationState.SetAnimation(0, idleAnim.action, true);
@@ -804,9 +801,9 @@ namespace Game_2
                 var listChar = listNameChars[round];
                 if (listChar.Count > 0)
                 {
-                    foreach (var chars in listChar)
+                    foreach (var character in listChar)
                     {
-                        SetCharacters(chars);
+                        SetCharacters(character);
                     }
                 }
                 else
@@ -826,9 +823,9 @@ namespace Game_2
                 var listChar = listNameChars[round];
                 if (listChar.Count > 0)
                 {
-                    foreach (var chars in listChar)
+                    foreach (var character in listChar)
                     {
-                        StartCoroutine(SetAnimTrueAnswer(chars));
+                        StartCoroutine(SetAnimTrueAnswer(character));
                     }
                 }
             }
@@ -841,9 +838,9 @@ namespace Game_2
                 var listChar = listNameChars[round];
                 if (listChar.Count > 0)
                 {
-                    foreach (var chars in listChar)
+                    foreach (var character in listChar)
                     {
-                        StartCoroutine(SetAnimFalseAnswer(chars));
+                        StartCoroutine(SetAnimFalseAnswer(character));
                     }
                 }
             }
@@ -851,13 +848,13 @@ namespace Game_2
 
         private void GetAllCharacterInfo()
         {
-            List<int> listTempGameID = new List<int>();
-            foreach (var t in data.answers)
+            List<int> listRoundID = new List<int>();
+            foreach (var answer in data.answers)
             {
-                listTempGameID.Add(t.id.Value);
+                listRoundID.Add(answer.id.Value);
             }
 
-            foreach (var roundID in listTempGameID)
+            foreach (var roundID in listRoundID)
             {
                 List<Character> listCharacter = new List<Character>();
                 for (int j = 0; j < data.characters?.Count; j++)
@@ -895,22 +892,22 @@ namespace Game_2
 
             if (data.selections != null && data.selections.Count > 0)
             {
-                var obj = data.selections.Where((a => a.id == round)).FirstOrDefault();
-                if (obj != null)
+                var result = data.selections.Where((a => a.id == round)).FirstOrDefault();
+                if (result != null)
                 {
-                    for (int i = 0; i < obj.resource.Count; i++)
+                    for (int i = 0; i < result.resource.Count; i++)
                     {
-                        var gameobject = Instantiate(form.prefabSelection, form.selectionRoot.transform);
-                        var img = gameobject.GetComponent<Image>();
+                        var item = Instantiate(form.prefabSelection, form.selectionRoot.transform);
+                        var img = item.GetComponent<Image>();
                         img.sprite = SetSpriteSelectionDirect(round, i);
                         img.type = Image.Type.Simple;
                         img.SetNativeSize();
-                        img.rectTransform.localPosition = obj.resource[i].localPos;
+                        img.rectTransform.localPosition = result.resource[i].localPos;
                         // Only the width is stretched to fit screens wider than the reference
                         // ratio.
                         img.rectTransform.sizeDelta = new Vector2(img.rectTransform.sizeDelta.x * GetRatioScale(),
                             img.rectTransform.sizeDelta.y);
-                        selection.Add(gameobject);
+                        selection.Add(item);
                     }
                 }
             }
@@ -941,9 +938,9 @@ namespace Game_2
             float result = 1f;
             if (FullScreen.instance.ratioPotaint < 0.6f)
             {
-                float staticTargetResolution = 1.7786666f;
-                float mathScr = ((float)Screen.width / (float)Screen.height);
-                result = 1f + (float)((Math.Round(mathScr, 3) - Math.Round(staticTargetResolution, 3)) / 1.8f);
+                float targetRatio = 1.7786666f;
+                float currentRatio = ((float)Screen.width / (float)Screen.height);
+                result = 1f + (float)((Math.Round(currentRatio, 3) - Math.Round(targetRatio, 3)) / 1.8f);
             }
 
             return result;
@@ -953,8 +950,8 @@ namespace Game_2
         {
             // -1 means no index was found, and it sorts first in SortBySiblingIndex.
             int result = -1;
-            var obj = data.answers.Where((a => a.id == round)).FirstOrDefault();
-            if (obj != null && obj.index != null && Int32.TryParse(obj.index.ToString(), out int index))
+            var answer = data.answers.Where((a => a.id == round)).FirstOrDefault();
+            if (answer != null && answer.index != null && Int32.TryParse(answer.index.ToString(), out int index))
             {
                 result = index;
             }
@@ -965,8 +962,8 @@ namespace Game_2
         int GetCharacterIndexPerRound(int round)
         {
             int result = -1;
-            var obj = data.characters?.Where((a => a.id == round)).FirstOrDefault();
-            if (obj != null && obj.index != null && Int32.TryParse(obj.index.ToString(), out int index))
+            var character = data.characters?.Where((a => a.id == round)).FirstOrDefault();
+            if (character != null && character.index != null && Int32.TryParse(character.index.ToString(), out int index))
             {
                 result = index;
             }
@@ -977,8 +974,8 @@ namespace Game_2
         int GetSelectionIndexPerRound(int round)
         {
             int result = -1;
-            var obj = data.selections?.Where((a => a.id == round)).FirstOrDefault();
-            if (obj != null && obj.index != null && Int32.TryParse(obj.index.ToString(), out int index))
+            var selectionItem = data.selections?.Where((a => a.id == round)).FirstOrDefault();
+            if (selectionItem != null && selectionItem.index != null && Int32.TryParse(selectionItem.index.ToString(), out int index))
             {
                 result = index;
             }
@@ -997,8 +994,8 @@ namespace Game_2
             allItems.Add("character", GetCharacterIndexPerRound(round));
             allItems.Add("selection", GetSelectionIndexPerRound(round));
 
-            var f1 = allItems.OrderBy(a => a.Value).First();
-            switch (f1.Key)
+            var first = allItems.OrderBy(a => a.Value).First();
+            switch (first.Key)
             {
                 case "answer":
                     form.itemRoot.transform.SetAsLastSibling();
@@ -1011,8 +1008,8 @@ namespace Game_2
                     break;
             }
 
-            var f2 = allItems.OrderBy(a => a.Value).Skip(1).First();
-            switch (f2.Key)
+            var second = allItems.OrderBy(a => a.Value).Skip(1).First();
+            switch (second.Key)
             {
                 case "answer":
                     form.itemRoot.transform.SetAsLastSibling();
@@ -1025,8 +1022,8 @@ namespace Game_2
                     break;
             }
 
-            var f3 = allItems.OrderBy(a => a.Value).Last();
-            switch (f3.Key)
+            var third = allItems.OrderBy(a => a.Value).Last();
+            switch (third.Key)
             {
                 case "answer":
                     form.itemRoot.transform.SetAsLastSibling();
