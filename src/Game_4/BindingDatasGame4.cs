@@ -189,9 +189,9 @@ namespace Game_4
             var instanceIMG = instancePrefab.GetComponent<Image>();
             instanceIMG.sprite = SetSpriteQuestionDirect(true, GetAnswerID(), index);
             instanceIMG.SetNativeSize();
-            var tmp = instanceIMG.color;
-            tmp.a = 0f;
-            instanceIMG.color = tmp;
+            var color = instanceIMG.color;
+            color.a = 0f;
+            instanceIMG.color = color;
             instancePrefab.GetComponent<RectTransform>().localPosition = node.localPos[0]; // Position = Position of the true choice
             instancePrefab.AddComponent<AnswerPlace>();
             instancePrefab.SetActive(false);
@@ -201,13 +201,13 @@ namespace Game_4
         private List<Node> trueList;
         private void GetTrueResultList()
         {
-            var _list = data.answers[0].resource;
+            var nodes = data.answers[0].resource;
             trueList = new List<Node>();
-            for (int i = 0; i < _list.Count; i++)
+            for (int i = 0; i < nodes.Count; i++)
             {
-                if (_list[i].value == true)
+                if (nodes[i].value == true)
                 {
-                    trueList.Add(_list[i]);
+                    trueList.Add(nodes[i]);
                 }
             }
         }
@@ -215,13 +215,13 @@ namespace Game_4
         private List<Node> falseList;
         private void GetFalseResultList()
         {
-            var _list = data.answers[0].resource;
+            var nodes = data.answers[0].resource;
             falseList = new List<Node>();
-            for (int i = 0; i < _list.Count; i++)
+            for (int i = 0; i < nodes.Count; i++)
             {
-                if (_list[i].value == false)
+                if (nodes[i].value == false)
                 {
-                    falseList.Add(_list[i]);
+                    falseList.Add(nodes[i]);
                 }
             }
         }
@@ -325,14 +325,14 @@ namespace Game_4
 
         private AudioClip SetQuestionAudioClip(int pos)
         {
-            var list_ = new List<AudioClip>();
-            if (Clips.TryGetValue(gameID + "audio", out list_))
+            var listClips = new List<AudioClip>();
+            if (Clips.TryGetValue(gameID + "audio", out listClips))
             {
-                for (int i = 0; i < list_.Count; i++)
+                for (int i = 0; i < listClips.Count; i++)
                 {
-                    if (list_[i].name.Equals(pos.ToString()))
+                    if (listClips[i].name.Equals(pos.ToString()))
                     {
-                        return list_[i];
+                        return listClips[i];
                     }
                 }
             }
@@ -356,14 +356,14 @@ namespace Game_4
 
         private AudioClip SetAnswerAudioClip(int pos, string name)
         {
-            var list_ = new List<AudioClip>();
-            if (Clips.TryGetValue(gameID + "step" + pos, out list_))
+            var listClips = new List<AudioClip>();
+            if (Clips.TryGetValue(gameID + "step" + pos, out listClips))
             {
-                for (int i = 0; i < list_.Count; i++)
+                for (int i = 0; i < listClips.Count; i++)
                 {
-                    if (list_[i].name.Equals(name))
+                    if (listClips[i].name.Equals(name))
                     {
-                        return list_[i];
+                        return listClips[i];
                     }
                 }
             }
@@ -573,11 +573,11 @@ namespace Game_4
         {
             if (CheckHelperExist())
             {
-                var check = GetComponentInChildren<Sign>(true).gameObject;
-                if (check.activeInHierarchy)
+                var sign = GetComponentInChildren<Sign>(true).gameObject;
+                if (sign.activeInHierarchy)
                 {
                     Debug.Log("Off hand guide.");
-                    check.SetActive(false);
+                    sign.SetActive(false);
                 }
             }
         }
@@ -589,11 +589,11 @@ namespace Game_4
 
         InfoPerRound CreateInfoPerRound(string contentString, float point)
         {
-            InfoPerRound ii = new InfoPerRound();
-            ii.content = contentString;
-            ii.point = point;
+            InfoPerRound info = new InfoPerRound();
+            info.content = contentString;
+            info.point = point;
             Debug.Log(point);
-            return ii;
+            return info;
         }
 
         private string content = "";
@@ -626,7 +626,7 @@ namespace Game_4
         /// </summary>
         private void SetCharacters(Character req)
         {
-            var array = FromHome ? PrepareSource.instance.listCharacter : LoadSingleGame.instance.listCharacter;
+            var prefabs = FromHome ? PrepareSource.instance.listCharacter : LoadSingleGame.instance.listCharacter;
             
             if (characters.Exists(a => a.name.Equals(req.code)))
             {
@@ -665,11 +665,11 @@ namespace Game_4
             }
             else
             {
-                for (int i = 0; i < array.Count; i++)
+                for (int i = 0; i < prefabs.Count; i++)
                 {
                     if (((CharacterID.TypeChar)i).ToString().Equals(req.code))
                     {
-                        var instance = Instantiate(array[i], form.characterRoot.transform);
+                        var instance = Instantiate(prefabs[i], form.characterRoot.transform);
                         instance.name = req.code;
                         var anim_idle = req.resource.Find(a => a.status.Equals("idle"));
                         instance.transform.localScale = Vector3.one * anim_idle.scale;
@@ -821,14 +821,14 @@ namespace Game_4
         private void GetAllCharacterInfo()
         {
             // get all id item
-            var tempList_0 = new List<int>();
+            var itemIds = new List<int>();
             foreach (var item in data.answers)
             {
-                tempList_0.Add(item.id.Value);
+                itemIds.Add(item.id.Value);
             }
 
             // get list per id
-            foreach (var itemId in tempList_0)
+            foreach (var itemId in itemIds)
             {
                 var itemList = new List<Character>();
                 for (int i = 0; i < data.characters?.Count; i++)
@@ -930,10 +930,10 @@ namespace Game_4
         private int GetCharacterIndexPerRound(int round)
         {
             int rs = -1;
-            var answer = data.characters?.Where(a => a.id == round).FirstOrDefault();
-            if (answer != null && answer.index != null)
+            var character = data.characters?.Where(a => a.id == round).FirstOrDefault();
+            if (character != null && character.index != null)
             {
-                if (Int32.TryParse(answer.index.ToString(), out int result))
+                if (Int32.TryParse(character.index.ToString(), out int result))
                 {
                     rs = result;
                 }
@@ -944,10 +944,10 @@ namespace Game_4
         private int GetSelectionIndexPerRound(int round)
         {
             int rs = -1;
-            var answer = data.selections?.Where(a => a.id == round).FirstOrDefault();
-            if (answer != null && answer.index != null)
+            var selectionItem = data.selections?.Where(a => a.id == round).FirstOrDefault();
+            if (selectionItem != null && selectionItem.index != null)
             {
-                if (Int32.TryParse(answer.index.ToString(), out int result))
+                if (Int32.TryParse(selectionItem.index.ToString(), out int result))
                 {
                     rs = result;
                 }
