@@ -30,7 +30,7 @@ public class BindingDatasGame12 : MonoBehaviour
     private bool checkTimeToHelp;
     private RenderTexture rt;
 
-    private int temp;
+    private int roundIndex;
 
     private int idQuesAns;
     private int countAns;
@@ -74,22 +74,22 @@ public class BindingDatasGame12 : MonoBehaviour
     {
         var answers = data.answers;
 
-        // Each pass records the round just finished: temp was already advanced past it, so
-        // answers[temp - 1] is that round and content and roundPoint still hold its values. On the
-        // first pass temp is 0 and nothing is recorded. Dictionary.Add throws if two answers share
+        // Each pass records the round just finished: roundIndex was already advanced past it, so
+        // answers[roundIndex - 1] is that round and content and roundPoint still hold its values. On the
+        // first pass roundIndex is 0 and nothing is recorded. Dictionary.Add throws if two answers share
         // an id.
-        if (temp>0 && APIRequest.instance.upPoint.steps.ContainsKey(gameID.ToString()))
+        if (roundIndex>0 && APIRequest.instance.upPoint.steps.ContainsKey(gameID.ToString()))
         {
-            APIRequest.instance.upPoint.steps[gameID.ToString()].result.Add(data.answers[temp-1].id.ToString(), CreateInfoPerRound(content, roundPoint));
+            APIRequest.instance.upPoint.steps[gameID.ToString()].result.Add(data.answers[roundIndex-1].id.ToString(), CreateInfoPerRound(content, roundPoint));
         }
         
         checkCoolDown = false;
 
-        if (temp < answers.Count)
+        if (roundIndex < answers.Count)
         {
-            idQuesAns = (int)answers[temp].id;
-            countAns = answers[temp].resource.Count;
-            content = GetContentPerRound(answers[temp].resource);
+            idQuesAns = (int)answers[roundIndex].id;
+            countAns = answers[roundIndex].resource.Count;
+            content = GetContentPerRound(answers[roundIndex].resource);
             
             //Set character in per round if exist
             SetCharactersInRound(idQuesAns);
@@ -106,7 +106,7 @@ public class BindingDatasGame12 : MonoBehaviour
 
             // Only 2, 3 or 4 pictures wire up click handlers; any other count leaves the form's
             // buttons as they were.
-            switch (answers[temp].resource.Count)
+            switch (answers[roundIndex].resource.Count)
             {
                 case 2:
                     form.Initialize(OnClicked_0, OnClicked_1);
@@ -119,13 +119,13 @@ public class BindingDatasGame12 : MonoBehaviour
                     break;
             }
 
-            for (var i = 0; i < answers[temp].resource.Count; i++)
+            for (var i = 0; i < answers[roundIndex].resource.Count; i++)
             {
                 form.image[i].sprite = SetSpriteQuestionDirect(idQuesAns, i);
                 form.image[i].type = Image.Type.Simple;
                 form.image[i].SetNativeSize();
                 // Each picture takes only the first entry of its localPos list.
-                form.image[i].rectTransform.localPosition = answers[temp].resource[i].localPos[0];
+                form.image[i].rectTransform.localPosition = answers[roundIndex].resource[i].localPos[0];
 
                 // Picture animators stay off until PlayAnswersClip turns each one on as its clip
                 // plays.
@@ -137,7 +137,7 @@ public class BindingDatasGame12 : MonoBehaviour
             AddSelectionItem(idQuesAns);
 
             //Sort sibling index Item selection per round
-            if (temp == 0)
+            if (roundIndex == 0)
             {
                 SortBySiblingIndex(idQuesAns);
             }
@@ -147,7 +147,7 @@ public class BindingDatasGame12 : MonoBehaviour
             yield return StartCoroutine(PlayQuestionClip(idQuesAns));
 
             // Stored before the answer clips so the hint hand can target the right button.
-            ResultQA.res = GetTrueAnswer(answers[temp].resource);
+            ResultQA.res = GetTrueAnswer(answers[roundIndex].resource);
 
             form.fillbar.progress.SetActive(false);
 
@@ -156,16 +156,16 @@ public class BindingDatasGame12 : MonoBehaviour
             yield return StartCoroutine(PlayAnswersClip(idQuesAns));
             
             //Enable click buttons
-            for (var i = 0; i < answers[temp].resource.Count; i++)
+            for (var i = 0; i < answers[roundIndex].resource.Count; i++)
             {
                 // Buttons are enabled only after the answer clips, so taps cannot land while
                 // prompts are still playing.
                 form.btn[i].enabled = true;
             }
             
-            // temp is advanced only after both clip sequences finish, so from here on
-            // data.answers[temp - 1] means the current round in CheckCondition.
-            temp++;
+            // roundIndex is advanced only after both clip sequences finish, so from here on
+            // data.answers[roundIndex - 1] means the current round in CheckCondition.
+            roundIndex++;
 
             // Reset after the record at the top of Binding has been written, so the next pass
             // records this round's own score.
@@ -216,7 +216,7 @@ public class BindingDatasGame12 : MonoBehaviour
 
         if (ResultQA.res == result)
         {
-            for (var i = 0; i < data.answers[temp - 1].resource.Count; i++)
+            for (var i = 0; i < data.answers[roundIndex - 1].resource.Count; i++)
             {
                 form.btn[i].enabled = false;
             }
@@ -297,8 +297,8 @@ public class BindingDatasGame12 : MonoBehaviour
         {
             if (Sprites.TryGetValue(gameID + "bg", out var spriteBGs))
             {
-                var sprite = form.bg.GetComponent<Image>();
-                sprite.sprite = spriteBGs[0];
+                var bgImage = form.bg.GetComponent<Image>();
+                bgImage.sprite = spriteBGs[0];
             }
         }
 
@@ -352,9 +352,7 @@ public class BindingDatasGame12 : MonoBehaviour
     }
     private void ShowQuestNum()
     {
-        string res = (temp + 1) + "/" + data.answers.Count;
-
-        form.questsCount.text = res;
+        form.questsCount.text = (roundIndex + 1) + "/" + data.answers.Count;
     }
 
     public void ReloadScene()
@@ -414,11 +412,11 @@ public class BindingDatasGame12 : MonoBehaviour
 
     private InfoPerRound CreateInfoPerRound(string contentString, float point)
     {
-        var res = new InfoPerRound();
-        res.content = contentString;
-        res.point = point;
+        var info = new InfoPerRound();
+        info.content = contentString;
+        info.point = point;
         Debug.Log(point);
-        return res;
+        return info;
     }
 
     private string GetContentPerRound(List<Node> list)
@@ -445,7 +443,7 @@ public class BindingDatasGame12 : MonoBehaviour
     /// </summary>
     void SetCharacters(Character req)
     {
-        var rootChar = FromHome ? PrepareSource.instance.listCharacter : LoadSingleGame.instance.listCharacter;
+        var prefabs = FromHome ? PrepareSource.instance.listCharacter : LoadSingleGame.instance.listCharacter;
 
         if (characters.Exists(a => a.name.Equals(req.code)))
         {
@@ -478,11 +476,11 @@ public class BindingDatasGame12 : MonoBehaviour
         }
         else
         {
-            for (var i = 0; i < rootChar.Count; i++)
+            for (var i = 0; i < prefabs.Count; i++)
             {
                 if (((CharacterID.TypeChar)i).ToString().Equals(req.code))
                 {
-                    var charRes = Instantiate(rootChar[i], form.characterRoot.transform);
+                    var charRes = Instantiate(prefabs[i], form.characterRoot.transform);
 
                     charRes.name = req.code;
 
@@ -532,10 +530,10 @@ public class BindingDatasGame12 : MonoBehaviour
                 // same list.
                 if (allCharacter[i].GetComponent<SkeletonGraphic>() != null && Array.Exists(characters[i].GetComponent<SkeletonGraphic>().Skeleton.Data.Animations.ToArray(), a => a.Name.Equals(trueAnim.action)))
                 {
-                    var res = allCharacter[i].GetComponent<SkeletonGraphic>().AnimationState.SetAnimation(0, trueAnim.action, false);
+                    var anim = allCharacter[i].GetComponent<SkeletonGraphic>().AnimationState.SetAnimation(0, trueAnim.action, false);
 
                     // The idle loop is restored only after the one-shot true animation completes.
-                    yield return new WaitForSpineAnimationComplete(res);
+                    yield return new WaitForSpineAnimationComplete(anim);
 
                     allCharacter[i].GetComponent<SkeletonGraphic>()
                         .AnimationState.SetAnimation(0, idleAnim.action, true);
@@ -566,9 +564,9 @@ public class BindingDatasGame12 : MonoBehaviour
 
                 if (allCharacter[i].GetComponent<SkeletonGraphic>() != null && Array.Exists(characters[i].GetComponent<SkeletonGraphic>().Skeleton.Data.Animations.ToArray(), a => a.Name.Equals(falseAnim.action)))
                 {
-                    var res = allCharacter[i].GetComponent<SkeletonGraphic>().AnimationState.SetAnimation(0, falseAnim.action, false);
+                    var anim = allCharacter[i].GetComponent<SkeletonGraphic>().AnimationState.SetAnimation(0, falseAnim.action, false);
 
-                    yield return new WaitForSpineAnimationComplete(res);
+                    yield return new WaitForSpineAnimationComplete(anim);
 
                     allCharacter[i].GetComponent<SkeletonGraphic>()
                         .AnimationState.SetAnimation(0, idleAnim.action, true);
@@ -856,10 +854,10 @@ public class BindingDatasGame12 : MonoBehaviour
         {
             // The hand is parented to the correct button and marked with Sign so CheckHelperExist
             // finds it and later rounds can hide it.
-            GameObject m = Instantiate(form.helper.handPoint, form.btn[ResultQA.res].transform);
-            m.transform.localPosition = new Vector3(102,-84, 0);
-            m.AddComponent<Sign>();
-            m.SetActive(true);
+            GameObject hand = Instantiate(form.helper.handPoint, form.btn[ResultQA.res].transform);
+            hand.transform.localPosition = new Vector3(102,-84, 0);
+            hand.AddComponent<Sign>();
+            hand.SetActive(true);
         }
     }
 
@@ -997,10 +995,10 @@ public class BindingDatasGame12 : MonoBehaviour
     private int GetSelectionIndexPerRound(int round)
     {
         var index = -1;
-        var ss = data.selections?.Where(a => a.id == round).FirstOrDefault();
-        if (ss != null)
+        var selectionItem = data.selections?.Where(a => a.id == round).FirstOrDefault();
+        if (selectionItem != null)
         {
-            if (ss.index != null && int.TryParse(ss.index.ToString(), out var valInt))
+            if (selectionItem.index != null && int.TryParse(selectionItem.index.ToString(), out var valInt))
             {
                 index = valInt;
             }
@@ -1016,14 +1014,14 @@ public class BindingDatasGame12 : MonoBehaviour
     /// </summary>
     private void SortBySiblingIndex(int round)
     {
-        var d = new Dictionary<string, int>();
+        var indexes = new Dictionary<string, int>();
 
-        d.Add("answer", GetAnswerIndexPerRound(round));
-        d.Add("character",GetCharacterIndexPerRound(round)); 
-        d.Add("selection", GetSelectionIndexPerRound(round));
+        indexes.Add("answer", GetAnswerIndexPerRound(round));
+        indexes.Add("character",GetCharacterIndexPerRound(round)); 
+        indexes.Add("selection", GetSelectionIndexPerRound(round));
 
-        var max = d.OrderBy(a => a.Value).First();
-        switch (max.Key)
+        var first = indexes.OrderBy(a => a.Value).First();
+        switch (first.Key)
         {
             case "answer":
                 form.itemRoot.transform.SetAsLastSibling();
@@ -1036,8 +1034,8 @@ public class BindingDatasGame12 : MonoBehaviour
                 break;
         }
         
-        var mid = d.OrderBy(a => a.Value).Skip(1).First();
-        switch (mid.Key)
+        var second = indexes.OrderBy(a => a.Value).Skip(1).First();
+        switch (second.Key)
         {
             case "answer":
                 form.itemRoot.transform.SetAsLastSibling();
@@ -1051,8 +1049,8 @@ public class BindingDatasGame12 : MonoBehaviour
         }
         
 
-        var min = d.OrderBy(a => a.Value).Last();
-        switch (min.Key)
+        var third = indexes.OrderBy(a => a.Value).Last();
+        switch (third.Key)
         {
             case "answer":
                 form.itemRoot.transform.SetAsLastSibling();
