@@ -46,7 +46,7 @@ public class Game2NewController : MonoBehaviour
     private int Diem;
     private int _diemTong;
     private List<GameObject> listCharacter = new List<GameObject>();
-    private List<DataCharacter> listDataCharacterGameKeoTha = new List<DataCharacter>();
+    private List<DataCharacter> listDataCharacterGame2New = new List<DataCharacter>();
     private List<DataGame2New> listGame2New = new List<DataGame2New>();
     private bool checkDoneVoice;
     private GameObject handHuongDan;
@@ -111,7 +111,7 @@ public class Game2NewController : MonoBehaviour
                 animationCharacter.anpha = Loaded[gameId + ""].anpha[i][j];
                 dataNPC.listAnimation.Add(animationCharacter);
             }
-            listDataCharacterGameKeoTha.Add(dataNPC);
+            listDataCharacterGame2New.Add(dataNPC);
         }
 
         for (int i = 0; i < Loaded[gameId + ""].idSelection.Count; i++)
@@ -257,7 +257,7 @@ public class Game2NewController : MonoBehaviour
             Destroy(item);
         }
         listCharacter = new List<GameObject>();
-        foreach (DataCharacter data in listDataCharacterGameKeoTha)
+        foreach (DataCharacter data in listDataCharacterGame2New)
         {
             if (data.id == round)
             {
@@ -418,7 +418,7 @@ public class Game2NewController : MonoBehaviour
             {
                 StopCoroutine(cortinFalse);
             }
-            foreach (DataCharacter character in listDataCharacterGameKeoTha)
+            foreach (DataCharacter character in listDataCharacterGame2New)
             {
                 // index counts matching characters so it lines up with listCharacter, which was
                 // filled in the same order in InstantiateCharacter.
@@ -521,22 +521,22 @@ public class Game2NewController : MonoBehaviour
     }
     IEnumerator SoundTrue(GameObject item, int indexCauHoi)
     {
-        int abc = item.transform.GetSiblingIndex();
+        int siblingIndex = item.transform.GetSiblingIndex();
         SoundManager.instance.PlayClip(SoundRight);
         // The wait uses the length of whichever clip SoundManager now holds, assumed to be the one
         // just played.
         yield return new WaitForSeconds(SoundManager.instance.musicSource.clip.length);
-        SoundManager.instance.PlayClip(listGame2New[indexCauHoi].voice[abc]);
+        SoundManager.instance.PlayClip(listGame2New[indexCauHoi].voice[siblingIndex]);
         yield return new WaitForSeconds(SoundManager.instance.musicSource.clip.length);
         checkDoneVoice = true;
     }
 
     IEnumerator SoundFalse(GameObject item, int indexCauHoi)
     {
-        int abc = item.transform.GetSiblingIndex();
+        int siblingIndex = item.transform.GetSiblingIndex();
         SoundManager.instance.PlayClip(SoundWrong);
         yield return new WaitForSeconds(SoundManager.instance.musicSource.clip.length);
-        SoundManager.instance.PlayClip(listGame2New[indexCauHoi].voice[abc]);
+        SoundManager.instance.PlayClip(listGame2New[indexCauHoi].voice[siblingIndex]);
         yield return new WaitForSeconds(SoundManager.instance.musicSource.clip.length);
         checkDoneVoice = true;
     }
