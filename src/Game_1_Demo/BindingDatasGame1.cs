@@ -996,11 +996,11 @@ namespace Game_1_Demo
             // Applies only when ratioPotaint is below 0.6; otherwise the factor is 1.
             if (FullScreen.instance.ratioPotaint < 0.6f)
             {
-                float actualRatio = 1.7786666f;
+                float targetRatio = 1.7786666f;
                 float currentRatio = (float)Screen.width / Screen.height;
                 // Scales by how far the screen ratio is from 1.7786666 (about 1334/750). Example:
                 // 2436x1125 gives 2.165, and 1 + (2.165 - 1.779) / 1.8 is about 1.214.
-                ratioScale = (float)(1 + ((Math.Round(currentRatio, 3) - Math.Round(actualRatio, 3)) / 1.8f));
+                ratioScale = (float)(1 + ((Math.Round(currentRatio, 3) - Math.Round(targetRatio, 3)) / 1.8f));
             }
             return ratioScale;
         }
