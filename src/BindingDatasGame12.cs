@@ -902,8 +902,8 @@ public class BindingDatasGame12 : MonoBehaviour
             {
                 for (var i=0;i<sles.resource.Count;i++)
                 {
-                    var itemRoot = Instantiate(form.prefabSelection, form.selectionRoot.transform);
-                    var itemSle = itemRoot.GetComponent<Image>();
+                    var item = Instantiate(form.prefabSelection, form.selectionRoot.transform);
+                    var itemSle = item.GetComponent<Image>();
 
                     itemSle.sprite = SetSpriteSelectionDirect(round, i);
 
@@ -919,7 +919,7 @@ public class BindingDatasGame12 : MonoBehaviour
                         new Vector2(itemSle.rectTransform.sizeDelta.x * GetRatioScale(),
                             itemSle.rectTransform.sizeDelta.y);
                     
-                    selection.Add(itemRoot);
+                    selection.Add(item);
                 }
             }
         }
