@@ -75,9 +75,9 @@ public class BindingDatasGame12 : MonoBehaviour
         var answers = data.answers;
 
         // Each pass records the round just finished: roundIndex was already advanced past it, so
-        // answers[roundIndex - 1] is that round and content and roundPoint still hold its values. On the
-        // first pass roundIndex is 0 and nothing is recorded. Dictionary.Add throws if two answers share
-        // an id.
+        // answers[roundIndex - 1] is that round and content and roundPoint still hold its values.
+        // On the first pass roundIndex is 0 and nothing is recorded. Dictionary.Add throws if two
+        // answers share an id.
         if (roundIndex>0 && APIRequest.instance.upPoint.steps.ContainsKey(gameID.ToString()))
         {
             APIRequest.instance.upPoint.steps[gameID.ToString()].result.Add(data.answers[roundIndex-1].id.ToString(), CreateInfoPerRound(content, roundPoint));

@@ -270,8 +270,8 @@ public class PanelLessonReport : MonoBehaviour
                     {
                         objLine.transform.GetChild(0).GetComponent<Text>().color = new Color32(63, 212, 63, 255);
                     }
-                    // indexAudio walks listAudio in step with the dictionary enumeration. This relies
-                    // on both collections keeping insertion order with no removals.
+                    // indexAudio walks listAudio in step with the dictionary enumeration. This
+                    // relies on both collections keeping insertion order with no removals.
                     objLine.transform.GetChild(3).GetComponent<ButtonPhatAmChuan>().urlAudio = listAudio[indexAudio];
                     indexAudio += 1;
                 }

@@ -82,8 +82,8 @@ namespace Game_1_Demo
         private int idQuesAns;
         private int countAns;
         /// <summary>
-        /// Each call shows round "roundIndex" and then increments it. Until the next call, roundIndex - 1 is
-        /// the index of the round on screen, and the tap handlers rely on that.
+        /// Each call shows round "roundIndex" and then increments it. Until the next call,
+        /// roundIndex - 1 is the index of the round on screen, and the tap handlers rely on that.
         /// </summary>
         public IEnumerator Binding1()
         {
@@ -419,8 +419,8 @@ namespace Game_1_Demo
 
         private void ShowQuestNum()
         {
-            // Shown before roundIndex is incremented, so roundIndex + 1 is the one-based number of the round
-            // on screen, e.g. "1/5" for the first round.
+            // Shown before roundIndex is incremented, so roundIndex + 1 is the one-based number of
+            // the round on screen, e.g. "1/5" for the first round.
             form.questsCount.text = (roundIndex + 1) + "/" + data.answers.Count;
         }
 

@@ -125,8 +125,8 @@ namespace Game_2
         {
             List<Answer> answers = data.answers;
 
-            // roundIndex is the index of the next round to show, so roundIndex - 1 is the round that just
-            // ended; on the first call roundIndex is 0 and nothing is recorded yet.
+            // roundIndex is the index of the next round to show, so roundIndex - 1 is the round
+            // that just ended; on the first call roundIndex is 0 and nothing is recorded yet.
             if ((0 < roundIndex) && APIRequest.instance.upPoint.steps.ContainsKey(gameID.ToString()))
             {
                 // Dictionary.Add throws if the same answer id is recorded twice, so Binding must
@@ -200,8 +200,8 @@ namespace Game_2
                 // Buttons stay disabled until the question voice has finished, so the child cannot
                 // answer before hearing it.
                 yield return StartCoroutine(PlayQuestionClip(idQuesAns));
-                // listRes holds the indices of the correct pictures, and counter is how many of them
-                // must be tapped to finish the round.
+                // listRes holds the indices of the correct pictures, and counter is how many of
+                // them must be tapped to finish the round.
                 ResultQA.listRes = GetTrueAnswer(answers[roundIndex].resource);
                 counter = ResultQA.listRes.Count;
                 repeatTime = 0;
