@@ -73,7 +73,7 @@ public class ConfirmPanel1st : MonoBehaviour
         switch (state)
         {
             case 1:
-                contentText.text = string.Format("Tài khoản của bạn hiện chưa liên kết đến số điện thoại nào. Để đảm bảo an toàn cho tài khoản, vui lòng nhập số điện thoại của bạn.");
+                contentText.text = "Tài khoản của bạn hiện chưa liên kết đến số điện thoại nào. Để đảm bảo an toàn cho tài khoản, vui lòng nhập số điện thoại của bạn.";
                 break;
 
             case 2:

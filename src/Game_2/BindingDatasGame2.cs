@@ -892,17 +892,17 @@ namespace Game_2
 
             if (data.selections != null && data.selections.Count > 0)
             {
-                var result = data.selections.Where((a => a.id == round)).FirstOrDefault();
-                if (result != null)
+                var selectionItem = data.selections.Where((a => a.id == round)).FirstOrDefault();
+                if (selectionItem != null)
                 {
-                    for (int i = 0; i < result.resource.Count; i++)
+                    for (int i = 0; i < selectionItem.resource.Count; i++)
                     {
                         var item = Instantiate(form.prefabSelection, form.selectionRoot.transform);
                         var img = item.GetComponent<Image>();
                         img.sprite = SetSpriteSelectionDirect(round, i);
                         img.type = Image.Type.Simple;
                         img.SetNativeSize();
-                        img.rectTransform.localPosition = result.resource[i].localPos;
+                        img.rectTransform.localPosition = selectionItem.resource[i].localPos;
                         // Only the width is stretched to fit screens wider than the reference
                         // ratio.
                         img.rectTransform.sizeDelta = new Vector2(img.rectTransform.sizeDelta.x * GetRatioScale(),
